@@ -1,0 +1,222 @@
+using UnityEngine;
+using System.Collections;
+using LitJson;
+using Random = UnityEngine.Random;
+
+public partial class GuildUpkeepBox : MonoBehaviour
+{
+	// Use this for initialization
+	void Start ()
+	{
+		m_textLevel = transform.Find ("text_guild_lv").GetComponent<TypogenicText>();
+		m_textLevel.Text = string.Empty;		
+
+		m_textGuildPointUpkeep = transform.Find ("upkeep_cost/text_guild_point").GetComponent<TypogenicText>();
+		m_textGuildPointUpkeep.Text = string.Empty;
+		
+		m_textGuildPointUpkeepInfo = transform.Find ("upkeep_cost/text_guild_point_cost_info").GetComponent<TypogenicText>();
+		m_textGuildPointUpkeepInfo.Text = string.Empty;
+		
+		m_btBypass = transform.Find ("bt_bypass_upkeep").GetComponent<HudInput>();
+		m_btBypass.m_bEnable = false;
+		
+		m_btBypass.SetMouseUpCallback( CBBypassClick );
+		
+		m_bStartDone = true;
+	}
+	
+	// Update is called once per frame
+	void Update ()
+	{
+	
+	}
+	
+	void CBBypassClick( GameObject go)
+	{
+		Debug.Log("CBBypassClick");
+		CallService.Use(this).CheckGuildBypassUpkeep(CBBypassUpkeepOpenShop, m_nGuildId);
+	}	  
+	
+	public void CheckUpdateUpkeepInfo(int nGuildLv, int nGuildId, int nCurrentMember, int nGuildPoint, GuildItemInvetoryData GuildItemInvetory)
+	{
+		m_nGuildLv = nGuildLv;
+		m_nGuildId = nGuildId;
+		m_nCurrentMember = nCurrentMember;
+		m_nGuildPoint = nGuildPoint;		
+		m_GuildItemInvetory = GuildItemInvetory;
+	
+		CallService.Use(this).CheckGuildBypassUpkeep(CBCheckUpdateUpkeepInfo, m_nGuildId);
+	}
+	
+	public IEnumerator CheckGetGuildUpkeepInfo()
+	{
+		while (!m_bStartDone)
+		{
+			yield return new WaitForEndOfFrame();
+		}
+		
+		UpdateGuildUpkeepInfo();
+	}
+	
+	public void UpdateGuildUpkeepInfo()
+	{		
+		m_textLevel.Text = GameUtil.TEXT("guild_info_lv", m_nGuildLv);
+		
+		int nBasePoint = GamePlay.data.Player.GuildPointTaxBase(m_nGuildLv);
+		int nAddPoint = GamePlay.data.Player.GuildPointTaxPerMember(m_nGuildLv);				
+		int nUpkeep = nBasePoint + ( nAddPoint * m_nCurrentMember);
+
+		if(m_nGuildPoint < nUpkeep)
+		{
+			m_textGuildPointUpkeep.Text = "<#FF0000FF>"+GameUtil.COMMA_NUM(m_nGuildPoint)+"</> / "+GameUtil.COMMA_NUM(nUpkeep);
+		}
+		else
+		{
+			m_textGuildPointUpkeep.Text = GameUtil.COMMA_NUM(m_nGuildPoint)+" / "+GameUtil.COMMA_NUM(nUpkeep);
+		}
+		
+		string strInfo = GameUtil.TEXT("guild_upkeep_cost_info");
+		strInfo = strInfo.Replace("%d1", string.Empty+GameUtil.COMMA_NUM(nBasePoint));
+		strInfo = strInfo.Replace("%d2", string.Empty+GameUtil.COMMA_NUM(nAddPoint));
+		m_textGuildPointUpkeepInfo.Text = strInfo;		
+		
+			
+		m_sprUpkeepItm = new SpriteRenderer[10];
+		m_sprUpkeepItmTextNum = new TypogenicText[10];
+		for(int i=0; i<10; i++)
+		{
+			m_sprUpkeepItm[i] = transform.Find ("upkeep_mat/img_mat_"+(i+1)).GetComponent<SpriteRenderer>();
+			m_sprUpkeepItmTextNum[i] = transform.Find ("upkeep_mat/img_mat_"+(i+1)+"/text_num").GetComponent<TypogenicText>();
+			Sprite SprIcon = GuildItemInvetoryData.GetTaxItmIcon(i, m_nGuildLv);
+			string strTaxItem = GuildItemInvetoryData.GetTaxItmUse(i, m_nGuildLv);
+			
+			if(SprIcon == null)
+			{
+				m_sprUpkeepItm[i].gameObject.SetActive(false);
+			}
+			else
+			{
+				int nCount = m_GuildItemInvetory.getNumItm(strTaxItem);
+				int nUse = GuildItemInvetoryData.GetTaxItemIdNumUse(i, m_nGuildLv);
+				
+				m_sprUpkeepItmTextNum[i].Text = string.Empty+nCount+"/"+nUse;
+				
+				if(nUse>nCount)
+				{
+					m_sprUpkeepItmTextNum[i].ColorBottomLeft = Color.red;
+					m_sprUpkeepItm[i].color = new Color(0.7f, 0.7f, 0.7f);
+				}
+				else
+				{
+					m_sprUpkeepItmTextNum[i].ColorBottomLeft = Color.white;							
+					m_sprUpkeepItm[i].color = Color.white;
+				}
+				
+				m_sprUpkeepItm[i].gameObject.SetActive(true);
+			}
+			
+			m_sprUpkeepItm[i].sprite = SprIcon;
+		}
+		
+		UpdateButtonUpdateClickAble();
+	}
+	
+	void UpdateButtonUpdateClickAble()
+	{
+		if(GamePlay.data.Player.MyGuildPos != 0 && !m_bHaveBypass)
+		{
+			m_btBypass.m_bEnable = true;
+			GameUtil.UpdateBtnSelected(m_btBypass, Color.white);
+		}
+		else
+		{
+			m_btBypass.m_bEnable = false;
+			GameUtil.UpdateBtnSelected(m_btBypass, new Color(0.6f, 0.6f, 0.6f, 0.6f));
+		}
+	
+	}
+	
+	void CBCheckUpdateUpkeepInfo(bool bAccess, string result)
+	{
+		if (bAccess)
+        {
+			JsonReader reader = new JsonReader(result);
+			JsonData JsonData = JsonMapper.ToObject(reader);
+			
+			if (JsonData["status"].ToString() == "1")
+			{
+				JsonData data = JsonData["data"];
+				
+				m_bHaveBypass = bool.Parse(data["tax_free_status"].ToString());
+
+				StartCheckGetGuildUpkeepInfo();
+			}
+		}
+		else
+		{
+			GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("alert_access_server_fail"), null, "UI_12");
+		}
+	}
+	
+	void CBBypassUpkeepOpenShop(bool bAccess, string result)
+	{
+		if (bAccess)
+        {
+			JsonReader reader = new JsonReader(result);
+			JsonData JsonData = JsonMapper.ToObject(reader);
+			
+			if (JsonData["status"].ToString() == "1")
+			{
+				JsonData data = JsonData["data"];
+		
+				m_bHaveBypass = bool.Parse(data["tax_free_status"].ToString());
+
+				if(!m_bHaveBypass)
+				{					
+					Debug.Log("bypass upkeep");
+					Purchase.PurchaseItemByProductName("bypass_upkeep1", OndoneBuy);
+				}
+				else
+				{
+					StartCheckGetGuildUpkeepInfo();
+				}
+			}
+		}
+		else
+		{
+			GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("alert_access_server_fail"), null, "UI_12");
+		}
+	}
+	
+	void StartCheckGetGuildUpkeepInfo()
+	{
+		StartCoroutine(CheckGetGuildUpkeepInfo());	
+	}
+
+	void OndoneBuy()
+	{		
+		Debug.Log("buy bypass");
+		
+		CallService.Use(this).CheckGuildBypassUpkeep(CBCheckUpdateUpkeepInfo, m_nGuildId);
+	}  	
+	
+	void CBBuyBypass(bool bAccess, string result)
+	{
+		if (bAccess)
+        {
+			JsonReader reader = new JsonReader(result);
+			JsonData JsonData = JsonMapper.ToObject(reader);
+			
+			if (JsonData["status"].ToString() == "1")
+			{
+				JsonData data = JsonData["data"];
+				
+				StartCheckGetGuildUpkeepInfo();
+			}
+		}
+		else
+		{
+			GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("alert_access_server_fail"), null, "UI_12");
+		}
+	}	  
+}

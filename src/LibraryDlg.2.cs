@@ -1,0 +1,149 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public partial class LibraryDlg : MonoBehaviour{
+
+    // Use this for initialization
+    void Start() {
+
+        // If the asset bundles are not ready, nothing gets wired. Start does not run again, so the
+        // buttons stay unbound.
+        if (!ABLoader.IsReady())
+        {
+            return;
+        }
+        
+        m_BtHeroes = transform.Find("main_bt/bt_heroes").GetComponent<HudInput>();
+        m_BtItems = transform.Find("main_bt/bt_items").GetComponent<HudInput>();
+        m_BtStory = transform.Find("main_bt/bt_story").GetComponent<HudInput>();
+        m_BtArcane = transform.Find("main_bt/bt_arcane").GetComponent<HudInput>();
+        m_BtHelp = transform.Find("main_bt/bt_help").GetComponent<HudInput>();
+        m_BtBack = transform.Find("back_bt").GetComponent<HudInput>();
+
+        m_arButton = new List<HudInput>();
+        m_arButton.Add(m_BtHeroes);
+        m_arButton.Add(m_BtItems);
+        m_arButton.Add(m_BtStory);
+        m_arButton.Add(m_BtArcane);
+        m_arButton.Add(m_BtHelp);
+
+        m_BtHeroes.m_bEnable = true;
+        m_BtItems.m_bEnable = true;
+
+        m_libraryHero = transform.Find("library_heroes").gameObject;
+        m_libraryItem = transform.Find("library_item").gameObject;
+        m_libraryArcane = transform.Find("library_arcane").gameObject;
+        m_libraryStory = transform.Find("library_story").gameObject;
+
+        m_libraryHero.SetActive(false);
+        m_libraryItem.SetActive(false);
+        m_libraryArcane.SetActive(false);
+        m_libraryStory.SetActive(false);
+
+        // The current m_nCurrentTap picks the opening page, and exactly one page is shown.
+        UpdateUIButton(m_nCurrentTap);
+
+        m_BtHeroes.SetMouseUpCallback(OnBtClick);
+        m_BtItems.SetMouseUpCallback(OnBtClick);
+        m_BtStory.SetMouseUpCallback(OnBtClick);
+        m_BtArcane.SetMouseUpCallback(OnBtClick);
+        m_BtHelp.SetMouseUpCallback(OnBtClick);
+        m_BtBack.SetMouseUpCallback(OnBtClick);
+    }
+
+    // Update is called once per frame
+    void Update() {
+        if (!ABLoader.IsReady())
+        {
+            return;
+        }
+    }
+
+    void OnBtClick(GameObject go)
+    {
+        if (go == m_BtHeroes.gameObject)
+        {
+            m_nCurrentTap = 0;
+            UpdateUIButton(m_nCurrentTap);
+        }
+        else if (go == m_BtItems.gameObject)
+        {
+            m_nCurrentTap = 1;
+            UpdateUIButton(m_nCurrentTap);
+        }
+        else if (go == m_BtStory.gameObject)
+        {
+            m_nCurrentTap = 2;
+            UpdateUIButton(m_nCurrentTap);
+        }
+        else if (go == m_BtArcane.gameObject)
+        {
+            m_nCurrentTap = 3;
+            UpdateUIButton(m_nCurrentTap);
+        }
+        else if (go == m_BtHelp.gameObject)
+        {
+            m_nCurrentTap = 4;
+            UpdateUIButton(m_nCurrentTap);
+        }
+        else if (go == m_BtBack.gameObject)
+        {
+            // Back leaves the library through a scene change to ScenePrepareS rather than by
+            // destroying this object.
+            SceneManage.SetNextSceneNameFade("ScenePrepareS", false, false );
+        }
+    }
+
+    /// <summary>
+    /// Indices 0–4 follow the order of m_arButton. Index 4 (help) shows the arcane page. Any other
+    /// value would throw when indexing m_arButton.
+    /// </summary>
+    private void UpdateUIButton(int selectedButton)
+    {
+        if (selectedButton == 0)
+        {
+            m_libraryHero.SetActive(true);
+            m_libraryItem.SetActive(false);
+            m_libraryArcane.SetActive(false);
+            m_libraryStory.SetActive(false);
+        }
+        else if (selectedButton == 1)
+        {
+            m_libraryHero.SetActive(false);
+            m_libraryItem.SetActive(true);
+            m_libraryArcane.SetActive(false);
+            m_libraryStory.SetActive(false);
+        }
+        else if (selectedButton == 2)
+        {
+            m_libraryHero.SetActive(false);
+            m_libraryItem.SetActive(false);
+            m_libraryArcane.SetActive(false);
+            m_libraryStory.SetActive(true);
+        }
+        else if (selectedButton == 3)
+        {
+            m_libraryHero.SetActive(false);
+            m_libraryItem.SetActive(false);
+            m_libraryArcane.SetActive(true);
+            m_libraryStory.SetActive(false);
+        }
+        else if (selectedButton == 4)
+        {
+            m_libraryHero.SetActive(false);
+            m_libraryItem.SetActive(false);
+            m_libraryArcane.SetActive(true);
+            m_libraryStory.SetActive(false);
+        }
+
+        GameUtil.UpdateBtnSelected(m_arButton[selectedButton], Color.white);
+
+        for (int i = 0; i < m_arButton.Count; i++)
+        {
+            if (selectedButton != i)
+            {
+                GameUtil.UpdateBtnSelected(m_arButton[i], GameUtil.colorNotSelected);
+            }
+        }
+    }
+}
