@@ -1,0 +1,439 @@
+// Engine stand-in: the player loop (frames, messages, coroutines, Invoke, destruction, scene changes)
+// and the entry that the Player and the tests drive it through.
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+
+namespace UnityEngine
+{
+    public static class EngineLoop
+    {
+        internal const float FrameTime = 1f / 60f;
+        internal const string KeptScene = "DontDestroyOnLoad";
+
+        internal static readonly List<GameObject> roots = new List<GameObject>();
+        internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        internal static readonly List<Invocation> invokes = new List<Invocation>();
+        internal static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
+        static readonly List<(string name, bool additive, AsyncOperation op)> sceneLoads = new List<(string, bool, AsyncOperation)>();
+        static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
+        static readonly List<Assembly> gameAssemblies = new List<Assembly>();
+        static readonly Stopwatch clock = Stopwatch.StartNew();
+        static double nextFrameAt;
+        static int endOfFramePass;
+        internal static string activeScene = "";
+        static GameObject sceneRoot;
+
+        /// <summary>Frames keep to 60 a second of real time (true by default).</summary>
+        public static bool Paced { get; set; } = true;
+
+        /// <summary>Set by Application.Quit.</summary>
+        public static bool QuitRequested { get; internal set; }
+
+        /// <summary>Exceptions thrown by the game's code inside the loop (each is also printed).</summary>
+        public static readonly List<Exception> Errors = new List<Exception>();
+
+        /// <summary>The active scene's name.</summary>
+        public static string SceneName => activeScene;
+
+        internal static GameObject SceneRoot => sceneRoot && sceneRoot.InScene ? sceneRoot : null;
+
+        /// <summary>Makes an assembly's MonoBehaviours available as scene controllers.</summary>
+        public static void Register(Assembly game)
+        {
+            if (!gameAssemblies.Contains(game)) gameAssemblies.Add(game);
+        }
+
+        /// <summary>Loads a scene at once (as the start does), destroying the current one.</summary>
+        public static void LoadScene(string name) => ChangeScene(name, false, new AsyncOperation());
+
+        /// <summary>Runs an action on the loop at the start of the next frame; callable from any thread.</summary>
+        public static void Post(Action action) => posted.Enqueue(action);
+
+        public static void RunFrames(int frames)
+        {
+            for (int i = 0; i < frames && !QuitRequested; i++) Frame();
+        }
+
+        /// <summary>Runs frames for the given simulated seconds.</summary>
+        public static void Wait(float seconds) => RunFrames(Math.Max(1, (int)Math.Round(seconds / FrameTime)));
+
+        /// <summary>The active object at a path as GameObject.Find takes it; no placeholder is made.</summary>
+        public static GameObject Find(string path) => GameObject.FindActive(path);
+
+        /// <summary>A touch lands on the object: down this frame, up the next. False when nothing is there.</summary>
+        public static bool Tap(string path)
+        {
+            var go = Find(path);
+            if (go == null) return false;
+            Input.tapTarget = go;
+            Input.tapPhase = TouchPhase.Began;
+            Frame();
+            Input.tapPhase = TouchPhase.Ended;
+            Frame();
+            Input.tapTarget = null;
+            return true;
+        }
+
+        /// <summary>The key is pressed this frame and released the next. False for an unknown name.</summary>
+        public static bool Key(string name)
+        {
+            if (!Enum.TryParse(name, true, out KeyCode key)) return false;
+            Input.keyDown = key;
+            Frame();
+            Input.keyDown = null;
+            Input.keyUp = key;
+            Frame();
+            Input.keyUp = null;
+            return true;
+        }
+
+        /// <summary>The input field at the path now holds the text. False when there is none.</summary>
+        public static bool Type(string path, string text)
+        {
+            var go = Find(path);
+            if (go == null) return false;
+            var field = go.components.FirstOrDefault(c => c.GetType().Name == "InputField")
+                ?? go.components.FirstOrDefault(c => c.GetType().GetProperty("text")?.CanWrite == true);
+            if (field == null) return false;
+            field.GetType().GetProperty("text").SetValue(field, text);
+            return true;
+        }
+
+        /// <summary>Calls a method by name on the behaviours of the object at the path. False when none has it.</summary>
+        public static bool Send(string path, string method, string arg = null)
+        {
+            var go = Find(path);
+            if (go == null) return false;
+            bool any = false;
+            foreach (var mb in go.components.OfType<MonoBehaviour>().ToArray())
+                any |= Call(mb, method, arg, arg != null);
+            return any;
+        }
+
+        static readonly string[] textTypes = { "Text", "TextMesh", "TypogenicText", "InputField", "GUIText" };
+
+        /// <summary>The active objects under the path (every root when null), indented, with components and text.</summary>
+        public static string Dump(string path = null)
+        {
+            var sb = new StringBuilder();
+            void Walk(GameObject g, int depth)
+            {
+                if (!g.activeSelf) return;
+                sb.Append(' ', depth * 2).Append(g.name);
+                var names = g.components.Where(c => !(c is Transform)).Select(c => c.GetType().Name).ToList();
+                if (names.Count > 0) sb.Append(" [").Append(string.Join(", ", names)).Append(']');
+                foreach (var c in g.components.Where(c => textTypes.Contains(c.GetType().Name)))
+                {
+                    var p = c.GetType().GetProperty("text") ?? c.GetType().GetProperty("Text");
+                    if (p?.GetValue(c) is string s) sb.Append(" \"").Append(s.Replace("\n", "\\n")).Append('"');
+                }
+                sb.Append('\n');
+                foreach (var child in g.transform.children.ToArray()) Walk(child.gameObject, depth + 1);
+            }
+            if (path == null) foreach (var r in roots.ToArray()) Walk(r, 0);
+            else if (Find(path) is GameObject g) Walk(g, 0);
+            return sb.ToString();
+        }
+
+        /// <summary>For tests: destroys everything and starts over with empty PlayerPrefs and a new data folder.</summary>
+        public static void Reset()
+        {
+            foreach (var r in roots.ToArray()) Object.DestroyNow(r);
+            roots.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); sceneLoads.Clear();
+            while (posted.TryDequeue(out _)) { }
+            Errors.Clear();
+            activeScene = ""; sceneRoot = null; QuitRequested = false;
+            Time.Reset(); Input.Reset(); Random.Reset();
+            Application.NewDataFolder();
+            PlayerPrefs.Reset();
+            Resources.Reset();
+        }
+
+        // ---- the frame ----
+
+        public static void Frame()
+        {
+            if (Paced)
+            {
+                double now = clock.Elapsed.TotalSeconds;
+                if (nextFrameAt > now) System.Threading.Thread.Sleep(TimeSpan.FromSeconds(nextFrameAt - now));
+                nextFrameAt = Math.Max(nextFrameAt, now) + FrameTime;
+            }
+            Time.Advance();
+            while (posted.TryDequeue(out var action)) Guard(action);
+            Input.SendTap();
+
+            var live = Behaviours();
+            foreach (var b in live)
+                if (!b.started && b.isActiveAndEnabled && !b.destroyed) { b.started = true; Call(b, "Start"); }
+            foreach (var b in live)
+                if (b.started && b.isActiveAndEnabled && !b.destroyed) Call(b, "Update");
+
+            RunInvokes();
+            RunCoroutines(false);
+            foreach (var b in live)
+                if (b.started && b.isActiveAndEnabled && !b.destroyed) Call(b, "LateUpdate");
+            endOfFramePass++;
+            RunCoroutines(true);
+
+            foreach (var d in destroyQueue.Where(d => d.at <= Time.time).ToArray())
+            {
+                destroyQueue.Remove(d);
+                Object.DestroyNow(d.obj);
+            }
+            RunSceneLoads();
+        }
+
+        static List<MonoBehaviour> Behaviours()
+        {
+            var list = new List<MonoBehaviour>();
+            void Walk(GameObject g)
+            {
+                if (!g.activeSelf) return;
+                foreach (var c in g.components) if (c is MonoBehaviour mb) list.Add(mb);
+                foreach (var child in g.transform.children) Walk(child.gameObject);
+            }
+            foreach (var r in roots.ToArray()) Walk(r);
+            return list;
+        }
+
+        // ---- activation ----
+
+        internal static void Propagate(GameObject go, bool active)
+        {
+            foreach (var c in go.components.ToArray())
+                if (c is MonoBehaviour mb && !mb.destroyed)
+                {
+                    if (!active) { Disable(mb); StopCoroutines(x => x.owner == mb); }
+                    else if (go.activeInHierarchy) Activate(mb);
+                }
+            foreach (var child in go.transform.children.ToArray())
+                if (child.gameObject.activeSelf && !child.destroyed) Propagate(child.gameObject, active);
+        }
+
+        internal static void Activate(MonoBehaviour mb)
+        {
+            if (!mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }
+            if (mb.enabled && !mb.enabledCalled && !mb.destroyed && mb.gameObject.activeInHierarchy)
+            {
+                mb.enabledCalled = true;
+                Call(mb, "OnEnable");
+            }
+        }
+
+        internal static void Disable(MonoBehaviour mb)
+        {
+            if (!mb.enabledCalled) return;
+            mb.enabledCalled = false;
+            Call(mb, "OnDisable");
+        }
+
+        internal static void Retire(MonoBehaviour mb)
+        {
+            if (mb.destroyed) return;
+            Disable(mb);
+            StopCoroutines(c => c.owner == mb);
+            invokes.RemoveAll(i => i.owner == mb);
+            if (mb.awoken) Call(mb, "OnDestroy");
+        }
+
+        // ---- messages: found by name on the behaviour's class and its bases, private ones too ----
+
+        static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
+
+        internal static MethodInfo FindMethod(Type type, string name, int argCount)
+        {
+            if (methods.TryGetValue((type, name, argCount), out var found)) return found;
+            MethodInfo best = null;
+            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                var ms = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .Where(m => m.Name == name && m.GetParameters().Length <= 1 && !m.IsGenericMethodDefinition).ToList();
+                best = ms.FirstOrDefault(m => m.GetParameters().Length == argCount) ?? ms.FirstOrDefault();
+                if (best != null) break;
+            }
+            return methods[(type, name, argCount)] = best;
+        }
+
+        internal static bool Call(MonoBehaviour mb, string name, object arg = null, bool hasArg = false)
+        {
+            var m = FindMethod(mb.GetType(), name, hasArg ? 1 : 0);
+            if (m == null) return false;
+            var ps = m.GetParameters();
+            object[] args = null;
+            if (ps.Length == 1)
+            {
+                Type pt = ps[0].ParameterType;
+                object a = arg;
+                if (a is string s && pt != typeof(string) && pt != typeof(object))
+                    try { a = pt.IsEnum ? Enum.Parse(pt, s, true) : Convert.ChangeType(s, pt, CultureInfo.InvariantCulture); } catch (Exception) { a = null; }
+                if (a == null && pt.IsValueType) a = Activator.CreateInstance(pt);
+                args = new[] { a };
+            }
+            try
+            {
+                if (m.Invoke(mb, args) is IEnumerator routine && mb.gameObject != null && mb.gameObject.activeInHierarchy)
+                    Start(mb, routine, name);
+            }
+            catch (TargetInvocationException e) { Report(e.InnerException); }
+            return true;
+        }
+
+        static void Guard(Action action)
+        {
+            try { action(); } catch (Exception e) { Report(e); }
+        }
+
+        internal static void Report(Exception e)
+        {
+            Errors.Add(e);
+            Debug.LogException(e);
+        }
+
+        // ---- Invoke ----
+
+        internal sealed class Invocation
+        {
+            internal readonly MonoBehaviour owner;
+            internal readonly string method;
+            internal float at;
+            internal readonly float repeat;
+            internal Invocation(MonoBehaviour owner, string method, float at, float repeat) { this.owner = owner; this.method = method; this.at = at; this.repeat = repeat; }
+        }
+
+        static void RunInvokes()
+        {
+            foreach (var i in invokes.ToArray())
+            {
+                if (i.at > Time.time || !invokes.Contains(i)) continue;
+                if (i.repeat > 0f) i.at += i.repeat; else invokes.Remove(i);
+                if (!i.owner) { invokes.Remove(i); continue; }
+                Call(i.owner, i.method);
+            }
+        }
+
+        // ---- coroutines ----
+
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string method)
+        {
+            var c = new Coroutine { owner = owner, method = method };
+            c.stack.Push(routine);
+            coroutines.Add(c);
+            Step(c);
+            return c;
+        }
+
+        internal static void StopCoroutines(Func<Coroutine, bool> which)
+        {
+            foreach (var c in coroutines.Where(which).ToArray()) Finish(c);
+        }
+
+        static void Finish(Coroutine c)
+        {
+            c.done = true;
+            coroutines.Remove(c);
+        }
+
+        static void Step(Coroutine c)
+        {
+            while (!c.done)
+            {
+                if (c.stack.Count == 0) { Finish(c); return; }
+                var top = c.stack.Peek();
+                bool moved;
+                try { moved = top.MoveNext(); }
+                catch (Exception e) { Report(e); Finish(c); return; }
+                if (c.done) return;
+                if (!moved) { c.stack.Pop(); continue; }
+                object y = top.Current;
+                if (y is IEnumerator nested) { c.stack.Push(nested); continue; }
+                c.wait = y;
+                c.waitFrame = Time.frameCount;
+                c.waitEndOfFrame = endOfFramePass;
+                if (y is WaitForSeconds w) c.waitUntil = Time.time + w.seconds;
+                return;
+            }
+        }
+
+        static bool Ready(Coroutine c, bool endOfFrame)
+        {
+            switch (c.wait)
+            {
+                case WaitForEndOfFrame _: return endOfFrame && c.waitEndOfFrame < endOfFramePass;
+                case var _ when endOfFrame: return false;
+                case var _ when c.waitFrame >= Time.frameCount: return false;
+                case WaitForSeconds _: return Time.time >= c.waitUntil;
+                case Coroutine other: return other.done;
+                case AsyncOperation op: return op.isDone;
+                default: return true;
+            }
+        }
+
+        static void RunCoroutines(bool endOfFrame)
+        {
+            foreach (var c in coroutines.ToArray())
+            {
+                if (c.done || !Ready(c, endOfFrame)) continue;
+                if (!c.owner || !c.owner.gameObject.activeInHierarchy) { Finish(c); continue; }
+                Step(c);
+            }
+        }
+
+        // ---- scenes ----
+
+        internal static AsyncOperation RequestScene(string name, bool additive)
+        {
+            var op = new AsyncOperation { progressValue = 0.9f };
+            sceneLoads.Add((name, additive, op));
+            return op;
+        }
+
+        static void RunSceneLoads()
+        {
+            foreach (var load in sceneLoads.ToArray())
+            {
+                if (!load.op.allowSceneActivation) continue;
+                sceneLoads.Remove(load);
+                ChangeScene(load.name, load.additive, load.op);
+            }
+        }
+
+        static void ChangeScene(string name, bool additive, AsyncOperation op)
+        {
+            if (!additive)
+            {
+                foreach (var r in roots.ToArray())
+                    if (r.scene != KeptScene) Object.DestroyNow(r);
+                activeScene = name;
+            }
+            var root = GameObject.Placeholder(name, false);
+            var type = SceneType(name);
+            if (type != null) root.AddComponent(type);
+            root.EnterScene();
+            root.scene = name;
+            if (!additive) sceneRoot = root;
+            op.done = true;
+        }
+
+        internal static bool UnloadScene(string name)
+        {
+            var gone = roots.Where(r => r.scene == name).ToArray();
+            foreach (var r in gone) Object.DestroyNow(r);
+            return gone.Length > 0;
+        }
+
+        static Type SceneType(string name)
+        {
+            var types = gameAssemblies.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
+                .Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)).ToList();
+            return types.FirstOrDefault(t => t.Name == name) ?? types.FirstOrDefault();
+        }
+    }
+}

@@ -1,0 +1,261 @@
+// Engine stand-in: GameObject, with its components, activation and look-ups (placeholders fill misses).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class GameObject : Object
+    {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool placeholder;   // stands for missing scene or prefab content: look-up misses are filled
+        internal bool rootInScene;   // set on a root object that is in the loaded scenes (not an asset)
+        internal string scene;       // the scene a root object belongs to
+
+        public Transform transform { get; private set; }
+        public bool activeSelf { get; internal set; } = true;
+        public int layer { get; set; }
+        public string tag { get; set; } = "Untagged";
+        public GameObject gameObject => this;
+
+        public GameObject() : this("New Game Object") { }
+        public GameObject(string name) : this(name, false, true) { }
+        public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)), true)
+        {
+            foreach (var t in components) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
+        }
+
+        internal GameObject(string name, bool rect, bool enterScene)
+        {
+            this.name = name;
+            transform = rect ? new RectTransform() : new Transform();
+            AttachComponent(transform);
+            if (enterScene) EnterScene();
+        }
+
+        internal static GameObject Placeholder(string name, bool enterScene)
+        {
+            var go = new GameObject(name, true, false) { placeholder = true };
+            if (enterScene) go.EnterScene();
+            return go;
+        }
+
+        // a new root object joins the active scene: its behaviours wake
+        internal void EnterScene()
+        {
+            rootInScene = true;
+            scene = EngineLoop.activeScene;
+            if (transform.parent == null) EngineLoop.roots.Add(this);
+            if (activeInHierarchy) EngineLoop.Propagate(this, true);
+        }
+
+        internal bool InScene
+        {
+            get { if (destroyed) return false; var r = transform.root.gameObject; return r.rootInScene && !r.destroyed; }
+        }
+
+        public bool activeInHierarchy
+        {
+            get
+            {
+                for (Transform t = transform; t != null; t = t.parent)
+                    if (!t.gameObject.activeSelf) return false;
+                return InScene;
+            }
+        }
+
+        public void SetActive(bool value)
+        {
+            if (activeSelf == value || destroyed) return;
+            bool was = activeInHierarchy;
+            activeSelf = value;
+            if (activeInHierarchy != was) EngineLoop.Propagate(this, !was);
+        }
+
+        public bool CompareTag(string t) => tag == t;
+
+        // ---- components ----
+
+        internal void AttachComponent(Component c)
+        {
+            c.go = this;
+            components.Add(c);
+        }
+
+        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+
+        public Component AddComponent(Type type)
+        {
+            if (typeof(Transform).IsAssignableFrom(type)) return type.IsInstanceOfType(transform) ? transform : null;
+            if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return null;
+            var c = (Component)Activator.CreateInstance(type, true);
+            AttachComponent(c);
+            if (c is MonoBehaviour mb && activeInHierarchy) EngineLoop.Activate(mb);
+            return c;
+        }
+
+        internal void RemoveComponent(Component c)
+        {
+            if (c is Transform)
+            {
+                Debug.LogError("Can't destroy Transform component of '" + name + "'.");
+                return;
+            }
+            if (c is MonoBehaviour mb) EngineLoop.Retire(mb);
+            c.destroyed = true;
+            components.Remove(c);
+        }
+
+        // a placeholder gets a blank component of a concrete type that it is asked for
+        bool Fills(Type type) => placeholder && !type.IsAbstract && !type.IsInterface && typeof(Component).IsAssignableFrom(type) && !destroyed;
+
+        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+
+        public Component GetComponent(Type type)
+        {
+            foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
+            return Fills(type) ? AddComponent(type) : null;
+        }
+
+        public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
+
+        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
+
+        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
+        public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+
+        public Component GetComponentInChildren(Type type, bool includeInactive = false)
+        {
+            var found = (Component)Under(type, includeInactive).FirstOrDefault();
+            return found == null && Fills(type) ? AddComponent(type) : found;
+        }
+
+        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => Under(typeof(T), includeInactive).Cast<T>().ToArray();
+
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = transform; t != null; t = t.parent)
+                foreach (var c in t.gameObject.components) if (c is T found) return found;
+            return default;
+        }
+
+        IEnumerable<object> Under(Type type, bool includeInactive)
+        {
+            var list = new List<object>();
+            void Walk(GameObject g, bool top)
+            {
+                if (!includeInactive && !g.activeSelf && !(top && g.ActiveOrAsset)) return;
+                foreach (var c in g.components) if (type.IsInstanceOfType(c)) list.Add(c);
+                foreach (var child in g.transform.children.ToArray()) Walk(child.gameObject, false);
+            }
+            if (includeInactive || ActiveOrAsset) Walk(this, true);
+            return list;
+        }
+
+        // the engine looks into an asset (a loaded prefab) as if it were active
+        bool ActiveOrAsset => activeInHierarchy || (!InScene && activeSelf);
+
+        // ---- messages ----
+
+        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+
+        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        {
+            bool received = false;
+            foreach (var mb in components.OfType<MonoBehaviour>().ToArray())
+                received |= EngineLoop.Call(mb, methodName, value, true);
+            if (!received && options == SendMessageOptions.RequireReceiver)
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+        }
+
+        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
+        {
+            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+            foreach (var child in transform.children.ToArray())
+                if (child.gameObject.activeSelf) child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
+        }
+
+        // ---- destruction ----
+
+        internal void DestroyTree()
+        {
+            if (destroyed) return;
+            if (activeInHierarchy) EngineLoop.Propagate(this, false);
+            Retire(this);
+            if (transform.parent != null) transform.parent.children.Remove(transform);
+            EngineLoop.roots.Remove(this);
+        }
+
+        static void Retire(GameObject go)
+        {
+            foreach (var c in go.components.ToArray())
+            {
+                if (c is MonoBehaviour mb) EngineLoop.Retire(mb);
+                c.destroyed = true;
+            }
+            go.destroyed = true;
+            foreach (var child in go.transform.children.ToArray()) Retire(child.gameObject);
+        }
+
+        // ---- finding objects in the scene ----
+
+        public static GameObject Find(string name)
+        {
+            var found = FindActive(name);
+            if (found != null) return found;
+            string[] parts = name.TrimStart('/').Split('/');
+            for (int k = parts.Length - 1; k >= 1; k--)
+            {
+                var anchor = FindActive(string.Join("/", parts.Take(k)));
+                if (anchor != null && anchor.placeholder)
+                    return anchor.transform.Find(string.Join("/", parts.Skip(k)))?.gameObject;
+            }
+            var root = EngineLoop.SceneRoot;
+            return root != null ? root.transform.Find(name.TrimStart('/'))?.gameObject : null;
+        }
+
+        // an active object whose path ends with the given one ("/a/b" from the top), no placeholders made
+        internal static GameObject FindActive(string path)
+        {
+            bool absolute = path.StartsWith("/");
+            string[] parts = path.TrimStart('/').Split('/');
+            GameObject result = null;
+            void Walk(GameObject g)
+            {
+                if (result != null || !g.activeSelf) return;
+                if (g.name == parts[parts.Length - 1] && Matches(g.transform, parts, absolute)) { result = g; return; }
+                foreach (var child in g.transform.children.ToArray()) Walk(child.gameObject);
+            }
+            foreach (var r in EngineLoop.roots.ToArray()) Walk(r);
+            return result;
+        }
+
+        static bool Matches(Transform t, string[] parts, bool absolute)
+        {
+            for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+                if (t == null || t.name != parts[i]) return false;
+            return !absolute || t == null;
+        }
+
+        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+
+        public static GameObject FindGameObjectWithTag(string tag)
+        {
+            var found = FindGameObjectsWithTag(tag).FirstOrDefault();
+            if (found != null) return found;
+            var root = EngineLoop.SceneRoot;
+            if (root == null) return null;
+            var made = root.transform.Find(tag).gameObject;
+            made.tag = tag;
+            return made;
+        }
+
+        public static GameObject[] FindGameObjectsWithTag(string tag) =>
+            FindObjectsOfType<GameObject>().Where(g => g.tag == tag).ToArray();
+    }
+
+    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+}

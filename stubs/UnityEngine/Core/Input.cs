@@ -1,0 +1,179 @@
+// Engine stand-in: the touch screen and keyboard that the Player feeds, and raycasts that hit what was tapped.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine
+{
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public enum KeyCode { None = 0, Return = 13, Escape = 27, A = 97, D = 100, E = 101, F = 102, K = 107, KeypadEnter = 271 }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public struct LocationInfo
+    {
+        public float latitude { get; internal set; }
+        public float longitude { get; internal set; }
+    }
+
+    public class LocationService
+    {
+        public LocationInfo lastData => new LocationInfo();
+    }
+
+    public static class Input
+    {
+        internal static GameObject tapTarget;
+        internal static TouchPhase tapPhase;
+        internal static KeyCode? keyDown, keyUp;
+        static readonly LocationService locationService = new LocationService();
+
+        internal static void Reset() { tapTarget = null; keyDown = keyUp = null; }
+
+        static bool Tapping => tapTarget != null;
+        static bool Down => Tapping && tapPhase == TouchPhase.Began;
+        static bool Up => Tapping && tapPhase == TouchPhase.Ended;
+
+        public static Vector3 mousePosition => new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+        public static bool GetMouseButtonDown(int button) => button == 0 && Down;
+        public static bool GetMouseButton(int button) => button == 0 && Down;
+        public static bool GetMouseButtonUp(int button) => button == 0 && Up;
+        public static int touchCount => Tapping ? 1 : 0;
+        public static Touch GetTouch(int index) => touches[index];
+        public static Touch[] touches => Tapping ? new[] { new Touch { position = mousePosition, phase = tapPhase } } : Array.Empty<Touch>();
+        public static bool GetKey(KeyCode key) => keyDown == key;
+        public static bool GetKeyDown(KeyCode key) => keyDown == key;
+        public static bool GetKeyUp(KeyCode key) => keyUp == key;
+        public static float GetAxis(string axisName) => 0f;
+        public static LocationService location => locationService;
+
+        // the tapped object hears of it at the start of the frame, as the engine sends mouse and UI events
+        internal static void SendTap()
+        {
+            var go = tapTarget;
+            if (go == null || !go.activeInHierarchy) return;
+            if (Down) Send(go, "OnMouseDown");
+            if (!Up) return;
+            Send(go, "OnMouseUp");
+            Send(go, "OnMouseUpAsButton");
+            foreach (var c in go.components.ToArray())
+            {
+                if (c is Behaviour b && !b.enabled) continue;
+                var type = c.GetType();
+                if (type.Name == "Button" && Member(c, "onClick") is object onClick)
+                    Guard(() => onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null));
+                else if (type.Name == "Toggle" && type.GetProperty("isOn") is PropertyInfo isOn)
+                    Guard(() => isOn.SetValue(c, !(bool)isOn.GetValue(c)));
+                var click = type.GetInterfaces().FirstOrDefault(i => i.Name == "IPointerClickHandler")?.GetMethod("OnPointerClick");
+                if (click != null)
+                {
+                    Type arg = click.GetParameters()[0].ParameterType;
+                    object data = arg.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(arg) : RuntimeHelpers.GetUninitializedObject(arg);
+                    Guard(() => click.Invoke(c, new[] { data }));
+                }
+            }
+        }
+
+        static object Member(object o, string name) =>
+            o.GetType().GetProperty(name)?.GetValue(o) ?? o.GetType().GetField(name)?.GetValue(o);
+
+        static void Guard(Action a)
+        {
+            try { a(); } catch (TargetInvocationException e) { EngineLoop.Report(e.InnerException); }
+        }
+
+        static void Send(GameObject go, string message)
+        {
+            foreach (var mb in go.components.OfType<MonoBehaviour>().ToArray())
+                if (mb.isActiveAndEnabled) EngineLoop.Call(mb, message);
+        }
+
+        // what a raycast hits: the tapped object, which a placeholder lets have a collider
+        internal static T Hit<T>() where T : Component
+        {
+            var go = tapTarget;
+            if (go == null || !go.activeInHierarchy) return null;
+            var c = go.GetComponent<T>();
+            return c != null && (!(c is Behaviour b) || b.enabled) ? c : null;
+        }
+    }
+
+    public struct Ray
+    {
+        public Vector3 origin { get; set; }
+        public Vector3 direction { get; set; }
+        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+        public Vector3 GetPoint(float distance) => origin + direction * distance;
+    }
+
+    public struct RaycastHit
+    {
+        public Collider collider { get; internal set; }
+        public Transform transform => collider?.transform;
+        public Vector3 point { get; internal set; }
+        public float distance { get; internal set; }
+    }
+
+    public struct RaycastHit2D
+    {
+        public Collider2D collider { get; internal set; }
+        public Transform transform => collider?.transform;
+        public Vector2 point { get; internal set; }
+        public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
+    }
+
+    public class Collider : Behaviour
+    {
+        public bool isTrigger { get; set; }
+        public Bounds bounds => new Bounds(transform.position, Vector3.zero);
+    }
+    public class BoxCollider : Collider { }
+    public class Collider2D : Behaviour { }
+    public class BoxCollider2D : Collider2D { }
+    public class Rigidbody : Component { }
+
+    public static class Physics
+    {
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, Mathf.Infinity);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray, out hitInfo, maxDistance, -1);
+
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = RaycastAll(ray, maxDistance, layerMask).FirstOrDefault();
+            return hitInfo.collider != null;
+        }
+
+        public static RaycastHit[] RaycastAll(Ray ray) => RaycastAll(ray, Mathf.Infinity, -1);
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) => RaycastAll(ray, maxDistance, -1);
+
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
+        {
+            var c = Input.Hit<Collider>();
+            if (c == null) return Array.Empty<RaycastHit>();
+            Vector3 p = c.transform.position;
+            return new[] { new RaycastHit { collider = c, point = p, distance = Vector3.Distance(ray.origin, p) } };
+        }
+    }
+
+    public static class Physics2D
+    {
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, Mathf.Infinity);
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, -1);
+
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
+        {
+            var c = Input.Hit<Collider2D>();
+            return c == null ? default : new RaycastHit2D { collider = c, point = c.transform.position };
+        }
+
+        public static Collider2D OverlapPoint(Vector2 point) => Input.Hit<Collider2D>();
+        public static Collider2D OverlapPoint(Vector2 point, int layerMask) => Input.Hit<Collider2D>();
+    }
+}

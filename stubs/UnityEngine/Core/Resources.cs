@@ -1,0 +1,108 @@
+// Engine stand-in: Resources, AssetBundle and TextAsset. Prefabs and art are blank placeholders;
+// a TextAsset is read from the game's Resources folder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+    public class TextAsset : Object
+    {
+        public byte[] bytes { get; internal set; }
+        public string text => Encoding.UTF8.GetString(bytes);
+    }
+
+    public static class Resources
+    {
+        static readonly Dictionary<(string, Type), Object> loaded = new Dictionary<(string, Type), Object>();
+
+        internal static void Reset() => loaded.Clear();
+
+        // src/Resources/** is copied next to the game's assembly
+        static string FindFile(string path)
+        {
+            foreach (string dir in new[] { AppContext.BaseDirectory, Path.GetDirectoryName(typeof(Resources).Assembly.Location) }.Distinct())
+            {
+                string full = Path.Combine(dir ?? "", "Resources", path);
+                string folder = Path.GetDirectoryName(full);
+                if (!Directory.Exists(folder)) continue;
+                string file = Directory.GetFiles(folder).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == Path.GetFileName(full));
+                if (file != null) return file;
+            }
+            return null;
+        }
+
+        public static Object Load(string path) => Load(path, FindFile(path) != null ? typeof(TextAsset) : typeof(GameObject));
+        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+
+        public static Object Load(string path, Type type)
+        {
+            if (loaded.TryGetValue((path, type), out var known) && known) return known;
+            Object made = Make(path.Split('/').Last(), type, () => FindFile(path));
+            loaded[(path, type)] = made;
+            return made;
+        }
+
+        // what an asset of the given type stands as: a placeholder prefab, a blank piece of art, or text
+        internal static Object Make(string name, Type type, Func<string> file)
+        {
+            if (type == typeof(TextAsset) || type == typeof(Object))
+            {
+                string f = file();
+                if (f != null) return new TextAsset { name = name, bytes = File.ReadAllBytes(f) };
+                if (type == typeof(TextAsset)) return null;
+                type = typeof(GameObject);
+            }
+            if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+            {
+                var prefab = GameObject.Placeholder(name, false);
+                return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
+            }
+            if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
+            var blank = (Object)Activator.CreateInstance(type, true);
+            blank.name = name;
+            return blank;
+        }
+
+        public static Object[] LoadAll(string path) => Array.Empty<Object>();
+        public static T[] LoadAll<T>(string path) where T : Object => Array.Empty<T>();
+
+        public static ResourceRequest LoadAsync(string path) => new ResourceRequest { asset = Load(path), done = true };
+
+        public static void UnloadAsset(Object asset) { }
+
+        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { done = true };
+    }
+
+    public class AssetBundle : Object
+    {
+        readonly Dictionary<(string, Type), Object> assets = new Dictionary<(string, Type), Object>();
+
+        internal AssetBundle(string name) { this.name = name; }
+
+        public static AssetBundle LoadFromFile(string path) => File.Exists(path) ? new AssetBundle(Path.GetFileName(path)) : null;
+
+        public Object LoadAsset(string name, Type type)
+        {
+            if (destroyed) return null;
+            if (!assets.TryGetValue((name, type), out var asset))
+                assets[(name, type)] = asset = Resources.Make(name, type, () => null);
+            return asset;
+        }
+
+        public AssetBundleRequest LoadAssetAsync(string name) => LoadAssetAsync(name, typeof(GameObject));
+        public AssetBundleRequest LoadAssetAsync(string name, Type type) => new AssetBundleRequest { asset = LoadAsset(name, type), done = true };
+
+        public Object[] LoadAllAssets() => Array.Empty<Object>();
+        public string[] GetAllAssetNames() => Array.Empty<string>();
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+            if (unloadAllLoadedObjects) foreach (var a in assets.Values) Object.DestroyNow(a);
+            assets.Clear();
+            destroyed = true;
+        }
+    }
+}
