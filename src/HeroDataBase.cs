@@ -461,7 +461,7 @@ public class HeroDataBase
 	/// ids when bFromInvId (the player's own heroes), else item ids (friends, rivals); "0" is an
 	/// empty slot.
 	/// </summary>
-	public List<ItemSetData> CheckUseItemSet(CharacterSlot slot, bool bFromInvId = false)
+	public List<ItemSetData> CheckUseItemSet(CharacterSlot slot, bool bFromInvId = true)
 	{
 		List<string> listItemId = new List<string>();
 		for (int i = 0; i < slot.GetEquipSlots().Length; i++)
