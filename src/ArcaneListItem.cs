@@ -76,7 +76,7 @@ public class ArcaneListItem : GameListItem {
 		}
 	}
 	
-	public void		SetData(ArcaneCardData arcdat, bool bCanUse, bool bUnlock, bool bNoUseColor = false ) {
+	public void		SetData(ArcaneCardData arcdat, bool bCanUse, bool bUnlock = true, bool bNoUseColor = false ) {
 		// A null card shows the "frame_dis" empty frame and clears the usable flag.
 		if( arcdat == null ) {
 			m_bCanUse = false;

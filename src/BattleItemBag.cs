@@ -5,6 +5,9 @@ using UnityEngine;
 /// </summary>
 public class BattleItemBag
 {    
+    /// <summary>What RemoveItem returns when it finds the id (0 when it does not).</summary>
+    internal enum RemoveReturnCode { REMOVED = 1, NEED_REFILL = 2 }
+
     private BattleItemSlot[] m_Slot;
 
     public BattleItemBag()

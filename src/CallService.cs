@@ -50,7 +50,7 @@ public class CallService
 		return Use(null).strApi + "check_connection.php";
 	}
 
-	public static CallService Use(MonoBehaviour mb)
+	public static CallService Use(MonoBehaviour mb = null)
 	{
 		if (m_inst == null){
 			m_inst = new CallService();
@@ -1533,7 +1533,7 @@ public class CallService
 		return bOK;
 	}
 
-	public bool Battle(string strMapId, int nBP, string strFriendId, Action<bool, string> cbAction, int nDifficulty )
+	public bool Battle(string strMapId, int nBP, string strFriendId, Action<bool, string> cbAction, int nDifficulty = 0 )
 	{
 		this.m_isLoading = true;
 		m_fTime = 0.0f;

@@ -6,6 +6,9 @@ using LitJson;
 
 public class CharacterManage : MonoBehaviour
 {
+    /// <summary>nBypassMode of Show: 1 opens the fusion tab, 2 the info tab of the hero just evolved.</summary>
+    public enum MANAGE_MODE { ALL, FUSION, EVOLUTION }
+
     int m_nState = -1;
     private int m_nEqSelectedSlotId = -1;
 

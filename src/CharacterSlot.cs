@@ -1,7 +1,6 @@
 using CodeStage.AntiCheat.ObscuredTypes;
 using LitJson;
 using UnityEngine;
-using GameStruct;
 using System;
 
 /// <summary>
@@ -275,7 +274,7 @@ public class CharacterSlot
     }
 
     //-------------------------------------------------------------------
-    public void GetModelGameObject( MonoBehaviour mb, Action<GameObject, int> acReturn, int nTag) {
+    public void GetModelGameObject( MonoBehaviour mb, Action<GameObject, int> acReturn, int nTag = 0) {
         // Only one pending callback is kept; a second request before the first load completes
         // redirects both results to the newer callback.
         m_CBModelLoadone = acReturn;
@@ -571,7 +570,7 @@ public class CharacterSlot
     }
 
     //-------------------------------------------------------------------
-    internal int GetEquipedValFromInvId(int nType, ItemSlot currentItem, ItemSlot itmException) {
+    internal int GetEquipedValFromInvId(int nType, ItemSlot currentItem = null, ItemSlot itmException = null) {
         int nRes = 0;
         // Items are matched to slots by index, so items[i] must line up with m_IdEquipSlot[i] for
         // every non-empty slot.

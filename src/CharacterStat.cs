@@ -529,7 +529,7 @@ public class CharacterStat
 	/// Stores a copy whose duration is scaled. Example: 3 turns with a multiplier of 2 gives 6. No
 	/// duplicate check is made.
 	/// </summary>
-	public void AddSkillForAttack(SkillEffect additionBuff, int nMultipleTurnEff)
+	public void AddSkillForAttack(SkillEffect additionBuff, int nMultipleTurnEff = 1)
 	{
 		SkillEffect value = new SkillEffect(additionBuff);
 		value.TURNEFFECT *= nMultipleTurnEff;
@@ -542,7 +542,7 @@ public class CharacterStat
 	/// applies it to itself. The level and ulti/group factors are then applied through
 	/// ProcessBuffFactor.
 	/// </summary>
-	public bool AddBuffDebuffStat(SkillEffect additionBuff, int userLevel, bool bUlti, bool bGroup, int nMultipleTurnEff = 1, bool bPassive = false, bool bCaster = false)
+	public bool AddBuffDebuffStat(SkillEffect additionBuff, int userLevel, bool bUlti = false, bool bGroup = false, int nMultipleTurnEff = 1, bool bPassive = false, bool bCaster = false)
 	{
 		for (int i = 0; i < m_arrSkillEffect.Count; i++)
 		{

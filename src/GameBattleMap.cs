@@ -3,6 +3,22 @@ using System.Collections;
 
 public partial class GameBattleMap : MonoBehaviour
 {
+    // Fog and ambient light of this map, set on the map prefab.
+    public bool m_bFog;
+    public Color m_clFog;
+    public float m_fFogDencity;
+    public FogMode m_fMode;
+    public Color m_clAmbient;
+
+    internal GameCamera m_gCam;
+    // Dimming of the map through the camera: 1 or 2 while m_fColor moves to m_fColorTarget, 0 when there.
+    int m_bFadeState;
+    float m_fColor;
+    float m_fColorTarget;
+    Color m_clTarget;
+    Color m_clUse;
+    Animator m_mapAnimator;
+
     // Use this for initialization
     void Awake()
     { 

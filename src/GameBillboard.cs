@@ -2,6 +2,9 @@ using UnityEngine;
 
 public partial class GameBillboard : MonoBehaviour
 {
+    // Distance the sprite is drawn nearer the camera than its parent, set on the prefab.
+    public float fDrawOffset;
+
     void Start()
     {
 

@@ -87,6 +87,7 @@ public class GameCharacter : MonoBehaviour {
 	
 	internal BattleKnowledge	m_BattleKnowledge;
 			
+	internal const int	STATE_IDLE = 0;
 	internal int 		m_nState = 0;
 	
 	internal GameCamera 	m_mainCam;
@@ -1632,8 +1633,8 @@ public class GameCharacter : MonoBehaviour {
 	
 	public void DoAttackManual( string strSound, string strEffect = "Hit1" ){
 		if(SceneEditScript.bEditMode){
-			GameCharacter gCTarget = m_gTarget.GetComponent<GameCharacter>();
-			gCTarget.PlayAnimate( "Hurt" );
+			GameCharacter gCEdit = m_gTarget.GetComponent<GameCharacter>();
+			gCEdit.PlayAnimate( "Hurt" );
 			Vector3 vPosCharEffect = m_gTarget.transform.position;
 			vPosCharEffect.y = 0.7f;
 			GameUtil.CorutineUse().StartCoroutine( ShowParticle( "Effect/" + strEffect, vPosCharEffect, strSound) );

@@ -572,7 +572,7 @@ public class GameUtil
     /// reference. The _Lock, craft and check-box variants return a local instance and leave gd
     /// untouched.
     /// </summary>
-    public static GameDialog ShowMessageBox(string strHeaer, string strMessage, System.Action cbAction, string nLayer = "UI")
+    public static GameDialog ShowMessageBox(string strHeaer, string strMessage, System.Action cbAction = null, string nLayer = "UI")
     {
         gd = MonoBehaviour.Instantiate(Resources.Load<GameDialog>("UI/dialog/" + "GameDialog"));
         gd.SetTextMessageManual(strHeaer, strMessage, cbAction);
@@ -580,7 +580,7 @@ public class GameUtil
         return gd;
     }
     
-    public static GameDialog ShowMessageBoxCANCEL_Lock(string strHeaer, string strMessage, System.Action cbAction, System.Action cbCancelAction, string nLayer = "UI")
+    public static GameDialog ShowMessageBoxCANCEL_Lock(string strHeaer, string strMessage, System.Action cbAction, System.Action cbCancelAction = null, string nLayer = "UI")
     {
         var out_gd = MonoBehaviour.Instantiate(Resources.Load<GameDialog>("UI/dialog/" + "GameDialog_OK_CANCEL_Lock"));
         out_gd.SetTextMessage(strHeaer, cbAction, cbCancelAction, strMessage);
@@ -588,7 +588,7 @@ public class GameUtil
         return out_gd;
     }
     
-    public static GameDialog ShowMessageBoxCANCEL(string strHeaer, string strMessage, System.Action cbAction, System.Action cbCancelAction, string nLayer = "UI")
+    public static GameDialog ShowMessageBoxCANCEL(string strHeaer, string strMessage, System.Action cbAction, System.Action cbCancelAction = null, string nLayer = "UI")
     {
         gd = MonoBehaviour.Instantiate(Resources.Load<GameDialog>("UI/dialog/" + "GameDialog_OK_CANCEL"));
         gd.SetTextMessage(strHeaer, cbAction, cbCancelAction, strMessage);
@@ -716,7 +716,7 @@ public class GameUtil
             }
         }
     }
-    internal static void UpdateBtnSelected(GameObject hip, float fAlpha)
+    internal static void UpdateBtnSelected(GameObject hip, float fAlpha = 1f)
     {
         SpriteRenderer[] r = hip.GetComponentsInChildren<SpriteRenderer>();
         Color cl;

@@ -164,7 +164,7 @@ public class GameWave
         {
             GameCharacterData gData = HeroDataBase.CharData(MonID[i]);
 
-            Chars[i] = gData.GetGameCharacter(bLoadFromAB : false, nLv : m_MonLV[i]);
+            Chars[i] = gData.GetGameCharacter(false, m_MonLV[i]);
             Chars[i].CurrentLevel = m_MonLV[i] + 1;
             Chars[i].SetSkill(gData.GetSkill(1, 1, 1, 1, 1));
         }

@@ -121,7 +121,7 @@ public class GuildShopBox : GameListView
 		m_nNumColInRow = 1;
 		m_fOffsetX = 0.1f;
 		m_fOffsetY = 0.1f;
-		InitItem(useAnim: true);
+		InitItem(true);
 	}
 
 	private void OnBuyClick(GameItemData itmUse)

@@ -23,7 +23,7 @@ public class Nationality
     {
         get
         {
-            if (OptionSetting.GetCurLanguage() == GameDefine.eTYPE_LANGUAGE.ENGLISH)
+            if (OptionSetting.GetCurLanguage() == (int)LANG.ENG)
                 return m_strStaticNationalityTextEn;
             return m_strStaticNationalityTextTh;
         }
@@ -60,7 +60,7 @@ public class Nationality
         if (nId > m_strStaticNationalityTextEn.Length - 1)
             nId = 0;
 
-        if (OptionSetting.GetCurLanguage() == GameDefine.eTYPE_LANGUAGE.ENGLISH)
+        if (OptionSetting.GetCurLanguage() == (int)LANG.ENG)
             return m_strStaticNationalityTextEn[nId].ToUpper();
 
         return m_strStaticNationalityTextTh[nId].ToUpper();
@@ -75,7 +75,7 @@ public class Nationality
             if (m_nId < 0)
                 return string.Empty;
 
-            if (OptionSetting.GetCurLanguage() == GameDefine.eTYPE_LANGUAGE.ENGLISH)
+            if (OptionSetting.GetCurLanguage() == (int)LANG.ENG)
                 return m_strStaticNationalityTextEn[m_nId];
             return m_strStaticNationalityTextTh[m_nId];
         }

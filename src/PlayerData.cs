@@ -213,7 +213,7 @@ public class PlayerData
 
 	public bool IsPassedMap( string strCondition ) { return m_dicPassMap.ContainsKey( strCondition ) ;  }	
 	
-	public int GetGameSwitch( int nId ) { return m_gameSwitch[ nId ] ;  }	
+	public int GetGameSwitch( int nId = 0 ) { return m_gameSwitch[ nId ] ;  }	
 	
 	public bool IsFirstTime() {
 		for( int a = 0 ; a < m_gameSwitch.Length ; a++)

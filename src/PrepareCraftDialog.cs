@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class PrepareCraftDialog : MonoBehaviour {
 	private InventoryCraftDialog m_invListDlg;
-	private int m_nItemType = (int)GameItem.ITEM_TYPE.ITEM_TYPE_EQUIPMENT;
+	private int m_nItemType = (int)CraftDialogType.EQUIPMENT;
 	private HudInput m_BtUsable;
 	private HudInput m_BtEquipment;
 	private HudInput m_BtCraftingList;
@@ -28,17 +28,17 @@ public class PrepareCraftDialog : MonoBehaviour {
 	{
 		// The selected category's button is drawn white and the other two at half grey; a type
 		// outside these three changes no button.
-		if(m_nItemType == (int)GameItem.ITEM_TYPE.ITEM_TYPE_USABLE)
+		if(m_nItemType == (int)CraftDialogType.USABLE)
 		{
 			GameUtil.UpdateBtnSelected(m_BtUsable, Color.white);
 			GameUtil.UpdateBtnSelected(m_BtEquipment, new Color(0.5f,0.5f,0.5f));
 			GameUtil.UpdateBtnSelected(m_BtCraftingList, new Color(0.5f,0.5f,0.5f));
-		}else if(m_nItemType == (int)GameItem.ITEM_TYPE.ITEM_TYPE_EQUIPMENT)
+		}else if(m_nItemType == (int)CraftDialogType.EQUIPMENT)
 		{
 			GameUtil.UpdateBtnSelected(m_BtEquipment, Color.white);
 			GameUtil.UpdateBtnSelected(m_BtUsable, new Color(0.5f,0.5f,0.5f));
 			GameUtil.UpdateBtnSelected(m_BtCraftingList, new Color(0.5f,0.5f,0.5f));
-		}else if(m_nItemType == (int)GameItem.ITEM_TYPE.ITEM_TYPE_CRAFTING)
+		}else if(m_nItemType == (int)CraftDialogType.MATERIAL)
 		{
 			GameUtil.UpdateBtnSelected(m_BtCraftingList, Color.white);
 			GameUtil.UpdateBtnSelected(m_BtEquipment, new Color(0.5f,0.5f,0.5f));
@@ -52,27 +52,27 @@ public class PrepareCraftDialog : MonoBehaviour {
 		// needlessly.
 		if(go.name.Equals("bt_usable"))
 		{
-			if(m_nItemType != (int)GameItem.ITEM_TYPE.ITEM_TYPE_USABLE)
+			if(m_nItemType != (int)CraftDialogType.USABLE)
 			{
-				m_nItemType = (int)GameItem.ITEM_TYPE.ITEM_TYPE_USABLE;
+				m_nItemType = (int)CraftDialogType.USABLE;
 				UpdateBtnHiligth();
                 m_invListDlg.Show(m_nItemType);
             }
 		}
 		if(go.name.Equals("bt_equipment"))
 		{
-			if(m_nItemType != (int)GameItem.ITEM_TYPE.ITEM_TYPE_EQUIPMENT)
+			if(m_nItemType != (int)CraftDialogType.EQUIPMENT)
 			{
-				m_nItemType = (int)GameItem.ITEM_TYPE.ITEM_TYPE_EQUIPMENT;
+				m_nItemType = (int)CraftDialogType.EQUIPMENT;
 				UpdateBtnHiligth();
                 m_invListDlg.Show(m_nItemType);
             }
 		}
 		if(go.name.Equals("bt_crafting_list"))
 		{
-			if(m_nItemType != (int)GameItem.ITEM_TYPE.ITEM_TYPE_CRAFTING)
+			if(m_nItemType != (int)CraftDialogType.MATERIAL)
 			{
-				m_nItemType = (int)GameItem.ITEM_TYPE.ITEM_TYPE_CRAFTING;
+				m_nItemType = (int)CraftDialogType.MATERIAL;
 				UpdateBtnHiligth();
                 m_invListDlg.Show(m_nItemType);
             }

@@ -3114,7 +3114,7 @@ public class SceneBattleS : SceneBattle
             GameSkill skill = SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose];
             if (skill.skillType == 0)
             {
-                if (skill.target == GameSkill.TARGET._1_FOE || skill.target == GameSkill.TARGET._GROUP_FOE)
+                if (skill.target == GameSkill.TARGET._FOE || skill.target == GameSkill.TARGET._GROUP_FOE)
                 {
                     if ((bool)skill.IsCanUse() )
                     {
@@ -3604,7 +3604,7 @@ public class SceneBattleS : SceneBattle
 
             if (m_nSkillSlotChoose > -1 && m_nSkillSlotChoose < 6)
             {
-                if (SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].target == GameSkill.TARGET._1_FOE || SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].target == GameSkill.TARGET._GROUP_FOE)
+                if (SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].target == GameSkill.TARGET._FOE || SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].target == GameSkill.TARGET._GROUP_FOE)
                 {
                     ProcessEnemySelect();
                 }

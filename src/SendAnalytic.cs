@@ -232,7 +232,7 @@ public class SendAnalytic
     }
 
  
-    public static void SendBusinessEvent(string currency, double fPrice, string itemType, string itemId, string cartType, string receipt, string signature)
+    public static void SendBusinessEvent(string currency, double fPrice, string itemType, string itemId, string cartType, string receipt, string signature = "")
 	{
 		FlurryAnalytics.Instance.LogEventWithParameters ("buy", new Dictionary<string, string> () {
 			{"currency", currency},

@@ -242,6 +242,10 @@ public class GameSkill
 {
 	internal static JsonData s_SkillName;
 
+	internal const int TYPE_ACTIVE = 0;
+
+	internal const int TYPE_PASSIVE = 1;
+
 	public enum TARGET
 	{
 		_FOE,
@@ -788,34 +792,22 @@ public class GameSkill
 			flag = true;
 			if (this.skillType == 0)
 			{
-				text += GameUtil.TEXT("skill_info_attack", new object[]
-				{
-					(int)this.m_nAttack
-				});
+				text += GameUtil.TEXT("skill_info_attack", (int)this.m_nAttack);
 			}
 			else if (this.skillType == 1)
 			{
-				text += GameUtil.TEXT("skill_info_magic", new object[]
-				{
-					(int)this.m_nAttack
-				});
+				text += GameUtil.TEXT("skill_info_magic", (int)this.m_nAttack);
 			}
 		}
 		if (this.m_nAcc > 0)
 		{
 			flag = true;
-			text += GameUtil.TEXT("skill_info_accuracy", new object[]
-			{
-				(int)this.m_nAcc
-			});
+			text += GameUtil.TEXT("skill_info_accuracy", (int)this.m_nAcc);
 		}
 		if (this.m_nHeal > 0)
 		{
 			flag = true;
-			text += GameUtil.TEXT("skill_info_heal", new object[]
-			{
-				(int)this.m_nHeal
-			});
+			text += GameUtil.TEXT("skill_info_heal", (int)this.m_nHeal);
 		}
 		if (this.SKILLEFFECT != null)
 		{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CombatProcessor;
 
 public class StarCalculate {
 	private int nNumMaxTurn;

@@ -21,7 +21,7 @@ public class Taunt
     {
         get
         {
-            if (OptionSetting.GetCurLanguage() == GameDefine.eTYPE_LANGUAGE.ENGLISH)
+            if (OptionSetting.GetCurLanguage() == (int)LANG.ENG)
                 return m_strStaticTauntTextEn;
             return m_strStaticTauntTextTh;
         }
@@ -51,7 +51,7 @@ public class Taunt
     {
         if (nId > m_strStaticTauntTextEn.Length - 1)
             nId = 0;
-        if (OptionSetting.GetCurLanguage() == GameDefine.eTYPE_LANGUAGE.ENGLISH)
+        if (OptionSetting.GetCurLanguage() == (int)LANG.ENG)
             return m_strStaticTauntTextEn[nId].ToUpper();
 
         return m_strStaticTauntTextTh[nId].ToUpper();
@@ -80,7 +80,7 @@ public class Taunt
     {
         get
         {
-            if (OptionSetting.GetCurLanguage() == GameDefine.eTYPE_LANGUAGE.ENGLISH)
+            if (OptionSetting.GetCurLanguage() == (int)LANG.ENG)
                 return m_strStaticTauntTextEn[m_nIdTextOff];
             return m_strStaticTauntTextTh[m_nIdTextOff];
         }
@@ -90,7 +90,7 @@ public class Taunt
     {
         get
         {
-            if (OptionSetting.GetCurLanguage() == GameDefine.eTYPE_LANGUAGE.ENGLISH)
+            if (OptionSetting.GetCurLanguage() == (int)LANG.ENG)
                 return m_strStaticTauntTextEn[m_nIdTextDef];
             return m_strStaticTauntTextTh[m_nIdTextDef];
         }

@@ -5,6 +5,12 @@ using UnityEngine.UI;
 
 public partial class VerifyModel : MonoBehaviour
 {
+    Text m_CurrentText;
+    Slider m_Slider;
+    GameCharacterData gChar;
+    // One line for each model that failed to load, saved to Model_Verify.text at the end.
+    string strDBGInfo = string.Empty;
+
     void Start()
     {
         // If the loader is not ready on this frame, Start exits and no check is started from here.

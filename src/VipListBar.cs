@@ -1,4 +1,3 @@
-using GameMessage;
 using Opencoding.Console;
 using UnityEngine;
 

@@ -3,6 +3,11 @@ using UnityEngine;
 
 public partial class VisittFriendControll : MonoBehaviour {
 
+	// Whether this object shows, and its button takes input, while visiting a friend; set on the prefab.
+	public bool m_bVisible;
+	public bool m_bEnable;
+	HudInput hInput;
+
 
 	// Use this for initialization
 	void Start () {

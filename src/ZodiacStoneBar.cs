@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using GameMessage;
 
 public class ZodiacStoneBar : GameListItem {
     TypogenicText m_TextDesc = null;

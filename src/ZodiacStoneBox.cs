@@ -1,5 +1,4 @@
 using System;
-using GameMessage;
 using Opencoding.CommandHandlers;
 using UnityEngine;
 
