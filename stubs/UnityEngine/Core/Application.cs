@@ -36,7 +36,6 @@ namespace UnityEngine
         }
 
         public static string persistentDataPath => Folder("persistent");
-        public static string temporaryCachePath => Folder("cache");
         public static string streamingAssetsPath => Folder("streaming");
         public static RuntimePlatform platform => RuntimePlatform.Android;
         public static string identifier => "com.example.game";
@@ -54,11 +53,12 @@ namespace UnityEngine
     public static class Time
     {
         static float scale = 1f;
-        public static float time { get; private set; }
+        static double elapsed, realElapsed;
+        public static float time => (float)elapsed;
         public static float deltaTime { get; private set; }
         public static float smoothDeltaTime => deltaTime;
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get; private set; }
+        public static float realtimeSinceStartup => (float)realElapsed;
         public static int frameCount { get; private set; }
 
         public static float timeScale
@@ -70,15 +70,15 @@ namespace UnityEngine
         internal static void Advance()
         {
             frameCount++;
-            unscaledDeltaTime = EngineLoop.FrameTime;
-            deltaTime = EngineLoop.FrameTime * scale;
-            time += deltaTime;
-            realtimeSinceStartup += unscaledDeltaTime;
+            unscaledDeltaTime = (float)EngineLoop.FrameTime;
+            deltaTime = (float)(EngineLoop.FrameTime * scale);
+            elapsed += EngineLoop.FrameTime * scale;
+            realElapsed += EngineLoop.FrameTime;
         }
 
         internal static void Reset()
         {
-            scale = 1f; time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0f; frameCount = 0;
+            scale = 1f; elapsed = realElapsed = 0; deltaTime = unscaledDeltaTime = 0f; frameCount = 0;
         }
     }
 
@@ -108,15 +108,11 @@ namespace UnityEngine
         }
     }
 
-    public class UnityException : Exception
-    {
-        public UnityException(string message) : base(message) { }
-    }
+    public class UnityException : Exception { }
 
     public static class Debug
     {
         public static void Log(object message) => Console.Error.WriteLine(message);
-        public static void LogWarning(object message) => Console.Error.WriteLine("Warning: " + message);
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
     }

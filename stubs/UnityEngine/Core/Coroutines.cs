@@ -10,15 +10,12 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal string method;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object wait;        // what the routine waits on
         internal int waitFrame;      // the frame it yielded in
         internal int waitEndOfFrame; // the end-of-frame pass it yielded in
         internal float waitUntil;    // for WaitForSeconds
         internal bool done;
-
-        internal bool Runs(IEnumerator e) => stack.Contains(e);
     }
 
     public sealed class WaitForSeconds : YieldInstruction
@@ -41,9 +38,7 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool done;
-        internal float progressValue;
         public virtual bool isDone => done;
-        public virtual float progress => isDone ? 1f : progressValue;
         public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
     }

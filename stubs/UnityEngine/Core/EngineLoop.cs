@@ -2,19 +2,20 @@
 // and the entry that the Player and the tests drive it through.
 using System;
 using System.Collections;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using UnityEngine.UI;
 
 namespace UnityEngine
 {
     public static class EngineLoop
     {
-        internal const float FrameTime = 1f / 60f;
+        internal const double FrameTime = 1.0 / 60.0;
+        const float Slack = 1e-5f; // float rounding of times that are due
         internal const string KeptScene = "DontDestroyOnLoad";
 
         internal static readonly List<GameObject> roots = new List<GameObject>();
@@ -22,7 +23,6 @@ namespace UnityEngine
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         internal static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
         static readonly List<(string name, bool additive, AsyncOperation op)> sceneLoads = new List<(string, bool, AsyncOperation)>();
-        static readonly ConcurrentQueue<Action> posted = new ConcurrentQueue<Action>();
         static readonly List<Assembly> gameAssemblies = new List<Assembly>();
         static readonly Stopwatch clock = Stopwatch.StartNew();
         static double nextFrameAt;
@@ -52,9 +52,6 @@ namespace UnityEngine
 
         /// <summary>Loads a scene at once (as the start does), destroying the current one.</summary>
         public static void LoadScene(string name) => ChangeScene(name, false, new AsyncOperation());
-
-        /// <summary>Runs an action on the loop at the start of the next frame; callable from any thread.</summary>
-        public static void Post(Action action) => posted.Enqueue(action);
 
         public static void RunFrames(int frames)
         {
@@ -99,10 +96,9 @@ namespace UnityEngine
         {
             var go = Find(path);
             if (go == null) return false;
-            var field = go.components.FirstOrDefault(c => c.GetType().Name == "InputField")
-                ?? go.components.FirstOrDefault(c => c.GetType().GetProperty("text")?.CanWrite == true);
+            var field = go.GetComponent<InputField>();
             if (field == null) return false;
-            field.GetType().GetProperty("text").SetValue(field, text);
+            field.text = text;
             return true;
         }
 
@@ -117,7 +113,18 @@ namespace UnityEngine
             return any;
         }
 
-        static readonly string[] textTypes = { "Text", "TextMesh", "TypogenicText", "InputField", "GUIText" };
+        // the text a component shows; the font plug-in's text component is known by its name
+        static string Shown(Component c)
+        {
+            switch (c)
+            {
+                case Text t: return t.text;
+                case TextMesh t: return t.text;
+                case GUIText t: return t.text;
+                case InputField f: return f.text;
+            }
+            return c.GetType().Name == "TypogenicText" ? c.GetType().GetField("Text")?.GetValue(c) as string : null;
+        }
 
         /// <summary>The active objects under the path (every root when null), indented, with components and text.</summary>
         public static string Dump(string path = null)
@@ -129,11 +136,8 @@ namespace UnityEngine
                 sb.Append(' ', depth * 2).Append(g.name);
                 var names = g.components.Where(c => !(c is Transform)).Select(c => c.GetType().Name).ToList();
                 if (names.Count > 0) sb.Append(" [").Append(string.Join(", ", names)).Append(']');
-                foreach (var c in g.components.Where(c => textTypes.Contains(c.GetType().Name)))
-                {
-                    var p = c.GetType().GetProperty("text") ?? c.GetType().GetProperty("Text");
-                    if (p?.GetValue(c) is string s) sb.Append(" \"").Append(s.Replace("\n", "\\n")).Append('"');
-                }
+                foreach (var c in g.components)
+                    if (Shown(c) is string s) sb.Append(" \"").Append(s.Replace("\n", "\\n")).Append('"');
                 sb.Append('\n');
                 foreach (var child in g.transform.children.ToArray()) Walk(child.gameObject, depth + 1);
             }
@@ -142,12 +146,17 @@ namespace UnityEngine
             return sb.ToString();
         }
 
+        /// <summary>Ends the run as the engine does: every active behaviour hears OnApplicationQuit.</summary>
+        public static void Quit()
+        {
+            foreach (var b in Behaviours()) if (!b.destroyed) Call(b, "OnApplicationQuit");
+        }
+
         /// <summary>For tests: destroys everything and starts over with empty PlayerPrefs and a new data folder.</summary>
         public static void Reset()
         {
             foreach (var r in roots.ToArray()) Object.DestroyNow(r);
             roots.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); sceneLoads.Clear();
-            while (posted.TryDequeue(out _)) { }
             Errors.Clear();
             activeScene = ""; sceneRoot = null; QuitRequested = false;
             Time.Reset(); Input.Reset(); Random.Reset();
@@ -167,7 +176,6 @@ namespace UnityEngine
                 nextFrameAt = Math.Max(nextFrameAt, now) + FrameTime;
             }
             Time.Advance();
-            while (posted.TryDequeue(out var action)) Guard(action);
             Input.SendTap();
 
             var live = Behaviours();
@@ -183,7 +191,7 @@ namespace UnityEngine
             endOfFramePass++;
             RunCoroutines(true);
 
-            foreach (var d in destroyQueue.Where(d => d.at <= Time.time).ToArray())
+            foreach (var d in destroyQueue.Where(d => d.at <= Time.time + Slack).ToArray())
             {
                 destroyQueue.Remove(d);
                 Object.DestroyNow(d.obj);
@@ -280,15 +288,10 @@ namespace UnityEngine
             try
             {
                 if (m.Invoke(mb, args) is IEnumerator routine && mb.gameObject != null && mb.gameObject.activeInHierarchy)
-                    Start(mb, routine, name);
+                    Start(mb, routine);
             }
             catch (TargetInvocationException e) { Report(e.InnerException); }
             return true;
-        }
-
-        static void Guard(Action action)
-        {
-            try { action(); } catch (Exception e) { Report(e); }
         }
 
         internal static void Report(Exception e)
@@ -303,27 +306,24 @@ namespace UnityEngine
         {
             internal readonly MonoBehaviour owner;
             internal readonly string method;
-            internal float at;
-            internal readonly float repeat;
-            internal Invocation(MonoBehaviour owner, string method, float at, float repeat) { this.owner = owner; this.method = method; this.at = at; this.repeat = repeat; }
+            internal readonly float at;
+            internal Invocation(MonoBehaviour owner, string method, float at) { this.owner = owner; this.method = method; this.at = at; }
         }
 
         static void RunInvokes()
         {
             foreach (var i in invokes.ToArray())
             {
-                if (i.at > Time.time || !invokes.Contains(i)) continue;
-                if (i.repeat > 0f) i.at += i.repeat; else invokes.Remove(i);
-                if (!i.owner) { invokes.Remove(i); continue; }
-                Call(i.owner, i.method);
+                if (i.at > Time.time + Slack || !invokes.Remove(i)) continue;
+                if (i.owner) Call(i.owner, i.method);
             }
         }
 
         // ---- coroutines ----
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string method)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { owner = owner, method = method };
+            var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             coroutines.Add(c);
             Step(c);
@@ -345,7 +345,13 @@ namespace UnityEngine
         {
             while (!c.done)
             {
-                if (c.stack.Count == 0) { Finish(c); return; }
+                if (c.stack.Count == 0)
+                {
+                    // a routine waiting on this one goes on in the same frame
+                    Finish(c);
+                    foreach (var waiter in coroutines.Where(w => w.wait == c).ToArray()) Step(waiter);
+                    return;
+                }
                 var top = c.stack.Peek();
                 bool moved;
                 try { moved = top.MoveNext(); }
@@ -369,7 +375,7 @@ namespace UnityEngine
                 case WaitForEndOfFrame _: return endOfFrame && c.waitEndOfFrame < endOfFramePass;
                 case var _ when endOfFrame: return false;
                 case var _ when c.waitFrame >= Time.frameCount: return false;
-                case WaitForSeconds _: return Time.time >= c.waitUntil;
+                case WaitForSeconds _: return Time.time + Slack >= c.waitUntil;
                 case Coroutine other: return other.done;
                 case AsyncOperation op: return op.isDone;
                 default: return true;
@@ -390,7 +396,7 @@ namespace UnityEngine
 
         internal static AsyncOperation RequestScene(string name, bool additive)
         {
-            var op = new AsyncOperation { progressValue = 0.9f };
+            var op = new AsyncOperation();
             sceneLoads.Add((name, additive, op));
             return op;
         }
@@ -416,8 +422,7 @@ namespace UnityEngine
             var root = GameObject.Placeholder(name, false);
             var type = SceneType(name);
             if (type != null) root.AddComponent(type);
-            root.EnterScene();
-            root.scene = name;
+            root.EnterScene(name);
             if (!additive) sceneRoot = root;
             op.done = true;
         }

@@ -20,10 +20,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false, true) { }
-        public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)), true)
-        {
-            foreach (var t in components) if (!typeof(Transform).IsAssignableFrom(t)) AddComponent(t);
-        }
 
         internal GameObject(string name, bool rect, bool enterScene)
         {
@@ -41,10 +37,10 @@ namespace UnityEngine
         }
 
         // a new root object joins the active scene: its behaviours wake
-        internal void EnterScene()
+        internal void EnterScene(string sceneName = null)
         {
             rootInScene = true;
-            scene = EngineLoop.activeScene;
+            scene = sceneName ?? EngineLoop.activeScene;
             if (transform.parent == null) EngineLoop.roots.Add(this);
             if (activeInHierarchy) EngineLoop.Propagate(this, true);
         }
@@ -119,8 +115,6 @@ namespace UnityEngine
 
         public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
 
-        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 
@@ -132,13 +126,6 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Under(typeof(T), includeInactive).Cast<T>().ToArray();
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-                foreach (var c in t.gameObject.components) if (c is T found) return found;
-            return default;
-        }
 
         IEnumerable<object> Under(Type type, bool includeInactive)
         {
@@ -155,28 +142,6 @@ namespace UnityEngine
 
         // the engine looks into an asset (a loaded prefab) as if it were active
         bool ActiveOrAsset => activeInHierarchy || (!InScene && activeSelf);
-
-        // ---- messages ----
-
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            foreach (var mb in components.OfType<MonoBehaviour>().ToArray())
-                received |= EngineLoop.Call(mb, methodName, value, true);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-            foreach (var child in transform.children.ToArray())
-                if (child.gameObject.activeSelf) child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-        }
 
         // ---- destruction ----
 
@@ -256,6 +221,4 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             FindObjectsOfType<GameObject>().Where(g => g.tag == tag).ToArray();
     }
-
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 }

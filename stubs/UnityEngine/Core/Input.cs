@@ -1,18 +1,17 @@
 // Engine stand-in: the touch screen and keyboard that the Player feeds, and raycasts that hit what was tapped.
 using System;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.CompilerServices;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Ended }
 
-    public enum KeyCode { None = 0, Return = 13, Escape = 27, A = 97, D = 100, E = 101, F = 102, K = 107, KeypadEnter = 271 }
+    public enum KeyCode { Return = 13, Escape = 27, A = 97, D = 100, E = 101, F = 102, K = 107, KeypadEnter = 271 }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public TouchPhase phase { get; set; }
     }
@@ -65,28 +64,15 @@ namespace UnityEngine
             Send(go, "OnMouseUpAsButton");
             foreach (var c in go.components.ToArray())
             {
-                if (c is Behaviour b && !b.enabled) continue;
-                var type = c.GetType();
-                if (type.Name == "Button" && Member(c, "onClick") is object onClick)
-                    Guard(() => onClick.GetType().GetMethod("Invoke", Type.EmptyTypes).Invoke(onClick, null));
-                else if (type.Name == "Toggle" && type.GetProperty("isOn") is PropertyInfo isOn)
-                    Guard(() => isOn.SetValue(c, !(bool)isOn.GetValue(c)));
-                var click = type.GetInterfaces().FirstOrDefault(i => i.Name == "IPointerClickHandler")?.GetMethod("OnPointerClick");
-                if (click != null)
+                if (c is Behaviour b && !b.isActiveAndEnabled) continue;
+                try
                 {
-                    Type arg = click.GetParameters()[0].ParameterType;
-                    object data = arg.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(arg) : RuntimeHelpers.GetUninitializedObject(arg);
-                    Guard(() => click.Invoke(c, new[] { data }));
+                    if (c is Button button && button.interactable) button.onClick.Invoke();
+                    else if (c is Toggle toggle && toggle.interactable) toggle.isOn = !toggle.isOn;
+                    if (c is IPointerClickHandler handler) handler.OnPointerClick(new PointerEventData(null));
                 }
+                catch (Exception e) { EngineLoop.Report(e); }
             }
-        }
-
-        static object Member(object o, string name) =>
-            o.GetType().GetProperty(name)?.GetValue(o) ?? o.GetType().GetField(name)?.GetValue(o);
-
-        static void Guard(Action a)
-        {
-            try { a(); } catch (TargetInvocationException e) { EngineLoop.Report(e.InnerException); }
         }
 
         static void Send(GameObject go, string message)
@@ -110,13 +96,11 @@ namespace UnityEngine
         public Vector3 origin { get; set; }
         public Vector3 direction { get; set; }
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Transform transform => collider?.transform;
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
     }
@@ -134,21 +118,15 @@ namespace UnityEngine
         public bool isTrigger { get; set; }
         public Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
-    public class BoxCollider : Collider { }
     public class Collider2D : Behaviour { }
     public class BoxCollider2D : Collider2D { }
-    public class Rigidbody : Component { }
+    public class Rigidbody : Component
+    {
+        public Vector3 velocity { get; set; }
+    }
 
     public static class Physics
     {
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, Mathf.Infinity);
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) => Raycast(ray, out hitInfo, maxDistance, -1);
-
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
-        {
-            hitInfo = RaycastAll(ray, maxDistance, layerMask).FirstOrDefault();
-            return hitInfo.collider != null;
-        }
 
         public static RaycastHit[] RaycastAll(Ray ray) => RaycastAll(ray, Mathf.Infinity, -1);
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) => RaycastAll(ray, maxDistance, -1);
@@ -173,7 +151,5 @@ namespace UnityEngine
             return c == null ? default : new RaycastHit2D { collider = c, point = c.transform.position };
         }
 
-        public static Collider2D OverlapPoint(Vector2 point) => Input.Hit<Collider2D>();
-        public static Collider2D OverlapPoint(Vector2 point, int layerMask) => Input.Hit<Collider2D>();
     }
 }

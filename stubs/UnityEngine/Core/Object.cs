@@ -28,22 +28,15 @@ namespace UnityEngine
         public override int GetHashCode() => base.GetHashCode();
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
-        public int GetInstanceID() => System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
 
         // ---- copies ----
 
-        public static Object Instantiate(Object original) => Copy(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Copy(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) => Copy(original, parent, worldPositionStays, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Copy(original, null, false, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Copy(original, parent, true, position, rotation);
-        public static T Instantiate<T>(T original) where T : Object => (T)Copy(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Copy(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Copy(original, parent, worldPositionStays, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Copy(original, null, false, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Copy(original, parent, true, position, rotation);
+        public static Object Instantiate(Object original) => Copy(original, null, null);
+        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Copy(original, position, rotation);
+        public static T Instantiate<T>(T original) where T : Object => (T)Copy(original, null, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Copy(original, position, rotation);
 
-        static Object Copy(Object original, Transform parent, bool worldPositionStays, Vector3? position, Quaternion? rotation)
+        static Object Copy(Object original, Vector3? position, Quaternion? rotation)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject source = original as GameObject ?? (original as Component)?.gameObject;
@@ -59,9 +52,7 @@ namespace UnityEngine
             foreach (var pair in map)
                 if (pair.Key is Component c && !(c is Transform)) CopyFields(c, (Component)pair.Value, map);
             copy.name = source.name + "(Clone)";
-            Transform t = copy.transform;
-            if (parent != null) t.SetParentNoActivate(parent, worldPositionStays);
-            if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
+            if (position.HasValue) { copy.transform.position = position.Value; copy.transform.rotation = rotation.Value; }
             copy.EnterScene();
             return original is Component oc ? map[oc] : copy;
         }
@@ -177,8 +168,6 @@ namespace UnityEngine
 
         // ---- look-ups ----
 
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
-        public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
 
         public static Object[] FindObjectsOfType(Type type)

@@ -11,7 +11,7 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public byte[] bytes { get; internal set; }
-        public string text => Encoding.UTF8.GetString(bytes);
+        public override string ToString() => Encoding.UTF8.GetString(bytes);
     }
 
     public static class Resources
@@ -66,10 +66,11 @@ namespace UnityEngine
             return blank;
         }
 
-        public static Object[] LoadAll(string path) => Array.Empty<Object>();
+        public static Object[] LoadAll(string path, Type type) => Array.Empty<Object>();
         public static T[] LoadAll<T>(string path) where T : Object => Array.Empty<T>();
 
         public static ResourceRequest LoadAsync(string path) => new ResourceRequest { asset = Load(path), done = true };
+        public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest { asset = Load(path, type), done = true };
 
         public static void UnloadAsset(Object asset) { }
 
