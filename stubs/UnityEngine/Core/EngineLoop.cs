@@ -1,4 +1,4 @@
-// Engine stand-in: the player loop (frames, messages, coroutines, Invoke, destruction, scene changes)
+// Engine stand-in: the player loop (frames, messages, coroutines, Invoke, OnGUI, destruction, scene changes)
 // and the entry that the Player and the tests drive it through.
 using System;
 using System.Collections;
@@ -188,6 +188,9 @@ namespace UnityEngine
             RunCoroutines(false);
             foreach (var b in live)
                 if (b.started && b.isActiveAndEnabled && !b.destroyed) Call(b, "LateUpdate");
+            // the GUI pass draws nothing, but the game keeps state there too
+            foreach (var b in live)
+                if (b.started && b.isActiveAndEnabled && !b.destroyed) Call(b, "OnGUI");
             endOfFramePass++;
             RunCoroutines(true);
 

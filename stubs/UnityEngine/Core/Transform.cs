@@ -76,7 +76,13 @@ namespace UnityEngine
 
         public int childCount => children.Count;
 
-        public Transform GetChild(int index) => children[index];
+        // on a placeholder a missing child is made, named by its index
+        public Transform GetChild(int index)
+        {
+            while (gameObject.placeholder && index >= children.Count && index >= 0)
+                GameObject.Placeholder(children.Count.ToString(), false).transform.SetParent(this, false);
+            return children[index];
+        }
 
         public void SetParent(Transform p) => SetParent(p, true);
 
