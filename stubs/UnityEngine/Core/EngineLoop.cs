@@ -109,7 +109,7 @@ namespace UnityEngine
             if (go == null) return false;
             bool any = false;
             foreach (var mb in go.components.OfType<MonoBehaviour>().ToArray())
-                any |= Call(mb, method, arg, arg != null);
+                any |= Call(mb, method, arg, arg != null, true);
             return any;
         }
 
@@ -273,10 +273,11 @@ namespace UnityEngine
             return methods[(type, name, argCount)] = best;
         }
 
-        internal static bool Call(MonoBehaviour mb, string name, object arg = null, bool hasArg = false)
+        // the engine's messages take no argument; a loose call (the Player's send) takes either form
+        internal static bool Call(MonoBehaviour mb, string name, object arg = null, bool hasArg = false, bool loose = false)
         {
             var m = FindMethod(mb.GetType(), name, hasArg ? 1 : 0);
-            if (m == null) return false;
+            if (m == null || !loose && m.GetParameters().Length != (hasArg ? 1 : 0)) return false;
             var ps = m.GetParameters();
             object[] args = null;
             if (ps.Length == 1)

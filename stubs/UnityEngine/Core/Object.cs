@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -95,6 +96,7 @@ namespace UnityEngine
         static void CopyFields(Component from, Component to, Dictionary<object, Object> map)
         {
             bool own = from.GetType().Assembly == typeof(Object).Assembly;
+            if (from is Behaviour b) ((Behaviour)to).enabled = b.enabled;
             for (Type t = from.GetType(); t != null && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
@@ -129,6 +131,10 @@ namespace UnityEngine
                     return nl;
             }
             Type t = v.GetType();
+            // an event's listeners added at run time are not part of the copy
+            for (Type e = t; e != null; e = e.BaseType)
+                if (e == typeof(UnityEvent) || e.IsGenericType && e.GetGenericTypeDefinition() == typeof(UnityEvent<>))
+                    return Activator.CreateInstance(t, true);
             if (t.IsValueType || !t.IsDefined(typeof(SerializableAttribute), false) || depth > 7 || t.Assembly == typeof(Object).Assembly || typeof(Delegate).IsAssignableFrom(t)) return v;
             object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(v, null);
             for (Type bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
