@@ -12,7 +12,6 @@ using Facebook.Unity;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Purchasing;
 
 public class CallService
 {

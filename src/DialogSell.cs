@@ -1,5 +1,4 @@
 using System;
-using DynamicAudio;
 using UnityEngine;
 using LitJson;
 

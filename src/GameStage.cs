@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Opencoding.CommandHandlerSystem;
-using Opencoding.Console;
 
 /// <summary>
 /// Holds one stage's data loaded from JSON. Arrays indexed by difficulty use 0 for normal, 1 for

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using LitJson;
-using Bib;
 
 public class GuildJoinedDialog : MonoBehaviour
 {

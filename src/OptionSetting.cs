@@ -1,5 +1,4 @@
 using System;
-using Http;
 using LitJson;
 using UnityEngine;
 

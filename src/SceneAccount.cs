@@ -2,10 +2,6 @@ using UnityEngine;
 using System.Text;
 using UnityEngine.UI;
 using LitJson;
-using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins;
-using DG.Tweening.Core.Easing;
 
 /// <summary>
 /// Pre-login settings screen: restores saved toggles and server choice on start, and on any button

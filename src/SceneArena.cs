@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using LitJson;

@@ -3,7 +3,6 @@ using System.IO.Compression;
 using UnityEngine;
 using UnityEngine.UI;
 using LitJson;
-using com.ootii.Messages;
 
 /// <summary>
 /// Gate map scene: loads the area list once the banner bundle is ready, opens a gate's stage list,

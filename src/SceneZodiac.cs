@@ -3,7 +3,6 @@ using System.IO.Compression;
 using UnityEngine;
 using UnityEngine.UI;
 using LitJson;
-using com.ootii.Messages;
 
 /// <summary>
 /// Zodiac ring scene: twelve area buttons show either a countdown to expiry or an open count, and

@@ -1,8 +1,6 @@
   using UnityEngine;
 using System;
 using System.Collections.Generic;
-using PathologicalGames;
-using TORVONO;
 
 
 public class SendAnalytic

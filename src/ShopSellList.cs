@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using DynamicScrollViewByUntilitiesGames;
 
 /// <summary>
 /// Sell list for the shop: shows inventory slots of one category (0 usable, 1 equipment, 2

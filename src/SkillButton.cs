@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Opencoding.CommandHandlers;
-using Opencoding.Console;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using ArabicSupport;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

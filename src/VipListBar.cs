@@ -1,4 +1,3 @@
-using Opencoding.Console;
 using UnityEngine;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using LitJson;
-using com.ootii.Messages;
 
 /// <summary>
 /// Stage list dialog for one zodiac area, with one shared countdown shown in the header and on

@@ -1,5 +1,4 @@
 using System;
-using Opencoding.CommandHandlers;
 using UnityEngine;
 
 public class ZodiacStoneBox : GameListView {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CielaSpike;
 
 public class queueIcon : MonoBehaviour {
 

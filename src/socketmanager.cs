@@ -1,10 +1,8 @@
 using System;
-using System.CodeDom;
 using System.Collections.Generic;
 using SocketIO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 /// <summary>
