@@ -59,7 +59,7 @@ namespace UnityEngine
         public static float smoothDeltaTime => deltaTime;
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup => (float)realElapsed;
-        public static int frameCount { get; private set; }
+        internal static int frameCount { get; private set; }
 
         public static float timeScale
         {
@@ -88,8 +88,7 @@ namespace UnityEngine
         public static int height { get; private set; } = 720;
         public static int sleepTimeout { get; set; }
 
-        public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
-        public static void SetResolution(int w, int h, bool fullscreen, int preferredRefreshRate) => SetResolution(w, h, fullscreen);
+        public static void SetResolution(int w, int h, bool fullscreen, int preferredRefreshRate) { width = w; height = h; }
     }
 
     public static class SystemInfo
@@ -113,7 +112,7 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Console.Error.WriteLine(message);
-        public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
+        internal static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
     }
 
@@ -145,7 +144,7 @@ namespace UnityEngine
             Save();
         }
 
-        public static void Save() => File.WriteAllText(File_, JsonSerializer.Serialize(Values));
+        static void Save() => File.WriteAllText(File_, JsonSerializer.Serialize(Values));
 
         public static void SetInt(string key, int value) => Set(key, value);
         public static void SetFloat(string key, float value) => Set(key, value);

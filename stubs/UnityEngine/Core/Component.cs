@@ -40,7 +40,7 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled => enabled && go != null && go.activeInHierarchy;
+        internal bool isActiveAndEnabled => enabled && go != null && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -62,14 +62,11 @@ namespace UnityEngine
             return EngineLoop.Start(this, routine);
         }
 
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-
-        public Coroutine StartCoroutine(string methodName, object value)
+        public Coroutine StartCoroutine(string methodName)
         {
-            var m = EngineLoop.FindMethod(GetType(), methodName, value != null ? 1 : 0);
-            if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-            var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null);
-            return gameObject.activeInHierarchy ? EngineLoop.Start(this, routine) : null;
+            var m = EngineLoop.FindMethod(GetType(), methodName, 0);
+            if (m == null || m.GetParameters().Length != 0) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+            return StartCoroutine((IEnumerator)m.Invoke(this, null));
         }
 
         public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutines(c => c == routine);

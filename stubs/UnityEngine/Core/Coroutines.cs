@@ -39,7 +39,6 @@ namespace UnityEngine
     {
         internal bool done;
         public virtual bool isDone => done;
-        public bool allowSceneActivation { get; set; } = true;
         public int priority { get; set; }
     }
 

@@ -409,7 +409,6 @@ namespace UnityEngine
         {
             foreach (var load in sceneLoads.ToArray())
             {
-                if (!load.op.allowSceneActivation) continue;
                 sceneLoads.Remove(load);
                 ChangeScene(load.name, load.additive, load.op);
             }

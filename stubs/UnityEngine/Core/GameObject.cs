@@ -50,7 +50,7 @@ namespace UnityEngine
             get { if (destroyed) return false; var r = transform.root.gameObject; return r.rootInScene && !r.destroyed; }
         }
 
-        public bool activeInHierarchy
+        internal bool activeInHierarchy
         {
             get
             {
@@ -80,7 +80,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        public Component AddComponent(Type type)
+        internal Component AddComponent(Type type)
         {
             if (typeof(Transform).IsAssignableFrom(type)) return type.IsInstanceOfType(transform) ? transform : null;
             if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return null;
@@ -107,18 +107,18 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
-        public Component GetComponent(Type type)
+        internal Component GetComponent(Type type)
         {
             foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
             return Fills(type) ? AddComponent(type) : null;
         }
 
-        public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
+        internal Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
 
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
+        Component GetComponentInChildren(Type type, bool includeInactive)
         {
             var found = (Component)Under(type, includeInactive).FirstOrDefault();
             return found == null && Fills(type) ? AddComponent(type) : found;

@@ -93,23 +93,18 @@ namespace UnityEngine
 
     public struct Ray
     {
-        public Vector3 origin { get; set; }
-        public Vector3 direction { get; set; }
-        public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
+        public Ray(Vector3 origin, Vector3 direction) { }
     }
 
     public struct RaycastHit
     {
         public Collider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public struct RaycastHit2D
     {
         public Collider2D collider { get; internal set; }
         public Transform transform => collider?.transform;
-        public Vector2 point { get; internal set; }
         public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
     }
 
@@ -127,29 +122,21 @@ namespace UnityEngine
 
     public static class Physics
     {
+        public static RaycastHit[] RaycastAll(Ray ray) => RaycastAll(ray, Mathf.Infinity);
 
-        public static RaycastHit[] RaycastAll(Ray ray) => RaycastAll(ray, Mathf.Infinity, -1);
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) => RaycastAll(ray, maxDistance, -1);
-
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
+        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance)
         {
             var c = Input.Hit<Collider>();
-            if (c == null) return Array.Empty<RaycastHit>();
-            Vector3 p = c.transform.position;
-            return new[] { new RaycastHit { collider = c, point = p, distance = Vector3.Distance(ray.origin, p) } };
+            return c == null ? Array.Empty<RaycastHit>() : new[] { new RaycastHit { collider = c } };
         }
     }
 
     public static class Physics2D
     {
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, Mathf.Infinity);
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, -1);
-
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask)
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
         {
             var c = Input.Hit<Collider2D>();
-            return c == null ? default : new RaycastHit2D { collider = c, point = c.transform.position };
+            return c == null ? default : new RaycastHit2D { collider = c };
         }
-
     }
 }

@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public class TextAsset : Object
     {
-        public byte[] bytes { get; internal set; }
+        internal byte[] bytes { get; set; }
         public override string ToString() => Encoding.UTF8.GetString(bytes);
     }
 
