@@ -124,7 +124,10 @@ static class Chat
 				return null;
 			}
 			if (result.MessageType == WebSocketMessageType.Close)
+			{
+				ws.CloseOutputAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None).Wait();
 				return null;
+			}
 			ms.Write(buffer, 0, result.Count);
 		}
 		while (!result.EndOfMessage);
