@@ -89,6 +89,8 @@ namespace UnityEngine
         public static int sleepTimeout { get; set; }
 
         public static void SetResolution(int w, int h, bool fullscreen, int preferredRefreshRate) { width = w; height = h; }
+
+        internal static void Reset() { width = 1280; height = 720; }
     }
 
     public static class SystemInfo

@@ -159,7 +159,7 @@ namespace UnityEngine
             roots.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear(); sceneLoads.Clear();
             Errors.Clear();
             activeScene = ""; sceneRoot = null; QuitRequested = false;
-            Time.Reset(); Input.Reset(); Random.Reset();
+            Time.Reset(); Input.Reset(); Random.Reset(); Screen.Reset();
             Application.NewDataFolder();
             PlayerPrefs.Reset();
             Resources.Reset();
