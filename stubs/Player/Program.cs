@@ -13,7 +13,8 @@ static class Player
 {
     static int Main(string[] args)
     {
-        EngineLoop.Register(Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "Game.dll")));
+        // every scene of the game holds a SceneManage (fades, sound, loading) beside its controller
+        EngineLoop.Register(Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "Game.dll")), "SceneManage");
         EngineLoop.LoadScene(args.Length > 0 ? args[0] : "SceneSplash");
 
         var lines = new BlockingCollection<string>();

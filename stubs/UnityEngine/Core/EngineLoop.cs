@@ -24,6 +24,7 @@ namespace UnityEngine
         internal static readonly List<(Object obj, float at)> destroyQueue = new List<(Object, float)>();
         static readonly List<(string name, bool additive, AsyncOperation op)> sceneLoads = new List<(string, bool, AsyncOperation)>();
         static readonly List<Assembly> gameAssemblies = new List<Assembly>();
+        static readonly List<string> everyScene = new List<string>();
         static readonly Stopwatch clock = Stopwatch.StartNew();
         static double nextFrameAt;
         static int endOfFramePass;
@@ -44,10 +45,13 @@ namespace UnityEngine
 
         internal static GameObject SceneRoot => sceneRoot && sceneRoot.InScene ? sceneRoot : null;
 
-        /// <summary>Makes an assembly's MonoBehaviours available as scene controllers.</summary>
-        public static void Register(Assembly game)
+        /// <summary>Makes an assembly's MonoBehaviours available as scene controllers; the behaviours
+        /// named in everySceneHolds stand for what each scene file of the game holds beside its
+        /// controller, and are added to a scene's root where its controller is not one.</summary>
+        public static void Register(Assembly game, params string[] everySceneHolds)
         {
             if (!gameAssemblies.Contains(game)) gameAssemblies.Add(game);
+            foreach (var name in everySceneHolds) if (!everyScene.Contains(name)) everyScene.Add(name);
         }
 
         /// <summary>Loads a scene at once (as the start does), destroying the current one.</summary>
@@ -425,6 +429,9 @@ namespace UnityEngine
             var root = GameObject.Placeholder(name, false);
             var type = SceneType(name);
             if (type != null) root.AddComponent(type);
+            if (!additive)
+                foreach (var held in everyScene.Select(SceneType))
+                    if (held != null && !root.components.Any(held.IsInstanceOfType)) root.AddComponent(held);
             root.EnterScene(name);
             if (!additive) sceneRoot = root;
             op.done = true;
