@@ -1522,7 +1522,7 @@ public class SceneTitle : SceneManage
         float fFileSize = 0.0f;
         if (nCount > 0)
         {
-            foreach (DictionaryEntry de in jsFiles)
+            foreach (DictionaryEntry de in (IDictionary)jsFiles)
             {
                 JsonData jV = de.Value as JsonData;
                 string strFullURL = strPathFile + jV["name"].ToString();

@@ -61,7 +61,7 @@ public class StoryManage
 			m_jsText = jsAllData ["text"];
 
 			JsonData jsInnerStory = jsAllData["story"];
-			foreach(DictionaryEntry Item in jsInnerStory)
+			foreach(DictionaryEntry Item in (IDictionary)jsInnerStory)
 			{
 				jsStory = (JsonData)Item.Value;
 				var story1 = new StorySystem();
