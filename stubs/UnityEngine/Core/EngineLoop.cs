@@ -95,7 +95,8 @@ namespace UnityEngine
             return true;
         }
 
-        /// <summary>The input field at the path now holds the text. False when there is none.</summary>
+        /// <summary>The input field at the path now holds the text, and its editing ends (the
+        /// keyboard's done key: onEndEdit hears the text). False when there is none.</summary>
         public static bool Type(string path, string text)
         {
             var go = Find(path);
@@ -103,6 +104,7 @@ namespace UnityEngine
             var field = go.GetComponent<InputField>();
             if (field == null) return false;
             field.text = text;
+            try { field.onEndEdit.Invoke(text); } catch (Exception e) { Report(e); }
             return true;
         }
 
