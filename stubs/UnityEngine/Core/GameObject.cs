@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -80,12 +81,13 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        internal Component AddComponent(Type type)
+        internal Component AddComponent(Type type, bool blank = false)
         {
             if (typeof(Transform).IsAssignableFrom(type)) return type.IsInstanceOfType(transform) ? transform : null;
             if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) return null;
             var c = (Component)Activator.CreateInstance(type, true);
             AttachComponent(c);
+            if (blank) Wire(c);
             if (c is MonoBehaviour mb && activeInHierarchy) EngineLoop.Activate(mb);
             return c;
         }
@@ -105,12 +107,23 @@ namespace UnityEngine
         // a placeholder gets a blank component of a concrete type that it is asked for
         bool Fills(Type type) => placeholder && !type.IsAbstract && !type.IsInterface && typeof(Component).IsAssignableFrom(type) && !destroyed;
 
+        // a blank component stands for one the missing scene or prefab held: each of its serialized
+        // references to a transform or object there is wired to a blank placeholder child named after the field
+        void Wire(Component c)
+        {
+            for (Type t = c.GetType(); t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if ((f.FieldType == typeof(Transform) || f.FieldType == typeof(GameObject)) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute))
+                        && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(c) == null)
+                        f.SetValue(c, f.FieldType == typeof(Transform) ? transform.Find(f.Name) : transform.Find(f.Name).gameObject);
+        }
+
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 
         internal Component GetComponent(Type type)
         {
             foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
-            return Fills(type) ? AddComponent(type) : null;
+            return Fills(type) ? AddComponent(type, true) : null;
         }
 
         internal Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
@@ -121,7 +134,7 @@ namespace UnityEngine
         Component GetComponentInChildren(Type type, bool includeInactive)
         {
             var found = (Component)Under(type, includeInactive).FirstOrDefault();
-            return found == null && Fills(type) ? AddComponent(type) : found;
+            return found == null && Fills(type) ? AddComponent(type, true) : found;
         }
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
@@ -211,9 +224,9 @@ namespace UnityEngine
         {
             var found = FindGameObjectsWithTag(tag).FirstOrDefault();
             if (found != null) return found;
-            var root = EngineLoop.SceneRoot;
-            if (root == null) return null;
-            var made = root.transform.Find(tag).gameObject;
+            // the scene's tagged object stands beside its controller's root, not under it
+            if (EngineLoop.SceneRoot == null) return null;
+            var made = Placeholder(tag, true);
             made.tag = tag;
             return made;
         }
