@@ -242,6 +242,7 @@ public class SceneManage : MonoBehaviour {
         m_OldSceneTime = 0;
         m_SceneTime = 0;
         m_CurScene = this;
+        m_SceneName = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
         m_bFadeOut = false;
         m_fAlpha = 1;
 
