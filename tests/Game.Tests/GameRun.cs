@@ -1,0 +1,101 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The start as the Player runs it, for the tests: the server stand-in in-process on a free port,
+// a fresh engine (empty PlayerPrefs, a new data folder), the game's assembly registered with the
+// SceneManage that every scene holds, and the player's taps and sends from SceneSplash on.
+public static class GameRun
+{
+	static string s_strServer;
+	// what a first launch finds, as a new process has it: the server and publisher that CallService
+	// starts with, no CallService yet (none loading), no fade
+	static readonly FieldInfo[] s_launchFields = { Field("m_strServer"), Field("m_strPublisher") };
+	static readonly object[] s_launchValues = s_launchFields.Select(f => f.GetValue(null)).ToArray();
+	static FieldInfo Field(string strName) => typeof(CallService).GetField(strName, BindingFlags.Static | BindingFlags.NonPublic);
+
+	/// <summary>A first launch: a fresh engine pointed at the server stand-in, on the given scene.</summary>
+	public static void Launch(string strScene = "SceneSplash")
+	{
+		if (s_strServer == null)
+		{
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			string strPort = ((IPEndPoint)probe.LocalEndpoint).Port.ToString();
+			probe.Stop();
+			GameServer.Start(strPort);
+			s_strServer = "http://127.0.0.1:" + strPort;
+		}
+		Environment.SetEnvironmentVariable("GAME_SERVER", s_strServer);
+		for (int i = 0; i < s_launchFields.Length; i++) s_launchFields[i].SetValue(null, s_launchValues[i]);
+		Field("m_inst").SetValue(null, null);
+		SceneManage.m_bShowFadeIn = false;
+		EngineLoop.Reset();
+		EngineLoop.Paced = true;
+		EngineLoop.Register(typeof(SceneManage).Assembly, "SceneManage");
+		EngineLoop.LoadScene(strScene);
+	}
+
+	/// <summary>Runs frames until the condition holds; fails after the given simulated seconds.</summary>
+	public static void Until(Func<bool> cond, float seconds = 30f)
+	{
+		for (int i = 0; !cond(); i++)
+		{
+			Assert.True(i < seconds * 60, "timed out in " + EngineLoop.SceneName);
+			EngineLoop.Frame();
+		}
+	}
+
+	/// <summary>Runs frames until an active object is at the path.</summary>
+	public static void Until(string strPath, float seconds = 30f) => Until(() => EngineLoop.Find(strPath) != null, seconds);
+
+	public static void Tap(string strPath) => Assert.True(EngineLoop.Tap(strPath), "nothing to tap at " + strPath);
+
+	/// <summary>Taps a dialog's OK button and ends its closing animation, as its animation event does.</summary>
+	public static void Ok(string strDialog)
+	{
+		Tap(strDialog + "/DLG/button/buttonOK");
+		EngineLoop.Wait(0.5f);
+		Assert.True(EngineLoop.Send(strDialog, "EndDialog"));
+	}
+
+	/// <summary>First launch of a new player, from the splash to the world map: the language, the
+	/// download, a guest sign-up under the name, the intro and its story, the home, the map.</summary>
+	public static void ToMap(string strName = "Mira Stone")
+	{
+		Launch();
+		Until("selectLang/toggle_english");
+		Tap("selectLang/toggle_english");
+		Assert.True(EngineLoop.Send("SceneSplash", "OnGo"));
+
+		Until("GameDialog(Clone)/DLG/button/buttonOK", 60);
+		Ok("GameDialog(Clone)");
+		Until("SceneTitle/Touch To Start", 60);
+		Tap("SceneTitle/Touch To Start");
+		Until("LoginDialog(Clone)/GuestButton");
+		Tap("LoginDialog(Clone)/GuestButton");
+		Until("CanvasDlgGuest(Clone)/DialogGuest/InputField");
+		Assert.True(EngineLoop.Type("CanvasDlgGuest(Clone)/DialogGuest/InputField", strName));
+
+		// the intro movie, then the story: a tap shows a page whole, the next one turns it
+		Until(() =>
+		{
+			if (EngineLoop.Find("TalkScreen(Clone)/Canvas/border") != null) EngineLoop.Tap("TalkScreen(Clone)/Canvas/border");
+			return EngineLoop.SceneName == "ScenePrepareS";
+		}, 60);
+
+		Until("LogInEvent(Clone)/DLG/bt_close");
+		Tap("LogInEvent(Clone)/DLG/bt_close");
+		EngineLoop.Wait(0.5f);
+		Assert.True(EngineLoop.Send("LogInEvent(Clone)", "EndDialog"));
+		// the adventure button, once the home's pop-ups are done
+		Until(() =>
+		{
+			if (!SceneManage.m_bShowFadeIn) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_adventure");
+			return EngineLoop.SceneName == "SceneMap" && EngineLoop.Find("SceneMap/Place_1") != null;
+		});
+		Assert.Empty(EngineLoop.Errors);
+	}
+}
