@@ -70,9 +70,11 @@ namespace SocketIO
 			list.Add(value);
 		}
 
+		/// <summary>A string left null is written as an empty string: the game's messages leave
+		/// fields unset that their readers take as present (a verb's info1..info3).</summary>
 		public void AddField(string name, string value)
 		{
-			AddField(name, value == null ? null : new JSONObject(Type.STRING) { str = value });
+			AddField(name, new JSONObject(Type.STRING) { str = value });
 		}
 
 		public void AddField(string name, int value)
@@ -114,7 +116,7 @@ namespace SocketIO
 						Write(item, w);
 					w.WriteEndArray();
 					break;
-				case Type.STRING: w.WriteStringValue(o.str); break;
+				case Type.STRING: w.WriteStringValue(o.str ?? string.Empty); break;
 				case Type.NUMBER: w.WriteNumberValue(o.number); break;
 				case Type.BOOL: w.WriteBooleanValue(o.b); break;
 				default: w.WriteNullValue(); break;
