@@ -126,7 +126,15 @@ namespace UnityEngine
             return Fills(type) ? AddComponent(type, true) : null;
         }
 
-        internal Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
+        // by name as by type: a placeholder gets a blank one of the loaded component type so named
+        internal Component GetComponent(string type)
+        {
+            var found = components.FirstOrDefault(c => c.GetType().Name == type);
+            if (found != null || !placeholder) return found;
+            var t = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => a.GetExportedTypes())
+                .FirstOrDefault(x => x.Name == type && typeof(Component).IsAssignableFrom(x));
+            return t != null && Fills(t) ? AddComponent(t) : null;
+        }
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
@@ -138,7 +146,12 @@ namespace UnityEngine
         }
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => Under(typeof(T), includeInactive).Cast<T>().ToArray();
+        // a placeholder that holds none of a concrete type holds one blank one, as for GetComponent
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            var found = Under(typeof(T), includeInactive).Cast<T>().ToArray();
+            return found.Length == 0 && Fills(typeof(T)) ? new[] { (T)(object)AddComponent(typeof(T)) } : found;
+        }
 
         IEnumerable<object> Under(Type type, bool includeInactive)
         {
