@@ -430,10 +430,11 @@ namespace UnityEngine
             }
             var root = GameObject.Placeholder(name, false);
             var type = SceneType(name);
-            if (type != null) root.AddComponent(type);
+            // what every scene holds comes first, so it starts before the controller that waits on it
             if (!additive)
-                foreach (var held in everyScene.Select(SceneType))
-                    if (held != null && !root.components.Any(held.IsInstanceOfType)) root.AddComponent(held);
+                foreach (var held in everyScene.Select(n => SceneType(n)))
+                    if (held != null && (type == null || !held.IsAssignableFrom(type))) root.AddComponent(held);
+            if (type != null) root.AddComponent(type);
             root.EnterScene(name);
             if (!additive) sceneRoot = root;
             op.done = true;
@@ -446,10 +447,12 @@ namespace UnityEngine
             return gone.Length > 0;
         }
 
-        static Type SceneType(string name)
+        // the game's behaviour named as a scene, or as a prefab (underscores aside), that carries it
+        internal static Type SceneType(string name, bool prefab = false)
         {
+            string Key(string n) => prefab ? n.Replace("_", "") : n;
             var types = gameAssemblies.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
-                .Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && string.Equals(t.Name, name, StringComparison.OrdinalIgnoreCase)).ToList();
+                .Where(t => typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && string.Equals(Key(t.Name), Key(name), StringComparison.OrdinalIgnoreCase)).ToList();
             return types.FirstOrDefault(t => t.Name == name) ?? types.FirstOrDefault();
         }
     }

@@ -1,4 +1,5 @@
-// Engine stand-in: Resources, AssetBundle and TextAsset. Prefabs and art are blank placeholders;
+// Engine stand-in: Resources, AssetBundle and TextAsset. Prefabs and art are blank placeholders (a
+// prefab named after a behaviour of the game carries it, as a scene does);
 // a TextAsset is read from the game's Resources folder.
 using System;
 using System.Collections.Generic;
@@ -58,6 +59,7 @@ namespace UnityEngine
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 var prefab = GameObject.Placeholder(name, false);
+                if (EngineLoop.SceneType(name, true) is Type carried) prefab.AddComponent(carried);
                 return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
             }
             if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
