@@ -153,7 +153,7 @@ public class GameCamera : MonoBehaviour {
 
 
    public int nNumCameraSet = 0;
-    public bool m_bInitCamset = false;
+    public bool m_bInitCamset = true;
     Cameraset m_OriginalCamSet;
    
     GameObject CamSetDefaultEdit;
