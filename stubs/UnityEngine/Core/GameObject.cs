@@ -108,14 +108,15 @@ namespace UnityEngine
         bool Fills(Type type) => placeholder && !type.IsAbstract && !type.IsInterface && typeof(Component).IsAssignableFrom(type) && !destroyed;
 
         // a blank component stands for one the missing scene or prefab held: each of its serialized
-        // references to a transform or object there is wired to a blank placeholder child named after the field
+        // references to a transform or object there is wired to a blank placeholder child named after the field,
+        // and a serialized string is never null (the engine's serializer reads it as "")
         void Wire(Component c)
         {
             for (Type t = c.GetType(); t.Assembly != typeof(Object).Assembly; t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.FieldType == typeof(Transform) || f.FieldType == typeof(GameObject)) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute))
+                    if ((f.FieldType == typeof(Transform) || f.FieldType == typeof(GameObject) || f.FieldType == typeof(string)) && !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute))
                         && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && f.GetValue(c) == null)
-                        f.SetValue(c, f.FieldType == typeof(Transform) ? transform.Find(f.Name) : transform.Find(f.Name).gameObject);
+                        f.SetValue(c, f.FieldType == typeof(string) ? "" : f.FieldType == typeof(Transform) ? transform.Find(f.Name) : transform.Find(f.Name).gameObject);
         }
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
