@@ -11,7 +11,7 @@ public static class GameRun
 {
 	static string s_strServer;
 	// what a first launch finds, as a new process has it: the server and publisher that CallService
-	// starts with, no CallService yet (none loading), no fade
+	// starts with, no CallService yet (none loading), no fade, no story runtime
 	static readonly FieldInfo[] s_launchFields = { Field("m_strServer"), Field("m_strPublisher") };
 	static readonly object[] s_launchValues = s_launchFields.Select(f => f.GetValue(null)).ToArray();
 	static FieldInfo Field(string strName) => typeof(CallService).GetField(strName, BindingFlags.Static | BindingFlags.NonPublic);
@@ -33,6 +33,7 @@ public static class GameRun
 		Field("m_inst").SetValue(null, null);
 		SceneManage.m_bShowFadeIn = false;
 		EngineLoop.Reset();
+		StoryRuntime.ClearStory();
 		EngineLoop.Paced = true;
 		EngineLoop.Register(typeof(SceneManage).Assembly, "SceneManage");
 		EngineLoop.LoadScene(strScene);
