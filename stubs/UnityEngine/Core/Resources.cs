@@ -59,7 +59,7 @@ namespace UnityEngine
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 var prefab = GameObject.Placeholder(name, false);
-                if (EngineLoop.SceneType(name, true) is Type carried) prefab.AddComponent(carried);
+                if (EngineLoop.SceneType(name, true) is Type carried) prefab.AddComponent(carried, true);
                 return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
             }
             if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
