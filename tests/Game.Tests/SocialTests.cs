@@ -59,4 +59,28 @@ public class SocialTests
 		Assert.False(GamePlay.s_bVisitFriendMode);
 		Assert.Empty(EngineLoop.Errors);
 	}
+
+	[Fact]
+	public void ChatJoinsTheFirstRoomAndShowsWhatIsSaid()
+	{
+		GameRun.ToMap();
+		// what the chat's prefabs hold: the box's two room tabs and the message row's behaviour
+		GameObject.Find("SceneMap/ChatBox/DLG/bottom_bar/bt_tab_normal");
+		GameObject.Find("SceneMap/ChatBox/DLG/bottom_bar/bt_tab_guild");
+		((GameObject)Resources.Load("UI/chat/chat_item_list")).AddComponent<ChatUIListItem>();
+
+		GameRun.Until(() => !SceneManage.m_bShowFadeIn);
+		GameRun.Tap("SceneMap/PlayerConsole/bt_chat");
+		// log-in, the room list, the first room joined and its welcome
+		GameRun.Until(() => socketmanager.getLatedMsg()?.text == "Welcome to the chat room");
+		Assert.True(EngineLoop.Type("ChatBox/DLG/InputField", "hello there"));
+		Assert.Equal("", EngineLoop.Find("ChatBox/DLG/InputField").GetComponent<UnityEngine.UI.InputField>().text);
+		// the room hands the line back to everyone in it, the sayer too; the list scrolls to it
+		GameRun.Until(() => EngineLoop.Dump("ChatBox/DLG/Scroll View").Contains("[Mira Stone]</color> : hello there\""));
+		Assert.Equal("hello there", socketmanager.getLatedMsg().text);
+
+		GameRun.Tap("ChatBox/DLG/bt_close");
+		GameRun.Until(() => EngineLoop.Find("ChatBox") == null);
+		Assert.Empty(EngineLoop.Errors);
+	}
 }
