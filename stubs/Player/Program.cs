@@ -13,8 +13,10 @@ static class Player
 {
     static int Main(string[] args)
     {
-        // every scene of the game holds a SceneManage (fades, sound, loading) beside its controller
-        EngineLoop.Register(Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "Game.dll")), "SceneManage");
+        // every scene of the game holds a SceneManage (fades, sound, loading) beside its controller;
+        // "Scene/Behaviour": what one scene holds beside it
+        EngineLoop.Register(Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "Game.dll")), "SceneManage",
+            "SceneInventory/InventoryDialog");
         EngineLoop.LoadScene(args.Length > 0 ? args[0] : "SceneSplash");
 
         var lines = new BlockingCollection<string>();

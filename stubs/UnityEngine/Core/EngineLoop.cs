@@ -47,7 +47,8 @@ namespace UnityEngine
 
         /// <summary>Makes an assembly's MonoBehaviours available as scene controllers; the behaviours
         /// named in everySceneHolds stand for what each scene file of the game holds beside its
-        /// controller, and are added to a scene's root where its controller is not one.</summary>
+        /// controller, and are added to a scene's root where its controller is not one. An entry
+        /// "Scene/Behaviour" stands for what that one scene's file holds: its root gets it too.</summary>
         public static void Register(Assembly game, params string[] everySceneHolds)
         {
             if (!gameAssemblies.Contains(game)) gameAssemblies.Add(game);
@@ -435,6 +436,8 @@ namespace UnityEngine
                 foreach (var held in everyScene.Select(n => SceneType(n)))
                     if (held != null && (type == null || !held.IsAssignableFrom(type))) root.AddComponent(held);
             if (type != null) root.AddComponent(type);
+            foreach (var held in everyScene.Where(h => h.StartsWith(name + "/", StringComparison.OrdinalIgnoreCase)))
+                if (SceneType(held.Substring(name.Length + 1)) is Type t) root.AddComponent(t);
             root.EnterScene(name);
             if (!additive) sceneRoot = root;
             op.done = true;
