@@ -124,7 +124,8 @@ public class HudInput : MonoBehaviour
 					Scale.y = m_fScaleTargetY;
 					m_nScaleState = 2;
 					m_bClickAnimate = false;
-					Invoke("ActiveMouseUP",0.100f);
+					// a sprite button's click already called it from OnMouseUpAsButton
+					if(m_bIsRectOnly) Invoke("ActiveMouseUP",0.100f);
 				}
 				else
 				{
