@@ -6,7 +6,8 @@ using Xunit;
 
 // The start as the Player runs it, for the tests: the server stand-in in-process on a free port,
 // a fresh engine (empty PlayerPrefs, a new data folder), the game's assembly registered with the
-// SceneManage that every scene holds, and the player's taps and sends from SceneSplash on.
+// SceneManage that every scene holds and what one scene holds beside its controller (as the Player
+// registers them), and the player's taps and sends from SceneSplash on.
 public static class GameRun
 {
 	static string s_strServer;
@@ -35,7 +36,7 @@ public static class GameRun
 		EngineLoop.Reset();
 		StoryRuntime.ClearStory();
 		EngineLoop.Paced = true;
-		EngineLoop.Register(typeof(SceneManage).Assembly, "SceneManage");
+		EngineLoop.Register(typeof(SceneManage).Assembly, "SceneManage", "SceneInventory/InventoryDialog");
 		EngineLoop.LoadScene(strScene);
 	}
 
@@ -98,5 +99,15 @@ public static class GameRun
 			return EngineLoop.SceneName == "SceneMap" && EngineLoop.Find("SceneMap/Place_1") != null;
 		});
 		Assert.Empty(EngineLoop.Errors);
+	}
+
+	/// <summary>The saved player's next launch, after the sign-up: the log-in, on to the home.</summary>
+	public static void HomeAsSavedPlayer()
+	{
+		ToMap();
+		EngineLoop.LoadScene("SceneSplash");
+		Until("SceneTitle/Touch To Start", 60);
+		Tap("SceneTitle/Touch To Start");
+		Until(() => EngineLoop.SceneName == "ScenePrepareS", 60);
 	}
 }

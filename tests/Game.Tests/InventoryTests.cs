@@ -1,0 +1,123 @@
+using UnityEngine;
+using Xunit;
+
+// The inventory (details, sell, enhance), crafting and its queue, and the summon, each reached from
+// the saved player's home as the player reaches it, against the server stand-in.
+public class InventoryTests
+{
+	static string Text(string strPath) => EngineLoop.Find(strPath).GetComponent<TypogenicText>().Text;
+
+	// the home's menu button, once the home has faded in, until what it opens is there
+	static void Press(string strButton, string strOpened)
+	{
+		GameRun.Until(() =>
+		{
+			if (!SceneManage.m_bShowFadeIn && EngineLoop.Find("ScenePrepareS") != null) EngineLoop.Send("ScenePrepareS", "OnButtonClick", strButton);
+			return EngineLoop.Find(strOpened) != null;
+		});
+	}
+
+	// the inventory over the home, on the equipment tab with the sword picked
+	static void ToSword()
+	{
+		GameRun.HomeAsSavedPlayer();
+		Press("bt_inven", "SceneInventory/main_dlg/m_listDrag/item_0");
+		Assert.Null(EngineLoop.Find("ScenePrepareS"));
+		Assert.Equal("X 3", Text("m_listDrag/item_0/text"));
+		GameRun.Tap("main_bt/bt_equipment");
+		GameRun.Until("main_dlg/bt_multi_sell");
+		GameRun.Tap("m_listDrag/item_0/Icon");
+		GameRun.Until(() => Text("item_detail/text_header") == "BRONZE SWORD");
+	}
+
+	// a list row's prefab as the editor made it: its row behaviour and its art (a blank sprite)
+	static void Row<T>(string strPath) where T : Component
+	{
+		GameObject go = (GameObject)Resources.Load(strPath);
+		go.AddComponent<T>();
+		go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(strPath);
+	}
+
+	[Fact]
+	public void SellingTheSwordTakesItOutAndBackGoesHome()
+	{
+		ToSword();
+		Assert.Equal("+15\n+5\n", Text("item_detail/text_detail_value"));
+		Assert.Equal("60", Text("item_detail/text_sell_price"));
+
+		GameRun.Tap("item_detail/bt_sell");
+		GameRun.Until("dialog_muti_sell(Clone)/DLG/bt_yes");
+		Assert.Equal("BRONZE SWORD", Text("dialog_muti_sell(Clone)/DLG/text_header"));
+		GameRun.Tap("dialog_muti_sell(Clone)/DLG/bt_yes");
+		GameRun.Until(() => EngineLoop.Find("m_listDrag/item_0") == null);
+		Assert.Equal(5060, GamePlay.data.Player.Gold);
+		Assert.Equal("", Text("item_detail/text_header"));
+		Assert.True(EngineLoop.Send("dialog_muti_sell(Clone)", "EndDialog"));
+
+		// the belt did not change, so leaving sends nothing and the home comes back at once
+		GameRun.Tap("SceneInventory/back_bt");
+		GameRun.Until("ScenePrepareS");
+		Assert.Null(EngineLoop.Find("SceneInventory"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void EnhancingShowsTheNewLevelAndTheDetailTakesIt()
+	{
+		ToSword();
+		// the result's effects, one a stone, as the result prefab wired them
+		EnhanceResult result = ((GameObject)Resources.Load("Prepare/Enhance_result")).GetComponent<EnhanceResult>();
+		result.m_Effect = new GameObject[6];
+		for (int i = 0; i < 6; i++)
+			result.m_Effect[i] = result.transform.Find("effect_" + i).gameObject;
+
+		GameRun.Until("item_detail/bt_enhance");
+		GameRun.Tap("item_detail/bt_enhance");
+		GameRun.Until("inventory_enhance(Clone)/enhance_set/bt_enhance1");
+		// no stone held: each shows none of the one it takes; the first one's range is shown
+		Assert.Equal("0/1", Text("enchant_mat/img_mat_1/text_num"));
+		Assert.Equal("(16 - 18)\n\n", Text("inventory_enhance(Clone)/text_detail_next_value"));
+
+		GameRun.Tap("inventory_enhance(Clone)/enhance_set/bt_enhance1");
+		GameRun.Until("Enhance_result(Clone)/DLG");
+		Assert.True(EngineLoop.Send("Enhance_result(Clone)", "StartFillGuage"));
+		GameRun.Until(() => Text("Enhance_result(Clone)/DLG/img_pic/text_rank") == "+1");
+		GameRun.Tap("Enhance_result(Clone)/DLG");
+		GameRun.Until(() => EngineLoop.Find("Enhance_result(Clone)") == null);
+		Assert.Equal("+1", Text("inventory_enhance(Clone)/img_pic/text_rank"));
+
+		GameRun.Tap("inventory_enhance(Clone)/bt_close");
+		GameRun.Until(() => Text("item_detail/img_pic/textELV") == "+1");
+		Assert.Null(EngineLoop.Find("inventory_enhance(Clone)"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void CraftingTakesTheMaterialsAndTheQueueShowsTheItem()
+	{
+		GameRun.HomeAsSavedPlayer();
+		// the craft prefab's tab switch and list, and its rows, as the editor made them
+		GameObject goCraft = (GameObject)Resources.Load("Prepare/craft_dialog");
+		goCraft.AddComponent<PrepareCraftDialog>();
+		goCraft.transform.Find("craft_dlg").GetComponent<InventoryCraftDialog>();
+		Row<InventoryCraftItem>("UI/inventory/craft_box");
+		Row<InventoryCraftingItem>("UI/inventory/crafting_box");
+		Press("bt_craft", "craft_dlg/m_listDrag/craft_1/bt_craft");
+
+		// the equipment recipes: the sword takes three ore, the armor four, of five held
+		Assert.Equal("BRONZE SWORD", Text("craft_0/item_name_text"));
+		Assert.Equal("5/4", Text("craft_1/materials_pos_1/text"));
+		GameRun.Tap("craft_1/bt_craft");
+		GameRun.Until("GameDialog_OK_CANCEL_Lock(Clone)/DLG/button/buttonOK");
+		GameRun.Ok("GameDialog_OK_CANCEL_Lock(Clone)");
+		GameRun.Until(() => Text("craft_1/materials_pos_1/text") == "1/4");
+		Assert.Equal("1/3", Text("craft_0/materials_pos_1/text"));
+		Assert.Equal(4850, GamePlay.data.Player.Gold);
+
+		GameRun.Tap("main_bt/bt_crafting_list");
+		GameRun.Until("m_listDrag/crafting_0/text_crafting");
+		Assert.Equal("BRONZE ARMOR", Text("crafting_0/item_name_text"));
+		Assert.Equal("X50", Text("crafting_1/bg_lock/text_num"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+}
