@@ -68,8 +68,10 @@ namespace UnityEngine
             return blank;
         }
 
-        public static Object[] LoadAll(string path, Type type) => Array.Empty<Object>();
-        public static T[] LoadAll<T>(string path) where T : Object => Array.Empty<T>();
+        // a sheet of art is blank pieces, six of them: as many as the game picks from by index (the
+        // element sheet; the role sheet has five)
+        public static Object[] LoadAll(string path, Type type) => Enumerable.Range(0, 6).Select(i => Make(path.Split('/').Last() + "_" + i, type, () => null)).ToArray();
+        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
 
         public static ResourceRequest LoadAsync(string path) => new ResourceRequest { asset = Load(path), done = true };
         public static ResourceRequest LoadAsync(string path, Type type) => new ResourceRequest { asset = Load(path, type), done = true };
