@@ -176,10 +176,11 @@ public class OptionSetting : MonoBehaviour {
             // is not destroyed here.
             GameOption.SaveOption();
             // The dialog is destroyed straight away unless notifications changed and a
-            // notification id exists. In that case the registration call runs instead of Destroy.
+            // notification id exists. In that case the registration call runs, and its reply
+            // destroys the dialog.
             if (bNotiUpdate != GameOption.NOTI) {
                 if (GameOption.STRNOTI_ID != string.Empty) {
-                    CallService.Use(this).RegisNoti(null, UserDetails.get().init_id);
+                    CallService.Use(this).RegisNoti(CBRegisNoti, UserDetails.get().init_id);
                 }
                 else
                 {

@@ -1,5 +1,6 @@
-// Stand-in of the push and local notification plug-in (UTNotifications): it initialises, no
-// provider ever registers, nothing is shown, received or clicked.
+// Stand-in of the push and local notification plug-in (UTNotifications): it initialises and, as a
+// device's push provider does, hands the game a registration id for this device; nothing is shown,
+// received or clicked.
 using System;
 using System.Collections.Generic;
 
@@ -15,7 +16,11 @@ namespace UTNotifications
 		public event Action<ReceivedNotification> OnNotificationClicked;
 		public event Action<IList<ReceivedNotification>> OnNotificationsReceived;
 
-		public bool Initialize(bool willHandleReceivedNotifications, int startId = 0, bool incrementalId = false) { return true; }
+		public bool Initialize(bool willHandleReceivedNotifications, int startId = 0, bool incrementalId = false)
+		{
+			OnSendRegistrationId?.Invoke("stand-in", "push-" + UnityEngine.SystemInfo.deviceUniqueIdentifier);
+			return true;
+		}
 
 		public bool NotificationsEnabled() { return true; }
 

@@ -1,0 +1,108 @@
+using UnityEngine;
+using Xunit;
+
+// Options and profile, from the home's avatar as the player opens them, against the server
+// stand-in: sound and notifications (the push registration goes to push_set.php again), nationality
+// and avatar, language, credits and log-out.
+public class OptionsTests
+{
+	const string O = "option_setting(Clone)";
+
+	// the new player's home, and the options dialog opened from the avatar
+	static void Options()
+	{
+		GameRun.ToMap();
+		Assert.True(EngineLoop.Send("SceneMap", "OnButtonBack"));
+		GameRun.Until(() => EngineLoop.SceneName == "ScenePrepareS" && SceneManage.m_bMainSceneInit && !SceneManage.m_bShowFadeIn);
+		Tap("ScenePrepareS/main_obj/PlayerConsole/playerConsole/avatar");
+	}
+
+	// a button's callback runs once its click animation has played
+	static void Tap(string strPath)
+	{
+		GameRun.Tap(strPath);
+		EngineLoop.Wait(0.3f);
+	}
+
+	[Fact]
+	public void SoundAndNotificationsAreSavedAndThePushRegistrationIsSentAgain()
+	{
+		Options();
+		// the title handed the push provider's registration id to push_set.php
+		Assert.StartsWith("push-", GameOption.STRNOTI_ID);
+		Tap(O + "/DLG/button_header/bt_option");
+		Tap(O + "/DLG/tab_option/music_bar/bt_music_minus");
+		Tap(O + "/DLG/tab_option/sound_bar/bt_sound_plus");
+		Tap(O + "/DLG/tab_option/check_box_noti");
+		Assert.Equal(0.9f, EngineLoop.Find(O + "/DLG/tab_option/music_bar/bar_scale").transform.localScale.x, 3);
+		Assert.Equal(0.9f, SceneManage.m_Music.GetComponent<AudioSource>().volume, 3);
+		Assert.Equal(1f, GameOption.SOUND_VOLUME);
+
+		// closing with notifications changed registers again; the reply closes the dialog
+		Tap(O + "/DLG/button_header/bt_option_close");
+		GameRun.Until(() => EngineLoop.Find(O) == null, 5);
+		Assert.False(CallService.Use(null).IsLoading());
+		Assert.Equal(0.9f, PlayerPrefs.GetFloat("musicvalue"), 3);
+		Assert.Equal(0, PlayerPrefs.GetInt("noti"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void NationalityAndAvatarAreSavedByTheServerOnlyWhenChanged()
+	{
+		Options();
+		Tap(O + "/DLG/tab_account/bt_change_nationality");
+		Tap("NationalitySelectorBox(Clone)/m_listDrag/list_2");
+		Assert.Equal("JAPAN", EngineLoop.Find("NationalitySelectorBox(Clone)/DLG/text_current").GetComponent<TypogenicText>().Text);
+		Tap("NationalitySelectorBox(Clone)/DLG/bt_close");
+		GameRun.Until(() => EngineLoop.Find("NationalitySelectorBox(Clone)") == null, 5);
+		Assert.Equal("JAPAN", EngineLoop.Find(O + "/DLG/tab_account/text_flag_show_group/text_flag_show").GetComponent<TextMesh>().text);
+		Assert.Equal("token1001", GamePlay.data.Player.StrToken);
+
+		// unchanged, the selector closes without a call
+		GamePlay.data.Player.StrToken = "kept";
+		Tap(O + "/DLG/tab_account/bt_change_nationality");
+		Tap("NationalitySelectorBox(Clone)/DLG/bt_close");
+		Assert.Null(EngineLoop.Find("NationalitySelectorBox(Clone)"));
+		Assert.Equal("kept", GamePlay.data.Player.StrToken);
+
+		// the fifth cell is avatar 5; going back saves it and closes the list
+		Tap(O + "/DLG/tab_account/bt_profile_change");
+		Tap(O + "/avatar_dialog_list/m_listDrag/list_4");
+		Assert.Equal(5, GamePlay.data.Player.AVATARID);
+		Assert.Equal(5, EngineLoop.Find(O + "/avatar_dialog_list/avatar_pic").GetComponent<UserAvatar>().m_avatarId);
+		Tap(O + "/avatar_dialog_list/avatar_back");
+		GameRun.Until(() => EngineLoop.Find(O + "/avatar_dialog_list") == null, 5);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void LanguageCreditsAndLogOut()
+	{
+		Options();
+		Tap(O + "/DLG/button_header/bt_misc");
+		Tap(O + "/DLG/tab_misc/bt_lang");
+		Tap(O + "/lang_selector/check_box_thai");
+		Assert.Equal(1, OptionSetting.GetCurLanguage());
+		Assert.Equal(1, PlayerPrefs.GetInt("notfirst"));
+		Tap(O + "/lang_selector/lang_back");
+		GameRun.Until(() => EngineLoop.Find(O + "/lang_selector") == null, 5);
+
+		// the credits stand over the hidden home until a tap
+		Tap(O + "/DLG/tab_misc/bt_credit");
+		GameRun.Until("SceneCredit", 5);
+		Assert.Null(EngineLoop.Find("ScenePrepareS"));
+		GameRun.Tap("SceneCredit");
+		GameRun.Until("ScenePrepareS", 5);
+		Assert.Null(EngineLoop.Find("SceneCredit"));
+
+		// log-out, once confirmed, forgets the saved player and starts again from the splash
+		Tap(O + "/DLG/button_header/bt_account");
+		Tap(O + "/DLG/tab_account/bt_logout");
+		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
+		GameRun.Until(() => EngineLoop.SceneName == "SceneTitle", 10);
+		Assert.False(PlayerPrefs.HasKey("Token"));
+		Assert.False(PlayerPrefs.HasKey("UserDetails"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+}
