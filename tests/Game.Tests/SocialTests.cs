@@ -15,6 +15,28 @@ public class SocialTests
 
 	static void Send(string strPath, string strMethod, string strArg = null) => Assert.True(EngineLoop.Send(strPath, strMethod, strArg), "nothing at " + strPath + " has " + strMethod);
 
+	// what the missing scene or prefab held under an object: children the code counts before it
+	// looks them up by name
+	static void Holds(string strParent, params string[] children)
+	{
+		foreach (string strChild in children)
+			Assert.NotNull(GameObject.Find(strParent + "/" + strChild));
+	}
+
+	// a menu button, pressed until the screen takes it (the home's menu waits for its pop-ups)
+	static void Press(string strPath, string strMethod, string strArg, Func<bool> done) => GameRun.Until(() =>
+	{
+		if (!SceneManage.m_bShowFadeIn && !CallService.Use(null).IsLoading() && EngineLoop.Find("GameDialog(Clone)") == null) EngineLoop.Send(strPath, strMethod, strArg);
+		return done();
+	});
+
+	// a tap once the screen is idle: no fade, no call to the server under way
+	static void Tap(string strPath)
+	{
+		GameRun.Until(() => !SceneManage.m_bShowFadeIn && !CallService.Use(null).IsLoading());
+		GameRun.Tap(strPath);
+	}
+
 	static string Text(string strPath) => EngineLoop.Find(strPath)?.GetComponent<TypogenicText>()?.Text;
 
 	static void ToFriends()
@@ -81,6 +103,87 @@ public class SocialTests
 
 		GameRun.Tap("ChatBox/DLG/bt_close");
 		GameRun.Until(() => EngineLoop.Find("ChatBox") == null);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	const string NotJoined = "SceneGuild/GuildLandingSelector/dialog_guild_not_join";
+	const string Joined = "SceneGuild/GuildLandingSelector/dialog_guild_joined";
+
+	// the saved player has passed map 10, which opens the guild from the friends scene's guild
+	// tab; the server says which landing to show
+	static void ToGuild()
+	{
+		GameRun.HomeAsSavedPlayer();
+		Press("ScenePrepareS/main_obj/PlayerConsole", "OnBTClick", "bt_friend", () => EngineLoop.SceneName == "SceneFriend");
+		Tap("friend_dialog/DLG/bt_guild_page");
+		GameRun.Until(() => EngineLoop.SceneName == "SceneGuild");
+		// what the guild scene holds: the not-joined landing's two tabs and its create page
+		Holds(NotJoined + "/bottom_bar", "bt_join", "bt_create");
+		GameObject.Find(NotJoined + "/dlg_create").AddComponent<GuildCreate>();
+		GameRun.Until(() => !SceneManage.m_bShowFadeIn && EngineLoop.Find(NotJoined + "/dlg_join_guild/request_sent") != null);
+	}
+
+	// a guild made from the create page, whose reply says the player leads it
+	static void CreateGuild()
+	{
+		Tap(NotJoined + "/bottom_bar/bt_create");
+		GameRun.Until(NotJoined + "/dlg_create/input_field/Dialog/input_FieldGuildName");
+		Assert.True(EngineLoop.Type(NotJoined + "/dlg_create/input_field/Dialog/input_FieldGuildName", "Iron Oath"));
+		Assert.True(EngineLoop.Type(NotJoined + "/dlg_create/input_field/Dialog/input_FieldIntroduction", "We hold the pass"));
+		Tap(NotJoined + "/dlg_create/bt_pay_create");
+		GameRun.Until(() => EngineLoop.SceneName == "SceneGuild" && EngineLoop.Find(Joined) != null);
+		// the joined landing's five tabs and the quest page's two
+		Holds(Joined + "/bottom_bar", "bt_info", "bt_member", "bt_request", "bt_quest", "bt_shop");
+		Holds(Joined + "/dlg_guild_quest/bottom_bar", "bt_guild_daily", "bt_guild_weekly");
+		GameRun.Until(() => !SceneManage.m_bShowFadeIn && EngineLoop.Find(Joined + "/dlg_guild_info/text_guild_name")?.GetComponent<TextMesh>().text == "Iron Oath");
+	}
+
+	[Fact]
+	public void GuildIsCreatedShownAndDisbanded()
+	{
+		ToGuild();
+		CreateGuild();
+		Assert.Equal("We hold the pass", EngineLoop.Find(Joined + "/dlg_guild_info/input_field/Dialog/input_FieldIntroduction").GetComponent<UnityEngine.UI.InputField>().text);
+		Assert.Equal("1 / 20", Text(Joined + "/dlg_guild_info/capacity_box/text_capacity"));
+		Assert.Equal(1, GamePlay.data.Player.MyGuildId);
+		// the leader's leave button disbands
+		Assert.Equal("GUILD_INFO_DISBAND_BT", Text(Joined + "/dlg_guild_info/bt_leave/text"));
+
+		Tap(Joined + "/dlg_guild_info/bt_leave");
+		GameRun.Until("GameDialog_OK_CANCEL(Clone)/DLG/button/buttonOK");
+		Assert.Equal("disband_guild_header", Text("GameDialog_OK_CANCEL(Clone)/DLG/dialog/header"));
+		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
+		GameRun.Until(() => EngineLoop.Find(NotJoined) != null && EngineLoop.Find(Joined) == null);
+		Assert.Equal(0, GamePlay.data.Player.MyGuildId);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void GuildLeaderManagesMembersAndRequests()
+	{
+		ToGuild();
+		CreateGuild();
+		Tap(Joined + "/bottom_bar/bt_member");
+		string strMembers = Joined + "/dlg_guild_member/m_listDrag/";
+		// a plain member's row offers the leader expel and rank; expelled, only the leader is left,
+		// whose own row offers nothing
+		GameRun.Until(strMembers + "guildMemberManage_1/player_info/text_name");
+		Assert.Equal("Rook Vale", EngineLoop.Find(strMembers + "guildMemberManage_1/player_info/text_name").GetComponent<TextMesh>().text);
+		Tap(strMembers + "guildMemberManage_1/bt_del");
+		GameRun.Until("GameDialog_OK_CANCEL(Clone)/DLG/button/buttonOK");
+		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
+		GameRun.Until(strMembers + "guildMemberManage_0/player_info/text_name");
+		Assert.Equal("Mira Stone", EngineLoop.Find(strMembers + "guildMemberManage_0/player_info/text_name").GetComponent<TextMesh>().text);
+		Assert.Null(EngineLoop.Find(strMembers + "guildMemberManage_0/bt_del"));
+		Assert.Null(EngineLoop.Find(strMembers + "guildMemberManage_1"));
+
+		// one player asks to join; accepting empties the list and the count the home's badge shows
+		Tap(Joined + "/bottom_bar/bt_request");
+		GameRun.Until(Joined + "/dlg_guild_request/m_listDrag/list_0/bt_add");
+		Assert.Equal(1, GuildJoinedDialog.m_nNumberGuildRequest);
+		Tap(Joined + "/dlg_guild_request/m_listDrag/list_0/bt_add");
+		GameRun.Until(() => GuildJoinedDialog.m_nNumberGuildRequest == 0);
+		Assert.Null(EngineLoop.Find(Joined + "/dlg_guild_request/m_listDrag/list_0"));
 		Assert.Empty(EngineLoop.Errors);
 	}
 }
