@@ -12,7 +12,8 @@ public static class GameRun
 {
 	static string s_strServer;
 	// what a first launch finds, as a new process has it: the server and publisher that CallService
-	// starts with, no CallService yet (none loading), no fade, no story runtime
+	// starts with, no CallService yet (none loading), no fade, no story runtime, no pop-up pending
+	// from a reply
 	static readonly FieldInfo[] s_launchFields = { Field("m_strServer"), Field("m_strPublisher") };
 	static readonly object[] s_launchValues = s_launchFields.Select(f => f.GetValue(null)).ToArray();
 	static FieldInfo Field(string strName) => typeof(CallService).GetField(strName, BindingFlags.Static | BindingFlags.NonPublic);
@@ -32,6 +33,7 @@ public static class GameRun
 		Environment.SetEnvironmentVariable("GAME_SERVER", s_strServer);
 		for (int i = 0; i < s_launchFields.Length; i++) s_launchFields[i].SetValue(null, s_launchValues[i]);
 		Field("m_inst").SetValue(null, null);
+		ActivityResult.ClearActivityResult();
 		SceneManage.m_bShowFadeIn = false;
 		EngineLoop.Reset();
 		StoryRuntime.ClearStory();
@@ -64,8 +66,25 @@ public static class GameRun
 	}
 
 	/// <summary>First launch of a new player, from the splash to the world map: the language, the
-	/// download, a guest sign-up under the name, the intro and its story, the home, the map.</summary>
+	/// download, a guest sign-up under the name, the intro and its story, the home and the day's
+	/// bonus, the map.</summary>
 	public static void ToMap(string strName = "Mira Stone")
+	{
+		ToHome(strName);
+		// the day's bonus follows the check-in calendar
+		Until("DailyBonus(Clone)/bt_yes");
+		Tap("DailyBonus(Clone)/bt_yes");
+		// the adventure button, once the home's pop-ups are done
+		Until(() =>
+		{
+			if (!SceneManage.m_bShowFadeIn) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_adventure");
+			return EngineLoop.SceneName == "SceneMap" && EngineLoop.Find("SceneMap/Place_1") != null;
+		});
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	/// <summary>The same first launch as far as the home and its check-in calendar, closed.</summary>
+	public static void ToHome(string strName = "Mira Stone")
 	{
 		Launch();
 		Until("selectLang/toggle_english");
@@ -92,13 +111,6 @@ public static class GameRun
 		Tap("LogInEvent(Clone)/DLG/bt_close");
 		EngineLoop.Wait(0.5f);
 		Assert.True(EngineLoop.Send("LogInEvent(Clone)", "EndDialog"));
-		// the adventure button, once the home's pop-ups are done
-		Until(() =>
-		{
-			if (!SceneManage.m_bShowFadeIn) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_adventure");
-			return EngineLoop.SceneName == "SceneMap" && EngineLoop.Find("SceneMap/Place_1") != null;
-		});
-		Assert.Empty(EngineLoop.Errors);
 	}
 
 	/// <summary>The saved player's next launch, after the sign-up: the log-in, on to the home.</summary>
