@@ -1,0 +1,90 @@
+using UnityEngine;
+using Xunit;
+
+// Daily rewards, quests and level-up rewards, at the home through the game's own code against the
+// server stand-in: the day's bonus, the lucky spin, the gift box; the quest list's claim, the
+// level-up and quest-complete pop-ups it brings and the level-up bonus.
+public class RewardTests
+{
+	static string Text(string strPath) => EngineLoop.Find(strPath).GetComponent<TypogenicText>().Text;
+
+	[Fact]
+	public void FirstLogInOfTheDayBringsTheBonusAWishAndTheGifts()
+	{
+		GameRun.ToHome();
+		GameRun.Until("DailyBonus(Clone)/bt_yes");
+		Assert.Equal("POTION", Text("DailyBonus(Clone)/item_detail/text_name"));
+		Assert.Equal("X 2", Text("DailyBonus(Clone)/item_detail/text_num"));
+		GameRun.Tap("DailyBonus(Clone)/bt_yes");
+
+		// a wish spins the reel to the server's reward, shown as the day's bonus is
+		GameRun.Until(() =>
+		{
+			EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_wishing");
+			return EngineLoop.Find("lucky_spin_dialog(Clone)") != null;
+		});
+		GameRun.Until("lucky_spin_dialog(Clone)/DLG/bg_2/item_show/icon_lucky_spin_12/text_num");
+		Assert.Equal("X 1200", Text("lucky_spin_dialog(Clone)/DLG/bg_2/item_show/icon_lucky_spin_12/text_num"));
+		GameRun.Tap("lucky_spin_dialog(Clone)/DLG/bt_wish");
+		GameRun.Until("SpinRewardShow(Clone)/bt_yes");
+		Assert.Equal("X 100", Text("SpinRewardShow(Clone)/item_detail/text_num"));
+		GameRun.Tap("SpinRewardShow(Clone)/bt_yes");
+		GameRun.Tap("lucky_spin_dialog(Clone)/DLG/bt_wish_close");
+
+		// the gift box fetches its gifts once open; taking them all shows what they held
+		GameRun.Until(() =>
+		{
+			EngineLoop.Send("ScenePrepareS/main_obj/PlayerConsole", "OnBTClick", "bt_gift");
+			return EngineLoop.Find("GiftBox(Clone)") != null;
+		});
+		Assert.True(EngineLoop.Send("GiftBox(Clone)", "dlgReady"));
+		GameRun.Until("GiftBox(Clone)/DLG/list/list_0/text_num");
+		Assert.Equal("X 500", Text("GiftBox(Clone)/DLG/list/list_0/text_num"));
+		GameRun.Tap("GiftBox(Clone)/DLG/bt_get_all");
+		GameRun.Until("GiftAllItemShow(Clone)/DLG/item_icon_0/text_num");
+		Assert.Equal("X 500", Text("GiftAllItemShow(Clone)/DLG/item_icon_0/text_num"));
+		Assert.Null(EngineLoop.Find("GiftBox(Clone)/DLG/list/list_0"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void ClaimedQuestPaysThenTheLevelUpAndTheFinishedQuestAreShown()
+	{
+		GameRun.ToHome();
+		GameRun.Until("DailyBonus(Clone)/bt_yes");
+		GameRun.Tap("DailyBonus(Clone)/bt_yes");
+		GameRun.Until(() =>
+		{
+			EngineLoop.Send("ScenePrepareS/main_obj/PlayerConsole", "OnBTClick", "bt_quest");
+			return EngineLoop.Find("AchievementBox(Clone)") != null;
+		});
+		GameRun.Until("AchievementBox(Clone)/list/AchievementBar(Clone)/bt_accept");
+		Assert.Equal("Win a battle", Text("AchievementBox(Clone)/list/AchievementBar(Clone)/text_name"));
+		GameRun.Tap("AchievementBox(Clone)/list/AchievementBar(Clone)/bt_accept");
+		// the row turns received and the reward is shown
+		GameRun.Until("itemDisplayEffect(Clone)/item_detail/bt_yes");
+		Assert.Equal("X 300", Text("itemDisplayEffect(Clone)/item_detail/item_sprite/text_num"));
+		Assert.NotNull(EngineLoop.Find("AchievementBox(Clone)/list/AchievementBar(Clone)/text_recieved"));
+		GameRun.Tap("itemDisplayEffect(Clone)/item_detail/bt_yes");
+		GameRun.Tap("AchievementBox(Clone)/bt_close");
+
+		// the claim raised the player to level 2: its pop-up, then the bonus dialog (whose prefab
+		// held the level-up bonus)
+		GameRun.Until("popUp_player(Clone)/popup/popUp_playerLV/icon/text_lv");
+		Assert.Equal("2", Text("popUp_player(Clone)/popup/popUp_playerLV/icon/text_lv"));
+		Assert.Equal("Mira Stone", Text("popUp_player(Clone)/popup/popUp_playerLV/icon/text_"));
+		Assert.True(EngineLoop.Send("popUp_player(Clone)", "OnClose"));
+		GameRun.Until("GameDialogPlayerLevelUp(Clone)");
+		EngineLoop.Find("GameDialogPlayerLevelUp(Clone)").AddComponent<PlayerLevelUpBonus>();
+		GameRun.Until("GameDialogPlayerLevelUp(Clone)/DLG/dialog/attribute_value/1");
+		Assert.Equal("50", Text("GameDialogPlayerLevelUp(Clone)/DLG/dialog/attribute_value/1"));
+		GameRun.Ok("GameDialogPlayerLevelUp(Clone)");
+
+		// then the quest it finished; closing it tells the server the last one was seen
+		GameRun.Until("popUp_quest(Clone)/popup/popUp_quest/icon/text_questname");
+		Assert.Equal("Win a battle", Text("popUp_quest(Clone)/popup/popUp_quest/icon/text_questname"));
+		Assert.True(EngineLoop.Send("popUp_quest(Clone)", "OnClose"));
+		GameRun.Until(() => EngineLoop.Find("popUp_quest(Clone)") == null);
+		Assert.Empty(EngineLoop.Errors);
+	}
+}

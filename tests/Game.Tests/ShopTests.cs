@@ -1,0 +1,100 @@
+using UnityEngine;
+using Xunit;
+
+// The shop and purchases, from the world map through the game's own code against the server
+// stand-in: the shop scene's buy and sell lists, the black market and the diamond shop it sends a
+// short purse to (in-app packs stay refused: the account's purchase lock holds and the billing
+// stand-in answers unpaid), the VIP tiers and the special bundles.
+public class ShopTests
+{
+	static string Text(string strPath) => EngineLoop.Find(strPath).GetComponent<TypogenicText>().Text;
+
+	// the first home, the day's bonus taken
+	static void Home()
+	{
+		GameRun.ToHome();
+		GameRun.Until("DailyBonus(Clone)/bt_yes");
+		GameRun.Tap("DailyBonus(Clone)/bt_yes");
+	}
+
+	// a home button, pressed until the home takes it (it waits for its fade and pop-ups first)
+	static void Press(string strButton, string strShows)
+	{
+		GameRun.Until(() =>
+		{
+			if (!SceneManage.m_bShowFadeIn && EngineLoop.Find("ScenePrepareS") != null) EngineLoop.Send("ScenePrepareS", "OnButtonClick", strButton);
+			return EngineLoop.Find(strShows) != null;
+		});
+	}
+
+	[Fact]
+	public void ShopBuysAnItemAndSellsTheSword()
+	{
+		GameRun.HomeAsSavedPlayer();
+		Press("bt_shop", "SceneShop");
+		// its scene file held the shop dialog and the five type buttons of its bottom bar
+		GameObject root = EngineLoop.Find("SceneShop");
+		foreach (string strType in new[] { "bt_usable", "bt_equipment", "bt_material", "bt_gam_and_coin", "bt_extra" })
+			root.transform.Find("bottom_bar/" + strType);
+		root.AddComponent<ShopDialog>();
+
+		GameRun.Until(() => EngineLoop.Find("SceneShop/dlg_buy/list/shopbuy_1") != null && !SceneManage.m_bShowFadeIn);
+		Assert.Equal("BRONZE ARMOR", Text("SceneShop/dlg_buy/list/shopbuy_1/dialog/text_header"));
+		Assert.Equal("300", Text("SceneShop/dlg_buy/list/shopbuy_1/dialog/text_buy_price"));
+		GameRun.Tap("SceneShop/dlg_buy/list/shopbuy_1/dialog/shopbuy_bt_buy_0");
+		GameRun.Until("dialog_muti_buy(Clone)/DLG/bt_yes");
+		Assert.True(EngineLoop.Send("dialog_muti_buy(Clone)", "dlgReady"));
+		GameRun.Tap("dialog_muti_buy(Clone)/DLG/bt_yes");
+		// the dialog closes once the server took the purchase
+		Animator anim = EngineLoop.Find("dialog_muti_buy(Clone)").GetComponent<Animator>();
+		GameRun.Until(() => anim.GetCurrentAnimatorStateInfo(0).IsName("dialogOut"));
+		Assert.True(EngineLoop.Send("dialog_muti_buy(Clone)", "EndDialog"));
+
+		GameRun.Tap("SceneShop/head_bar/bt_sell");
+		// the list is drawn again once the equipped items are checked
+		GameRun.Until("SceneShop/dlg_sell/m_listDrag/item_0/Icon");
+		EngineLoop.Wait(1);
+		GameRun.Tap("SceneShop/dlg_sell/m_listDrag/item_0/Icon");
+		GameRun.Until(() => EngineLoop.Find("SceneShop/dlg_sell/text_header") != null);
+		Assert.Equal("BRONZE SWORD", Text("SceneShop/dlg_sell/text_header"));
+		Assert.Equal("60", Text("SceneShop/dlg_sell/text_sell_price"));
+		GameRun.Tap("SceneShop/dlg_sell/bt_sell");
+		GameRun.Until("dialog_muti_sell(Clone)/DLG/bt_yes");
+		GameRun.Tap("dialog_muti_sell(Clone)/DLG/bt_yes");
+		// the sword is gone from the list and from the detail
+		GameRun.Until(() => EngineLoop.Find("SceneShop/dlg_sell/m_listDrag/item_0") == null);
+		Assert.Equal("", Text("SceneShop/dlg_sell/text_header"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void NewPlayersShopIsShutButTheBlackMarketSellsAndAShortPurseGoesToTheLockedDiamondShop()
+	{
+		Home();
+		// the shop stays shut until map 10 is passed
+		Press("bt_shop", "GameDialog(Clone)");
+		Assert.Equal("alert_shop_header", Text("GameDialog(Clone)/DLG/dialog/header"));
+		GameRun.Ok("GameDialog(Clone)");
+
+		GameRun.Tap("ScenePrepareS/main_obj/PlayerConsole/bt_blackmarket");
+		GameRun.Until("blackmarket_dlg(Clone)/DLG/blackmarket_bar(Clone)/bt_buy");
+		Assert.Equal("POTION", Text("blackmarket_dlg(Clone)/DLG/blackmarket_bar(Clone)/text_itm_name"));
+		GameRun.Tap("blackmarket_dlg(Clone)/DLG/blackmarket_bar(Clone)/bt_buy");
+		GameRun.Until("GameDialog_OK_CANCEL(Clone)/DLG/button/buttonOK");
+		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
+		// the market's stock as the server gives it back
+		GameRun.Until(() => EngineLoop.Find("blackmarket_dlg(Clone)/DLG/blackmarket_bar(Clone)/text_itm_name") is GameObject go
+			&& go.GetComponent<TypogenicText>().Text == "GOBLIN CHARM");
+
+		// 100 diamonds is more than the purse holds: the diamond shop opens on the store's packs
+		GameRun.Until("blackmarket_dlg(Clone)/DLG/blackmarket_bar(Clone)/bt_buy");
+		GameRun.Tap("blackmarket_dlg(Clone)/DLG/blackmarket_bar(Clone)/bt_buy");
+		GameRun.Until("dlg_inapp(Clone)/m_listDrag/list_0/dialog/inappbuy_bt_inappbuy_0");
+		Assert.Equal("100", Text("dlg_inapp(Clone)/m_listDrag/list_0/dialog/money_bar/text_header"));
+		GameRun.Tap("dlg_inapp(Clone)/m_listDrag/list_0/dialog/inappbuy_bt_inappbuy_0");
+		GameRun.Until("GameDialog(Clone)/DLG/dialog/header");
+		Assert.Equal("purchase_locked_warning_header", Text("GameDialog(Clone)/DLG/dialog/header"));
+		Assert.Equal(50, GamePlay.data.Player.Diamond);
+		Assert.Empty(EngineLoop.Errors);
+	}
+}
