@@ -48,6 +48,9 @@ public class InventoryTests
 		GameRun.Tap("item_detail/bt_sell");
 		GameRun.Until("dialog_muti_sell(Clone)/DLG/bt_yes");
 		Assert.Equal("BRONZE SWORD", Text("dialog_muti_sell(Clone)/DLG/text_header"));
+		// the open dialog holds the tabs still
+		GameRun.Tap("main_bt/bt_usable");
+		Assert.NotNull(EngineLoop.Find("main_dlg/bt_multi_sell"));
 		GameRun.Tap("dialog_muti_sell(Clone)/DLG/bt_yes");
 		GameRun.Until(() => EngineLoop.Find("m_listDrag/item_0") == null);
 		Assert.Equal(5060, GamePlay.data.Player.Gold);
@@ -118,6 +121,31 @@ public class InventoryTests
 		GameRun.Until("m_listDrag/crafting_0/text_crafting");
 		Assert.Equal("BRONZE ARMOR", Text("crafting_0/item_name_text"));
 		Assert.Equal("X50", Text("crafting_1/bg_lock/text_num"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void MultiSellPicksUnlockedEquipmentAndSellsIt()
+	{
+		ToSword();
+		GameRun.Tap("main_dlg/bt_multi_sell");
+		GameRun.Until("multi_sell_detail/text_price");
+		Assert.Equal("0", Text("multi_sell_detail/text_price"));
+		Assert.Null(EngineLoop.Find("item_detail/bt_sell"));
+
+		// a tap picks the sword, a second one drops it, a third picks it again
+		for (int i = 0; i < 3; i++)
+		{
+			GameRun.Tap("m_listDrag/item_0/Icon");
+			EngineLoop.Wait(0.2f);
+			Assert.Equal(i == 1 ? "0" : "60", Text("multi_sell_detail/text_price"));
+		}
+		GameRun.Tap("multi_sell_detail/bt_multisell_sell");
+		GameRun.Until("GameDialog_OK_CANCEL(Clone)/DLG/button/buttonOK");
+		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
+		GameRun.Until(() => EngineLoop.Find("m_listDrag/item_0") == null);
+		Assert.Equal("0", Text("multi_sell_detail/text_price"));
+		Assert.Equal(5060, GamePlay.data.Player.Gold);
 		Assert.Empty(EngineLoop.Errors);
 	}
 }
