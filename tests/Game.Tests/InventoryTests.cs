@@ -148,4 +148,33 @@ public class InventoryTests
 		Assert.Equal(5060, GamePlay.data.Player.Gold);
 		Assert.Empty(EngineLoop.Errors);
 	}
+
+	[Fact]
+	public void SummoningWithAStoneShowsTheNewHero()
+	{
+		GameRun.HomeAsSavedPlayer();
+		Press("bt_summon", "SceneSummon/SummonUI/Button Stone/bt_stone_1");
+		Assert.Null(EngineLoop.Find("Button Summon/bt_summon"));
+		// the legendary summon counts the summons toward its ten
+		Assert.Equal("0/10", Text("bt_summon_legendrary/desc"));
+
+		GameRun.Until(() => !SceneManage.m_bShowFadeIn);
+		GameRun.Tap("Button Stone/bt_stone_1");
+		GameRun.Until("stone1(Clone)");
+		// the first stone costs 5 diamonds a summon, 50 for ten
+		Assert.Equal("5", Text("Button Summon/bt_summon/text_value"));
+		Assert.Equal("50", Text("Button Summon/bt_summon_10/text_value"));
+
+		Assert.Equal(3, GamePlay.data.CharList.NumHero);
+		GameRun.Tap("Button Summon/bt_summon");
+		GameRun.Until("summonStage/effect");
+		GameRun.Until(() =>
+		{
+			EngineLoop.Tap("SceneSummon");
+			return EngineLoop.Find("SummonResultUI/Name/text_name") != null;
+		});
+		Assert.Equal("ARIN", Text("SummonResultUI/Name/text_name"));
+		Assert.Equal(14, GamePlay.data.CharList.NumHero);
+		Assert.Empty(EngineLoop.Errors);
+	}
 }
