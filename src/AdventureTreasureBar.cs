@@ -25,7 +25,7 @@ public class AdventureTreasureBar : MonoBehaviour
         m_treasure[0] = this.transform.Find("tresure_1").GetComponent<AdventureTreasure>();
         m_treasure[1] = this.transform.Find("tresure_2").GetComponent<AdventureTreasure>();
         m_treasure[2] = this.transform.Find("tresure_3").GetComponent<AdventureTreasure>();
-        m_guage = GetComponentsInChildren<Guage>();
+        m_guage = GetComponentsInChildren<Guage>(true);
         nStarCheck = gMap.NumStarFromDifficult(gMap.m_nCurrentDifficult);
         // find star from difficult
         m_gameBonus = gMap.GetBonus(gMap.m_nCurrentDifficult);

@@ -35,6 +35,7 @@ public static class GameRun
 		Field("m_inst").SetValue(null, null);
 		ActivityResult.ClearActivityResult();
 		SceneManage.m_bShowFadeIn = false;
+		GamePlay.m_nCurrentAdventureMode = 0;   // the home's adventure button opens the world map
 		EngineLoop.Reset();
 		StoryRuntime.ClearStory();
 		EngineLoop.Paced = true;

@@ -1,0 +1,112 @@
+using System.IO;
+using LitJson;
+using UnityEngine;
+using Xunit;
+
+// The world map (chapters, the area map's stages, difficulty and star chests, the journey bar),
+// the underworld and the zodiac, from the start against the server stand-in. The tests stand for
+// what the scene and prefab files held: a chapter button's number, the area map's stage spots,
+// the treasure bar's gauges, a list row's own component, the zodiac button, animation events.
+public class MapTests
+{
+    // The player has won these stages with three stars on normal (the stand-in's player has none).
+    static void Passed(params string[] maps)
+    {
+        JsonData js = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "user_register_guest.json")))["data"]["gameplay_data"];
+        js["pass"] = JsonMapper.ToObject("[]");
+        foreach (string m in maps)
+            js["pass"].Add(JsonMapper.ToObject("{\"map_id\":\"" + m + "\",\"score\":[3,0,0]}"));
+        GamePlay.data.Player.Load(js);
+    }
+
+    // From the world map into chapter 1's area map: its prefab holds a spot for each of its three
+    // stages, and the scene's treasure bar three gauges.
+    static void ToAreaMap()
+    {
+        GameObject area = (GameObject)ABLoader.LoadFromBundle("area_field", "area_field", typeof(GameObject));
+        for (int i = 1; i <= 3; i++)
+            area.transform.Find("areaPos/areaSpot_" + i);
+        Assert.True(EngineLoop.Tap("SceneMap/Place_1"));
+        GameRun.Until(() => EngineLoop.SceneName == "SceneAreaMap");
+        for (int i = 1; i <= 3; i++)
+            GameObject.Find("SceneAreaMap/Canvas/adjust/TreasureBar/guage_" + i).AddComponent<Guage>();
+        EngineLoop.Wait(3);
+    }
+
+    // A tap, and the frames a button's press animation takes before it answers.
+    static void Tap(string strPath)
+    {
+        GameRun.Tap(strPath);
+        EngineLoop.Wait(0.5f);
+    }
+
+    static bool Plays(string strPath, string strState) => EngineLoop.Find(strPath).GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(strState);
+
+    [Fact]
+    public void ChapterOpensItsAreaMapWhereOnlyOpenStagesStartAPreparation()
+    {
+        GameRun.ToMap();
+        Assert.True(EngineLoop.Find("SceneMap/Place_1").GetComponent<MenuButton>().m_bEnable);
+        Assert.False(EngineLoop.Find("SceneMap/Place_2").GetComponent<MenuButton>().m_bEnable);
+        EngineLoop.Find("SceneMap/Place_2").GetComponent<MenuButton>().m_nButton = 1;
+        Tap("SceneMap/Place_2");
+        EngineLoop.Wait(1);
+        Assert.Equal("SceneMap", EngineLoop.SceneName);
+
+        ToAreaMap();
+        Assert.Equal(0, GamePlay.data.CurrentMapId);
+        Assert.True(Plays("areaPos/areaSpot_0_1", "areaSpotIdle"));
+        Assert.True(Plays("areaPos/areaSpot_0_2", "areaSpotLock"));
+        Assert.True(Plays("areaSpot_0_1/star", "areaStar_0"));
+        Assert.Equal("areaSpot_0_1", EngineLoop.Find("TextNewCursor").transform.parent.parent.name);
+
+        Tap("area_field/areaPos/areaSpot_0_2");
+        Assert.False(EngineLoop.Find("SceneAreaMap/PrepareBattleWindow")?.activeSelf ?? false);
+        Tap("area_field/areaPos/areaSpot_0_1");
+        EngineLoop.Wait(1);
+        Assert.NotNull(EngineLoop.Find("SceneAreaMap/PrepareBattleWindow"));
+        Assert.Equal("101", GamePlay.GetCurrentStage().MapID);
+    }
+
+    [Fact]
+    public void HardOpensOnceEveryStageHasAStarAndAClaimedChestEmpties()
+    {
+        GameRun.ToMap();
+        Passed("101", "102", "103");
+        EngineLoop.Errors.Clear();
+        ToAreaMap();
+        Assert.True(Plays("areaSpot_0_3/star", "areaStar_3"));
+        Assert.NotNull(EngineLoop.Find("TreasureBar/tresure_3/box_open"));
+
+        Tap("levelAdjust/border");
+        Tap("dialog_dificult_select/hell");
+        EngineLoop.Wait(1);
+        Assert.NotNull(EngineLoop.Find("GameDialog(Clone)"));
+        Assert.Equal(0, GamePlay.GetCurrentMap().m_nCurrentDifficult);
+        GameRun.Ok("GameDialog(Clone)");
+        Tap("dialog_dificult_select/hard");
+        EngineLoop.Wait(1);
+        Assert.Equal(1, GamePlay.GetCurrentMap().m_nCurrentDifficult);
+        Assert.NotNull(EngineLoop.Find("border/text_hard"));
+        Assert.Null(EngineLoop.Find("border/text_normal"));
+        Assert.True(Plays("areaSpot_0_3/star", "areaStar_0"));
+        Assert.Null(EngineLoop.Find("TreasureBar"));
+
+        Tap("levelAdjust/border");
+        Tap("dialog_dificult_select/normal");
+        EngineLoop.Wait(1);
+        Assert.NotNull(EngineLoop.Find("border/text_normal"));
+        Assert.True(Plays("areaSpot_0_3/star", "areaStar_3"));
+        Assert.Equal("0", PlayerPrefs.GetString(GamePlay.data.Player.PLAYERID + "_diff_Adventure").Split(',')[0]);
+
+        Tap("TreasureBar/tresure_1");
+        EngineLoop.Wait(1);
+        Tap("TreasureClaimDialog(Clone)/DLG/bt_get");
+        EngineLoop.Wait(3);
+        Assert.True(GamePlay.data.Player.IsClaimedTreasure(0));
+        Assert.NotNull(EngineLoop.Find("TreasureBar/tresure_1/box_empty"));
+        Assert.NotNull(EngineLoop.Find("TreasureBar/tresure_2/box_open"));
+        Assert.Null(EngineLoop.Find("TreasureClaimDialog(Clone)/DLG/bt_get"));
+        Assert.Empty(EngineLoop.Errors);
+    }
+}
