@@ -155,10 +155,10 @@ public class InventoryTests
 		GameRun.HomeAsSavedPlayer();
 		Press("bt_summon", "SceneSummon/SummonUI/Button Stone/bt_stone_1");
 		Assert.Null(EngineLoop.Find("Button Summon/bt_summon"));
-		// the legendary summon counts the summons toward its ten
-		Assert.Equal("0/10", Text("bt_summon_legendrary/desc"));
 
 		GameRun.Until(() => !SceneManage.m_bShowFadeIn);
+		// the legendary summon counts the summons toward its ten
+		Assert.Equal("0/10", Text("bt_summon_legendrary/desc"));
 		GameRun.Tap("Button Stone/bt_stone_1");
 		GameRun.Until("stone1(Clone)");
 		// the first stone costs 5 diamonds a summon, 50 for ten
