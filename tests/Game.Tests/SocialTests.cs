@@ -30,9 +30,10 @@ public class SocialTests
 		return done();
 	});
 
-	// a tap once the screen is idle: no fade, no call to the server under way
+	// a tap once the screen is idle: a frame on, no fade, no call to the server under way
 	static void Tap(string strPath)
 	{
+		EngineLoop.Frame();
 		GameRun.Until(() => !SceneManage.m_bShowFadeIn && !CallService.Use(null).IsLoading());
 		GameRun.Tap(strPath);
 	}
@@ -79,6 +80,54 @@ public class SocialTests
 		GameRun.Until("SceneFriend");
 		Assert.Null(EngineLoop.Find("ScenePrepareF"));
 		Assert.False(GamePlay.s_bVisitFriendMode);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void FriendRequestsSearchAndInvitesAnswerWithTheServersWord()
+	{
+		ToFriends();
+		// a request from another player; accepting it shows the server's word
+		Tap("friend_dialog/DLG/page_friend/bt_friend_requests");
+		GameRun.Until("friend_request_box(Clone)");
+		Send("friend_request_box(Clone)", "dlgReady");
+		GameRun.Until("friend_request_box(Clone)/m_listDrag/list_0/player_info/text_name");
+		Assert.Equal("Ash Wren", EngineLoop.Find("friend_request_box(Clone)/m_listDrag/list_0/player_info/text_name").GetComponent<TextMesh>().text);
+		Tap("friend_request_box(Clone)/m_listDrag/list_0/bt_add");
+		GameRun.Until("GameDialog(Clone)/DLG/dialog/message");
+		Assert.Equal("FRIEND", Text("GameDialog(Clone)/DLG/dialog/header"));
+		Assert.Equal("Done.", Text("GameDialog(Clone)/DLG/dialog/message"));
+		GameRun.Ok("GameDialog(Clone)");
+		Send("friend_request_box(Clone)", "EndDialog");
+
+		// the search shows the player's own id; its buttons are off while the answer is up
+		Tap("friend_dialog/DLG/page_friend/bt_find_friend");
+		GameRun.Until("friend_search_dialog(Clone)/DLG/text_id");
+		Assert.Equal("A1001", Text("friend_search_dialog(Clone)/DLG/text_id"));
+		Holds("friend_search_dialog(Clone)/DLG", "InputField");
+		Assert.True(EngineLoop.Type("friend_search_dialog(Clone)/DLG/InputField", "A2002"));
+		Send("friend_search_dialog(Clone)", "ClickSearch");
+		GameRun.Until("GameDialog(Clone)/DLG/dialog/message");
+		EngineLoop.Wait(0.1f);
+		Assert.False(EngineLoop.Find("friend_search_dialog(Clone)/DLG/Button").GetComponent<UnityEngine.UI.Button>().enabled);
+		GameRun.Ok("GameDialog(Clone)");
+		EngineLoop.Wait(0.1f);
+		Assert.True(EngineLoop.Find("friend_search_dialog(Clone)/DLG/Button").GetComponent<UnityEngine.UI.Button>().enabled);
+		Send("friend_search_dialog(Clone)", "EndDialog");
+
+		// a ranked player to invite; the reward tab is drawn from the same reply
+		Tap("friend_dialog/DLG/page_friend/bt_friend_invite");
+		GameRun.Until("friend_invite_box(Clone)");
+		Send("friend_invite_box(Clone)", "dlgReady");
+		GameRun.Until("friend_invite_box(Clone)/m_listDrag/list_0/player_info/text_name");
+		Assert.Equal("KEL MOSS", EngineLoop.Find("friend_invite_box(Clone)/m_listDrag/list_0/player_info/text_name").GetComponent<TextMesh>().text);
+		Tap("friend_invite_box(Clone)/m_listDrag/list_0/bt_invite");
+		GameRun.Until("GameDialog(Clone)/DLG/dialog/message");
+		GameRun.Ok("GameDialog(Clone)");
+		Tap("friend_invite_box(Clone)/DLG/menu/bt_invite");
+		GameRun.Until("friend_invite_box(Clone)/DLG/bg_invite/list/list_0/text_num");
+		Assert.Equal("X 10", Text("friend_invite_box(Clone)/DLG/bg_invite/list/list_0/text_num"));
+		Assert.False(CallService.Use(null).IsLoading());
 		Assert.Empty(EngineLoop.Errors);
 	}
 
@@ -184,6 +233,35 @@ public class SocialTests
 		Tap(Joined + "/dlg_guild_request/m_listDrag/list_0/bt_add");
 		GameRun.Until(() => GuildJoinedDialog.m_nNumberGuildRequest == 0);
 		Assert.Null(EngineLoop.Find(Joined + "/dlg_guild_request/m_listDrag/list_0"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void GuildListOffersOpenGuildsAndFindsThemByName()
+	{
+		ToGuild();
+		string strList = NotJoined + "/dlg_join_guild/m_listDrag/";
+		string strSearch = NotJoined + "/dlg_join_guild/input_field/Dialog/input_FieldSearch";
+		// a full guild takes no request
+		GameRun.Until(strList + "guildjoin_1/dialog/text_guild_name");
+		Assert.Equal("Full Moon", EngineLoop.Find(strList + "guildjoin_1/dialog/text_guild_name").GetComponent<TextMesh>().text);
+		Assert.Null(EngineLoop.Find(strList + "guildjoin_1/dialog/bt_join"));
+
+		// a search takes two to twelve letters
+		Assert.True(EngineLoop.Type(strSearch, "D"));
+		Tap(NotJoined + "/dlg_join_guild/bt_search");
+		GameRun.Until("GameDialog(Clone)/DLG/dialog/header");
+		Assert.Equal("guild_name_error_header", Text("GameDialog(Clone)/DLG/dialog/header"));
+		GameRun.Ok("GameDialog(Clone)");
+		Assert.True(EngineLoop.Type(strSearch, "Dawn"));
+		Tap(NotJoined + "/dlg_join_guild/bt_search");
+		GameRun.Until(() => EngineLoop.Find(strList + "guildjoin_1") == null && EngineLoop.Find(strList + "guildjoin_0/dialog/bt_join") != null);
+		Assert.Equal("Dawn Watch", EngineLoop.Find(strList + "guildjoin_0/dialog/text_guild_name").GetComponent<TextMesh>().text);
+		Assert.Equal("", EngineLoop.Find(strSearch).GetComponent<UnityEngine.UI.InputField>().text);
+
+		// asking to join: the reply's list is drawn at once
+		Tap(strList + "guildjoin_0/dialog/bt_join");
+		GameRun.Until(strList + "guildjoin_1");
 		Assert.Empty(EngineLoop.Errors);
 	}
 }
