@@ -150,6 +150,20 @@ public class SocialTests
 		GameRun.Until(() => EngineLoop.Dump("ChatBox/DLG/Scroll View").Contains("[Mira Stone]</color> : hello there\""));
 		Assert.Equal("hello there", socketmanager.getLatedMsg().text);
 
+		// a sayer's name opens the player's card; on the player's own, request and visit are off
+		string strRow = "";
+		foreach (Transform row in EngineLoop.Find("ChatBox/DLG/Scroll View/Viewport/Content").transform)
+			if (row.gameObject.activeSelf && row.Find("TextTalk").GetComponent<UnityEngine.UI.Text>().text.EndsWith("hello there")) strRow = row.name;
+		Tap("ChatBox/DLG/Scroll View/Viewport/Content/" + strRow + "/name");
+		GameRun.Until("ChatBox/DLG/feed_show/dlg_feed_player/DLG/text_player_name");
+		Assert.Equal("Mira Stone", EngineLoop.Find("ChatBox/DLG/feed_show/dlg_feed_player/DLG/text_player_name").GetComponent<TextMesh>().text);
+		Assert.Null(EngineLoop.Find("ChatBox/DLG/feed_show/dlg_feed_heroes"));
+		EngineLoop.Wait(0.1f);
+		Assert.False(EngineLoop.Find("ChatBox/DLG/feed_show/dlg_feed_player/DLG/bt_request").GetComponent<Collider2D>().enabled);
+		Assert.False(EngineLoop.Find("ChatBox/DLG/feed_show/dlg_feed_player/DLG/bt_visit").GetComponent<Collider2D>().enabled);
+		Tap("ChatBox/DLG/feed_show/dlg_feed_player/DLG/bt_close");
+		GameRun.Until(() => EngineLoop.Find("ChatBox/DLG/feed_show") == null);
+
 		GameRun.Tap("ChatBox/DLG/bt_close");
 		GameRun.Until(() => EngineLoop.Find("ChatBox") == null);
 		Assert.Empty(EngineLoop.Errors);
