@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Options and profile, from the home's avatar as the player opens them, against the server
@@ -103,6 +104,49 @@ public class OptionsTests
 		GameRun.Until(() => EngineLoop.SceneName == "SceneTitle", 10);
 		Assert.False(PlayerPrefs.HasKey("Token"));
 		Assert.False(PlayerPrefs.HasKey("UserDetails"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void TestScenesPickATestBattleSpawnModelsAndBrowseShadows()
+	{
+		GameRun.ToMap();
+		// the hero test picker, with the picker panel that its scene file held under it
+		EngineLoop.LoadScene("SceneSelectHeroForTest");
+		GameObject panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("char_select"));
+		panel.AddComponent<CharSelectionForTest>();
+		panel.transform.SetParent(EngineLoop.Find("SceneSelectHeroForTest").transform);
+		const string C = "SceneSelectHeroForTest/Canvas/";
+		GameRun.Until(() => EngineLoop.Find(C + "hero_group/Button_h1")?.GetComponent<Button>().interactable == true);
+		GameRun.Tap(C + "hero_group/Button_h1");
+		GameRun.Tap("char_select(Clone)/hero_group/bt_1");
+		GameRun.Tap(C + "enemy_group/Button_h1");
+		GameRun.Tap("char_select(Clone)/hero_group/bt_0");
+		Assert.Equal("2\nhe002_lyra", EngineLoop.Find(C + "hero_group/Button_h1").GetComponent<Text>().text);
+		Assert.Equal("1\nmo001_slime", EngineLoop.Find(C + "enemy_group/Button_h1").GetComponent<Text>().text);
+		// a level below 1 is taken as 1
+		Assert.True(EngineLoop.Type(C + "InputFieldHLV", "0"));
+		Assert.True(EngineLoop.Send("SceneSelectHeroForTest", "OnButtonGo"));
+		Assert.Equal("1", EngineLoop.Find(C + "InputFieldHLV").GetComponent<InputField>().text);
+		GameRun.Until(() => EngineLoop.Find("Hpbar_Lyra") != null && EngineLoop.Find("Hpbar_Slime") != null, 10);
+		Assert.Equal("SceneBattleS", EngineLoop.SceneName);
+
+		// each tap on the performance scene adds a model, on alternate sides
+		EngineLoop.LoadScene("SceneTestPerformance");
+		for (int i = 0; i < 3; i++) GameRun.Tap("SceneTestPerformance");
+		float[] xs = UnityEngine.Object.FindObjectsOfType<GameCharacter>().Where(c => c.name == "UndeadHorseMan(Clone)").Select(c => c.transform.position.x).ToArray();
+		Assert.Equal(new[] { -2f, 0f, 2f }, xs.OrderBy(x => x));
+
+		// the shadow check shows the first character and goes on by id, around the ends, or by name
+		EngineLoop.LoadScene("SceneShadowCheck");
+		GameRun.Until("he001_arin(Clone)");
+		Assert.Equal("Shadow : 0 Size : M", EngineLoop.Find("SceneShadowCheck/TextData").GetComponent<Text>().text);
+		Assert.True(EngineLoop.Send("SceneShadowCheck", "OnPrevBtn"));
+		GameRun.Until("mo003_goblinking(Clone)");
+		Assert.True(EngineLoop.Type("SceneShadowCheck/InputField", "he2"));
+		Assert.True(EngineLoop.Send("SceneShadowCheck", "OnSearch"));
+		Assert.Equal("1", EngineLoop.Find("SceneShadowCheck/InputField_id").GetComponent<InputField>().text);
+		Assert.Equal("he002_lyra", EngineLoop.Find("SceneShadowCheck/InputField").GetComponent<InputField>().text);
 		Assert.Empty(EngineLoop.Errors);
 	}
 }
