@@ -38,8 +38,11 @@ public static class GameRun
 		GamePlay.m_nCurrentAdventureMode = 0;   // the home's adventure button opens the world map
 		EngineLoop.Reset();
 		StoryRuntime.ClearStory();
+		PackageOffer.Obj = null;
 		EngineLoop.Paced = true;
-		EngineLoop.Register(typeof(SceneManage).Assembly, "SceneManage", "SceneInventory/InventoryDialog");
+		EngineLoop.Register(typeof(SceneManage).Assembly, "SceneManage", "SceneInventory/InventoryDialog", "SceneLibrary/LibraryDlg",
+			"SceneLibrary/library_heroes/LibHeroListView", "SceneLibrary/library_item/LibItemListView",
+			"SceneLibrary/library_arcane/LibArcaneListView", "SceneLibrary/library_story/LibStoryListView");
 		EngineLoop.LoadScene(strScene);
 	}
 

@@ -48,7 +48,8 @@ namespace UnityEngine
         /// <summary>Makes an assembly's MonoBehaviours available as scene controllers; the behaviours
         /// named in everySceneHolds stand for what each scene file of the game holds beside its
         /// controller, and are added to a scene's root where its controller is not one. An entry
-        /// "Scene/Behaviour" stands for what that one scene's file holds: its root gets it too.</summary>
+        /// "Scene/Behaviour" stands for what that one scene's file holds: its root gets it too, and
+        /// "Scene/path/Behaviour" the object at that path under the root.</summary>
         public static void Register(Assembly game, params string[] everySceneHolds)
         {
             if (!gameAssemblies.Contains(game)) gameAssemblies.Add(game);
@@ -437,7 +438,12 @@ namespace UnityEngine
                     if (held != null && (type == null || !held.IsAssignableFrom(type))) root.AddComponent(held);
             if (type != null) root.AddComponent(type);
             foreach (var held in everyScene.Where(h => h.StartsWith(name + "/", StringComparison.OrdinalIgnoreCase)))
-                if (SceneType(held.Substring(name.Length + 1)) is Type t) root.AddComponent(t);
+            {
+                string rest = held.Substring(name.Length + 1);
+                int slash = rest.LastIndexOf('/');
+                if (SceneType(rest.Substring(slash + 1)) is Type t)
+                    (slash < 0 ? root : root.transform.Find(rest.Substring(0, slash)).gameObject).AddComponent(t);
+            }
             root.EnterScene(name);
             if (!additive) sceneRoot = root;
             op.done = true;
