@@ -70,6 +70,7 @@ public class CharacterListPageArena : MonoBehaviour
 
         m_CharacterList = transform.Find("HeroList").GetComponent<PrepareHeroList>();
         m_TeamList = transform.Find("TeamList").GetComponent<PrepareTeamList>();
+        m_TeamList.m_bArena = m_bArena;
         m_Back = transform.Find("backButton").GetComponent<HudInput>();
         m_AiBtn = transform.Find("AIButton").GetComponent<HudInput>();
         m_TeamBtn = transform.Find("teamButton").GetComponent<HudInput>();
