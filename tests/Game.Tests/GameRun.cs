@@ -120,7 +120,7 @@ public static class GameRun
 	/// <summary>The saved player's next launch, after the sign-up: the log-in, on to the home.</summary>
 	public static void HomeAsSavedPlayer()
 	{
-		ToMap();
+		ToHome();
 		EngineLoop.LoadScene("SceneSplash");
 		Until("SceneTitle/Touch To Start", 60);
 		Tap("SceneTitle/Touch To Start");
