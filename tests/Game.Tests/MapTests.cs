@@ -33,9 +33,11 @@ public class MapTests
         EngineLoop.Wait(3);
     }
 
-    // A tap, and the frames a button's press animation takes before it answers.
+    // A tap once the scene has faded in (a button takes none before), and the frames its press
+    // animation takes before it answers.
     static void Tap(string strPath)
     {
+        GameRun.Until(() => !SceneManage.m_bShowFadeIn);
         GameRun.Tap(strPath);
         EngineLoop.Wait(0.5f);
     }
@@ -108,5 +110,73 @@ public class MapTests
         Assert.NotNull(EngineLoop.Find("TreasureBar/tresure_2/box_open"));
         Assert.Null(EngineLoop.Find("TreasureClaimDialog(Clone)/DLG/bt_get"));
         Assert.Empty(EngineLoop.Errors);
+    }
+
+    static string Text(string strPath) => EngineLoop.Find(strPath).GetComponent<TypogenicText>().Text;
+
+    // A stage list's row prefab as the editor made it: its row behaviour and its art (a blank sprite).
+    static void Row<T>(string strPath) where T : Component
+    {
+        GameObject go = (GameObject)Resources.Load(strPath);
+        go.AddComponent<T>();
+        go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(strPath);
+    }
+
+    [Fact]
+    public void UnderworldOpensAfterMap70AndAGateListsItsStagesToFight()
+    {
+        GameRun.ToMap();
+        Tap("SceneMap/back");
+        GameRun.Until(() => EngineLoop.SceneName == "ScenePrepareS" && !SceneManage.m_bShowFadeIn);
+        EngineLoop.Wait(1);
+        Assert.True(EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_underworld"));
+        GameRun.Until("GameDialog(Clone)/DLG/button/buttonOK");
+        GameRun.Ok("GameDialog(Clone)");
+        EngineLoop.Wait(1);
+        Assert.Equal("ScenePrepareS", EngineLoop.SceneName);
+
+        Passed("70");
+        Assert.True(EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_underworld"));
+        GameRun.Until(() => EngineLoop.SceneName == "SceneUnderWorld");
+        Row<UnderWorldListItem>("UI/underworld/UnderWorldBar");
+        GameRun.Until("gate_list/m_listDrag/gate_0/text_name");
+        Assert.Equal("GATE OF DUSK", Text("gate_list/m_listDrag/gate_0/text_name"));
+
+        Tap("gate_list/m_listDrag/gate_0");
+        GameRun.Until("UnderWorldBox(Clone)");
+        Assert.Null(EngineLoop.Find("underworldMain/gate_list"));
+        Assert.True(EngineLoop.Send("UnderWorldBox(Clone)", "dlgReady"));
+        EngineLoop.Wait(0.5f);
+        Assert.Equal("Green Field [3]", Text("list_0/player_info/text_name"));
+        Assert.Equal("3", Text("list_0/bt_fight_0/text_energy"));
+        Assert.Null(EngineLoop.Find("list_0/text_time"));
+
+        Tap("list_0/bt_fight_0");
+        Assert.NotNull(EngineLoop.Find("SceneUnderWorld/UnderWorldPrepareBattleWindows"));
+        Assert.Equal("103", GamePlay.GetCurrentStage().MapID);
+    }
+
+    [Fact]
+    public void ZodiacShowsTheOpenSignCountingDownAndItsStagesToFight()
+    {
+        GameRun.ToMap();
+        EngineLoop.Find("SceneMap").transform.Find("bt_zodiac").gameObject.AddComponent<MenuButtonZodiac>();
+        Tap("SceneMap/bt_zodiac");
+        GameRun.Until(() => EngineLoop.SceneName == "SceneZodiac");
+        Row<ZodiacStageListItem>("UI/zodiac/ZodiacStageBar");
+        GameRun.Until("symbol_group/symbol_0/text_time");
+        EngineLoop.Wait(0.5f);
+        Assert.Matches(@"^\d+ : \d\d : \d\d$", Text("symbol_group/symbol_0/text_time"));
+        Assert.Null(EngineLoop.Find("symbol_group/symbol_1"));
+
+        Tap("symbol_group/symbol_0");
+        GameRun.Until("ZodiacStageBox(Clone)");
+        Assert.Equal("ARIES", Text("ZodiacStageBox(Clone)/DLG/haeder_bar/text"));
+        Assert.True(EngineLoop.Send("ZodiacStageBox(Clone)", "dlgReady"));
+        EngineLoop.Wait(0.5f);
+        Assert.Equal("Level 3", Text("list_0/player_info/text_level"));
+        Tap("list_0/bt_fight_0");
+        Assert.NotNull(EngineLoop.Find("SceneZodiac/ZodiacPrepareBattleWindows"));
+        Assert.Equal("103", GamePlay.GetCurrentStage().MapID);
     }
 }
