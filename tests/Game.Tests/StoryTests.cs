@@ -3,10 +3,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The story past the intro (which the start plays): a tutorial chapter at the home, in the file
-// form the title downloads, run by the home's story runtime: a talk that pages and names the
-// player, a lock, an arrow, a tutorial dialog, a wait for the player's tap, a saved switch and a
-// cinematic that hands on to the next scene.
+// The story past the intro (which the start plays): chapters at the home, in the file form the
+// title downloads, run by the story runtime: a talk that pages and names the player, a lock, an
+// arrow, a tutorial dialog, a wait for the player's tap, a saved switch, a cinematic that hands on
+// to the next scene, and a battle, with its options.
 public class StoryTests
 {
 	const string Chapter = @"{""text"":{""7"":{""en"":""Welcome, player!\nTwo\nThree\nFour"",""th"":""""}},""story"":{""0"":{
@@ -20,17 +20,23 @@ public class StoryTests
 {""command"":""switch change"",""type"":""set"",""switch_id"":[0],""switch_value"":[3]},
 {""command"":""cinematic"",""type"":"""",""cinematic_name"":""cinematic01"",""next_scene"":""ScenePrepareS"",""music"":""""}]}}}";
 
-	[Fact]
-	public void TutorialChapterTalksLocksPointsWaitsForTheTapAndPlaysACinematic()
+	// the new player's home, where the chapter arrives as the title's download brings one: the
+	// story file, then a fresh runtime
+	static void Play(string strChapter)
 	{
 		GameRun.ToMap();
 		Assert.True(EngineLoop.Send("SceneMap", "OnButtonBack"));
 		GameRun.Until(() => EngineLoop.SceneName == "ScenePrepareS" && SceneManage.m_bMainSceneInit && !SceneManage.m_bShowFadeIn);
-		// the chapter arrives as the title's download does: the story file, then a fresh runtime
-		File.WriteAllText(Path.Combine(Application.persistentDataPath, "Story.json"), Chapter);
+		File.WriteAllText(Path.Combine(Application.persistentDataPath, "Story.json"), strChapter);
 		StoryRuntime.ClearStory();
 		StoryRuntime.Get().LoadStory();
 		StoryRuntime.Get().RunStory();
+	}
+
+	[Fact]
+	public void TutorialChapterTalksLocksPointsWaitsForTheTapAndPlaysACinematic()
+	{
+		Play(Chapter);
 
 		// three lines a page: a tap shows the page whole, the next turns it, the last ends the talk
 		const string T = "TalkScreen(Clone)/Canvas/";
@@ -61,5 +67,39 @@ public class StoryTests
 		Assert.True(EngineLoop.Send("cinematic01(Clone)", "EndAnimation"));
 		GameRun.Until(() => EngineLoop.SceneName == "ScenePrepareS", 5);
 		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void ChapterTakesThePlayerIntoABattleWhoseOptionsTurnTheCameraAndGoHome()
+	{
+		Play(@"{""text"":{},""story"":{""0"":{""condition"":{""switch"":[{""id"":0,""value"":2,""operator"":""==""}]},""script"":[
+{""command"":""switch change"",""type"":""set"",""switch_id"":[0],""switch_value"":[3]},
+{""command"":""to battle"",""zone_id"":""0"",""map_id"":""101"",""next_script_condition"":"""",""victory"":""false""}]}}}");
+		// the options button answers once the battle is set up
+		GameRun.Until(() => EngineLoop.Tap("SceneBattle/Setting") && EngineLoop.Find("battle_option(Clone)") != null);
+		const string B = "battle_option(Clone)/DLG/";
+		EngineLoop.Wait(0.3f);
+		// the camera goes through its three locks (the term "CAM" shows its number) and back to automatic
+		foreach (string strCam in new[] { "CAM", "CAM", "CAM", "CAM_AUTO" })
+		{
+			Tap(B + "bt_cam");
+			Assert.Equal(strCam, EngineLoop.Find(B + "bt_cam/text").GetComponent<TypogenicText>().Text);
+		}
+		Tap(B + "bt_continue");
+		Assert.Null(EngineLoop.Find("battle_option(Clone)"));
+
+		// home, once confirmed, leaves the stage through the server
+		Tap("SceneBattle/Setting");
+		Tap(B + "bt_home");
+		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
+		GameRun.Until(() => EngineLoop.SceneName == "ScenePrepareS", 10);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	// a button's callback runs once its click animation has played
+	static void Tap(string strPath)
+	{
+		GameRun.Tap(strPath);
+		EngineLoop.Wait(0.3f);
 	}
 }
