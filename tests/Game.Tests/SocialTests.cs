@@ -278,4 +278,43 @@ public class SocialTests
 		GameRun.Until(strList + "guildjoin_1");
 		Assert.Empty(EngineLoop.Errors);
 	}
+
+	[Fact]
+	public void GuildUpgradeTakesPointsAndMaterialsAndUnlocksABuffSlot()
+	{
+		ToGuild();
+		CreateGuild();
+		// what the upgrade dialog's prefab holds: three tabs, four buff slots, the two buff kinds
+		var upgrade = ((GameObject)Resources.Load("UI/guild/dialog_guild_upgrade")).transform;
+		foreach (string strPath in new[] { "DLG/bottom_bar/bt_buff", "DLG/bottom_bar/bt_material", "DLG/bottom_bar/bt_upkeep",
+			"DLG/dialog_buff/buffSlot/BuffSlotBtGroup/bt_buffSlot_1", "DLG/dialog_buff/buffSlot/BuffSlotBtGroup/bt_buffSlot_2",
+			"DLG/dialog_buff/buffSlot/BuffSlotBtGroup/bt_buffSlot_3", "DLG/dialog_buff/buffSlot/BuffSlotBtGroup/bt_buffSlot_4",
+			"DLG/dialog_buff/dialog_change_buff/buff_type/bt_buffSlot_1", "DLG/dialog_buff/dialog_change_buff/buff_type/bt_buffSlot_2" })
+			upgrade.Find(strPath);
+		Tap(Joined + "/dlg_guild_info/bt_upgrade");
+		const string Dlg = "dialog_guild_upgrade(Clone)/DLG/";
+		const string Slots = Dlg + "dialog_buff/buffSlot/";
+		GameRun.Until(Slots + "buffSlotLock/buff_lock2");
+		// a level 1 guild has its first buff slot; the upgrade has its points and iron ore
+		Assert.Null(EngineLoop.Find(Slots + "buffSlotLock/buff_lock1"));
+		Assert.Equal("guild_buff_unlock_lv", Text(Slots + "BuffSlotBtGroup/bt_buffSlot_2/text_bonus_name"));
+		Assert.Equal("1,000 / 1,000", Text(Dlg + "upgrade_info/lv_up_guild/text_guild_point"));
+		Assert.Equal("5/5", Text(Dlg + "upgrade_info/upgrade_mat/img_mat_1/text_num"));
+
+		// attack in the first slot, kept by the save
+		Tap(Slots + "BuffSlotBtGroup/bt_buffSlot_1");
+		GameRun.Until(Dlg + "dialog_buff/dialog_change_buff/buff_type/bt_buffSlot_1/text_bonus_name");
+		Tap(Dlg + "dialog_buff/dialog_change_buff/buff_type/bt_buffSlot_1");
+		GameRun.Until(() => Text(Slots + "BuffSlotBtGroup/bt_buffSlot_1/text_bonus_name") == "guild_buff_status_atk");
+		Tap(Dlg + "dialog_buff/dialog_change_buff/bt_close");
+		GameRun.Until(() => !CallService.Use(null).IsLoading() && EngineLoop.Find(Dlg + "dialog_buff/dialog_change_buff") == null);
+		EngineLoop.Wait(0.2f);
+		Assert.Equal("guild_buff_status_atk", Text(Slots + "BuffSlotBtGroup/bt_buffSlot_1/text_bonus_name"));
+
+		// level 2 opens the second slot
+		Tap(Dlg + "upgrade_info/bt_upgrade");
+		GameRun.Until(() => EngineLoop.Find(Slots + "buffSlotLock/buff_lock2") == null);
+		Assert.NotNull(EngineLoop.Find(Slots + "buffSlotLock/buff_lock3"));
+		Assert.Empty(EngineLoop.Errors);
+	}
 }
