@@ -36,13 +36,15 @@ public static class GameRun
 		ActivityResult.ClearActivityResult();
 		SceneManage.m_bShowFadeIn = false;
 		GamePlay.m_nCurrentAdventureMode = 0;   // the home's adventure button opens the world map
+		SceneBattle.ClearStatic();   // no kept heroes: the next battle loads its own
 		EngineLoop.Reset();
 		StoryRuntime.ClearStory();
 		PackageOffer.Obj = null;
 		EngineLoop.Paced = true;
 		EngineLoop.Register(typeof(SceneManage).Assembly, "SceneManage", "SceneInventory/InventoryDialog", "SceneLibrary/LibraryDlg",
 			"SceneLibrary/library_heroes/LibHeroListView", "SceneLibrary/library_item/LibItemListView",
-			"SceneLibrary/library_arcane/LibArcaneListView", "SceneLibrary/library_story/LibStoryListView");
+			"SceneLibrary/library_arcane/LibArcaneListView", "SceneLibrary/library_story/LibStoryListView",
+			"SceneBattle/UI_Money/UIBattleMoney", "SceneRaidResult/DialogRaidResult");
 		EngineLoop.LoadScene(strScene);
 	}
 

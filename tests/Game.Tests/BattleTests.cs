@@ -1,0 +1,119 @@
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The battle as the player reaches it: from the map to the first stage's preparation dialog, then
+// the battle scene's turns, its result and its drops. The models' animation events (the hits and
+// the ends of the attack, hurt and die clips) are sent as the clips would send them.
+public class BattleTests
+{
+	static readonly FieldInfo s_fieldState = typeof(SceneBattle).GetField("m_nState", BindingFlags.Instance | BindingFlags.NonPublic);
+	static readonly FieldInfo s_fieldCharState = typeof(GameCharacter).GetField("m_nState", BindingFlags.Instance | BindingFlags.NonPublic);
+
+	static SceneBattle Battle => UnityEngine.Object.FindObjectsOfType<SceneBattle>().FirstOrDefault();
+	static int State => (int)s_fieldState.GetValue(Battle);
+
+	/// <summary>A new player from the start to the map, the first area, its first stage's dialog.</summary>
+	static void ToPrepare()
+	{
+		GameRun.ToMap();
+		GameRun.Tap("SceneMap/Place_1");
+		GameRun.Until(() => EngineLoop.Find("SceneAreaMap/area_field") != null && !SceneManage.m_bShowFadeIn);
+		EngineLoop.Errors.Clear();
+		// the stage spot's tap, as AreaMapProcess hands it on
+		HeroDataBase.CalZoneIDMapIDStageIDFromMapID(101);
+		Assert.True(EngineLoop.Send("SceneAreaMap", "OnStageClick"));
+		GameRun.Until(() => EngineLoop.Find("PrepareBattleWindow/BattleButton") != null && !CallService.Use().IsLoading());
+	}
+
+	/// <summary>Runs the battle until the condition holds, each model sending its clip's events.</summary>
+	static void Fight(System.Func<bool> until)
+	{
+		GameRun.Until(() =>
+		{
+			foreach (GameCharacter c in Battle.AllPlayer.Concat(Battle.AllEnemy))
+			{
+				if (c == null || !c.gameObject.activeSelf) continue;
+				AnimatorStateInfo clip = c.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
+				int nState = (int)s_fieldCharState.GetValue(c);
+				if (nState == 3)
+				{
+					GameSkill.TARGET target = c.gSkill[c.COMMANDUSEID].target;
+					if (target == GameSkill.TARGET._FOE) c.DoAttack(string.Empty);
+					else if (target == GameSkill.TARGET._GROUP_FOE) c.DoAttackGroup(string.Empty);
+					else c.DoBuff(0);
+					if (target == GameSkill.TARGET._FOE || target == GameSkill.TARGET._GROUP_FOE) c.EndAttack();
+					else c.EndBuff();
+				}
+				else if (clip.IsName("Hurt")) c.ToIdle2();
+				else if (nState == 100) c.StartFade();
+			}
+			return until();
+		}, 120);
+	}
+
+	static void ToBattle()
+	{
+		GameRun.Tap("PrepareBattleWindow/BattleButton");
+		GameRun.Until(() => EngineLoop.SceneName == "SceneBattle" && Battle != null && State == 2, 60);
+	}
+
+	[Fact]
+	public void PreparationShowsTheStageAndTakesAFriendsHeroIntoBattle()
+	{
+		ToPrepare();
+		Assert.Contains("\"GREEN FIELD [1]\"", EngineLoop.Dump("PrepareMenu/TextHeader"));
+		Assert.Contains("\"3\"", EngineLoop.Dump("EnergyUse/TextNumEnergy"));
+		// one kind of monster, one item dropped
+		Assert.NotNull(EngineLoop.Find("EnemyList_1/IconEnemy"));
+		Assert.Null(EngineLoop.Find("EnemyList_2/IconEnemy"));
+		Assert.NotNull(EngineLoop.Find("ItemList/ItemList_1"));
+		Assert.Null(EngineLoop.Find("ItemList/ItemList_2"));
+
+		GameRun.Tap("PrepareBattleWindow/FriendList");
+		GameRun.Until("list_0/player_info/text_name");
+		Assert.Contains("\"Tomas Reed\"", EngineLoop.Dump("list_0/player_info/text_name"));
+		GameRun.Tap("list_0");
+		GameRun.Until(() => EngineLoop.Find("friend_to_battle_box(Clone)") == null);
+		Assert.NotNull(GamePlay.m_jsFriendUse);
+		Assert.NotNull(EngineLoop.Find("FriendList/icon/star"));
+
+		ToBattle();
+		// the team's three heroes and the friend's
+		Assert.Equal(4, Battle.AllPlayer.Length);
+		Assert.Equal("he2", Battle.AllPlayer[3].GetStaticCharData().Name);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void BattleRunsToVictoryAndTheChestGivesTheDrops()
+	{
+		ToPrepare();
+		ToBattle();
+		Assert.Equal(3, Battle.AllPlayer.Length);
+		Assert.Equal(2, Battle.AllEnemy.Length);
+		if (!GamePlay.s_bAutomode) GameRun.Tap("SceneBattle/ButtonAuto");
+		GameRun.Until(() => GamePlay.s_bAutomode);
+
+		Fight(() => EngineLoop.Find("resultUI(Clone)") != null);
+		Assert.Equal(5, State);
+		Assert.All(Battle.AllEnemy, e => Assert.False(e.IsAlive()));
+		Assert.Contains("\"+30 EXP\"", EngineLoop.Dump("resultUI(Clone)/platyerIcon/exptext"));
+		Assert.Contains("\"100\"", EngineLoop.Dump("resultUI(Clone)/goldIcon/goldtext"));
+		Assert.Contains("\"+40 EXP\"", EngineLoop.Dump("resultUI(Clone)/charIcon_1/exptext"));
+
+		// the victory clip's end makes the screen take a tap; the stage is reported cleared
+		EngineLoop.Wait(1);
+		Assert.True(EngineLoop.Send("resultUI(Clone)", "ReadyClick"));
+		GameRun.Tap("resultUI(Clone)");
+		GameRun.Until(() => EngineLoop.SceneName == "SceneItemDrop" && !SceneManage.m_bShowFadeIn);
+		GameRun.Tap("resultItem/chestAll/chest");
+		Assert.True(EngineLoop.Send("resultItem/chestAll/chest", "ShowItem"));
+		Assert.Contains("\"IRON ORE\"", EngineLoop.Dump("openItem/item_1/itemtext"));
+		EngineLoop.Wait(0.5f);
+
+		GameRun.Tap("openItem/NextButton/NextButton");
+		GameRun.Until(() => EngineLoop.SceneName == "SceneAreaMap");
+		Assert.Empty(EngineLoop.Errors);
+	}
+}
