@@ -17,12 +17,14 @@ public class BattleTests
 	static void ToPrepare()
 	{
 		GameRun.ToMap();
+		// the area's prefab holds a spot for each of its stages
+		GameObject area = (GameObject)ABLoader.LoadFromBundle("area_field", "area_field", typeof(GameObject));
+		for (int i = 1; i <= 3; i++)
+			area.transform.Find("areaPos/areaSpot_" + i);
 		GameRun.Tap("SceneMap/Place_1");
 		GameRun.Until(() => EngineLoop.Find("SceneAreaMap/area_field") != null && !SceneManage.m_bShowFadeIn);
 		EngineLoop.Errors.Clear();
-		// the stage spot's tap, as AreaMapProcess hands it on
-		HeroDataBase.CalZoneIDMapIDStageIDFromMapID(101);
-		Assert.True(EngineLoop.Send("SceneAreaMap", "OnStageClick"));
+		GameRun.Tap("area_field/areaPos/areaSpot_0_1");
 		GameRun.Until(() => EngineLoop.Find("PrepareBattleWindow/BattleButton") != null && !CallService.Use().IsLoading());
 	}
 
