@@ -108,7 +108,7 @@ public class OptionsTests
 	}
 
 	[Fact]
-	public void TestScenesPickATestBattleSpawnModelsAndBrowseShadows()
+	public void TestScenesPickATestBattleSpawnModelsBrowseShadowsAndPlayASkill()
 	{
 		GameRun.ToMap();
 		// the hero test picker, with the picker panel that its scene file held under it
@@ -147,6 +147,19 @@ public class OptionsTests
 		Assert.True(EngineLoop.Send("SceneShadowCheck", "OnSearch"));
 		Assert.Equal("1", EngineLoop.Find("SceneShadowCheck/InputField_id").GetComponent<InputField>().text);
 		Assert.Equal("he002_lyra", EngineLoop.Find("SceneShadowCheck/InputField").GetComponent<InputField>().text);
+
+		// the skill script editor, on the character its scene names and a dummy six units off,
+		// plays the first skill: a run to the dummy, the attack, and back at the attack's end event
+		EngineLoop.LoadScene("SceneEditScript");
+		EngineLoop.Find("SceneEditScript").GetComponent<SceneEditScript>().strNameChar = "he001_arin";
+		GameObject.Find("pos_mon").transform.position = new Vector3(6, 0, 0);
+		GameRun.Until("he001_arin(Clone)");
+		Transform hero = EngineLoop.Find("he001_arin(Clone)").transform;
+		Assert.True(EngineLoop.Send("SceneEditScript", "ButtonAtk", "0"));
+		GameRun.Until(() => hero.position.x > 4.5f, 3);
+		Assert.True(EngineLoop.Send("he001_arin(Clone)", "EndAttack"));
+		GameRun.Until(() => hero.position.x < 0.1f, 3);
+		SceneEditScript.bEditMode = false;
 		Assert.Empty(EngineLoop.Errors);
 	}
 }
