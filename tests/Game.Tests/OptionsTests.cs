@@ -4,7 +4,8 @@ using Xunit;
 
 // Options and profile, from the home's avatar as the player opens them, against the server
 // stand-in: sound and notifications (the push registration goes to push_set.php again), nationality
-// and avatar, language, credits and log-out.
+// and avatar, language, credits, log-out and the studio account's link; and the developer tools'
+// scenes, which nothing loads, loaded as a test scene.
 public class OptionsTests
 {
 	const string O = "option_setting(Clone)";
@@ -104,6 +105,29 @@ public class OptionsTests
 		GameRun.Until(() => EngineLoop.SceneName == "SceneTitle", 10);
 		Assert.False(PlayerPrefs.HasKey("Token"));
 		Assert.False(PlayerPrefs.HasKey("UserDetails"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void LinkingAStudioAccountAsksFirstAndEndsTheSessionOnceLinked()
+	{
+		Options();
+		Tap(O + "/DLG/tab_account/bt_fun_connect");
+		// an existing account: its log-in dialog links it, with no sign-up
+		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
+		const string L = "CanvasDlgNativeLogin(Clone)/DialogGuest/";
+		GameRun.Until(L + "bt_submit");
+		Assert.Null(EngineLoop.Find(L + "bt_register"));
+		Assert.True(EngineLoop.Type(L + "input_FieldName", "mira@mail.example"));
+		Assert.True(EngineLoop.Type(L + "input_FieldPass", "secret"));
+		Tap(L + "bt_submit");
+		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
+		GameRun.Until("GameDialog(Clone)/DLG/button/buttonOK", 5);
+		Assert.Null(EngineLoop.Find("CanvasDlgNativeLogin(Clone)"));
+		// the next session loads the linked account: the saved log-in stays
+		GameRun.Ok("GameDialog(Clone)");
+		GameRun.Until(() => EngineLoop.SceneName == "SceneTitle", 10);
+		Assert.True(PlayerPrefs.HasKey("UserDetails"));
 		Assert.Empty(EngineLoop.Errors);
 	}
 
