@@ -105,11 +105,19 @@ public class InventoryTests
 		goCraft.transform.Find("craft_dlg").GetComponent<InventoryCraftDialog>();
 		Row<InventoryCraftItem>("UI/inventory/craft_box");
 		Row<InventoryCraftingItem>("UI/inventory/crafting_box");
+		Row<CraftDialogShortcutItem>("Prepare/craft_dlg_shortcut_item");
 		Press("bt_craft", "craft_dlg/m_listDrag/craft_1/bt_craft");
 
 		// the equipment recipes: the sword takes three ore, the armor four, of five held
 		Assert.Equal("BRONZE SWORD", Text("craft_0/item_name_text"));
 		Assert.Equal("5/4", Text("craft_1/materials_pos_1/text"));
+		// a material shows where it drops: two stages not yet passed, so locked
+		GameRun.Tap("craft_1/materials_pos_1");
+		GameRun.Until("craft_dlg_shortcut(Clone)/m_listDrag/list_1/LockButton");
+		Assert.Equal("IRON ORE", Text("craft_dlg_shortcut(Clone)/craft_header/text_name"));
+		Assert.Equal("stage 1 - 3", Text("craft_dlg_shortcut(Clone)/m_listDrag/list_1/text_detail"));
+		GameRun.Tap("craft_dlg_shortcut(Clone)/bt_close");
+		GameRun.Until(() => EngineLoop.Find("craft_dlg_shortcut(Clone)") == null);
 		GameRun.Tap("craft_1/bt_craft");
 		GameRun.Until("GameDialog_OK_CANCEL_Lock(Clone)/DLG/button/buttonOK");
 		GameRun.Ok("GameDialog_OK_CANCEL_Lock(Clone)");
