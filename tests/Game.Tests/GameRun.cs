@@ -37,6 +37,7 @@ public static class GameRun
 		SceneManage.m_bShowFadeIn = false;
 		GamePlay.m_nCurrentAdventureMode = 0;   // the home's adventure button opens the world map
 		SceneBattle.ClearStatic();   // no kept heroes: the next battle loads its own
+		typeof(SceneBattle).GetField("m_gPlayer", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		EngineLoop.Reset();
 		StoryRuntime.ClearStory();
 		PackageOffer.Obj = null;
