@@ -97,4 +97,33 @@ public class ShopTests
 		Assert.Equal(50, GamePlay.data.Player.Diamond);
 		Assert.Empty(EngineLoop.Errors);
 	}
+
+	[Fact]
+	public void VipTiersShowThePlayersAndAPickedOneAndBundlesStayRefused()
+	{
+		Home();
+		GameRun.Tap("ScenePrepareS/main_obj/PlayerConsole/playerConsole/avatar");
+		GameRun.Until("option_setting(Clone)/DLG/tab_account/bt_vip");
+		GameRun.Tap("option_setting(Clone)/DLG/tab_account/bt_vip");
+		GameRun.Until("vip_dialog_list(Clone)");
+		// its prefab held the VIP list
+		EngineLoop.Find("vip_dialog_list(Clone)").AddComponent<VipListBox>();
+		GameRun.Until("vip_dialog_list(Clone)/list/list_1");
+		Assert.Equal("VIP 0", Text("vip_dialog_list(Clone)/text_current_vip"));
+		Assert.Equal(" / 100 EXP", Text("vip_dialog_list(Clone)/text_current_vip_exp_max"));
+		Assert.Equal("VIP 0", Text("vip_dialog_list(Clone)/vip_info/text_name"));
+		GameRun.Tap("vip_dialog_list(Clone)/list/list_1");
+		GameRun.Until(() => Text("vip_dialog_list(Clone)/vip_info/text_name") == "VIP 1");
+		Assert.Equal("Stamina refill\n", Text("vip_dialog_list(Clone)/vip_info/text_daily_offer_name"));
+		GameRun.Tap("vip_dialog_list(Clone)/vip_back");
+		GameRun.Tap("option_setting(Clone)/DLG/button_header/bt_option_close");
+
+		// the special bundles, priced by the store; a buy stays refused
+		Press("bt_spbundle", "bundlePopup3D(Clone)/m_listDrag/list_0/bt_buy");
+		Assert.Equal("30%", EngineLoop.Find("bundlePopup3D(Clone)/m_listDrag/list_0/bundle_1(Clone)/BG/Discount/Text_Percent").GetComponent<TextMesh>().text);
+		GameRun.Tap("bundlePopup3D(Clone)/m_listDrag/list_0/bt_buy");
+		GameRun.Until("GameDialog(Clone)/DLG/dialog/header");
+		Assert.Equal("purchase_locked_warning_header", Text("GameDialog(Clone)/DLG/dialog/header"));
+		Assert.Empty(EngineLoop.Errors);
+	}
 }
