@@ -87,4 +87,22 @@ public class RewardTests
 		GameRun.Until(() => EngineLoop.Find("popUp_quest(Clone)") == null);
 		Assert.Empty(EngineLoop.Errors);
 	}
+
+	[Fact]
+	public void OpeningAStackOfChestsShowsWhatTheyHeld()
+	{
+		GameRun.HomeAsSavedPlayer();
+		GameRun.Until(() =>
+		{
+			if (!SceneManage.m_bShowFadeIn && EngineLoop.Find("ScenePrepareS") != null) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_inven");
+			return EngineLoop.Find("SceneInventory/main_dlg/m_listDrag/item_1/Icon") != null;
+		});
+		GameRun.Tap("SceneInventory/main_dlg/m_listDrag/item_1/Icon");
+		GameRun.Until(() => Text("item_detail/text_header") == "WOODEN CHEST");
+		GameRun.Tap("item_detail/bt_open");
+		GameRun.Until("OpenAllChestShow(Clone)/DLG/item_icon_0/text_name");
+		Assert.Equal("POTION", Text("OpenAllChestShow(Clone)/DLG/item_icon_0/text_name"));
+		Assert.Equal("X 1", Text("OpenAllChestShow(Clone)/DLG/item_icon_0/text_num"));
+		Assert.Empty(EngineLoop.Errors);
+	}
 }
