@@ -2,14 +2,14 @@ using UnityEngine;
 using Xunit;
 
 // Daily rewards, quests and level-up rewards, at the home through the game's own code against the
-// server stand-in: the day's bonus, the lucky spin, the gift box; the quest list's claim, the
-// level-up and quest-complete pop-ups it brings and the level-up bonus.
+// server stand-in: the day's bonus, the lucky spin, the gift box, the check-in calendar; the quest
+// list's claim, the level-up and quest-complete pop-ups it brings and the level-up bonus; chests.
 public class RewardTests
 {
 	static string Text(string strPath) => EngineLoop.Find(strPath).GetComponent<TypogenicText>().Text;
 
 	[Fact]
-	public void FirstLogInOfTheDayBringsTheBonusAWishAndTheGifts()
+	public void FirstLogInOfTheDayBringsTheBonusThenAWishTheGiftsAndTheCalendar()
 	{
 		GameRun.ToHome();
 		GameRun.Until("DailyBonus(Clone)/bt_yes");
@@ -44,6 +44,17 @@ public class RewardTests
 		GameRun.Until("GiftAllItemShow(Clone)/DLG/item_icon_0/text_num");
 		Assert.Equal("X 500", Text("GiftAllItemShow(Clone)/DLG/item_icon_0/text_num"));
 		Assert.Null(EngineLoop.Find("GiftBox(Clone)/DLG/list/list_0"));
+		GameRun.Tap("GiftBox(Clone)/DLG/bt_close");
+		Assert.True(EngineLoop.Send("GiftBox(Clone)", "EndDialog"));
+
+		// the check-in calendar again: today, day 1, is taken
+		GameRun.Until(() =>
+		{
+			EngineLoop.Send("ScenePrepareS/main_obj/PlayerConsole", "OnBTClick", "bt_checkin");
+			return EngineLoop.Find("LogInEvent(Clone)/DLG/list/LogInEventIcon(Clone)/text_clear") != null;
+		});
+		Assert.Equal("DAILY_LOGIN_CLEAR", Text("LogInEvent(Clone)/DLG/list/LogInEventIcon(Clone)/text_clear"));
+		Assert.Equal("1000", Text("LogInEvent(Clone)/DLG/list/LogInEventIcon(Clone)/text_num"));
 		Assert.Empty(EngineLoop.Errors);
 	}
 
