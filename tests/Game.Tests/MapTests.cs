@@ -5,8 +5,8 @@ using Xunit;
 
 // The world map (chapters, the area map's stages, difficulty and star chests, the journey bar),
 // the underworld and the zodiac, from the start against the server stand-in. The tests stand for
-// what the scene and prefab files held: a chapter button's number, the area map's stage spots,
-// the treasure bar's gauges, a list row's own component, the zodiac button, animation events.
+// what the scene and prefab files held: the area map's stage spots, the treasure bar's gauges, a
+// list row's own component and art, the zodiac button, the journey bar's spots, animation events.
 public class MapTests
 {
     // The player has won these stages with three stars on normal (the stand-in's player has none).
@@ -50,7 +50,6 @@ public class MapTests
         GameRun.ToMap();
         Assert.True(EngineLoop.Find("SceneMap/Place_1").GetComponent<MenuButton>().m_bEnable);
         Assert.False(EngineLoop.Find("SceneMap/Place_2").GetComponent<MenuButton>().m_bEnable);
-        EngineLoop.Find("SceneMap/Place_2").GetComponent<MenuButton>().m_nButton = 1;
         Tap("SceneMap/Place_2");
         EngineLoop.Wait(1);
         Assert.Equal("SceneMap", EngineLoop.SceneName);
@@ -61,6 +60,14 @@ public class MapTests
         Assert.True(Plays("areaPos/areaSpot_0_2", "areaSpotLock"));
         Assert.True(Plays("areaSpot_0_1/star", "areaStar_0"));
         Assert.Equal("areaSpot_0_1", EngineLoop.Find("TextNewCursor").transform.parent.parent.name);
+
+        // a chest the stars do not reach yet is shown but not claimed
+        Tap("TreasureBar/tresure_1");
+        Tap("TreasureClaimDialog(Clone)/DLG/bt_get");
+        EngineLoop.Wait(1);
+        Assert.False(GamePlay.data.Player.IsClaimedTreasure(0));
+        Tap("TreasureClaimDialog(Clone)/DLG/bt_claim_close");
+        Assert.Null(EngineLoop.Find("TreasureClaimDialog(Clone)"));
 
         Tap("area_field/areaPos/areaSpot_0_2");
         Assert.False(EngineLoop.Find("SceneAreaMap/PrepareBattleWindow")?.activeSelf ?? false);
@@ -178,5 +185,42 @@ public class MapTests
         Tap("list_0/bt_fight_0");
         Assert.NotNull(EngineLoop.Find("SceneZodiac/ZodiacPrepareBattleWindows"));
         Assert.Equal("103", GamePlay.GetCurrentStage().MapID);
+    }
+
+    [Fact]
+    public void AZodiacStonePickedFromTheSummonListSetsThePrice()
+    {
+        GameRun.HomeAsSavedPlayer();
+        GameRun.Until(() =>
+        {
+            if (!SceneManage.m_bShowFadeIn && EngineLoop.Find("ScenePrepareS") != null) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_summon");
+            return EngineLoop.SceneName == "SceneSummon";
+        });
+        Row<ZodiacStoneBar>("UI/SummonItem/summon_bar");
+        Tap("Button Stone/bt_stone_zodiac");
+        GameRun.Until("Zodiac_Stone_List/DLG/m_listDrag/zodiac_stone_7");
+        Tap("zodiac_stone_3/dialog/bt_stone");
+        GameRun.Until("stone4(Clone)");
+        Assert.Null(EngineLoop.Find("Zodiac_Stone_List/DLG"));
+        Assert.Equal("20", Text("Button Summon/bt_summon/text_value"));
+        Assert.Equal("200", Text("Button Summon/bt_summon_10/text_value"));
+    }
+
+    // The journey bar as the battle makes it for the chosen stage (101, one wave): the prefab's
+    // first and last spots six units apart.
+    [Fact]
+    public void JourneyIconSlidesFromTheFirstSpotToTheNextWave()
+    {
+        GameRun.ToMap();
+        ((GameObject)Resources.Load("Battle_UI/journey_bar")).transform.Find("DLG/spot_2").position = new Vector3(6, 0, 0);
+        JourneyBar bar = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Battle_UI/journey_bar"))).GetComponent<JourneyBar>();
+        EngineLoop.Wait(0.5f);
+        Transform icon = bar.transform.Find("DLG/journeyIcon");
+        Assert.Equal("GREEN FIELD [1]", bar.transform.Find("DLG/header").GetComponent<TypogenicText>().Text);
+        Assert.Equal(0f, icon.position.x);
+
+        bar.StartMove();
+        EngineLoop.Wait(0.5f);
+        Assert.Equal(6f, icon.position.x);
     }
 }
