@@ -38,6 +38,7 @@ public static class GameRun
 		GamePlay.m_nCurrentAdventureMode = 0;   // the home's adventure button opens the world map
 		SceneBattle.ClearStatic();   // no kept heroes: the next battle loads its own
 		typeof(SceneBattle).GetField("m_gPlayer", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		SceneSummon.ResetSaveSummonSatic();   // no stone picked yet (a zodiac stone is kept across visits)
 		EngineLoop.Reset();
 		StoryRuntime.ClearStory();
 		PackageOffer.Obj = null;
