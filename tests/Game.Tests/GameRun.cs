@@ -39,6 +39,8 @@ public static class GameRun
 		SceneBattle.ClearStatic();   // no kept heroes: the next battle loads its own
 		typeof(SceneBattle).GetField("m_gPlayer", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		SceneSummon.ResetSaveSummonSatic();   // no stone picked yet (a zodiac stone is kept across visits)
+		ChatBox.s_nRoomTypeMode = 0;   // the chat opens on the public room
+		EngineLoop.Quit();   // the earlier run ends as the engine ends one: the chat client forgets its rooms and lines
 		EngineLoop.Reset();
 		StoryRuntime.ClearStory();
 		PackageOffer.Obj = null;
