@@ -317,4 +317,31 @@ public class SocialTests
 		Assert.NotNull(EngineLoop.Find(Slots + "buffSlotLock/buff_lock3"));
 		Assert.Empty(EngineLoop.Errors);
 	}
+
+	[Fact]
+	public void GuildChatKeepsTheGuildsLinesApart()
+	{
+		ToGuild();
+		CreateGuild();
+		Tap(Joined + "/bt_back");
+		GameRun.Until(() => EngineLoop.SceneName == "ScenePrepareS" && !SceneManage.m_bShowFadeIn);
+		// what the home holds: the chat box's two tabs, the chat bar showing the room's last line
+		// (it refreshes when the box changes rooms), the message row's behaviour
+		Holds("ScenePrepareS/main_obj/ChatBox/DLG/bottom_bar", "bt_tab_normal", "bt_tab_guild");
+		EngineLoop.Find("ScenePrepareS/main_obj/PlayerConsole/bt_chat").AddComponent<ChatButtonBar>();
+		((GameObject)Resources.Load("UI/chat/chat_item_list")).AddComponent<ChatUIListItem>();
+
+		// the chat bar joins a member to the public room and the guild's, each with its welcome
+		GameRun.Until(() => socketmanager.getLatedGuildMsg()?.text == "Welcome to the Guild chat");
+		Assert.Equal("Welcome to the chat room", socketmanager.getLatedMsg().text);
+		Tap("ScenePrepareS/main_obj/PlayerConsole/bt_chat");
+		GameRun.Until("ChatBox/DLG/Scroll View/Viewport/Content/1");
+		Tap("ChatBox/DLG/bottom_bar/bt_tab_guild");
+		GameRun.Until(() => ChatBox.s_nRoomTypeMode == 1);
+		Assert.True(EngineLoop.Type("ChatBox/DLG/InputField", "to arms"));
+		GameRun.Until(() => EngineLoop.Dump("ChatBox/DLG/Scroll View").Contains("(Guild)</color> : to arms\""));
+		Assert.DoesNotContain(socketmanager.getListMsg(), m => m.text == "to arms");
+		Assert.EndsWith(" : to arms", EngineLoop.Find("ScenePrepareS/main_obj/PlayerConsole/bt_chat/TextTalk").GetComponent<UnityEngine.UI.Text>().text);
+		Assert.Empty(EngineLoop.Errors);
+	}
 }
