@@ -18,8 +18,8 @@ static class Player
         EngineLoop.Register(Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "Game.dll")), "SceneManage",
             "SceneInventory/InventoryDialog", "SceneLibrary/LibraryDlg", "SceneLibrary/library_heroes/LibHeroListView",
             "SceneLibrary/library_item/LibItemListView", "SceneLibrary/library_arcane/LibArcaneListView",
-            "SceneLibrary/library_story/LibStoryListView", "SceneBattle/UI_Money/UIBattleMoney",
-            "SceneRaidResult/DialogRaidResult");
+            "SceneLibrary/library_story/LibStoryListView", "SceneAreaMap/PrepareBattleWindow/PrepareBattleDialog/PrepareBattleDialog",
+            "SceneBattle/UI_Money/UIBattleMoney", "SceneRaidResult/DialogRaidResult");
         EngineLoop.LoadScene(args.Length > 0 ? args[0] : "SceneSplash");
 
         var lines = new BlockingCollection<string>();
