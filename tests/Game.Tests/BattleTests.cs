@@ -1,4 +1,6 @@
+using System.IO;
 using System.Reflection;
+using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -14,9 +16,21 @@ public class BattleTests
 	static int State => (int)s_fieldState.GetValue(Battle);
 
 	/// <summary>A new player from the start to the map, the first area, its first stage's dialog.</summary>
-	static void ToPrepare()
+	/// <summary>The new player's save as one who cleared the stages with three stars, raids left.</summary>
+	static void Cleared(params string[] maps)
 	{
 		GameRun.ToMap();
+		JsonData js = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "user_register_guest.json")))["data"]["gameplay_data"];
+		js["pass"] = JsonMapper.ToObject("[]");
+		foreach (string m in maps)
+			js["pass"].Add(JsonMapper.ToObject("{\"map_id\":\"" + m + "\",\"score\":[3,0,0]}"));
+		js["rc"] = 5;
+		GamePlay.data.Player.Load(js);
+	}
+
+	static void ToPrepare(bool bNewPlayer = true, int nStage = 1)
+	{
+		if (bNewPlayer) GameRun.ToMap();
 		// the area's prefab holds a spot for each of its stages
 		GameObject area = (GameObject)ABLoader.LoadFromBundle("area_field", "area_field", typeof(GameObject));
 		for (int i = 1; i <= 3; i++)
@@ -24,8 +38,8 @@ public class BattleTests
 		GameRun.Tap("SceneMap/Place_1");
 		GameRun.Until(() => EngineLoop.Find("SceneAreaMap/area_field") != null && !SceneManage.m_bShowFadeIn);
 		EngineLoop.Errors.Clear();
-		GameRun.Tap("area_field/areaPos/areaSpot_0_1");
-		GameRun.Until(() => EngineLoop.Find("PrepareBattleWindow/BattleButton") != null && !CallService.Use().IsLoading());
+		GameRun.Tap("area_field/areaPos/areaSpot_0_" + nStage);
+		GameRun.Until(() => EngineLoop.Find("PrepareBattleDialog/BattleButton") != null && !CallService.Use().IsLoading());
 	}
 
 	/// <summary>Runs the battle until the condition holds, each model sending its clip's events.</summary>
@@ -56,7 +70,7 @@ public class BattleTests
 
 	static void ToBattle()
 	{
-		GameRun.Tap("PrepareBattleWindow/BattleButton");
+		GameRun.Tap("PrepareBattleDialog/BattleButton");
 		GameRun.Until(() => EngineLoop.SceneName == "SceneBattle" && Battle != null && State == 2, 60);
 	}
 
@@ -72,7 +86,19 @@ public class BattleTests
 		Assert.NotNull(EngineLoop.Find("ItemList/ItemList_1"));
 		Assert.Null(EngineLoop.Find("ItemList/ItemList_2"));
 
-		GameRun.Tap("PrepareBattleWindow/FriendList");
+		// the stage is not cleared with three stars: no raid
+		GameRun.Tap("RaidMenu/button_raid_1");
+		EngineLoop.Wait(0.5f);
+		Assert.Null(EngineLoop.Find("GameDialog_OK_CANCEL(Clone)"));
+		// cancel closes the dialog as its closing clip ends; the stage opens it again
+		GameRun.Tap("PrepareBattleDialog/CancelButton");
+		EngineLoop.Wait(0.5f);
+		Assert.True(EngineLoop.Send("PrepareBattleWindow/PrepareBattleDialog", "DestroyWindow"));
+		Assert.Null(EngineLoop.Find("PrepareBattleWindow"));
+		GameRun.Tap("area_field/areaPos/areaSpot_0_1");
+		GameRun.Until("PrepareBattleDialog/BattleButton");
+
+		GameRun.Tap("PrepareBattleDialog/FriendList");
 		GameRun.Until("list_0/player_info/text_name");
 		Assert.Contains("\"Tomas Reed\"", EngineLoop.Dump("list_0/player_info/text_name"));
 		GameRun.Tap("list_0");
@@ -116,6 +142,87 @@ public class BattleTests
 
 		GameRun.Tap("openItem/NextButton/NextButton");
 		GameRun.Until(() => EngineLoop.SceneName == "SceneAreaMap");
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	// the last enemy hits land: every hero falls
+	static void Defeat()
+	{
+		foreach (GameCharacter c in Battle.AllPlayer)
+		{
+			c.SetHP(0);
+			c.Die();
+		}
+		Fight(() => EngineLoop.Find("resultUI_fail(Clone)/next/next") != null);
+		Assert.Equal(4, State);
+		EngineLoop.Wait(1);
+	}
+
+	[Fact]
+	public void DefeatRevivesForDiamondsOrReportsTheStageLost()
+	{
+		ToPrepare();
+		ToBattle();
+		if (GamePlay.s_bAutomode) GameRun.Tap("SceneBattle/ButtonAuto");
+		GameRun.Until(() => !GamePlay.s_bAutomode);
+
+		Defeat();
+		GameRun.Tap("resultUI_fail(Clone)/next/next");
+		GameRun.Until(() => State == 2 && EngineLoop.Find("resultUI_fail(Clone)") == null);
+		Assert.All(Battle.AllPlayer, c => Assert.True(c.IsAlive()));
+
+		Defeat();
+		GameRun.Tap("resultUI_fail(Clone)/replay/replay");
+		GameRun.Until(() => EngineLoop.SceneName == "SceneAreaMap");
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void StageClearedWithThreeStarsIsRaidedAndTheRaidResultShown()
+	{
+		Cleared("101");
+		ToPrepare(false);
+
+		GameRun.Tap("RaidMenu/button_raid_1");
+		GameRun.Until("GameDialog_OK_CANCEL(Clone)/DLG/button/buttonOK");
+		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
+		GameRun.Until(() => EngineLoop.Find("SceneRaidResult") != null && EngineLoop.Find("SceneAreaMap") == null);
+		Assert.Contains("\"IRON ORE\"", EngineLoop.Dump("items/item_icon_0/text_name"));
+		Assert.Contains("\"X 1\"", EngineLoop.Dump("items/item_icon_0/text_num"));
+		Assert.Contains("\"100\"", EngineLoop.Dump("goldIcon/goldtext"));
+
+		// a tap brings the items in, the clip's end makes the dialog take the tap that closes it
+		GameRun.Tap("SceneRaidResult");
+		Assert.True(EngineLoop.Send("SceneRaidResult", "WaitForDialogItemInDone"));
+		EngineLoop.Wait(0.1f);
+		GameRun.Tap("SceneRaidResult");
+		GameRun.Until(() => EngineLoop.Find("SceneAreaMap") != null && EngineLoop.Find("SceneRaidResult") == null);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void NextWaveKeepsTheHeroesHpAndItsBossTurnsAngryWhenLow()
+	{
+		Cleared("101", "102");
+		ToPrepare(false, 3);
+		ToBattle();
+		Assert.Single(Battle.AllEnemy);
+		Battle.AllPlayer[0].SetHP(100);   // hurt in the first wave
+		if (!GamePlay.s_bAutomode) GameRun.Tap("SceneBattle/ButtonAuto");
+
+		Fight(() => State == 199);
+		int[] hp = Battle.AllPlayer.Select(c => (int)c.chStat.HP).ToArray();
+		Fight(() => GamePlay.data.CurrentWaveId == 1 && State == 2);
+		Assert.Equal(hp, Battle.AllPlayer.Select(c => (int)c.chStat.HP).ToArray());
+		Assert.True(hp[0] <= 100);
+		Assert.Equal(new[] { "mo2", "mo3" }, Battle.AllEnemy.Select(c => c.GetStaticCharData().Name).ToArray());
+
+		GameCharacter boss = Battle.AllEnemy[1];
+		Assert.True(boss.BOSS);
+		int nAtk = boss.chStat.AllBuff("ATK");
+		boss.SetHP(boss.chStat.GetAllHPMAX() / 10);
+		EngineLoop.Frame();
+		Assert.True(boss.chStat.AllBuff("ATK") > nAtk);
 		Assert.Empty(EngineLoop.Errors);
 	}
 }

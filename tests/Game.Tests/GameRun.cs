@@ -48,7 +48,8 @@ public static class GameRun
 		EngineLoop.Register(typeof(SceneManage).Assembly, "SceneManage", "SceneInventory/InventoryDialog", "SceneLibrary/LibraryDlg",
 			"SceneLibrary/library_heroes/LibHeroListView", "SceneLibrary/library_item/LibItemListView",
 			"SceneLibrary/library_arcane/LibArcaneListView", "SceneLibrary/library_story/LibStoryListView",
-			"SceneBattle/UI_Money/UIBattleMoney", "SceneRaidResult/DialogRaidResult");
+			"SceneAreaMap/PrepareBattleWindow/PrepareBattleDialog/PrepareBattleDialog", "SceneBattle/UI_Money/UIBattleMoney",
+			"SceneRaidResult/DialogRaidResult");
 		EngineLoop.LoadScene(strScene);
 	}
 
