@@ -280,6 +280,37 @@ public class SocialTests
 	}
 
 	[Fact]
+	public void GuildCheckInQuestsAndShopFollowTheGuildsDayAndLevel()
+	{
+		ToGuild();
+		CreateGuild();
+		// the day's check-in gives its reward, then waits a day
+		Tap(Joined + "/dlg_guild_info/bt_check_in");
+		GameRun.Until("itemDisplayEffect(Clone)/item_detail/item_sprite/text_num");
+		Assert.Equal("X 100", Text("itemDisplayEffect(Clone)/item_detail/item_sprite/text_num"));
+		EngineLoop.Wait(0.1f);
+		Assert.False(EngineLoop.Find(Joined + "/dlg_guild_info/bt_check_in").GetComponent<Collider2D>().enabled);
+		Assert.Equal(86400, GamePlay.data.Player.MyGuildCheckinTime);
+
+		// a daily quest under way has no claim; a finished weekly one has
+		Tap(Joined + "/bottom_bar/bt_quest");
+		string strQuest = Joined + "/dlg_guild_quest/m_listDrag/guildQuest_0/";
+		GameRun.Until(() => Text(strQuest + "text_name") == "Check in");
+		Assert.Null(EngineLoop.Find(strQuest + "bt_accept"));
+		Tap(Joined + "/dlg_guild_quest/bottom_bar/bt_guild_weekly");
+		GameRun.Until(() => Text(strQuest + "text_name") == "Hunt goblins");
+		Assert.NotNull(EngineLoop.Find(strQuest + "bt_accept"));
+
+		// the banner waits for a higher guild level
+		Tap(Joined + "/bottom_bar/bt_shop");
+		string strBanner = Joined + "/dlg_guild_shop/m_listDrag/list_1/dialog/";
+		GameRun.Until(() => Text(strBanner + "text_header") == "GUILD BANNER");
+		Assert.NotNull(EngineLoop.Find(strBanner + "need_unlock"));
+		Assert.Null(EngineLoop.Find(strBanner + "bt_buy"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
 	public void GuildUpgradeTakesPointsAndMaterialsAndUnlocksABuffSlot()
 	{
 		ToGuild();
