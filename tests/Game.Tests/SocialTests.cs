@@ -43,8 +43,8 @@ public class SocialTests
 	static void ToFriends()
 	{
 		Home();
-		Send("ScenePrepareS/main_obj/PlayerConsole", "OnBTClick", "bt_friend");
-		GameRun.Until(() => EngineLoop.SceneName == "SceneFriend" && !SceneManage.m_bShowFadeIn);
+		Press("ScenePrepareS/main_obj/PlayerConsole", "OnBTClick", "bt_friend", () => EngineLoop.SceneName == "SceneFriend");
+		GameRun.Until(() => !SceneManage.m_bShowFadeIn);
 	}
 
 	[Fact]
