@@ -19,7 +19,9 @@ static class Player
             "SceneInventory/InventoryDialog", "SceneLibrary/LibraryDlg", "SceneLibrary/library_heroes/LibHeroListView",
             "SceneLibrary/library_item/LibItemListView", "SceneLibrary/library_arcane/LibArcaneListView",
             "SceneLibrary/library_story/LibStoryListView", "SceneAreaMap/PrepareBattleWindow/PrepareBattleDialog/PrepareBattleDialog",
-            "SceneBattle/UI_Money/UIBattleMoney", "SceneRaidResult/DialogRaidResult");
+            "SceneBattle/UI_Money/UIBattleMoney", "SceneRaidResult/DialogRaidResult", "SceneMap/bt_zodiac/MenuButtonZodiac",
+            "SceneAreaMap/Canvas/adjust/TreasureBar/guage_1/Guage", "SceneAreaMap/Canvas/adjust/TreasureBar/guage_2/Guage",
+            "SceneAreaMap/Canvas/adjust/TreasureBar/guage_3/Guage");
         EngineLoop.LoadScene(args.Length > 0 ? args[0] : "SceneSplash");
 
         var lines = new BlockingCollection<string>();

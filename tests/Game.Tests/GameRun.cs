@@ -49,7 +49,9 @@ public static class GameRun
 			"SceneLibrary/library_heroes/LibHeroListView", "SceneLibrary/library_item/LibItemListView",
 			"SceneLibrary/library_arcane/LibArcaneListView", "SceneLibrary/library_story/LibStoryListView",
 			"SceneAreaMap/PrepareBattleWindow/PrepareBattleDialog/PrepareBattleDialog", "SceneBattle/UI_Money/UIBattleMoney",
-			"SceneRaidResult/DialogRaidResult");
+			"SceneRaidResult/DialogRaidResult", "SceneMap/bt_zodiac/MenuButtonZodiac",
+			"SceneAreaMap/Canvas/adjust/TreasureBar/guage_1/Guage", "SceneAreaMap/Canvas/adjust/TreasureBar/guage_2/Guage",
+			"SceneAreaMap/Canvas/adjust/TreasureBar/guage_3/Guage");
 		EngineLoop.LoadScene(strScene);
 	}
 

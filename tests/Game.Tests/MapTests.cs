@@ -5,8 +5,9 @@ using Xunit;
 
 // The world map (chapters, the area map's stages, difficulty and star chests, the journey bar),
 // the underworld and the zodiac, from the start against the server stand-in. The tests stand for
-// what the scene and prefab files held: the area map's stage spots, the treasure bar's gauges, a
-// list row's own component and art, the zodiac button, the journey bar's spots, animation events.
+// what the prefab files held (the area map's stage spots, a list row's own component and art, the
+// journey bar's spots) and for animation events; GameRun registers the scenes' treasure gauges and
+// zodiac button.
 public class MapTests
 {
     // The player has won these stages with three stars on normal (the stand-in's player has none).
@@ -20,7 +21,7 @@ public class MapTests
     }
 
     // From the world map into chapter 1's area map: its prefab holds a spot for each of its three
-    // stages, and the scene's treasure bar three gauges.
+    // stages.
     static void ToAreaMap()
     {
         GameObject area = (GameObject)ABLoader.LoadFromBundle("area_field", "area_field", typeof(GameObject));
@@ -28,8 +29,6 @@ public class MapTests
             area.transform.Find("areaPos/areaSpot_" + i);
         Assert.True(EngineLoop.Tap("SceneMap/Place_1"));
         GameRun.Until(() => EngineLoop.SceneName == "SceneAreaMap");
-        for (int i = 1; i <= 3; i++)
-            GameObject.Find("SceneAreaMap/Canvas/adjust/TreasureBar/guage_" + i).AddComponent<Guage>();
         EngineLoop.Wait(3);
     }
 
@@ -167,7 +166,6 @@ public class MapTests
     public void ZodiacShowsTheOpenSignCountingDownAndItsStagesToFight()
     {
         GameRun.ToMap();
-        EngineLoop.Find("SceneMap").transform.Find("bt_zodiac").gameObject.AddComponent<MenuButtonZodiac>();
         Tap("SceneMap/bt_zodiac");
         GameRun.Until(() => EngineLoop.SceneName == "SceneZodiac");
         Row<ZodiacStageListItem>("UI/zodiac/ZodiacStageBar");
