@@ -14,10 +14,20 @@ public class BattleTests
 
 	static SceneBattle Battle => UnityEngine.Object.FindObjectsOfType<SceneBattle>().FirstOrDefault();
 	static int State => (int)s_fieldState.GetValue(Battle);
+	static int Field(string strName) => (int)typeof(SceneBattle).GetField(strName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Battle);
+
+	/// <summary>Runs until a hero's turn waits for the player's command; that hero.</summary>
+	static GameCharacter HeroTurn()
+	{
+		Fight(() => State == 2 && Field("m_nPlayerTurn") == 0 && Field("m_nSubState") == 1 && EngineLoop.Find("Skill_Interface/skill 1") != null);
+		return Battle.AllPlayer[Field("m_nCurentAttacker")];
+	}
 
 	/// <summary>A new player from the start to the map, the first area, its first stage's dialog.</summary>
 	/// <summary>The new player's save as one who cleared the stages with three stars, raids left.</summary>
-	static void Cleared(params string[] maps)
+	static void Cleared(params string[] maps) => Saved(null, maps);
+
+	static void Saved(string strBelt, params string[] maps)
 	{
 		GameRun.ToMap();
 		JsonData js = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "user_register_guest.json")))["data"]["gameplay_data"];
@@ -25,6 +35,7 @@ public class BattleTests
 		foreach (string m in maps)
 			js["pass"].Add(JsonMapper.ToObject("{\"map_id\":\"" + m + "\",\"score\":[3,0,0]}"));
 		js["rc"] = 5;
+		if (strBelt != null) js["blt"] = JsonMapper.ToObject(strBelt);
 		GamePlay.data.Player.Load(js);
 	}
 
@@ -223,6 +234,45 @@ public class BattleTests
 		boss.SetHP(boss.chStat.GetAllHPMAX() / 10);
 		EngineLoop.Frame();
 		Assert.True(boss.chStat.AllBuff("ATK") > nAtk);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void HeroTurnUsesTheItemAndTheSkillTheTapsChoose()
+	{
+		// a potion (200 HP) twice on the belt
+		Saved("[{\"ivid\":\"i1\",\"n\":2},{\"ivid\":\"0\",\"n\":0},{\"ivid\":\"0\",\"n\":0},{\"ivid\":\"0\",\"n\":0},{\"ivid\":\"0\",\"n\":0},{\"ivid\":\"0\",\"n\":0}]");
+		ToPrepare(false);
+		ToBattle();
+		if (GamePlay.s_bAutomode) GameRun.Tap("SceneBattle/ButtonAuto");
+		GameRun.Until(() => !GamePlay.s_bAutomode);
+
+		HeroTurn();
+		GameCharacter hurt = Battle.AllPlayer[0];
+		hurt.SetHP(50);
+		GameRun.Tap("Skill_Interface/skill3D_item");
+		GameRun.Until("Item_Interface/item_1");
+		GameRun.Tap("Item_Interface/item_1");
+		EngineLoop.Wait(0.3f);
+		GameRun.Tap(hurt.name);
+		Assert.Equal(250, (int)hurt.chStat.HP);
+		Assert.Contains("\"x1\"", EngineLoop.Dump("Item_Interface/item_1/text"));
+		GameRun.Tap("Item_Interface/item_done");
+		EngineLoop.Wait(0.3f);
+		Assert.NotEqual(2, Field("m_nPlayerTurn"));
+
+		// the hero's first skill on a foe, then the cooldown it leaves; the skill bar sits at the
+		// screen's foot, away from the monsters' taps
+		GameCharacter hero = HeroTurn();
+		EngineLoop.Find("SceneBattle/Skill_Interface").transform.position = new Vector3(0, -5, 0);
+		int nSlot = Enumerable.Range(1, 4).First(i => hero.gSkill[i].skillType == 0 && hero.gSkill[i].target <= GameSkill.TARGET._GROUP_FOE && hero.gSkill[i].IsCanUse());
+		GameRun.Tap("Skill_Interface/skill " + nSlot);
+		EngineLoop.Wait(0.3f);
+		GameRun.Tap(Battle.AllEnemy[0].name);
+		GameRun.Until(() => (int)s_fieldCharState.GetValue(hero) == 3);
+		Assert.Equal(nSlot, hero.COMMANDUSEID);
+		Fight(() => Field("m_nCurentAttacker") != Battle.AllPlayer.ToList().IndexOf(hero) || State != 2);
+		Assert.False((bool)hero.gSkill[nSlot].IsCanUse());
 		Assert.Empty(EngineLoop.Errors);
 	}
 }
