@@ -88,6 +88,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             AttachComponent(c);
             if (blank) Wire(c);
+            if (blank && c is Renderer r) r.blankArt = true;
             if (c is MonoBehaviour mb && activeInHierarchy) EngineLoop.Activate(mb);
             return c;
         }
@@ -151,7 +152,7 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var found = Under(typeof(T), includeInactive).Cast<T>().ToArray();
-            return found.Length == 0 && Fills(typeof(T)) ? new[] { (T)(object)AddComponent(typeof(T)) } : found;
+            return found.Length == 0 && Fills(typeof(T)) ? new[] { (T)(object)AddComponent(typeof(T), true) } : found;
         }
 
         IEnumerable<object> Under(Type type, bool includeInactive)

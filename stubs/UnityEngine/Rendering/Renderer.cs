@@ -7,8 +7,11 @@ namespace UnityEngine
         private Material material_;
         private Material[] materials_;
 
-        /// <summary>World bounds: a point at the object's position, as nothing is drawn.</summary>
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
+        // a blank renderer of a placeholder stands for the missing prefab's art: a blank piece, one unit square as a blank sprite is
+        internal bool blankArt;
+
+        /// <summary>World bounds: a point at the object's position, as nothing is drawn; the blank art's unit square at its scale.</summary>
+        public virtual Bounds bounds => new Bounds(transform.position, blankArt ? new Vector3(Mathf.Abs(transform.lossyScale.x), Mathf.Abs(transform.lossyScale.y), 0) : Vector3.zero);
 
         public Material material
         {
