@@ -13,7 +13,7 @@ public static class GameRun
 	static string s_strServer;
 	// what a first launch finds, as a new process has it: the server and publisher that CallService
 	// starts with, no CallService yet (none loading), no fade, no story runtime, no pop-up pending
-	// from a reply
+	// from a reply, no home kept from before (its team's models, a fusion or evolution to go back to)
 	static readonly FieldInfo[] s_launchFields = { Field("m_strServer"), Field("m_strPublisher") };
 	static readonly object[] s_launchValues = s_launchFields.Select(f => f.GetValue(null)).ToArray();
 	static FieldInfo Field(string strName) => typeof(CallService).GetField(strName, BindingFlags.Static | BindingFlags.NonPublic);
@@ -34,6 +34,8 @@ public static class GameRun
 		for (int i = 0; i < s_launchFields.Length; i++) s_launchFields[i].SetValue(null, s_launchValues[i]);
 		Field("m_inst").SetValue(null, null);
 		ActivityResult.ClearActivityResult();
+		ScenePrepareS.ClearStatic();
+		typeof(ScenePrepareS).GetField("m_gChars", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		SceneManage.m_bShowFadeIn = false;
 		GamePlay.m_nCurrentAdventureMode = 0;   // the home's adventure button opens the world map
 		SceneBattle.ClearStatic();   // no kept heroes: the next battle loads its own
