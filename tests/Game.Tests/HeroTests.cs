@@ -2,35 +2,49 @@ using UnityEngine;
 using Xunit;
 
 // Heroes, fusion, evolution and limit break, as the player reaches them from the home screen
-// (ScenePrepareS) against the server stand-in.
+// (ScenePrepareS) against the server stand-in. The new player's list, newest first: 0 and 1 two
+// Arins at their level cap (c5, c4, out of the team), 2 Arin the Blaze, 3 Lyra, 4 Arin at level 1
+// (c1).
 public class HeroTests
 {
 	const string List = "CharacterListPage(Clone)/HeroList/m_listDrag";
 	const string Manage = "CharacterManage(Clone)";
 	const string Equip = Manage + "/CharacterEquipment/";
+	const string Fusion = Manage + "/TabFusion/";
 
 	static string Text(string strPath) => EngineLoop.Find(strPath)?.GetComponent<TypogenicText>().Text;
 
-	// the new player from the world map back home, then the home's hero button
-	static void OpenHeroList()
+	// the new player's home, its pop-ups closed, then the hero button and a hero of the list
+	static void OpenHero(int nListId)
 	{
-		GameRun.ToMap();
-		Assert.True(EngineLoop.Send("SceneMap", "OnButtonBack"));
+		GameRun.ToHome();
+		GameRun.Until("DailyBonus(Clone)/bt_yes");
+		GameRun.Tap("DailyBonus(Clone)/bt_yes");
 		GameRun.Until(() =>
 		{
-			if (EngineLoop.SceneName == "ScenePrepareS" && !SceneManage.m_bShowFadeIn)
-				EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_hero");
-			return EngineLoop.Find(List + "/bt_hero_2") != null;
+			if (!SceneManage.m_bShowFadeIn) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_hero");
+			return EngineLoop.Find(List + "/bt_hero_4") != null;
 		});
+		GameRun.Tap(List + "/bt_hero_" + nListId);
+		GameRun.Until(Manage + "/TabInfo");
+	}
+
+	// a fusion material picked from the fusion tab's list
+	static void PickMaterial(string strMainName)
+	{
+		GameRun.Until(() => EngineLoop.Find(Manage + "/" + strMainName + "(Clone)") != null);
+		GameRun.Tap(Manage + "/ManageButton/fusionButton");
+		GameRun.Until(Fusion + "fusionlist/m_listDrag/fusion_slot_0");
+		GameRun.Tap(Fusion + "fusionlist/m_listDrag/fusion_slot_0");
+		GameRun.Until(Fusion + "FusionCharDetail/bt_select");
+		GameRun.Tap(Fusion + "FusionCharDetail/bt_select");
+		GameRun.Until(Fusion + "FusionSlot/iconHero(Clone)");
 	}
 
 	[Fact]
 	public void HeroPageShowsInfoAndSkillsAndBrowsesOn()
 	{
-		OpenHeroList();
-		Assert.Equal("Lyra", Text(List + "/bt_hero_1/TextName"));
-		GameRun.Tap(List + "/bt_hero_1");
-		GameRun.Until(Manage + "/TabInfo");
+		OpenHero(3);
 		Assert.Equal("Lyra : Healer", Text(Manage + "/TabInfo/characterHeader/TextHeroName"));
 		Assert.Equal("360", Text(Manage + "/TabInfo/infoGroup/infoStat/ValueGroup/TextHP"));
 
@@ -48,9 +62,7 @@ public class HeroTests
 	[Fact]
 	public void EquippingASwordRaisesAttackAndIsSaved()
 	{
-		OpenHeroList();
-		GameRun.Tap(List + "/bt_hero_1");
-		GameRun.Until(Manage + "/TabInfo");
+		OpenHero(3);
 		GameRun.Tap(Manage + "/EquipmentSlot/itemSlot_1");
 		GameRun.Until(Equip + "EquipmentBox_Inventory/m_listDrag/item_0/Icon");
 		GameRun.Tap(Equip + "EquipmentBox_Inventory/m_listDrag/item_0/Icon");
@@ -76,7 +88,9 @@ public class HeroTests
 	[Fact]
 	public void TeamChangeIsSavedAndHomeShowsTheNewTeam()
 	{
-		OpenHeroList();
+		OpenHero(4);
+		GameRun.Tap(Manage + "/backButton");
+		GameRun.Until(() => EngineLoop.Find(Manage) == null && EngineLoop.Find(List) != null);
 		GameRun.Tap("CharacterListPage(Clone)/teamButton");
 		EngineLoop.Wait(0.2f);
 		GameRun.Tap("CharacterListPage(Clone)/TeamList/SlotGroup/slot1");
@@ -91,6 +105,85 @@ public class HeroTests
 		GameRun.Until("ScenePrepareS/main_obj/star_2");
 		EngineLoop.Wait(1);
 		Assert.Null(EngineLoop.Find("ScenePrepareS/main_obj/star_3"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void FusionFeedsAHeroAndShowsItsGain()
+	{
+		OpenHero(4);
+		PickMaterial("he001_arin");
+		// the heroes of a team are no material: c4 and c5 only
+		Assert.NotNull(EngineLoop.Find(Fusion + "fusionlist/m_listDrag/fusion_slot_1"));
+		Assert.Null(EngineLoop.Find(Fusion + "fusionlist/m_listDrag/fusion_slot_2"));
+		// a level 1 hero with one material: 1 x 1 x 100 gold, and no limit break
+		Assert.Equal("100", Text(Fusion + "bt_fusion/text_money"));
+		Assert.Equal("0", Text(Fusion + "bt_limitbreak/text_money"));
+
+		GameRun.Tap(Fusion + "bt_fusion");
+		GameRun.Until(() => EngineLoop.SceneName == "SceneFusion" && EngineLoop.Find("SceneFusion/Touch to skip") != null);
+		EngineLoop.Wait(1);
+		GameRun.Tap("SceneFusion");
+		// the reply's 100 exp takes the hero to level 2
+		GameRun.Until(() => Text("SceneFusion/Canvas/img_bg/text_addition/text_hp") == "430");
+		Assert.Equal("420", Text("SceneFusion/Canvas/img_bg/text_value/text_hp"));
+
+		// back home, the hero's page opens on its fusion tab
+		GameRun.Tap("SceneFusion/bt_back");
+		GameRun.Until(Fusion + "bt_fusion");
+		Assert.Equal("ARIN", Text(Manage + "/TextHeroName"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void LimitBreakIsAskedForAndShown()
+	{
+		OpenHero(1);
+		PickMaterial("he001_arin");
+		// a capped hero fed one of its equal: limit break at 5 x 1 x 100 gold
+		Assert.Equal("500", Text(Fusion + "bt_limitbreak/text_money"));
+
+		// a plain fusion would spend a limit-break material: it asks first
+		GameRun.Tap(Fusion + "bt_fusion");
+		GameRun.Until("GameDialog_OK_CANCEL(Clone)/DLG/dialog/message");
+		Assert.Equal("fusion_has_limitbreak_heroes", Text("GameDialog_OK_CANCEL(Clone)/DLG/dialog/message"));
+		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
+		GameRun.Until(() => EngineLoop.SceneName == "SceneFusion" && EngineLoop.Find("SceneFusion/Touch to skip") != null);
+		EngineLoop.Wait(1);
+		GameRun.Tap("SceneFusion");
+		GameRun.Until("popUp_limitBreak(Clone)/popup/popUp_/bt_ok/bt_ok");
+		GameRun.Tap("popUp_limitBreak(Clone)/popup/popUp_/bt_ok/bt_ok");
+		GameRun.Until(() => EngineLoop.Find("popUp_limitBreak(Clone)") == null);
+		GameRun.Until("SceneFusion/bt_back");
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void EvolutionTurnsAHeroIntoItsNextForm()
+	{
+		OpenHero(1);
+		GameRun.Until(() => EngineLoop.Find(Manage + "/he001_arin(Clone)") != null);
+		GameRun.Tap(Manage + "/ManageButton/evolveTab");
+		// the price is the level cap x 1000; each material shows what is held of what is needed
+		GameRun.Until(() => Text(Manage + "/TabEvolve/evolveButton/text_gold") == "5000");
+		Assert.Equal("1/1", Text(Manage + "/TabEvolve/EvoItemSlot/evomat_2/text_use"));
+		Assert.Equal("560", Text(Manage + "/TabEvolve/StatusDetail/FutureStatus/TextHP"));
+
+		GameRun.Tap(Manage + "/TabEvolve/evolveButton");
+		GameRun.Until(() => EngineLoop.SceneName == "SceneEvolution" && EngineLoop.Find("SceneEvolution/Touch to skip") != null);
+		EngineLoop.Wait(1);
+		GameRun.Tap("SceneEvolution");
+		EngineLoop.Wait(0.5f);
+		Assert.NotNull(EngineLoop.Find("he003_arinblaze(Clone)"));
+		// the evolution's animation ends in its event: the congratulation, then back
+		Assert.True(EngineLoop.Send("SceneEvolution", "EndEvo"));
+		GameRun.Until("popUp_evo(Clone)/popup/popUp_/bt_ok/bt_ok");
+		GameRun.Tap("SceneEvolution/bt_back");
+
+		// home opens the evolved hero's page, from the save the reply brought
+		GameRun.Until(Manage + "/TabInfo/characterHeader/TextHeroName", 10);
+		Assert.Equal("Arin the Blaze : Blade of Embers", Text(Manage + "/TabInfo/characterHeader/TextHeroName"));
+		Assert.Equal(0, GamePlay.data.Player.Gold);
 		Assert.Empty(EngineLoop.Errors);
 	}
 }
