@@ -54,11 +54,11 @@ public class OptionsTests
 	{
 		Options();
 		Tap(O + "/DLG/tab_account/bt_change_nationality");
-		Tap("NationalitySelectorBox(Clone)/m_listDrag/list_2");
-		Assert.Equal("JAPAN", EngineLoop.Find("NationalitySelectorBox(Clone)/DLG/text_current").GetComponent<TypogenicText>().Text);
+		Tap("NationalitySelectorBox(Clone)/m_listDrag/list_1");
+		Assert.Equal("THAILAND", EngineLoop.Find("NationalitySelectorBox(Clone)/DLG/text_current").GetComponent<TypogenicText>().Text);
 		Tap("NationalitySelectorBox(Clone)/DLG/bt_close");
 		GameRun.Until(() => EngineLoop.Find("NationalitySelectorBox(Clone)") == null, 5);
-		Assert.Equal("JAPAN", EngineLoop.Find(O + "/DLG/tab_account/text_flag_show_group/text_flag_show").GetComponent<TextMesh>().text);
+		Assert.Equal("THAILAND", EngineLoop.Find(O + "/DLG/tab_account/text_flag_show_group/text_flag_show").GetComponent<TextMesh>().text);
 		Assert.Equal("token1001", GamePlay.data.Player.StrToken);
 
 		// unchanged, the selector closes without a call

@@ -235,7 +235,7 @@ public class SocialTests
 		Tap(strMembers + "guildMemberManage_1/bt_del");
 		GameRun.Until("GameDialog_OK_CANCEL(Clone)/DLG/button/buttonOK");
 		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
-		GameRun.Until(strMembers + "guildMemberManage_0/player_info/text_name");
+		GameRun.Until(() => EngineLoop.Find(strMembers + "guildMemberManage_1") == null);
 		Assert.Equal("Mira Stone", EngineLoop.Find(strMembers + "guildMemberManage_0/player_info/text_name").GetComponent<TextMesh>().text);
 		Assert.Null(EngineLoop.Find(strMembers + "guildMemberManage_0/bt_del"));
 		Assert.Null(EngineLoop.Find(strMembers + "guildMemberManage_1"));
