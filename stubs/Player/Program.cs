@@ -13,15 +13,7 @@ static class Player
 {
     static int Main(string[] args)
     {
-        // every scene of the game holds a SceneManage (fades, sound, loading) beside its controller;
-        // "Scene/Behaviour": what one scene holds beside it ("Scene/path/Behaviour": on an object in it)
-        EngineLoop.Register(Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "Game.dll")), "SceneManage",
-            "SceneInventory/InventoryDialog", "SceneLibrary/LibraryDlg", "SceneLibrary/library_heroes/LibHeroListView",
-            "SceneLibrary/library_item/LibItemListView", "SceneLibrary/library_arcane/LibArcaneListView",
-            "SceneLibrary/library_story/LibStoryListView", "SceneAreaMap/PrepareBattleWindow/PrepareBattleDialog/PrepareBattleDialog",
-            "SceneBattle/UI_Money/UIBattleMoney", "SceneRaidResult/DialogRaidResult", "SceneMap/bt_zodiac/MenuButtonZodiac",
-            "SceneAreaMap/Canvas/adjust/TreasureBar/guage_1/Guage", "SceneAreaMap/Canvas/adjust/TreasureBar/guage_2/Guage",
-            "SceneAreaMap/Canvas/adjust/TreasureBar/guage_3/Guage");
+        EngineLoop.Register(Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "Game.dll")), SceneHolds.Paths);
         EngineLoop.LoadScene(args.Length > 0 ? args[0] : "SceneSplash");
 
         var lines = new BlockingCollection<string>();

@@ -47,13 +47,7 @@ public static class GameRun
 		StoryRuntime.ClearStory();
 		PackageOffer.Obj = null;
 		EngineLoop.Paced = true;
-		EngineLoop.Register(typeof(SceneManage).Assembly, "SceneManage", "SceneInventory/InventoryDialog", "SceneLibrary/LibraryDlg",
-			"SceneLibrary/library_heroes/LibHeroListView", "SceneLibrary/library_item/LibItemListView",
-			"SceneLibrary/library_arcane/LibArcaneListView", "SceneLibrary/library_story/LibStoryListView",
-			"SceneAreaMap/PrepareBattleWindow/PrepareBattleDialog/PrepareBattleDialog", "SceneBattle/UI_Money/UIBattleMoney",
-			"SceneRaidResult/DialogRaidResult", "SceneMap/bt_zodiac/MenuButtonZodiac",
-			"SceneAreaMap/Canvas/adjust/TreasureBar/guage_1/Guage", "SceneAreaMap/Canvas/adjust/TreasureBar/guage_2/Guage",
-			"SceneAreaMap/Canvas/adjust/TreasureBar/guage_3/Guage");
+		EngineLoop.Register(typeof(SceneManage).Assembly, SceneHolds.Paths);
 		EngineLoop.LoadScene(strScene);
 	}
 
