@@ -104,8 +104,7 @@ public class GameCamera : MonoBehaviour {
         m_OriginalCamSet.m_vLookAt = vLookAtTarget;
         m_OriginalCamSet.m_fRoll = fRoll;
 
-        // InitCamset does nothing unless m_bInitCamset is set, so m_CamSet can stay unassigned
-        // here.
+        // InitCamset builds m_CamSet when m_bInitCamset is set (as it is by default).
         InitCamset();
 
         Camera[] ca = GetComponentsInChildren<Camera>();

@@ -36,7 +36,11 @@ namespace UnityEngine
 
 		public string url { get; }
 
-		public bool isDone { get { return m_task.IsCompleted; } }
+		private readonly int m_frame = Time.frameCount;
+
+		/// <summary>Done once the download has finished, and never in the frame that started it, as
+		/// the engine's is (a script that starts several and counts their callbacks relies on it).</summary>
+		public bool isDone { get { return m_task.IsCompleted && Time.frameCount > m_frame; } }
 
 		public override bool keepWaiting { get { return !isDone; } }
 
