@@ -1,9 +1,11 @@
-// Engine stand-in: what the game's scene files held beside each scene's controller, as the Player
-// registers it (the tests, which start the game as the Player does, compile this file too).
+// Engine stand-in: what the game's scene and prefab files held beside each scene's controller, as the
+// Player registers it (the tests, which start the game as the Player does, compile this file too).
 static class SceneHolds
 {
     // every scene of the game holds a SceneManage (fades, sound, loading) beside its controller;
-    // "Scene/Behaviour": what one scene holds beside it ("Scene/path/Behaviour": on an object in it)
+    // "Scene/Behaviour": what one scene holds beside it ("Scene/path/Behaviour": on an object in it,
+    // made there, so that its parent counts it); "Prefab/Behaviour" and "Prefab/path/Behaviour": what
+    // a prefab held, by the path Resources.Load takes (or its asset name in a bundle)
     public static readonly string[] Paths =
     {
         "SceneManage",
@@ -13,5 +15,33 @@ static class SceneHolds
         "SceneBattle/UI_Money/UIBattleMoney", "SceneRaidResult/DialogRaidResult", "SceneMap/bt_zodiac/MenuButtonZodiac",
         "SceneAreaMap/Canvas/adjust/TreasureBar/guage_1/Guage", "SceneAreaMap/Canvas/adjust/TreasureBar/guage_2/Guage",
         "SceneAreaMap/Canvas/adjust/TreasureBar/guage_3/Guage",
+        "SceneShop/ShopDialog", "SceneShop/bottom_bar/bt_usable/HudInput", "SceneShop/bottom_bar/bt_equipment/HudInput",
+        "SceneShop/bottom_bar/bt_material/HudInput", "SceneShop/bottom_bar/bt_gam_and_coin/HudInput", "SceneShop/bottom_bar/bt_extra/HudInput",
+        "SceneSelectHeroForTest/char_select/CharSelectionForTest",
+        "SceneGuild/GuildLandingSelector/dialog_guild_not_join/bottom_bar/bt_join/HudInput",
+        "SceneGuild/GuildLandingSelector/dialog_guild_not_join/bottom_bar/bt_create/HudInput",
+        "SceneGuild/GuildLandingSelector/dialog_guild_not_join/dlg_create/GuildCreate",
+        "SceneGuild/GuildLandingSelector/dialog_guild_joined/bottom_bar/bt_info/HudInput",
+        "SceneGuild/GuildLandingSelector/dialog_guild_joined/bottom_bar/bt_member/HudInput",
+        "SceneGuild/GuildLandingSelector/dialog_guild_joined/bottom_bar/bt_request/HudInput",
+        "SceneGuild/GuildLandingSelector/dialog_guild_joined/bottom_bar/bt_quest/HudInput",
+        "SceneGuild/GuildLandingSelector/dialog_guild_joined/bottom_bar/bt_shop/HudInput",
+        "SceneGuild/GuildLandingSelector/dialog_guild_joined/dlg_guild_quest/bottom_bar/bt_guild_daily/HudInput",
+        "SceneGuild/GuildLandingSelector/dialog_guild_joined/dlg_guild_quest/bottom_bar/bt_guild_weekly/HudInput",
+        "UI/optionSetting/vip_dialog_list/VipListBox", "UI/dialog/GameDialogPlayerLevelUp/PlayerLevelUpBonus",
+        "Prepare/craft_dialog/PrepareCraftDialog", "UI/inventory/craft_box/InventoryCraftItem",
+        "UI/inventory/crafting_box/InventoryCraftingItem", "Prepare/craft_dlg_shortcut_item/CraftDialogShortcutItem",
+        "UI/underworld/UnderWorldBar/UnderWorldListItem", "UI/zodiac/ZodiacStageBar/ZodiacStageListItem", "UI/SummonItem/summon_bar/ZodiacStoneBar",
+        "UI/chat/ChatBox/DLG/bottom_bar/bt_tab_normal/HudInput", "UI/chat/ChatBox/DLG/bottom_bar/bt_tab_guild/HudInput",
+        "UI/chat/chat_item_list/ChatUIListItem",
+        "UI/guild/dialog_guild_upgrade/DLG/bottom_bar/bt_buff/HudInput", "UI/guild/dialog_guild_upgrade/DLG/bottom_bar/bt_material/HudInput",
+        "UI/guild/dialog_guild_upgrade/DLG/bottom_bar/bt_upkeep/HudInput",
+        "UI/guild/dialog_guild_upgrade/DLG/dialog_buff/buffSlot/BuffSlotBtGroup/bt_buffSlot_1/HudInput",
+        "UI/guild/dialog_guild_upgrade/DLG/dialog_buff/buffSlot/BuffSlotBtGroup/bt_buffSlot_2/HudInput",
+        "UI/guild/dialog_guild_upgrade/DLG/dialog_buff/buffSlot/BuffSlotBtGroup/bt_buffSlot_3/HudInput",
+        "UI/guild/dialog_guild_upgrade/DLG/dialog_buff/buffSlot/BuffSlotBtGroup/bt_buffSlot_4/HudInput",
+        "UI/guild/dialog_guild_upgrade/DLG/dialog_buff/dialog_change_buff/buff_type/bt_buffSlot_1/HudInput",
+        "UI/guild/dialog_guild_upgrade/DLG/dialog_buff/dialog_change_buff/buff_type/bt_buffSlot_2/HudInput",
+        "area_field/areaPos/areaSpot_1/HudInput", "area_field/areaPos/areaSpot_2/HudInput", "area_field/areaPos/areaSpot_3/HudInput",
     };
 }

@@ -42,10 +42,6 @@ public class BattleTests
 	static void ToPrepare(bool bNewPlayer = true, int nStage = 1)
 	{
 		if (bNewPlayer) GameRun.ToMap();
-		// the area's prefab holds a spot for each of its stages
-		GameObject area = (GameObject)ABLoader.LoadFromBundle("area_field", "area_field", typeof(GameObject));
-		for (int i = 1; i <= 3; i++)
-			area.transform.Find("areaPos/areaSpot_" + i);
 		GameRun.Tap("SceneMap/Place_1");
 		GameRun.Until(() => EngineLoop.Find("SceneAreaMap/area_field") != null && !SceneManage.m_bShowFadeIn);
 		EngineLoop.Errors.Clear();

@@ -30,14 +30,6 @@ public class InventoryTests
 		GameRun.Until(() => Text("item_detail/text_header") == "BRONZE SWORD");
 	}
 
-	// a list row's prefab as the editor made it: its row behaviour and its art (a blank sprite)
-	static void Row<T>(string strPath) where T : Component
-	{
-		GameObject go = (GameObject)Resources.Load(strPath);
-		go.AddComponent<T>();
-		go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(strPath);
-	}
-
 	[Fact]
 	public void SellingTheSwordTakesItOutAndBackGoesHome()
 	{
@@ -99,13 +91,6 @@ public class InventoryTests
 	public void CraftingTakesTheMaterialsAndTheQueueShowsTheItem()
 	{
 		GameRun.HomeAsSavedPlayer();
-		// the craft prefab's tab switch and list, and its rows, as the editor made them
-		GameObject goCraft = (GameObject)Resources.Load("Prepare/craft_dialog");
-		goCraft.AddComponent<PrepareCraftDialog>();
-		goCraft.transform.Find("craft_dlg").GetComponent<InventoryCraftDialog>();
-		Row<InventoryCraftItem>("UI/inventory/craft_box");
-		Row<InventoryCraftingItem>("UI/inventory/crafting_box");
-		Row<CraftDialogShortcutItem>("Prepare/craft_dlg_shortcut_item");
 		Press("bt_craft", "craft_dlg/m_listDrag/craft_1/bt_craft");
 
 		// the equipment recipes: the sword takes three ore, the armor four, of five held

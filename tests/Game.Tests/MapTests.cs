@@ -20,13 +20,9 @@ public class MapTests
         GamePlay.data.Player.Load(js);
     }
 
-    // From the world map into chapter 1's area map: its prefab holds a spot for each of its three
-    // stages.
+    // From the world map into chapter 1's area map.
     static void ToAreaMap()
     {
-        GameObject area = (GameObject)ABLoader.LoadFromBundle("area_field", "area_field", typeof(GameObject));
-        for (int i = 1; i <= 3; i++)
-            area.transform.Find("areaPos/areaSpot_" + i);
         Assert.True(EngineLoop.Tap("SceneMap/Place_1"));
         GameRun.Until(() => EngineLoop.SceneName == "SceneAreaMap");
         EngineLoop.Wait(3);
@@ -120,14 +116,6 @@ public class MapTests
 
     static string Text(string strPath) => EngineLoop.Find(strPath).GetComponent<TypogenicText>().Text;
 
-    // A stage list's row prefab as the editor made it: its row behaviour and its art (a blank sprite).
-    static void Row<T>(string strPath) where T : Component
-    {
-        GameObject go = (GameObject)Resources.Load(strPath);
-        go.AddComponent<T>();
-        go.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>(strPath);
-    }
-
     [Fact]
     public void UnderworldOpensAfterMap70AndAGateListsItsStagesToFight()
     {
@@ -144,7 +132,6 @@ public class MapTests
         Passed("70");
         Assert.True(EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_underworld"));
         GameRun.Until(() => EngineLoop.SceneName == "SceneUnderWorld");
-        Row<UnderWorldListItem>("UI/underworld/UnderWorldBar");
         GameRun.Until("gate_list/m_listDrag/gate_0/text_name");
         Assert.Equal("GATE OF DUSK", Text("gate_list/m_listDrag/gate_0/text_name"));
 
@@ -168,7 +155,6 @@ public class MapTests
         GameRun.ToMap();
         Tap("SceneMap/bt_zodiac");
         GameRun.Until(() => EngineLoop.SceneName == "SceneZodiac");
-        Row<ZodiacStageListItem>("UI/zodiac/ZodiacStageBar");
         GameRun.Until("symbol_group/symbol_0/text_time");
         EngineLoop.Wait(0.5f);
         Assert.Matches(@"^\d+ : \d\d : \d\d$", Text("symbol_group/symbol_0/text_time"));
@@ -194,7 +180,6 @@ public class MapTests
             if (!SceneManage.m_bShowFadeIn && EngineLoop.Find("ScenePrepareS") != null) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_summon");
             return EngineLoop.SceneName == "SceneSummon";
         });
-        Row<ZodiacStoneBar>("UI/SummonItem/summon_bar");
         Tap("Button Stone/bt_stone_zodiac");
         GameRun.Until("Zodiac_Stone_List/DLG/m_listDrag/zodiac_stone_7");
         Tap("zodiac_stone_3/dialog/bt_stone");

@@ -135,17 +135,14 @@ public class OptionsTests
 	public void TestScenesPickATestBattleSpawnModelsBrowseShadowsAndPlayASkill()
 	{
 		GameRun.ToMap();
-		// the hero test picker, with the picker panel that its scene file held under it
+		// the hero test picker
 		EngineLoop.LoadScene("SceneSelectHeroForTest");
-		GameObject panel = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("char_select"));
-		panel.AddComponent<CharSelectionForTest>();
-		panel.transform.SetParent(EngineLoop.Find("SceneSelectHeroForTest").transform);
 		const string C = "SceneSelectHeroForTest/Canvas/";
 		GameRun.Until(() => EngineLoop.Find(C + "hero_group/Button_h1")?.GetComponent<Button>().interactable == true);
 		GameRun.Tap(C + "hero_group/Button_h1");
-		GameRun.Tap("char_select(Clone)/hero_group/bt_1");
+		GameRun.Tap("char_select/hero_group/bt_1");
 		GameRun.Tap(C + "enemy_group/Button_h1");
-		GameRun.Tap("char_select(Clone)/hero_group/bt_0");
+		GameRun.Tap("char_select/hero_group/bt_0");
 		Assert.Equal("2\nhe002_lyra", EngineLoop.Find(C + "hero_group/Button_h1").GetComponent<Text>().text);
 		Assert.Equal("1\nmo001_slime", EngineLoop.Find(C + "enemy_group/Button_h1").GetComponent<Text>().text);
 		// a level below 1 is taken as 1

@@ -79,14 +79,12 @@ public class RewardTests
 		GameRun.Tap("itemDisplayEffect(Clone)/item_detail/bt_yes");
 		GameRun.Tap("AchievementBox(Clone)/bt_close");
 
-		// the claim raised the player to level 2: its pop-up, then the bonus dialog (whose prefab
-		// held the level-up bonus)
+		// the claim raised the player to level 2: its pop-up, then the bonus dialog
 		GameRun.Until("popUp_player(Clone)/popup/popUp_playerLV/icon/text_lv");
 		Assert.Equal("2", Text("popUp_player(Clone)/popup/popUp_playerLV/icon/text_lv"));
 		Assert.Equal("Mira Stone", Text("popUp_player(Clone)/popup/popUp_playerLV/icon/text_"));
 		Assert.True(EngineLoop.Send("popUp_player(Clone)", "OnClose"));
 		GameRun.Until("GameDialogPlayerLevelUp(Clone)");
-		EngineLoop.Find("GameDialogPlayerLevelUp(Clone)").AddComponent<PlayerLevelUpBonus>();
 		GameRun.Until("GameDialogPlayerLevelUp(Clone)/DLG/dialog/attribute_value/1");
 		Assert.Equal("50", Text("GameDialogPlayerLevelUp(Clone)/DLG/dialog/attribute_value/1"));
 		GameRun.Ok("GameDialogPlayerLevelUp(Clone)");

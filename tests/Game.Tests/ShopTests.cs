@@ -32,12 +32,6 @@ public class ShopTests
 	{
 		GameRun.HomeAsSavedPlayer();
 		Press("bt_shop", "SceneShop");
-		// its scene file held the shop dialog and the five type buttons of its bottom bar
-		GameObject root = EngineLoop.Find("SceneShop");
-		foreach (string strType in new[] { "bt_usable", "bt_equipment", "bt_material", "bt_gam_and_coin", "bt_extra" })
-			root.transform.Find("bottom_bar/" + strType);
-		root.AddComponent<ShopDialog>();
-
 		GameRun.Until(() => EngineLoop.Find("SceneShop/dlg_buy/list/shopbuy_1") != null && !SceneManage.m_bShowFadeIn);
 		Assert.Equal("BRONZE ARMOR", Text("SceneShop/dlg_buy/list/shopbuy_1/dialog/text_header"));
 		Assert.Equal("300", Text("SceneShop/dlg_buy/list/shopbuy_1/dialog/text_buy_price"));
@@ -106,8 +100,6 @@ public class ShopTests
 		GameRun.Until("option_setting(Clone)/DLG/tab_account/bt_vip");
 		GameRun.Tap("option_setting(Clone)/DLG/tab_account/bt_vip");
 		GameRun.Until("vip_dialog_list(Clone)");
-		// its prefab held the VIP list
-		EngineLoop.Find("vip_dialog_list(Clone)").AddComponent<VipListBox>();
 		GameRun.Until("vip_dialog_list(Clone)/list/list_1");
 		Assert.Equal("VIP 0", Text("vip_dialog_list(Clone)/text_current_vip"));
 		Assert.Equal(" / 100 EXP", Text("vip_dialog_list(Clone)/text_current_vip_exp_max"));

@@ -15,8 +15,7 @@ public class SocialTests
 
 	static void Send(string strPath, string strMethod, string strArg = null) => Assert.True(EngineLoop.Send(strPath, strMethod, strArg), "nothing at " + strPath + " has " + strMethod);
 
-	// what the missing scene or prefab held under an object: children the code counts before it
-	// looks them up by name
+	// what the missing prefab held under an object, reached before the code looks it up
 	static void Holds(string strParent, params string[] children)
 	{
 		foreach (string strChild in children)
@@ -135,11 +134,6 @@ public class SocialTests
 	public void ChatJoinsTheFirstRoomAndShowsWhatIsSaid()
 	{
 		GameRun.ToMap();
-		// what the chat's prefabs hold: the box's two room tabs and the message row's behaviour
-		GameObject.Find("SceneMap/ChatBox/DLG/bottom_bar/bt_tab_normal");
-		GameObject.Find("SceneMap/ChatBox/DLG/bottom_bar/bt_tab_guild");
-		((GameObject)Resources.Load("UI/chat/chat_item_list")).AddComponent<ChatUIListItem>();
-
 		GameRun.Until(() => !SceneManage.m_bShowFadeIn);
 		GameRun.Tap("SceneMap/PlayerConsole/bt_chat");
 		// log-in, the room list, the first room joined and its welcome
@@ -180,9 +174,6 @@ public class SocialTests
 		Press("ScenePrepareS/main_obj/PlayerConsole", "OnBTClick", "bt_friend", () => EngineLoop.SceneName == "SceneFriend");
 		Tap("friend_dialog/DLG/bt_guild_page");
 		GameRun.Until(() => EngineLoop.SceneName == "SceneGuild");
-		// what the guild scene holds: the not-joined landing's two tabs and its create page
-		Holds(NotJoined + "/bottom_bar", "bt_join", "bt_create");
-		GameObject.Find(NotJoined + "/dlg_create").AddComponent<GuildCreate>();
 		GameRun.Until(() => !SceneManage.m_bShowFadeIn && EngineLoop.Find(NotJoined + "/dlg_join_guild/request_sent") != null);
 	}
 
@@ -195,9 +186,6 @@ public class SocialTests
 		Assert.True(EngineLoop.Type(NotJoined + "/dlg_create/input_field/Dialog/input_FieldIntroduction", "We hold the pass"));
 		Tap(NotJoined + "/dlg_create/bt_pay_create");
 		GameRun.Until(() => EngineLoop.SceneName == "SceneGuild" && EngineLoop.Find(Joined) != null);
-		// the joined landing's five tabs and the quest page's two
-		Holds(Joined + "/bottom_bar", "bt_info", "bt_member", "bt_request", "bt_quest", "bt_shop");
-		Holds(Joined + "/dlg_guild_quest/bottom_bar", "bt_guild_daily", "bt_guild_weekly");
 		GameRun.Until(() => !SceneManage.m_bShowFadeIn && EngineLoop.Find(Joined + "/dlg_guild_info/text_guild_name")?.GetComponent<TextMesh>().text == "Iron Oath");
 	}
 
@@ -315,13 +303,6 @@ public class SocialTests
 	{
 		ToGuild();
 		CreateGuild();
-		// what the upgrade dialog's prefab holds: three tabs, four buff slots, the two buff kinds
-		var upgrade = ((GameObject)Resources.Load("UI/guild/dialog_guild_upgrade")).transform;
-		foreach (string strPath in new[] { "DLG/bottom_bar/bt_buff", "DLG/bottom_bar/bt_material", "DLG/bottom_bar/bt_upkeep",
-			"DLG/dialog_buff/buffSlot/BuffSlotBtGroup/bt_buffSlot_1", "DLG/dialog_buff/buffSlot/BuffSlotBtGroup/bt_buffSlot_2",
-			"DLG/dialog_buff/buffSlot/BuffSlotBtGroup/bt_buffSlot_3", "DLG/dialog_buff/buffSlot/BuffSlotBtGroup/bt_buffSlot_4",
-			"DLG/dialog_buff/dialog_change_buff/buff_type/bt_buffSlot_1", "DLG/dialog_buff/dialog_change_buff/buff_type/bt_buffSlot_2" })
-			upgrade.Find(strPath);
 		Tap(Joined + "/dlg_guild_info/bt_upgrade");
 		const string Dlg = "dialog_guild_upgrade(Clone)/DLG/";
 		const string Slots = Dlg + "dialog_buff/buffSlot/";
@@ -356,11 +337,10 @@ public class SocialTests
 		CreateGuild();
 		Tap(Joined + "/bt_back");
 		GameRun.Until(() => EngineLoop.SceneName == "ScenePrepareS" && !SceneManage.m_bShowFadeIn);
-		// what the home holds: the chat box's two tabs, the chat bar showing the room's last line
-		// (it refreshes when the box changes rooms), the message row's behaviour
-		Holds("ScenePrepareS/main_obj/ChatBox/DLG/bottom_bar", "bt_tab_normal", "bt_tab_guild");
+		// what the home holds: the chat bar showing the room's last line (it refreshes when the box
+		// changes rooms); it is added here, not registered: a connected chat lets the home's special
+		// bundle pop up on its own, which every other test from the home would then meet
 		EngineLoop.Find("ScenePrepareS/main_obj/PlayerConsole/bt_chat").AddComponent<ChatButtonBar>();
-		((GameObject)Resources.Load("UI/chat/chat_item_list")).AddComponent<ChatUIListItem>();
 
 		// the chat bar joins a member to the public room and the guild's, each with its welcome
 		GameRun.Until(() => socketmanager.getLatedGuildMsg()?.text == "Welcome to the Guild chat");

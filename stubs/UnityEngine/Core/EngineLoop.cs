@@ -49,7 +49,10 @@ namespace UnityEngine
         /// named in everySceneHolds stand for what each scene file of the game holds beside its
         /// controller, and are added to a scene's root where its controller is not one. An entry
         /// "Scene/Behaviour" stands for what that one scene's file holds: its root gets it too, and
-        /// "Scene/path/Behaviour" the object at that path under the root.</summary>
+        /// "Scene/path/Behaviour" the object at that path under the root (the objects on the path are
+        /// made, so a parent counts the children named). In the same way "Prefab/Behaviour" and
+        /// "Prefab/path/Behaviour" stand for what a prefab held, Prefab being the path Resources.Load
+        /// takes or the asset's name in a bundle: the placeholder prefab, and so each clone, holds it.</summary>
         public static void Register(Assembly game, params string[] everySceneHolds)
         {
             if (!gameAssemblies.Contains(game)) gameAssemblies.Add(game);
@@ -437,6 +440,16 @@ namespace UnityEngine
                 foreach (var held in everyScene.Select(n => SceneType(n)))
                     if (held != null && (type == null || !held.IsAssignableFrom(type))) root.AddComponent(held);
             if (type != null) root.AddComponent(type);
+            Hold(root, name);
+            root.EnterScene(name);
+            if (!additive) sceneRoot = root;
+            op.done = true;
+        }
+
+        // what the missing scene or prefab file named so held: an entry "name/Behaviour" is on its root,
+        // "name/path/Behaviour" on the object at that path under it (made there, as a look-up makes it)
+        internal static void Hold(GameObject root, string name)
+        {
             foreach (var held in everyScene.Where(h => h.StartsWith(name + "/", StringComparison.OrdinalIgnoreCase)))
             {
                 string rest = held.Substring(name.Length + 1);
@@ -444,9 +457,6 @@ namespace UnityEngine
                 if (SceneType(rest.Substring(slash + 1)) is Type t)
                     (slash < 0 ? root : root.transform.Find(rest.Substring(0, slash)).gameObject).AddComponent(t);
             }
-            root.EnterScene(name);
-            if (!additive) sceneRoot = root;
-            op.done = true;
         }
 
         internal static bool UnloadScene(string name)

@@ -1,5 +1,6 @@
 // Engine stand-in: Resources, AssetBundle and TextAsset. Prefabs and art are blank placeholders (a
-// prefab named after a behaviour of the game carries it, as a scene does);
+// prefab named after a behaviour of the game carries it, as a scene does, and it holds what the
+// registration names for it: EngineLoop.Register);
 // a TextAsset is read from the game's Resources folder.
 using System;
 using System.Collections.Generic;
@@ -41,14 +42,16 @@ namespace UnityEngine
         public static Object Load(string path, Type type)
         {
             if (loaded.TryGetValue((path, type), out var known) && known) return known;
-            Object made = Make(path.Split('/').Last(), type, () => FindFile(path));
+            Object made = Make(path, type, () => FindFile(path));
             loaded[(path, type)] = made;
             return made;
         }
 
-        // what an asset of the given type stands as: a placeholder prefab, a blank piece of art, or text
-        internal static Object Make(string name, Type type, Func<string> file)
+        // what an asset of the given type stands as: a placeholder prefab holding what the registration
+        // says it held, a blank piece of art, or text (path: as Resources.Load takes it, or a bundle's asset name)
+        internal static Object Make(string path, Type type, Func<string> file)
         {
+            string name = path.Split('/').Last();
             if (type == typeof(TextAsset) || type == typeof(Object))
             {
                 string f = file();
@@ -60,6 +63,7 @@ namespace UnityEngine
             {
                 var prefab = GameObject.Placeholder(name, false);
                 if (EngineLoop.SceneType(name, true) is Type carried) prefab.AddComponent(carried, true);
+                EngineLoop.Hold(prefab, path);
                 return type == typeof(GameObject) ? prefab : prefab.GetComponent(type);
             }
             if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type)) return null;
