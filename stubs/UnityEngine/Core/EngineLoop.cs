@@ -437,7 +437,7 @@ namespace UnityEngine
             var type = SceneType(name);
             // what every scene holds comes first, so it starts before the controller that waits on it
             if (!additive)
-                foreach (var held in everyScene.Select(n => SceneType(n)))
+                foreach (var held in everyScene.Where(n => !n.Contains('/')).Select(n => SceneType(n)))
                     if (held != null && (type == null || !held.IsAssignableFrom(type))) root.AddComponent(held);
             if (type != null) root.AddComponent(type);
             Hold(root, name);
