@@ -79,10 +79,7 @@ public static class GameRun
 	/// bonus, the map.</summary>
 	public static void ToMap(string strName = "Mira Stone")
 	{
-		ToHome(strName);
-		// the day's bonus follows the check-in calendar
-		Until("DailyBonus(Clone)/bt_yes");
-		Tap("DailyBonus(Clone)/bt_yes");
+		Home(strName);
 		// the adventure button, once the home's pop-ups are done
 		Until(() =>
 		{
@@ -90,6 +87,14 @@ public static class GameRun
 			return EngineLoop.SceneName == "SceneMap" && EngineLoop.Find("SceneMap/Place_1") != null;
 		});
 		Assert.Empty(EngineLoop.Errors);
+	}
+
+	/// <summary>The same first launch to the home, the day's bonus taken (it follows the check-in calendar).</summary>
+	public static void Home(string strName = "Mira Stone")
+	{
+		ToHome(strName);
+		Until("DailyBonus(Clone)/bt_yes");
+		Tap("DailyBonus(Clone)/bt_yes");
 	}
 
 	/// <summary>The same first launch as far as the home and its check-in calendar, closed.</summary>

@@ -17,9 +17,7 @@ public class HeroTests
 	// the new player's home, its pop-ups closed, then the hero button and a hero of the list
 	static void OpenHero(int nListId)
 	{
-		GameRun.ToHome();
-		GameRun.Until("DailyBonus(Clone)/bt_yes");
-		GameRun.Tap("DailyBonus(Clone)/bt_yes");
+		GameRun.Home();
 		GameRun.Until(() =>
 		{
 			if (!SceneManage.m_bShowFadeIn) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_hero");

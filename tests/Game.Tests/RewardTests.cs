@@ -61,9 +61,7 @@ public class RewardTests
 	[Fact]
 	public void ClaimedQuestPaysThenTheLevelUpAndTheFinishedQuestAreShown()
 	{
-		GameRun.ToHome();
-		GameRun.Until("DailyBonus(Clone)/bt_yes");
-		GameRun.Tap("DailyBonus(Clone)/bt_yes");
+		GameRun.Home();
 		GameRun.Until(() =>
 		{
 			EngineLoop.Send("ScenePrepareS/main_obj/PlayerConsole", "OnBTClick", "bt_quest");

@@ -9,14 +9,6 @@ public class ShopTests
 {
 	static string Text(string strPath) => EngineLoop.Find(strPath).GetComponent<TypogenicText>().Text;
 
-	// the first home, the day's bonus taken
-	static void Home()
-	{
-		GameRun.ToHome();
-		GameRun.Until("DailyBonus(Clone)/bt_yes");
-		GameRun.Tap("DailyBonus(Clone)/bt_yes");
-	}
-
 	// a home button, pressed until the home takes it (it waits for its fade and pop-ups first)
 	static void Press(string strButton, string strShows)
 	{
@@ -64,7 +56,7 @@ public class ShopTests
 	[Fact]
 	public void NewPlayersShopIsShutButTheBlackMarketSellsAndAShortPurseGoesToTheLockedDiamondShop()
 	{
-		Home();
+		GameRun.Home();
 		// the shop stays shut until map 10 is passed
 		Press("bt_shop", "GameDialog(Clone)");
 		Assert.Equal("alert_shop_header", Text("GameDialog(Clone)/DLG/dialog/header"));
@@ -95,7 +87,7 @@ public class ShopTests
 	[Fact]
 	public void VipTiersShowThePlayersAndAPickedOneAndBundlesStayRefused()
 	{
-		Home();
+		GameRun.Home();
 		GameRun.Tap("ScenePrepareS/main_obj/PlayerConsole/playerConsole/avatar");
 		GameRun.Until("option_setting(Clone)/DLG/tab_account/bt_vip");
 		GameRun.Tap("option_setting(Clone)/DLG/tab_account/bt_vip");
