@@ -306,10 +306,11 @@ public class SocialTests
 		Tap(Joined + "/dlg_guild_info/bt_upgrade");
 		const string Dlg = "dialog_guild_upgrade(Clone)/DLG/";
 		const string Slots = Dlg + "dialog_buff/buffSlot/";
-		GameRun.Until(Slots + "buffSlotLock/buff_lock2");
+		// the slots are drawn once the icons' bundle is in
+		GameRun.Until(() => Text(Slots + "BuffSlotBtGroup/bt_buffSlot_2/text_bonus_name") == "guild_buff_unlock_lv");
 		// a level 1 guild has its first buff slot; the upgrade has its points and iron ore
 		Assert.Null(EngineLoop.Find(Slots + "buffSlotLock/buff_lock1"));
-		Assert.Equal("guild_buff_unlock_lv", Text(Slots + "BuffSlotBtGroup/bt_buffSlot_2/text_bonus_name"));
+		Assert.NotNull(EngineLoop.Find(Slots + "buffSlotLock/buff_lock2"));
 		Assert.Equal("1,000 / 1,000", Text(Dlg + "upgrade_info/lv_up_guild/text_guild_point"));
 		Assert.Equal("5/5", Text(Dlg + "upgrade_info/upgrade_mat/img_mat_1/text_num"));
 
