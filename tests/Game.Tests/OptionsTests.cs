@@ -138,18 +138,21 @@ public class OptionsTests
 		// the hero test picker
 		EngineLoop.LoadScene("SceneSelectHeroForTest");
 		const string C = "SceneSelectHeroForTest/Canvas/";
-		GameRun.Until(() => EngineLoop.Find(C + "hero_group/Button_h1")?.GetComponent<Button>().interactable == true);
-		GameRun.Tap(C + "hero_group/Button_h1");
+		// the first slots hold the battle scene's own hero and monster; the second take the picks
+		GameRun.Until(() => EngineLoop.Find(C + "hero_group/Button_h2")?.GetComponent<Button>().interactable == true);
+		Assert.Equal("8\nhe008_dorn", EngineLoop.Find(C + "hero_group/Button_h1").GetComponent<Text>().text);
+		Assert.Equal("123\nmo123_giantslime", EngineLoop.Find(C + "enemy_group/Button_h1").GetComponent<Text>().text);
+		GameRun.Tap(C + "hero_group/Button_h2");
 		GameRun.Tap("char_select/hero_group/bt_1");
-		GameRun.Tap(C + "enemy_group/Button_h1");
+		GameRun.Tap(C + "enemy_group/Button_h2");
 		GameRun.Tap("char_select/hero_group/bt_0");
-		Assert.Equal("2\nhe002_lyra", EngineLoop.Find(C + "hero_group/Button_h1").GetComponent<Text>().text);
-		Assert.Equal("1\nmo001_slime", EngineLoop.Find(C + "enemy_group/Button_h1").GetComponent<Text>().text);
+		Assert.Equal("2\nhe002_lyra", EngineLoop.Find(C + "hero_group/Button_h2").GetComponent<Text>().text);
+		Assert.Equal("1\nmo001_slime", EngineLoop.Find(C + "enemy_group/Button_h2").GetComponent<Text>().text);
 		// a level below 1 is taken as 1
 		Assert.True(EngineLoop.Type(C + "InputFieldHLV", "0"));
 		Assert.True(EngineLoop.Send("SceneSelectHeroForTest", "OnButtonGo"));
 		Assert.Equal("1", EngineLoop.Find(C + "InputFieldHLV").GetComponent<InputField>().text);
-		GameRun.Until(() => EngineLoop.Find("Hpbar_Lyra") != null && EngineLoop.Find("Hpbar_Slime") != null, 10);
+		GameRun.Until(() => new[] { "Hpbar_Dorn", "Hpbar_Lyra", "Hpbar_Giant Slime", "Hpbar_Slime" }.All(h => EngineLoop.Find(h) != null), 10);
 		Assert.Equal("SceneBattleS", EngineLoop.SceneName);
 
 		// each tap on the performance scene adds a model, on alternate sides
@@ -158,12 +161,17 @@ public class OptionsTests
 		float[] xs = UnityEngine.Object.FindObjectsOfType<GameCharacter>().Where(c => c.name == "UndeadHorseMan(Clone)").Select(c => c.transform.position.x).ToArray();
 		Assert.Equal(new[] { -2f, 0f, 2f }, xs.OrderBy(x => x));
 
-		// the shadow check shows the first character and goes on by id, around the ends, or by name
+		// the shadow check shows the first character with its shadow, takes a new size in percent,
+		// and goes on by id, around the ends, or by name
 		EngineLoop.LoadScene("SceneShadowCheck");
-		GameRun.Until("he001_arin(Clone)");
-		Assert.Equal("Shadow : 0 Size : M", EngineLoop.Find("SceneShadowCheck/TextData").GetComponent<Text>().text);
+		GameRun.Until("he001_arin(Clone)/shdwGround(Clone)");
+		Assert.Equal("Shadow : 1 Size : M", EngineLoop.Find("SceneShadowCheck/TextData").GetComponent<Text>().text);
+		Transform shadow = EngineLoop.Find("he001_arin(Clone)/shdwGround(Clone)").transform;
+		Vector3 size = shadow.localScale;
+		Assert.True(EngineLoop.Type("SceneShadowCheck/InputField_shadow", "150"));
+		Assert.Equal(size * 1.5f, shadow.localScale);
 		Assert.True(EngineLoop.Send("SceneShadowCheck", "OnPrevBtn"));
-		GameRun.Until("mo003_goblinking(Clone)");
+		GameRun.Until("mo123_giantslime(Clone)");
 		Assert.True(EngineLoop.Type("SceneShadowCheck/InputField", "he2"));
 		Assert.True(EngineLoop.Send("SceneShadowCheck", "OnSearch"));
 		Assert.Equal("1", EngineLoop.Find("SceneShadowCheck/InputField_id").GetComponent<InputField>().text);
