@@ -70,6 +70,30 @@ public class StartTests
 	}
 
 	[Fact]
+	public void CancelledFacebookLogInBringsTheLogInDialogBack()
+	{
+		GameRun.Launch();
+		GameRun.Until("selectLang/toggle_english");
+		GameRun.Tap("selectLang/toggle_english");
+		Assert.True(EngineLoop.Send("SceneSplash", "OnGo"));
+		GameRun.Until("GameDialog(Clone)/DLG/button/buttonOK", 60);
+		GameRun.Ok("GameDialog(Clone)");
+		GameRun.Until("SceneTitle/Touch To Start", 60);
+		GameRun.Tap("SceneTitle/Touch To Start");
+		GameRun.Until("LoginDialog(Clone)/FacebookButton");
+		GameObject dialog = EngineLoop.Find("LoginDialog(Clone)");
+
+		// the player confirms the question; the sign-in service answers, cancelled, on a later frame
+		GameRun.Tap("LoginDialog(Clone)/FacebookButton");
+		GameRun.Until("GameDialog_OK_CANCEL(Clone)/DLG/button/buttonOK");
+		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
+		GameRun.Until(() => dialog == null && EngineLoop.Find("LoginDialog(Clone)/GuestButton") != null);
+		GameRun.Tap("LoginDialog(Clone)/GuestButton");
+		GameRun.Until("CanvasDlgGuest(Clone)/DialogGuest/InputField");
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
 	public void AccountScenePicksServerAndOptions()
 	{
 		GameRun.Launch("SceneAccount");
