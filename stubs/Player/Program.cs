@@ -1,6 +1,7 @@
 // Engine stand-in: the start. Loads the game's assembly and its first scene, then runs frames and
-// takes one command a line on standard input: wait [S], tap PATH, key NAME, type PATH TEXT,
-// send PATH METHOD [ARG], dump [PATH], scene, quit.
+// takes one command a line on standard input: wait [S], tap PATH, drag PATH DX DY, key NAME,
+// type PATH TEXT, send PATH METHOD [ARG], dump [PATH], scene, quit. A PATH with
+// spaces is written in double quotes ("mo001_slime(Clone) 4").
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -44,10 +45,9 @@ static class Player
     static bool Run(string line)
     {
         if (line.Length == 0) return true;
-        string[] w = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
-        string rest = w.Length > 1 ? w[1].Trim() : "";
-        string[] a = rest.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
-        switch (w[0])
+        string rest = line;
+        string command = Word(ref rest), path;
+        switch (command)
         {
             case "wait":
                 float s = 1f;
@@ -55,18 +55,27 @@ static class Player
                 EngineLoop.Wait(s);
                 return true;
             case "tap":
-                return EngineLoop.Tap(rest) || Fail("tap: no active object at " + rest);
+                path = Tail(rest);
+                return EngineLoop.Tap(path) || Fail("tap: no active object at " + path);
+            case "drag":
+                if (!float.TryParse(Last(ref rest), NumberStyles.Float, CultureInfo.InvariantCulture, out float dy)
+                    | !float.TryParse(Last(ref rest), NumberStyles.Float, CultureInfo.InvariantCulture, out float dx)) return Fail("drag PATH DX DY");
+                path = Tail(rest);
+                return EngineLoop.Drag(path, new Vector2(dx, dy)) || Fail("drag: no active object at " + path);
             case "key":
                 return EngineLoop.Key(rest) || Fail("key: no key named " + rest);
             case "type":
-                return a.Length > 0 && EngineLoop.Type(a[0], a.Length > 1 ? a[1] : "") || Fail("type: no input field at " + rest);
+                path = Word(ref rest);
+                return EngineLoop.Type(path, rest) || Fail("type: no input field at " + path);
             case "send":
-                string[] m = rest.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
-                if (m.Length < 2) return Fail("send PATH METHOD [ARG]");
-                return EngineLoop.Send(m[0], m[1], m.Length > 2 ? m[2] : null) || Fail("send: nothing at " + m[0] + " has " + m[1]);
+                path = Word(ref rest);
+                string method = Word(ref rest);
+                if (method.Length == 0) return Fail("send PATH METHOD [ARG]");
+                return EngineLoop.Send(path, method, rest.Length > 0 ? rest : null) || Fail("send: nothing at " + path + " has " + method);
             case "dump":
-                if (rest.Length > 0 && EngineLoop.Find(rest) == null) return Fail("dump: no active object at " + rest);
-                Console.Out.Write(EngineLoop.Dump(rest.Length > 0 ? rest : null));
+                path = Tail(rest);
+                if (path.Length > 0 && EngineLoop.Find(path) == null) return Fail("dump: no active object at " + path);
+                Console.Out.Write(EngineLoop.Dump(path.Length > 0 ? path : null));
                 Console.Out.Flush();
                 return true;
             case "scene":
@@ -76,8 +85,32 @@ static class Player
             case "quit":
                 return false;
             default:
-                return Fail("unknown command: " + w[0]);
+                return Fail("unknown command: " + command);
         }
+    }
+
+    // the first word of the rest, which keeps what follows it; a word in double quotes may hold spaces
+    static string Word(ref string rest)
+    {
+        rest = rest.TrimStart();
+        int start = rest.StartsWith('"') ? 1 : 0;
+        int end = rest.IndexOf(start == 1 ? '"' : ' ', start);
+        if (end < 0) end = rest.Length;
+        string word = rest.Substring(start, end - start);
+        rest = end < rest.Length ? rest.Substring(end + 1).Trim() : "";
+        return word;
+    }
+
+    // a path that ends the line: it may hold spaces as it stands
+    static string Tail(string rest) => rest.StartsWith('"') ? Word(ref rest) : rest;
+
+    // the last word of the rest, which keeps what stands before it
+    static string Last(ref string rest)
+    {
+        int i = rest.LastIndexOf(' ');
+        string word = rest.Substring(i + 1);
+        rest = i < 0 ? "" : rest.Substring(0, i).Trim();
+        return word;
     }
 
     static bool Fail(string message)

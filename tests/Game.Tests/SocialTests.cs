@@ -158,6 +158,18 @@ public class SocialTests
 		Tap("ChatBox/DLG/feed_show/dlg_feed_player/DLG/bt_close");
 		GameRun.Until(() => EngineLoop.Find("ChatBox/DLG/feed_show") == null);
 
+		// the list scrolls to the fourth line, past the rows it holds; a drag down brings the first back
+		Assert.True(EngineLoop.Type("ChatBox/DLG/InputField", "second"));
+		GameRun.Until(() => socketmanager.getLatedMsg().text == "second");
+		Assert.True(EngineLoop.Type("ChatBox/DLG/InputField", "third"));
+		GameRun.Until(() => EngineLoop.Dump("ChatBox/DLG/Scroll View").Contains(" : third\""));
+		Assert.True(EngineLoop.Drag("ChatBox/DLG/Scroll View/Viewport/Content", new Vector2(0, -300)));
+		EngineLoop.Frame();
+		Assert.Contains("[Welcome to the chat room]", EngineLoop.Dump("ChatBox/DLG/Scroll View"));
+		Assert.True(EngineLoop.Drag("ChatBox/DLG/Scroll View/Viewport/Content", new Vector2(0, 300)));
+		EngineLoop.Frame();
+		Assert.Contains(" : third\"", EngineLoop.Dump("ChatBox/DLG/Scroll View"));
+
 		GameRun.Tap("ChatBox/DLG/bt_close");
 		GameRun.Until(() => EngineLoop.Find("ChatBox") == null);
 		Assert.Empty(EngineLoop.Errors);

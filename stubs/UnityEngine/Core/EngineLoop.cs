@@ -73,14 +73,31 @@ namespace UnityEngine
         /// <summary>The active object at a path as GameObject.Find takes it; no placeholder is made.</summary>
         public static GameObject Find(string path) => GameObject.FindActive(path);
 
-        /// <summary>A touch lands on the object: down this frame, up the next. False when nothing is there.</summary>
-        public static bool Tap(string path)
+        /// <summary>A touch lands on the object, where it is on screen: down this frame, up the next.
+        /// False when nothing is there.</summary>
+        public static bool Tap(string path) => Touch(path, Vector2.zero, 0);
+
+        /// <summary>A touch lands on the object and moves by the given screen pixels over half a
+        /// second before it lifts; it clicks nothing. False when nothing is there.</summary>
+        public static bool Drag(string path, Vector2 by) => Touch(path, by, 30);
+
+        static bool Touch(string path, Vector2 by, int moves)
         {
             var go = Find(path);
             if (go == null) return false;
+            Vector3 from = Input.ScreenPoint(go);
             Input.tapTarget = go;
+            Input.dragged = moves > 0;
+            Input.touchPoint = from;
             Input.tapPhase = TouchPhase.Began;
             Frame();
+            for (int i = 1; i <= moves; i++)
+            {
+                Input.moveBy = by / moves;
+                Input.touchPoint = from + (Vector3)by * ((float)i / moves);
+                Input.tapPhase = TouchPhase.Moved;
+                Frame();
+            }
             Input.tapPhase = TouchPhase.Ended;
             Frame();
             Input.tapTarget = null;

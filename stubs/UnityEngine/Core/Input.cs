@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Ended }
+    public enum TouchPhase { Began, Moved, Ended }
 
     public enum KeyCode { Return = 13, Escape = 27, A = 97, D = 100, E = 101, F = 102, K = 107, KeypadEnter = 271 }
 
@@ -31,18 +31,21 @@ namespace UnityEngine
     {
         internal static GameObject tapTarget;
         internal static TouchPhase tapPhase;
+        internal static bool dragged;   // the touch moved: its end clicks nothing
+        internal static Vector3? touchPoint;   // where the touch is, or was last (the screen's centre before any)
+        internal static Vector2 moveBy;   // how far it moved this frame
         internal static KeyCode? keyDown, keyUp;
         static readonly LocationService locationService = new LocationService();
 
-        internal static void Reset() { tapTarget = null; keyDown = keyUp = null; }
+        internal static void Reset() { tapTarget = null; touchPoint = null; keyDown = keyUp = null; }
 
         static bool Tapping => tapTarget != null;
         static bool Down => Tapping && tapPhase == TouchPhase.Began;
         static bool Up => Tapping && tapPhase == TouchPhase.Ended;
 
-        public static Vector3 mousePosition => new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+        public static Vector3 mousePosition => touchPoint ?? new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
         public static bool GetMouseButtonDown(int button) => button == 0 && Down;
-        public static bool GetMouseButton(int button) => button == 0 && Down;
+        public static bool GetMouseButton(int button) => button == 0 && Tapping && !Up;
         public static bool GetMouseButtonUp(int button) => button == 0 && Up;
         public static int touchCount => Tapping ? 1 : 0;
         public static Touch GetTouch(int index) => touches[index];
@@ -59,8 +62,12 @@ namespace UnityEngine
             var go = tapTarget;
             if (go == null || !go.activeInHierarchy) return;
             if (Down) Send(go, "OnMouseDown");
+            // a moving touch drags the scroll view that it is in
+            for (var t = go.transform; tapPhase == TouchPhase.Moved && t != null; t = t.parent)
+                if (t.gameObject.components.OfType<ScrollRect>().FirstOrDefault() is ScrollRect scroll) { scroll.Drag(moveBy.y); break; }
             if (!Up) return;
             Send(go, "OnMouseUp");
+            if (dragged) return;
             Send(go, "OnMouseUpAsButton");
             foreach (var c in go.components.ToArray())
             {
@@ -73,6 +80,17 @@ namespace UnityEngine
                 }
                 catch (Exception e) { EngineLoop.Report(e); }
             }
+        }
+
+        // where the object is on screen, through the camera that shows it: the main camera first, then
+        // the others (nothing sets a culling mask, so each sees every layer); the centre with none
+        internal static Vector3 ScreenPoint(GameObject go)
+        {
+            Vector3 p = go.transform.position;
+            var cams = Object.FindObjectsOfType<Camera>().Where(c => c.isActiveAndEnabled).OrderBy(c => c.gameObject.tag == "MainCamera" ? 0 : 1).ToArray();
+            var cam = cams.FirstOrDefault(c => c.WorldToViewportPoint(p) is var v && v.z >= 0 && v.x >= 0 && v.x <= 1 && v.y >= 0 && v.y <= 1) ?? cams.FirstOrDefault();
+            Vector3 s = cam != null ? cam.WorldToScreenPoint(p) : new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            return new Vector3(s.x, s.y, 0f);
         }
 
         static void Send(GameObject go, string message)

@@ -73,9 +73,19 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        public float value;
+        private float value_;
+        internal ScrollRect scrollRect;
+
+        /// <summary>1 at the top, 0 at the end; setting it moves the scroll view's content there.</summary>
+        public float value
+        {
+            get { return value_; }
+            set { value_ = Mathf.Clamp01(value); if (scrollRect != null) scrollRect.MoveTo(value_); }
+        }
     }
 
+    /// <summary>A vertical scroll view, made as the engine's is: the child "Viewport" shows
+    /// "Viewport/Content", whose top slides up by the part that the viewport can't show.</summary>
     public class ScrollRect : MonoBehaviour
     {
         private Scrollbar verticalScrollbar_;
@@ -85,10 +95,27 @@ namespace UnityEngine.UI
         {
             get
             {
-                if (verticalScrollbar_ == null) verticalScrollbar_ = transform.Find("Scrollbar Vertical")?.GetComponent<Scrollbar>();
+                if (verticalScrollbar_ == null) verticalScrollbar = transform.Find("Scrollbar Vertical")?.GetComponent<Scrollbar>();
                 return verticalScrollbar_;
             }
-            set { verticalScrollbar_ = value; }
+            set { verticalScrollbar_ = value; if (value != null) value.scrollRect = this; }
+        }
+
+        RectTransform Content => transform.Find("Viewport/Content") as RectTransform;
+        float Overflow => Mathf.Max(0f, Content.sizeDelta.y - ((transform.Find("Viewport") as RectTransform)?.rect.height ?? 0f));
+
+        internal void MoveTo(float value)
+        {
+            if (Content != null) Content.anchoredPosition = new Vector2(Content.anchoredPosition.x, Overflow * (1f - value));
+        }
+
+        // a touch moving up by dy pixels moves the content up with it, as far as it goes
+        internal void Drag(float dy)
+        {
+            if (Content == null) return;
+            float y = Mathf.Clamp(Content.anchoredPosition.y + dy, 0f, Overflow);
+            if (verticalScrollbar != null) verticalScrollbar.value = Overflow > 0f ? 1f - y / Overflow : 1f;
+            else Content.anchoredPosition = new Vector2(Content.anchoredPosition.x, y);
         }
     }
 }
