@@ -15,13 +15,6 @@ public class SocialTests
 
 	static void Send(string strPath, string strMethod, string strArg = null) => Assert.True(EngineLoop.Send(strPath, strMethod, strArg), "nothing at " + strPath + " has " + strMethod);
 
-	// what the missing prefab held under an object, reached before the code looks it up
-	static void Holds(string strParent, params string[] children)
-	{
-		foreach (string strChild in children)
-			Assert.NotNull(GameObject.Find(strParent + "/" + strChild));
-	}
-
 	// a menu button, pressed until the screen takes it (the home's menu waits for its pop-ups)
 	static void Press(string strPath, string strMethod, string strArg, Func<bool> done) => GameRun.Until(() =>
 	{
@@ -99,14 +92,15 @@ public class SocialTests
 		GameRun.Ok("GameDialog(Clone)");
 		Send("friend_request_box(Clone)", "EndDialog");
 
-		// the search shows the player's own id; its buttons are off while the answer is up
+		// the search shows the player's own id and sends the one typed first, before the code
+		// looked its field up; its buttons are off while the answer (naming that id) is up
 		Tap("friend_dialog/DLG/page_friend/bt_find_friend");
 		GameRun.Until("friend_search_dialog(Clone)/DLG/text_id");
 		Assert.Equal("A1001", Text("friend_search_dialog(Clone)/DLG/text_id"));
-		Holds("friend_search_dialog(Clone)/DLG", "InputField");
 		Assert.True(EngineLoop.Type("friend_search_dialog(Clone)/DLG/InputField", "A2002"));
 		Send("friend_search_dialog(Clone)", "ClickSearch");
 		GameRun.Until("GameDialog(Clone)/DLG/dialog/message");
+		Assert.Equal("A2002", Text("GameDialog(Clone)/DLG/dialog/header"));
 		EngineLoop.Wait(0.1f);
 		Assert.False(EngineLoop.Find("friend_search_dialog(Clone)/DLG/Button").GetComponent<UnityEngine.UI.Button>().enabled);
 		GameRun.Ok("GameDialog(Clone)");

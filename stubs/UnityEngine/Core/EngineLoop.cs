@@ -118,10 +118,12 @@ namespace UnityEngine
         }
 
         /// <summary>The input field at the path now holds the text, and its editing ends (the
-        /// keyboard's done key: onEndEdit hears the text). False when there is none.</summary>
+        /// keyboard's done key: onEndEdit hears the text). A field that the missing scene held
+        /// where the code has not looked yet is made there, as its look-up would make it. False
+        /// when there is none.</summary>
         public static bool Type(string path, string text)
         {
-            var go = Find(path);
+            var go = Find(path) ?? GameObject.MadeUnder(path);
             if (go == null) return false;
             var field = go.GetComponent<InputField>();
             if (field == null) return false;

@@ -197,8 +197,15 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            var found = FindActive(name);
+            var found = FindActive(name) ?? MadeUnder(name);
             if (found != null) return found;
+            var root = EngineLoop.SceneRoot;
+            return root != null ? root.transform.Find(name.TrimStart('/'))?.gameObject : null;
+        }
+
+        // the rest of a path made under the active placeholder that holds its start, as a look-up makes it
+        internal static GameObject MadeUnder(string name)
+        {
             string[] parts = name.TrimStart('/').Split('/');
             for (int k = parts.Length - 1; k >= 1; k--)
             {
@@ -206,8 +213,7 @@ namespace UnityEngine
                 if (anchor != null && anchor.placeholder)
                     return anchor.transform.Find(string.Join("/", parts.Skip(k)))?.gameObject;
             }
-            var root = EngineLoop.SceneRoot;
-            return root != null ? root.transform.Find(name.TrimStart('/'))?.gameObject : null;
+            return null;
         }
 
         // an active object whose path ends with the given one ("/a/b" from the top), no placeholders made
