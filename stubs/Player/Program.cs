@@ -1,6 +1,6 @@
 // Engine stand-in: the start. Loads the game's assembly and its first scene, then runs frames and
 // takes one command a line on standard input: wait [S], tap PATH, drag PATH DX DY, key NAME,
-// type PATH TEXT, send PATH METHOD [ARG], dump [PATH], scene, quit. A PATH with
+// type PATH TEXT, send PATH METHOD [ARG], background [S], dump [PATH], scene, quit. A PATH with
 // spaces is written in double quotes ("mo001_slime(Clone) 4").
 using System;
 using System.Collections.Concurrent;
@@ -50,9 +50,11 @@ static class Player
         switch (command)
         {
             case "wait":
+            case "background":
                 float s = 1f;
-                if (rest.Length > 0 && !float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out s)) return Fail("wait: not a number: " + rest);
-                EngineLoop.Wait(s);
+                if (rest.Length > 0 && !float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out s)) return Fail(command + ": not a number: " + rest);
+                if (command == "wait") EngineLoop.Wait(s);
+                else EngineLoop.Background(s);
                 return true;
             case "tap":
                 path = Tail(rest);

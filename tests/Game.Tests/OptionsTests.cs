@@ -50,6 +50,24 @@ public class OptionsTests
 	}
 
 	[Fact]
+	public void GoingToTheBackgroundSchedulesTheEnergyReminderAndComingBackCatchesUp()
+	{
+		// the saved player has spent energy: 12 of 30, a point every five minutes
+		GameRun.HomeAsSavedPlayer();
+		var log = new System.IO.StringWriter();
+		var stderr = Console.Error;
+		Console.SetError(log);
+		try { EngineLoop.Background(600); }
+		finally { Console.SetError(stderr); }
+		Assert.Contains("notification 5 cancelled", log.ToString());
+		Assert.Contains("notification 5 scheduled in 5400 s", log.ToString());
+		Assert.DoesNotContain("notification 6", log.ToString());
+		EngineLoop.Frame();
+		Assert.Equal(14, GamePlay.data.Player.Stamina);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
 	public void NationalityAndAvatarAreSavedByTheServerOnlyWhenChanged()
 	{
 		Options();

@@ -1,6 +1,6 @@
 // Stand-in of the push and local notification plug-in (UTNotifications): it initialises and, as a
-// device's push provider does, hands the game a registration id for this device; nothing is shown,
-// received or clicked.
+// device's push provider does, hands the game a registration id for this device; a local
+// notification scheduled or cancelled is printed, and nothing is shown, received or clicked.
 using System;
 using System.Collections.Generic;
 
@@ -24,8 +24,14 @@ namespace UTNotifications
 
 		public bool NotificationsEnabled() { return true; }
 
-		public void ScheduleNotification(int triggerInSeconds, string title, string text, int id) { }
+		public void ScheduleNotification(int triggerInSeconds, string title, string text, int id)
+		{
+			UnityEngine.Debug.Log("notification " + id + " scheduled in " + triggerInSeconds + " s: " + title + " / " + text);
+		}
 
-		public void CancelNotification(int id) { }
+		public void CancelNotification(int id)
+		{
+			UnityEngine.Debug.Log("notification " + id + " cancelled");
+		}
 	}
 }

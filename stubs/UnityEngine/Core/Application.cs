@@ -76,6 +76,9 @@ namespace UnityEngine
             realElapsed += EngineLoop.FrameTime;
         }
 
+        // the device's clock goes on while the game is in the background
+        internal static void Away(float seconds) => realElapsed += seconds;
+
         internal static void Reset()
         {
             scale = 1f; elapsed = realElapsed = 0; deltaTime = unscaledDeltaTime = 0f; frameCount = 0;

@@ -176,6 +176,16 @@ namespace UnityEngine
             return sb.ToString();
         }
 
+        /// <summary>The game goes to the background for the given seconds and comes back, as on the
+        /// device: every behaviour hears OnApplicationPause(true), no frame runs while the clock goes
+        /// on, then OnApplicationPause(false).</summary>
+        public static void Background(float seconds)
+        {
+            foreach (var b in Behaviours()) if (!b.destroyed) Call(b, "OnApplicationPause", true, true);
+            Time.Away(seconds);
+            foreach (var b in Behaviours()) if (!b.destroyed) Call(b, "OnApplicationPause", false, true);
+        }
+
         /// <summary>Ends the run as the engine does: every active behaviour hears OnApplicationQuit.</summary>
         public static void Quit()
         {
