@@ -15,6 +15,7 @@ static class Player
     static int Main(string[] args)
     {
         EngineLoop.Register(Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "Game.dll")), SceneHolds.Paths);
+        Animator.Register(ClipEvents.Events);
         EngineLoop.LoadScene(args.Length > 0 ? args[0] : "SceneSplash");
 
         var lines = new BlockingCollection<string>();

@@ -22,26 +22,25 @@ public class ArenaTests
 		GameRun.Until(() => EngineLoop.Find("RankShowDLG_rankUP(Clone)/DLG/text_rank_num") != null && !SceneManage.m_bShowFadeIn);
 		Assert.Equal("25", Text("RankShowDLG_rankUP(Clone)/DLG/text_rank_num"));
 		Assert.Equal("30", Text("RankShowDLG_rankUP(Clone)/DLG/rank_up/text"));
-		// its opening animation makes it ready; a touch closes it, its closing animation ends it
-		Assert.True(EngineLoop.Send("RankShowDLG_rankUP(Clone)", "dlgReady"));
-		GameRun.Tap("RankShowDLG_rankUP(Clone)");
-		Assert.True(EngineLoop.Send("RankShowDLG_rankUP(Clone)", "EndDialog"));
-		EngineLoop.Wait(0.2f);
+		// a touch closes it once its opening clip has made it ready; its closing clip ends it
+		GameRun.Until(() =>
+		{
+			EngineLoop.Tap("RankShowDLG_rankUP(Clone)");
+			return EngineLoop.Find("RankShowDLG_rankUP(Clone)") == null;
+		}, 5);
 	}
 
-	// a box opened from the lobby sends its first request from its opening animation's event
+	// a box opened from the lobby sends its first request from its opening clip's event
 	static void Open(string strButton, string strBox)
 	{
 		GameRun.Tap("SceneArena/Button/" + strButton);
 		GameRun.Until(strBox);
-		EngineLoop.Wait(0.2f);
-		Assert.True(EngineLoop.Send(strBox, "dlgReady"));
 	}
 
 	static void Close(string strBox)
 	{
-		Assert.True(EngineLoop.Send(strBox, "EndDialog"));
-		EngineLoop.Wait(0.2f);
+		GameRun.Tap(strBox + "/DLG/bt_close");
+		GameRun.Until(() => EngineLoop.Find(strBox) == null, 2);
 	}
 
 	[Fact]
@@ -172,8 +171,7 @@ public class ArenaTests
 		GameRun.Until("arcane_seteffect(Clone)");
 		Assert.Null(EngineLoop.Find("arcane_list(Clone)"));
 		Assert.Equal("1", GamePlay.GetTeam(9).GetArcaneUse().Arcane_ID);
-		Assert.True(EngineLoop.Send("arcane_seteffect(Clone)", "Done"));
-		EngineLoop.Wait(0.2f);
+		GameRun.Until(() => EngineLoop.Find("arcane_seteffect(Clone)") == null, 2);
 		Assert.Equal("Flame Pact", Text("SceneArena/UI/CharacterListPageArena/TeamList/teamAdvt"));
 		Assert.NotNull(EngineLoop.Find("SceneArena/UI/CharacterListPageArena/TeamList/bt_arcane/frame/arcane_enable(Clone)"));
 		Assert.Empty(EngineLoop.Errors);

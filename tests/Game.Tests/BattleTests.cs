@@ -5,8 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // The battle as the player reaches it: from the map to the first stage's preparation dialog, then
-// the battle scene's turns, its result and its drops. The models' animation events (the hits and
-// the ends of the attack, hurt and die clips) are sent as the clips would send them.
+// the battle scene's turns, its result and its drops.
 public class BattleTests
 {
 	static readonly FieldInfo s_fieldState = typeof(SceneBattle).GetField("m_nState", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -49,31 +48,8 @@ public class BattleTests
 		GameRun.Until(() => EngineLoop.Find("PrepareBattleDialog/BattleButton") != null && !CallService.Use().IsLoading());
 	}
 
-	/// <summary>Runs the battle until the condition holds, each model sending its clip's events.</summary>
-	static void Fight(System.Func<bool> until)
-	{
-		GameRun.Until(() =>
-		{
-			foreach (GameCharacter c in Battle.AllPlayer.Concat(Battle.AllEnemy))
-			{
-				if (c == null || !c.gameObject.activeSelf) continue;
-				AnimatorStateInfo clip = c.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0);
-				int nState = (int)s_fieldCharState.GetValue(c);
-				if (nState == 3)
-				{
-					GameSkill.TARGET target = c.gSkill[c.COMMANDUSEID].target;
-					if (target == GameSkill.TARGET._FOE) c.DoAttack(string.Empty);
-					else if (target == GameSkill.TARGET._GROUP_FOE) c.DoAttackGroup(string.Empty);
-					else c.DoBuff(0);
-					if (target == GameSkill.TARGET._FOE || target == GameSkill.TARGET._GROUP_FOE) c.EndAttack();
-					else c.EndBuff();
-				}
-				else if (clip.IsName("Hurt")) c.ToIdle2();
-				else if (nState == 100) c.StartFade();
-			}
-			return until();
-		}, 120);
-	}
+	/// <summary>Runs the battle until the condition holds.</summary>
+	static void Fight(System.Func<bool> until) => GameRun.Until(until, 120);
 
 	static void ToBattle()
 	{
@@ -99,9 +75,7 @@ public class BattleTests
 		Assert.Null(EngineLoop.Find("GameDialog_OK_CANCEL(Clone)"));
 		// cancel closes the dialog as its closing clip ends; the stage opens it again
 		GameRun.Tap("PrepareBattleDialog/CancelButton");
-		EngineLoop.Wait(0.5f);
-		Assert.True(EngineLoop.Send("PrepareBattleWindow/PrepareBattleDialog", "DestroyWindow"));
-		Assert.Null(EngineLoop.Find("PrepareBattleWindow"));
+		GameRun.Until(() => EngineLoop.Find("PrepareBattleWindow") == null, 2);
 		GameRun.Tap("area_field/areaPos/areaSpot_0_1");
 		GameRun.Until("PrepareBattleDialog/BattleButton");
 
@@ -138,12 +112,13 @@ public class BattleTests
 		Assert.Contains("\"+40 EXP\"", EngineLoop.Dump("resultUI(Clone)/charIcon_1/exptext"));
 
 		// the victory clip's end makes the screen take a tap; the stage is reported cleared
-		EngineLoop.Wait(1);
-		Assert.True(EngineLoop.Send("resultUI(Clone)", "ReadyClick"));
+		EngineLoop.Wait(1.2f);
 		GameRun.Tap("resultUI(Clone)");
 		GameRun.Until(() => EngineLoop.SceneName == "SceneItemDrop" && !SceneManage.m_bShowFadeIn);
+		// a touch opens the chest (after half a second); its opening clip shows what it held
+		EngineLoop.Wait(0.6f);
 		GameRun.Tap("resultItem/chestAll/chest");
-		Assert.True(EngineLoop.Send("resultItem/chestAll/chest", "ShowItem"));
+		GameRun.Until("openItem/item_1/itemtext", 2);
 		Assert.Contains("\"IRON ORE\"", EngineLoop.Dump("openItem/item_1/itemtext"));
 		EngineLoop.Wait(0.5f);
 
@@ -200,8 +175,7 @@ public class BattleTests
 
 		// a tap brings the items in, the clip's end makes the dialog take the tap that closes it
 		GameRun.Tap("SceneRaidResult");
-		Assert.True(EngineLoop.Send("SceneRaidResult", "WaitForDialogItemInDone"));
-		EngineLoop.Wait(0.1f);
+		EngineLoop.Wait(1.2f);
 		GameRun.Tap("SceneRaidResult");
 		GameRun.Until(() => EngineLoop.Find("SceneAreaMap") != null && EngineLoop.Find("SceneRaidResult") == null);
 		Assert.Empty(EngineLoop.Errors);

@@ -48,6 +48,7 @@ public static class GameRun
 		PackageOffer.Obj = null;
 		EngineLoop.Paced = true;
 		EngineLoop.Register(typeof(SceneManage).Assembly, SceneHolds.Paths);
+		Animator.Register(ClipEvents.Events);
 		EngineLoop.LoadScene(strScene);
 	}
 
@@ -66,12 +67,12 @@ public static class GameRun
 
 	public static void Tap(string strPath) => Assert.True(EngineLoop.Tap(strPath), "nothing to tap at " + strPath);
 
-	/// <summary>Taps a dialog's OK button and ends its closing animation, as its animation event does.</summary>
+	/// <summary>Taps a dialog's OK button; its closing clip ends it.</summary>
 	public static void Ok(string strDialog)
 	{
+		GameObject dialog = EngineLoop.Find(strDialog);
 		Tap(strDialog + "/DLG/button/buttonOK");
-		EngineLoop.Wait(0.5f);
-		Assert.True(EngineLoop.Send(strDialog, "EndDialog"));
+		Until(() => !dialog, 2);
 	}
 
 	/// <summary>First launch of a new player, from the splash to the world map: the language, the
@@ -121,10 +122,14 @@ public static class GameRun
 			return EngineLoop.SceneName == "ScenePrepareS";
 		}, 60);
 
+		// its close button answers once the home is up; its closing clip ends it
 		Until("LogInEvent(Clone)/DLG/bt_close");
-		Tap("LogInEvent(Clone)/DLG/bt_close");
-		EngineLoop.Wait(0.5f);
-		Assert.True(EngineLoop.Send("LogInEvent(Clone)", "EndDialog"));
+		GameObject calendar = EngineLoop.Find("LogInEvent(Clone)");
+		Until(() =>
+		{
+			if (calendar) EngineLoop.Tap("LogInEvent(Clone)/DLG/bt_close");
+			return !calendar;
+		});
 	}
 
 	/// <summary>The saved player's next launch, after the sign-up: the log-in, on to the home.</summary>

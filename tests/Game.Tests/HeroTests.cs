@@ -98,8 +98,6 @@ public class HeroTests
 
 		// back saves the team first, then the page plays its way out
 		GameRun.Tap("CharacterListPage(Clone)/backButton");
-		GameRun.Until(() => EngineLoop.Find("CharacterListPage(Clone)").GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("OUT"));
-		Assert.True(EngineLoop.Send("CharacterListPage(Clone)", "DestroyWindow"));
 		GameRun.Until("ScenePrepareS/main_obj/star_2");
 		EngineLoop.Wait(1);
 		Assert.Null(EngineLoop.Find("ScenePrepareS/main_obj/star_3"));
@@ -173,8 +171,7 @@ public class HeroTests
 		GameRun.Tap("SceneEvolution");
 		EngineLoop.Wait(0.5f);
 		Assert.NotNull(EngineLoop.Find("he003_arinblaze(Clone)"));
-		// the evolution's animation ends in its event: the congratulation, then back
-		Assert.True(EngineLoop.Send("SceneEvolution", "EndEvo"));
+		// the evolution's clip ends in the congratulation, then back
 		GameRun.Until("popUp_evo(Clone)/popup/popUp_/bt_ok/bt_ok");
 		GameRun.Tap("SceneEvolution/bt_back");
 

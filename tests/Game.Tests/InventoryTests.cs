@@ -47,7 +47,7 @@ public class InventoryTests
 		GameRun.Until(() => EngineLoop.Find("m_listDrag/item_0") == null);
 		Assert.Equal(5060, GamePlay.data.Player.Gold);
 		Assert.Equal("", Text("item_detail/text_header"));
-		Assert.True(EngineLoop.Send("dialog_muti_sell(Clone)", "EndDialog"));
+		GameRun.Until(() => EngineLoop.Find("dialog_muti_sell(Clone)") == null, 2);
 
 		// the belt did not change, so leaving sends nothing and the home comes back at once
 		GameRun.Tap("SceneInventory/back_bt");
@@ -75,7 +75,6 @@ public class InventoryTests
 
 		GameRun.Tap("inventory_enhance(Clone)/enhance_set/bt_enhance1");
 		GameRun.Until("Enhance_result(Clone)/DLG");
-		Assert.True(EngineLoop.Send("Enhance_result(Clone)", "StartFillGuage"));
 		GameRun.Until(() => Text("Enhance_result(Clone)/DLG/img_pic/text_rank") == "+1");
 		GameRun.Tap("Enhance_result(Clone)/DLG");
 		GameRun.Until(() => EngineLoop.Find("Enhance_result(Clone)") == null);

@@ -6,8 +6,7 @@ using Xunit;
 // The world map (chapters, the area map's stages, difficulty and star chests, the journey bar),
 // the underworld and the zodiac, from the start against the server stand-in. The tests stand for
 // what the prefab files held (the area map's stage spots, a list row's own component and art, the
-// journey bar's spots) and for animation events; GameRun registers the scenes' treasure gauges and
-// zodiac button.
+// journey bar's spots); GameRun registers the scenes' treasure gauges and zodiac button.
 public class MapTests
 {
     // The player has won these stages with three stars on normal (the stand-in's player has none).
@@ -138,8 +137,7 @@ public class MapTests
         Tap("gate_list/m_listDrag/gate_0");
         GameRun.Until("UnderWorldBox(Clone)");
         Assert.Null(EngineLoop.Find("underworldMain/gate_list"));
-        Assert.True(EngineLoop.Send("UnderWorldBox(Clone)", "dlgReady"));
-        EngineLoop.Wait(0.5f);
+        GameRun.Until("list_0/player_info/text_name", 2);
         Assert.Equal("Green Field [3]", Text("list_0/player_info/text_name"));
         Assert.Equal("3", Text("list_0/bt_fight_0/text_energy"));
         Assert.Null(EngineLoop.Find("list_0/text_time"));
@@ -163,8 +161,7 @@ public class MapTests
         Tap("symbol_group/symbol_0");
         GameRun.Until("ZodiacStageBox(Clone)");
         Assert.Equal("ARIES", Text("ZodiacStageBox(Clone)/DLG/haeder_bar/text"));
-        Assert.True(EngineLoop.Send("ZodiacStageBox(Clone)", "dlgReady"));
-        EngineLoop.Wait(0.5f);
+        GameRun.Until("list_0/player_info/text_level", 2);
         Assert.Equal("Level 3", Text("list_0/player_info/text_level"));
         Tap("list_0/bt_fight_0");
         Assert.NotNull(EngineLoop.Find("SceneZodiac/ZodiacPrepareBattleWindows"));
@@ -202,8 +199,9 @@ public class MapTests
         Assert.Equal("GREEN FIELD [1]", bar.transform.Find("DLG/header").GetComponent<TypogenicText>().Text);
         Assert.Equal(0f, icon.position.x);
 
-        bar.StartMove();
-        EngineLoop.Wait(0.5f);
+        // the bar comes in and its clip sets the icon off
+        bar.Show();
+        EngineLoop.Wait(1);
         Assert.Equal(6f, icon.position.x);
     }
 }

@@ -204,7 +204,6 @@ public class OptionsTests
 		Transform hero = EngineLoop.Find("he001_arin(Clone)").transform;
 		Assert.True(EngineLoop.Send("SceneEditScript", "ButtonAtk", "0"));
 		GameRun.Until(() => hero.position.x > 4.5f, 3);
-		Assert.True(EngineLoop.Send("he001_arin(Clone)", "EndAttack"));
 		GameRun.Until(() => hero.position.x < 0.1f, 3);
 		SceneEditScript.bEditMode = false;
 		Assert.Empty(EngineLoop.Errors);

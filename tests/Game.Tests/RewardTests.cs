@@ -37,7 +37,6 @@ public class RewardTests
 			EngineLoop.Send("ScenePrepareS/main_obj/PlayerConsole", "OnBTClick", "bt_gift");
 			return EngineLoop.Find("GiftBox(Clone)") != null;
 		});
-		Assert.True(EngineLoop.Send("GiftBox(Clone)", "dlgReady"));
 		GameRun.Until("GiftBox(Clone)/DLG/list/list_0/text_num");
 		Assert.Equal("X 500", Text("GiftBox(Clone)/DLG/list/list_0/text_num"));
 		GameRun.Tap("GiftBox(Clone)/DLG/bt_get_all");
@@ -45,7 +44,7 @@ public class RewardTests
 		Assert.Equal("X 500", Text("GiftAllItemShow(Clone)/DLG/item_icon_0/text_num"));
 		Assert.Null(EngineLoop.Find("GiftBox(Clone)/DLG/list/list_0"));
 		GameRun.Tap("GiftBox(Clone)/DLG/bt_close");
-		Assert.True(EngineLoop.Send("GiftBox(Clone)", "EndDialog"));
+		GameRun.Until(() => EngineLoop.Find("GiftBox(Clone)") == null, 2);
 
 		// the check-in calendar again: today, day 1, is taken
 		GameRun.Until(() =>

@@ -29,12 +29,11 @@ public class ShopTests
 		Assert.Equal("300", Text("SceneShop/dlg_buy/list/shopbuy_1/dialog/text_buy_price"));
 		GameRun.Tap("SceneShop/dlg_buy/list/shopbuy_1/dialog/shopbuy_bt_buy_0");
 		GameRun.Until("dialog_muti_buy(Clone)/DLG/bt_yes");
-		Assert.True(EngineLoop.Send("dialog_muti_buy(Clone)", "dlgReady"));
+		// its buttons answer once its opening clip has made it ready
+		EngineLoop.Wait(1.2f);
 		GameRun.Tap("dialog_muti_buy(Clone)/DLG/bt_yes");
 		// the dialog closes once the server took the purchase
-		Animator anim = EngineLoop.Find("dialog_muti_buy(Clone)").GetComponent<Animator>();
-		GameRun.Until(() => anim.GetCurrentAnimatorStateInfo(0).IsName("dialogOut"));
-		Assert.True(EngineLoop.Send("dialog_muti_buy(Clone)", "EndDialog"));
+		GameRun.Until(() => EngineLoop.Find("dialog_muti_buy(Clone)") == null, 5);
 
 		GameRun.Tap("SceneShop/head_bar/bt_sell");
 		// the list is drawn again once the equipped items are checked

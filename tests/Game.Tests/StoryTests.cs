@@ -63,8 +63,7 @@ public class StoryTests
 		Assert.False(StoryRuntime.Get().IsLockMode());
 		Assert.Equal(3, GamePlay.data.Player.GAMESWITCH[0]);
 		GameRun.Until("cinematic01(Clone)", 5);
-		// its animation's end event
-		Assert.True(EngineLoop.Send("cinematic01(Clone)", "EndAnimation"));
+		// its clip's end hands on
 		GameRun.Until(() => EngineLoop.SceneName == "ScenePrepareS", 5);
 		Assert.Empty(EngineLoop.Errors);
 	}

@@ -203,6 +203,7 @@ namespace UnityEngine
             Application.NewDataFolder();
             PlayerPrefs.Reset();
             Resources.Reset();
+            Animator.Reset();
         }
 
         // ---- the frame ----
@@ -226,6 +227,7 @@ namespace UnityEngine
 
             RunInvokes();
             RunCoroutines(false);
+            Animator.Run();
             foreach (var b in live)
                 if (b.started && b.isActiveAndEnabled && !b.destroyed) Call(b, "LateUpdate");
             // the GUI pass draws nothing, but the game keeps state there too
@@ -276,6 +278,7 @@ namespace UnityEngine
             {
                 mb.enabledCalled = true;
                 Call(mb, "OnEnable");
+                Animator.Wake(mb);
             }
         }
 
