@@ -67,10 +67,12 @@ public static class GameRun
 
 	public static void Tap(string strPath) => Assert.True(EngineLoop.Tap(strPath), "nothing to tap at " + strPath);
 
-	/// <summary>Taps a dialog's OK button; its closing clip ends it.</summary>
+	/// <summary>Taps a dialog's OK button (once no fade or call to the server holds the buttons); its
+	/// closing clip ends it.</summary>
 	public static void Ok(string strDialog)
 	{
 		GameObject dialog = EngineLoop.Find(strDialog);
+		Until(() => !SceneManage.m_bShowFadeIn && !CallService.Use(null).IsLoading());
 		Tap(strDialog + "/DLG/button/buttonOK");
 		Until(() => !dialog, 2);
 	}

@@ -45,8 +45,7 @@ public class SocialTests
 		ToFriends();
 		GameRun.Tap("friend_dialog/DLG/page_friend/bt_friend_list");
 		GameRun.Until("friend_list_box(Clone)");
-		// the box's opening animation ends by asking for the list
-		Send("friend_list_box(Clone)", "dlgReady");
+		// the box's opening clip ends by asking for the list
 		GameRun.Until("list_0/player_info/text_name");
 		Assert.Equal("Rook Vale", EngineLoop.Find("list_0/player_info/text_name").GetComponent<TextMesh>().text);
 		Assert.Equal("1/20", Text("friend_list_box(Clone)/DLG/bg/text_friendslot"));
@@ -81,8 +80,6 @@ public class SocialTests
 		ToFriends();
 		// a request from another player; accepting it shows the server's word
 		Tap("friend_dialog/DLG/page_friend/bt_friend_requests");
-		GameRun.Until("friend_request_box(Clone)");
-		Send("friend_request_box(Clone)", "dlgReady");
 		GameRun.Until("friend_request_box(Clone)/m_listDrag/list_0/player_info/text_name");
 		Assert.Equal("Ash Wren", EngineLoop.Find("friend_request_box(Clone)/m_listDrag/list_0/player_info/text_name").GetComponent<TextMesh>().text);
 		Tap("friend_request_box(Clone)/m_listDrag/list_0/bt_add");
@@ -90,7 +87,8 @@ public class SocialTests
 		Assert.Equal("FRIEND", Text("GameDialog(Clone)/DLG/dialog/header"));
 		Assert.Equal("Done.", Text("GameDialog(Clone)/DLG/dialog/message"));
 		GameRun.Ok("GameDialog(Clone)");
-		Send("friend_request_box(Clone)", "EndDialog");
+		Tap("friend_request_box(Clone)/DLG/bt_close");
+		GameRun.Until(() => EngineLoop.Find("friend_request_box(Clone)") == null, 2);
 
 		// the search shows the player's own id and sends the one typed first, before the code
 		// looked its field up; its buttons are off while the answer (naming that id) is up
@@ -106,12 +104,11 @@ public class SocialTests
 		GameRun.Ok("GameDialog(Clone)");
 		EngineLoop.Wait(0.1f);
 		Assert.True(EngineLoop.Find("friend_search_dialog(Clone)/DLG/Button").GetComponent<UnityEngine.UI.Button>().enabled);
-		Send("friend_search_dialog(Clone)", "EndDialog");
+		Send("friend_search_dialog(Clone)", "ClickClose");
+		GameRun.Until(() => EngineLoop.Find("friend_search_dialog(Clone)") == null, 2);
 
 		// a ranked player to invite; the reward tab is drawn from the same reply
 		Tap("friend_dialog/DLG/page_friend/bt_friend_invite");
-		GameRun.Until("friend_invite_box(Clone)");
-		Send("friend_invite_box(Clone)", "dlgReady");
 		GameRun.Until("friend_invite_box(Clone)/m_listDrag/list_0/player_info/text_name");
 		Assert.Equal("KEL MOSS", EngineLoop.Find("friend_invite_box(Clone)/m_listDrag/list_0/player_info/text_name").GetComponent<TextMesh>().text);
 		Tap("friend_invite_box(Clone)/m_listDrag/list_0/bt_invite");
