@@ -9,7 +9,7 @@ static class SceneHolds
     public static readonly string[] Paths =
     {
         "SceneManage",
-        "SceneInventory/InventoryDialog", "SceneLibrary/LibraryDlg", "SceneLibrary/library_heroes/LibHeroListView",
+        "SceneInventory/InventoryDialog", "ScenePrepareS/main_obj/PlayerConsole/bt_chat/ChatButtonBar", "SceneLibrary/LibraryDlg", "SceneLibrary/library_heroes/LibHeroListView",
         "SceneLibrary/library_item/LibItemListView", "SceneLibrary/library_arcane/LibArcaneListView",
         "SceneLibrary/library_story/LibStoryListView", "SceneAreaMap/PrepareBattleWindow/PrepareBattleDialog/PrepareBattleDialog",
         "SceneBattle/UI_Money/UIBattleMoney", "SceneRaidResult/DialogRaidResult", "SceneMap/bt_zodiac/MenuButtonZodiac",

@@ -92,12 +92,21 @@ public static class GameRun
 		Assert.Empty(EngineLoop.Errors);
 	}
 
-	/// <summary>The same first launch to the home, the day's bonus taken (it follows the check-in calendar).</summary>
+	/// <summary>The same first launch to the home, the day's bonus taken (it follows the check-in
+	/// calendar) and the special bundle closed.</summary>
 	public static void Home(string strName = "Mira Stone")
 	{
 		ToHome(strName);
 		Until("DailyBonus(Clone)/bt_yes");
 		Tap("DailyBonus(Clone)/bt_yes");
+		CloseBundle();
+	}
+
+	/// <summary>Closes the special bundle that the home pops up once its chat is connected.</summary>
+	public static void CloseBundle()
+	{
+		Until("bundlePopup3D(Clone)/DLG/bt_close/bt_close");
+		Tap("bundlePopup3D(Clone)/DLG/bt_close/bt_close");
 	}
 
 	/// <summary>The same first launch as far as the home and its check-in calendar, closed.</summary>
@@ -134,7 +143,8 @@ public static class GameRun
 		});
 	}
 
-	/// <summary>The saved player's next launch, after the sign-up: the log-in, on to the home.</summary>
+	/// <summary>The saved player's next launch, after the sign-up: the log-in, on to the home and its
+	/// special bundle, closed.</summary>
 	public static void HomeAsSavedPlayer()
 	{
 		ToHome();
@@ -142,5 +152,6 @@ public static class GameRun
 		Until("SceneTitle/Touch To Start", 60);
 		Tap("SceneTitle/Touch To Start");
 		Until(() => EngineLoop.SceneName == "ScenePrepareS", 60);
+		CloseBundle();
 	}
 }

@@ -16,6 +16,7 @@ public class RewardTests
 		Assert.Equal("POTION", Text("DailyBonus(Clone)/item_detail/text_name"));
 		Assert.Equal("X 2", Text("DailyBonus(Clone)/item_detail/text_num"));
 		GameRun.Tap("DailyBonus(Clone)/bt_yes");
+		GameRun.CloseBundle();
 
 		// a wish spins the reel to the server's reward, shown as the day's bonus is
 		GameRun.Until(() =>

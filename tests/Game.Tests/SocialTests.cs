@@ -127,8 +127,8 @@ public class SocialTests
 		GameRun.ToMap();
 		GameRun.Until(() => !SceneManage.m_bShowFadeIn);
 		GameRun.Tap("SceneMap/PlayerConsole/bt_chat");
-		// log-in, the room list, the first room joined and its welcome
-		GameRun.Until(() => socketmanager.getLatedMsg()?.text == "Welcome to the chat room");
+		// log-in, the room list, the first room joined and its welcome (the home's chat bar joined it)
+		GameRun.Until(() => socketmanager.getLatedMsg()?.text == "Welcome to the chat room" && EngineLoop.Find("ChatBox/DLG/InputField") != null);
 		Assert.True(EngineLoop.Type("ChatBox/DLG/InputField", "hello there"));
 		Assert.Equal("", EngineLoop.Find("ChatBox/DLG/InputField").GetComponent<UnityEngine.UI.InputField>().text);
 		// the room hands the line back to everyone in it, the sayer too; the list scrolls to it
@@ -341,11 +341,6 @@ public class SocialTests
 		CreateGuild();
 		Tap(Joined + "/bt_back");
 		GameRun.Until(() => EngineLoop.SceneName == "ScenePrepareS" && !SceneManage.m_bShowFadeIn);
-		// what the home holds: the chat bar showing the room's last line (it refreshes when the box
-		// changes rooms); it is added here, not registered: a connected chat lets the home's special
-		// bundle pop up on its own, which every other test from the home would then meet
-		EngineLoop.Find("ScenePrepareS/main_obj/PlayerConsole/bt_chat").AddComponent<ChatButtonBar>();
-
 		// the chat bar joins a member to the public room and the guild's, each with its welcome
 		GameRun.Until(() => socketmanager.getLatedGuildMsg()?.text == "Welcome to the Guild chat");
 		Assert.Equal("Welcome to the chat room", socketmanager.getLatedMsg().text);
@@ -357,6 +352,10 @@ public class SocialTests
 		GameRun.Until(() => EngineLoop.Dump("ChatBox/DLG/Scroll View").Contains("(Guild)</color> : to arms\""));
 		Assert.DoesNotContain(socketmanager.getListMsg(), m => m.text == "to arms");
 		Assert.EndsWith(" : to arms", EngineLoop.Find("ScenePrepareS/main_obj/PlayerConsole/bt_chat/TextTalk").GetComponent<UnityEngine.UI.Text>().text);
+		// back on the public tab, the bar shows the public room's last line again
+		Tap("ChatBox/DLG/bottom_bar/bt_tab_normal");
+		GameRun.Until(() => ChatBox.s_nRoomTypeMode == 0);
+		Assert.EndsWith("[Welcome to the chat room]</color>", EngineLoop.Find("ScenePrepareS/main_obj/PlayerConsole/bt_chat/TextTalk").GetComponent<UnityEngine.UI.Text>().text);
 		Assert.Empty(EngineLoop.Errors);
 	}
 }
