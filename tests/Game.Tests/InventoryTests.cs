@@ -90,7 +90,8 @@ public class InventoryTests
 	public void CraftingTakesTheMaterialsAndTheQueueShowsTheItem()
 	{
 		GameRun.HomeAsSavedPlayer();
-		Press("bt_craft", "craft_dlg/m_listDrag/craft_1/bt_craft");
+		Press("bt_craft", "craft_dialog(Clone)");
+		GameRun.Until("craft_dlg/list/craft_1/bt_craft");
 
 		// the equipment recipes: the sword takes three ore, the armor four, of five held
 		Assert.Equal("BRONZE SWORD", Text("craft_0/item_name_text"));
@@ -104,15 +105,20 @@ public class InventoryTests
 		GameRun.Until(() => EngineLoop.Find("craft_dlg_shortcut(Clone)") == null);
 		GameRun.Tap("craft_1/bt_craft");
 		GameRun.Until("GameDialog_OK_CANCEL_Lock(Clone)/DLG/button/buttonOK");
+		GameRun.Until(() => Text("craft_detail/text_header") == "BRONZE ARMOR");
 		GameRun.Ok("GameDialog_OK_CANCEL_Lock(Clone)");
 		GameRun.Until(() => Text("craft_1/materials_pos_1/text") == "1/4");
 		Assert.Equal("1/3", Text("craft_0/materials_pos_1/text"));
 		Assert.Equal(4850, GamePlay.data.Player.Gold);
 
 		GameRun.Tap("main_bt/bt_crafting_list");
-		GameRun.Until("m_listDrag/crafting_0/text_crafting");
+		GameRun.Until("list/crafting_0/text_crafting");
 		Assert.Equal("BRONZE ARMOR", Text("crafting_0/item_name_text"));
 		Assert.Equal("X50", Text("crafting_1/bg_lock/text_num"));
+		// closing the list brings the home back
+		GameRun.Tap("craft_dlg/bt_close");
+		GameRun.Until(() => EngineLoop.Find("craft_dialog(Clone)") == null);
+		Assert.NotNull(EngineLoop.Find("ScenePrepareS/main_obj/MainButton"));
 		Assert.Empty(EngineLoop.Errors);
 	}
 
