@@ -5,7 +5,9 @@ static class SceneHolds
     // every scene of the game holds a SceneManage (fades, sound, loading) beside its controller;
     // "Scene/Behaviour": what one scene holds beside it ("Scene/path/Behaviour": on an object in it,
     // made there, so that its parent counts it); "Prefab/Behaviour" and "Prefab/path/Behaviour": what
-    // a prefab held, by the path Resources.Load takes (or its asset name in a bundle)
+    // a prefab held, by the path Resources.Load takes (or its asset name in a bundle); an entry ending in
+    // "Behaviour.field=value" holds the behaviour with a value that the file gave it, one ending in
+    // "tag=value" gives the object the file's tag
     public static readonly string[] Paths =
     {
         "SceneManage",
@@ -45,5 +47,16 @@ static class SceneHolds
         "UI/guild/dialog_guild_upgrade/DLG/dialog_buff/dialog_change_buff/buff_type/bt_buffSlot_2/HudInput",
         "Camera/arenaStart_cam/CameraAnimation", "SceneBattle/CenematicCam/camLock/CameraAnimation",
         "area_field/areaPos/areaSpot_1/HudInput", "area_field/areaPos/areaSpot_2/HudInput", "area_field/areaPos/areaSpot_3/HudInput",
+        "Prepare/CharacterManage/CharacterEquipment/EquipmentBox_Remove/EquipmentDetailWindows.m_bForRemove=true",
+        "UI/popUp/popUp_arena_defeat/ArenaVictoryDLG.m_nMode=1", "SceneEditScript/SceneEditScript.strNameChar=he001_arin",
+        "Prepare/Enhance_result/EnhanceResult.m_Effect=effect_0,effect_1,effect_2,effect_3,effect_4,effect_5",
+        "UI/popUp/popUp_player/popup/popUp_playerLV/bt_ok/bt_ok/tag=alway", "UI/popUp/popUp_quest/popup/popUp_quest/bt_ok/bt_ok/tag=alway",
+        "UI/popUp/popUp_herolevelmax/popup/popUp_herolevelmax/bt_ok/bt_ok/tag=alway",
+        "SceneLibrary/library_heroes/sort_box/sort_rank/HudInput", "SceneLibrary/library_heroes/sort_box/sort_name/HudInput",
+        "SceneLibrary/library_heroes/sort_box/sort_race/HudInput", "SceneLibrary/library_heroes/sort_box/sort_atk type/HudInput",
+        "SceneInventory/main_dlg/bt_multi_sell/VisittFriendControll", "SceneBattle/action_time/ShowGameDataText.strType=action_time_countdown",
+        "UI/arena/ArenaMatchingBox/DLG/bt_refresh/text_time/ShowGameDataText.strType=arena_refresh_countdown",
+        "UI/popUp/popUp_arena_victory/popUp_playerLV/bt_ok/text_time/ShowGameDataText.strType=arena_popup_countdown",
+        "UI/popUp/popUp_arena_defeat/popUp_playerLV/bt_ok/text_time/ShowGameDataText.strType=arena_popup_countdown",
     };
 }

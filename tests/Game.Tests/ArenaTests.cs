@@ -67,6 +67,8 @@ public class ArenaTests
 		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
 		GameRun.Until("popUp_arena_defeat(Clone)/taunt_box/text_rival");
 		Assert.Equal("Rook", Text("popUp_arena_defeat(Clone)/taunt_box/text_rival"));
+		// a defeat shows the rival's taunt, not the player's own
+		Assert.Equal("GOOD GAME!", Text("popUp_arena_defeat(Clone)/taunt_box/bubble/text_taunt"));
 		GameRun.Tap("popUp_arena_defeat(Clone)/popUp_playerLV/bt_ok/bt_ok");
 
 		GameRun.Until("RankShowDLG_rankUP(Clone)/DLG/text_rank_num");

@@ -78,6 +78,15 @@ public class HeroTests
 		GameRun.Tap(Equip + "EquipmentBox_Inventory/closeButton");
 		GameRun.Until(() => Text(Manage + "/TabInfo/infoGroup/infoStat/AdditionGroup/TextAtk") == "+ 15");
 		GameRun.Until(() => !CallService.Use(null).IsLoading());
+		// the sword's slot opens its remove window, which takes it off again
+		GameRun.Tap(Manage + "/EquipmentSlot/itemSlot_1");
+		GameRun.Until(Equip + "EquipmentBox_Remove/OKButton");
+		GameRun.Tap(Equip + "EquipmentBox_Remove/OKButton");
+		GameRun.Until(() => lyra.GetEquipSlot(0) == "0");
+		Assert.Equal(1, GamePlay.data.Player.GetItemSlotFromInvId("i2").Count);
+		GameRun.Tap(Equip + "EquipmentBox_Inventory/closeButton");
+		GameRun.Until(() => Text(Manage + "/TabInfo/infoGroup/infoStat/AdditionGroup/TextAtk") == "");
+		GameRun.Until(() => !CallService.Use(null).IsLoading());
 		GameRun.Tap(Manage + "/backButton");
 		GameRun.Until(() => EngineLoop.Find(Manage) == null && EngineLoop.Find(List) != null);
 		Assert.Empty(EngineLoop.Errors);

@@ -60,12 +60,6 @@ public class InventoryTests
 	public void EnhancingShowsTheNewLevelAndTheDetailTakesIt()
 	{
 		ToSword();
-		// the result's effects, one a stone, as the result prefab wired them
-		EnhanceResult result = ((GameObject)Resources.Load("Prepare/Enhance_result")).GetComponent<EnhanceResult>();
-		result.m_Effect = new GameObject[6];
-		for (int i = 0; i < 6; i++)
-			result.m_Effect[i] = result.transform.Find("effect_" + i).gameObject;
-
 		GameRun.Until("item_detail/bt_enhance");
 		GameRun.Tap("item_detail/bt_enhance");
 		GameRun.Until("inventory_enhance(Clone)/enhance_set/bt_enhance1");

@@ -34,6 +34,11 @@ public class LibraryTests
 		Assert.Equal("LYRA", Text("libCharacterDetail(Clone)/TextHeroName"));
 		GameRun.Tap("libCharacterDetail(Clone)/backButton");
 		GameRun.Until(() => EngineLoop.Find("libCharacterDetail(Clone)") == null);
+		// sorted by race, the elf comes first
+		GameRun.Tap("SceneLibrary/library_heroes/bt_sort");
+		GameRun.Until("SceneLibrary/library_heroes/sort_box/sort_race");
+		GameRun.Tap("SceneLibrary/library_heroes/sort_box/sort_race");
+		GameRun.Until(() => EngineLoop.Find("SceneLibrary/library_heroes/list/list_0/card/text")?.GetComponent<TypogenicText>().Text == "Lyra");
 
 		// the equipment, a piece's detail with its set
 		Tab("bt_items");

@@ -81,7 +81,7 @@ public class RewardTests
 		GameRun.Until("popUp_player(Clone)/popup/popUp_playerLV/icon/text_lv");
 		Assert.Equal("2", Text("popUp_player(Clone)/popup/popUp_playerLV/icon/text_lv"));
 		Assert.Equal("Mira Stone", Text("popUp_player(Clone)/popup/popUp_playerLV/icon/text_"));
-		Assert.True(EngineLoop.Send("popUp_player(Clone)", "OnClose"));
+		GameRun.Tap("popUp_player(Clone)/popup/popUp_playerLV/bt_ok/bt_ok");
 		GameRun.Until("GameDialogPlayerLevelUp(Clone)");
 		GameRun.Until("GameDialogPlayerLevelUp(Clone)/DLG/dialog/attribute_value/1");
 		Assert.Equal("50", Text("GameDialogPlayerLevelUp(Clone)/DLG/dialog/attribute_value/1"));
@@ -90,7 +90,7 @@ public class RewardTests
 		// then the quest it finished; closing it tells the server the last one was seen
 		GameRun.Until("popUp_quest(Clone)/popup/popUp_quest/icon/text_questname");
 		Assert.Equal("Win a battle", Text("popUp_quest(Clone)/popup/popUp_quest/icon/text_questname"));
-		Assert.True(EngineLoop.Send("popUp_quest(Clone)", "OnClose"));
+		GameRun.Tap("popUp_quest(Clone)/popup/popUp_quest/bt_ok/bt_ok");
 		GameRun.Until(() => EngineLoop.Find("popUp_quest(Clone)") == null);
 		Assert.Empty(EngineLoop.Errors);
 	}

@@ -52,7 +52,9 @@ namespace UnityEngine
         /// "Scene/path/Behaviour" the object at that path under the root (the objects on the path are
         /// made, so a parent counts the children named). In the same way "Prefab/Behaviour" and
         /// "Prefab/path/Behaviour" stand for what a prefab held, Prefab being the path Resources.Load
-        /// takes or the asset's name in a bundle: the placeholder prefab, and so each clone, holds it.</summary>
+        /// takes or the asset's name in a bundle: the placeholder prefab, and so each clone, holds it.
+        /// "…/Behaviour.field=value" holds it with a value that the file gave it, "…/tag=value" gives the
+        /// object the file's tag.</summary>
         public static void Register(Assembly game, params string[] everySceneHolds)
         {
             if (!gameAssemblies.Contains(game)) gameAssemblies.Add(game);
@@ -479,15 +481,26 @@ namespace UnityEngine
         }
 
         // what the missing scene or prefab file named so held: an entry "name/Behaviour" is on its root,
-        // "name/path/Behaviour" on the object at that path under it (made there, as a look-up makes it)
+        // "name/path/Behaviour" on the object at that path under it (made there, as a look-up makes it);
+        // "name/[path/]Behaviour.field=value" is a behaviour held with a value that the file gave it (a
+        // GameObject[] is the paths of objects under its holder, comma separated), "name/[path/]tag=value"
+        // the tag that the file gave an object
         internal static void Hold(GameObject root, string name)
         {
             foreach (var held in everyScene.Where(h => h.StartsWith(name + "/", StringComparison.OrdinalIgnoreCase)))
             {
-                string rest = held.Substring(name.Length + 1);
-                int slash = rest.LastIndexOf('/');
-                if (SceneType(rest.Substring(slash + 1)) is Type t)
-                    (slash < 0 ? root : root.transform.Find(rest.Substring(0, slash)).gameObject).AddComponent(t);
+                string[] rest = held.Substring(name.Length + 1).Split('=', 2);
+                int slash = rest[0].LastIndexOf('/');
+                string[] member = rest[0].Substring(slash + 1).Split('.');
+                Type t = SceneType(member[0]);
+                if (t == null && member[0] != "tag") continue;
+                var go = slash < 0 ? root : root.transform.Find(rest[0].Substring(0, slash)).gameObject;
+                if (t == null) { go.tag = rest[1]; continue; }
+                var c = go.components.FirstOrDefault(x => x.GetType() == t) ?? go.AddComponent(t);
+                if (member.Length < 2) continue;
+                var f = t.GetField(member[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                f.SetValue(c, f.FieldType == typeof(GameObject[]) ? rest[1].Split(',').Select(p => go.transform.Find(p).gameObject).ToArray()
+                    : Convert.ChangeType(rest[1], f.FieldType, CultureInfo.InvariantCulture));
             }
         }
 
