@@ -68,6 +68,10 @@ public class BattleTests
 		Assert.Null(EngineLoop.Find("EnemyList_2/IconEnemy"));
 		Assert.NotNull(EngineLoop.Find("ItemList/ItemList_1"));
 		Assert.Null(EngineLoop.Find("ItemList/ItemList_2"));
+		// the team that goes in: three heroes and their battle power
+		GameRun.Until(() => EngineLoop.Dump("TeamList/battle_power_show").Contains("\"22\""));
+		Assert.NotNull(EngineLoop.Find("TeamList/SlotGroup/slot3/star"));
+		Assert.Null(EngineLoop.Find("TeamList/SlotGroup/slot4/star"));
 
 		// the stage is not cleared with three stars: no raid
 		GameRun.Tap("RaidMenu/button_raid_1");

@@ -143,7 +143,8 @@ public class MapTests
         Assert.Null(EngineLoop.Find("list_0/text_time"));
 
         Tap("list_0/bt_fight_0");
-        Assert.NotNull(EngineLoop.Find("SceneUnderWorld/UnderWorldPrepareBattleWindows"));
+        GameRun.Until("SceneUnderWorld/UnderWorldPrepareBattleWindows/PrepareBattleDialog/BattleButton");
+        Assert.Null(EngineLoop.Find("SceneUnderWorld/UnderWorldPrepareBattleWindows/PrepareBattleDialog/star"));
         Assert.Equal("103", GamePlay.GetCurrentStage().MapID);
     }
 
@@ -164,8 +165,13 @@ public class MapTests
         GameRun.Until("list_0/player_info/text_level", 2);
         Assert.Equal("Level 3", Text("list_0/player_info/text_level"));
         Tap("list_0/bt_fight_0");
-        Assert.NotNull(EngineLoop.Find("SceneZodiac/ZodiacPrepareBattleWindows"));
+        // the zodiac's own preparation (no star row) sends the zodiac's battle
+        const string P = "SceneZodiac/ZodiacPrepareBattleWindows/PrepareBattleDialog/";
+        GameRun.Until(P + "BattleButton");
+        Assert.Null(EngineLoop.Find(P + "star"));
         Assert.Equal("103", GamePlay.GetCurrentStage().MapID);
+        Tap(P + "BattleButton");
+        GameRun.Until(() => EngineLoop.SceneName == "SceneBattle");
     }
 
     [Fact]
