@@ -66,6 +66,7 @@ public class SceneSelectHeroForTest : SceneManage {
 		// Levels are stored zero-based and shown one-based: a stored 4 appears as "5".
 		ipHLV.text = string.Empty + (SceneBattleS.s_nHeroLV + 1);
 		ipELV.text = string.Empty + (SceneBattleS.s_nEnemyLV + 1);
+		SceneManage.m_bMainSceneInit = true;
 	}
 
 	/// <summary>

@@ -152,12 +152,15 @@ public class OptionsTests
 	[Fact]
 	public void TestScenesPickATestBattleSpawnModelsBrowseShadowsAndPlayASkill()
 	{
-		GameRun.ToMap();
-		// the hero test picker
-		EngineLoop.LoadScene("SceneSelectHeroForTest");
+		// the title's test button logs the saved player in straight to the hero test picker
+		GameRun.ToHome();
+		EngineLoop.LoadScene("SceneSplash");
+		GameRun.Until("SceneTitle/Touch To Start", 60);
+		Assert.True(EngineLoop.Send("SceneTitle", "ToTestAsset"));
+		GameRun.Tap("SceneTitle/Touch To Start");
 		const string C = "SceneSelectHeroForTest/Canvas/";
 		// the first slots hold the battle scene's own hero and monster; the second take the picks
-		GameRun.Until(() => EngineLoop.Find(C + "hero_group/Button_h2")?.GetComponent<Button>().interactable == true);
+		GameRun.Until(() => EngineLoop.Find(C + "hero_group/Button_h2")?.GetComponent<Button>().interactable == true, 60);
 		Assert.Equal("8\nhe008_dorn", EngineLoop.Find(C + "hero_group/Button_h1").GetComponent<Text>().text);
 		Assert.Equal("123\nmo123_giantslime", EngineLoop.Find(C + "enemy_group/Button_h1").GetComponent<Text>().text);
 		GameRun.Tap(C + "hero_group/Button_h2");
