@@ -7,7 +7,7 @@ static class SceneHolds
     // made there, so that its parent counts it); "Prefab/Behaviour" and "Prefab/path/Behaviour": what
     // a prefab held, by the path Resources.Load takes (or its asset name in a bundle); an entry ending in
     // "Behaviour.field=value" holds the behaviour with a value that the file gave it, one ending in
-    // "tag=value" gives the object the file's tag
+    // "tag=value" gives the object the file's tag, one ending in "position=x,y" its place
     public static readonly string[] Paths =
     {
         "SceneManage",
@@ -61,5 +61,17 @@ static class SceneHolds
         "UI/arena/ArenaMatchingBox/DLG/bt_refresh/text_time/ShowGameDataText.strType=arena_refresh_countdown",
         "UI/popUp/popUp_arena_victory/popUp_playerLV/bt_ok/text_time/ShowGameDataText.strType=arena_popup_countdown",
         "UI/popUp/popUp_arena_defeat/popUp_playerLV/bt_ok/text_time/ShowGameDataText.strType=arena_popup_countdown",
+        // the battle's skill bar at the screen's foot, below the line under which a touch is the bar's, its
+        // buttons side by side (the hover picks the nearest)
+        "SceneBattle/Skill_Interface/position=0,-4", "SceneBattle/ui_skill_lock/position=0,-3",
+        "SceneBattle/Skill_Interface/skill3D_1/position=-3,0", "SceneBattle/Skill_Interface/skill3D_2/position=-1.5,0",
+        "SceneBattle/Skill_Interface/skill3D_4/position=1.5,0",
+        "SceneBattle/Skill_Interface/skill3D_5/position=3,0", "SceneBattle/Skill_Interface/skill3D_guard/position=-4.5,0",
+        "SceneBattle/Skill_Interface/skill3D_item/position=4.5,0", "SceneBattle/Skill_Interface/skill_burst/position=6,0",
+        // the nationality list scrolls in a frame that shows a row and a bit of it
+        "UI/optionSetting/NationalitySelectorBox/m_listDrag/Drag.m_startPos=drag_start",
+        "UI/optionSetting/NationalitySelectorBox/m_listDrag/Drag.m_areaDragRef1=drag_top",
+        "UI/optionSetting/NationalitySelectorBox/m_listDrag/Drag.m_areaDragRef2=drag_bottom",
+        "UI/optionSetting/NationalitySelectorBox/drag_top/position=-2,0.1", "UI/optionSetting/NationalitySelectorBox/drag_bottom/position=2,-1.1",
     };
 }

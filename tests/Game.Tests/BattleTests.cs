@@ -235,10 +235,9 @@ public class BattleTests
 		EngineLoop.Wait(0.3f);
 		Assert.NotEqual(2, Field("m_nPlayerTurn"));
 
-		// the hero's first skill on a foe, then the cooldown it leaves; the skill bar sits at the
-		// screen's foot, away from the monsters' taps
+		// the hero's first skill on a foe, tapped where it is on the skill bar, on a tapped monster
+		// (the touch lands away from the bar), then the cooldown it leaves
 		GameCharacter hero = HeroTurn();
-		EngineLoop.Find("SceneBattle/Skill_Interface").transform.position = new Vector3(0, -5, 0);
 		int nSlot = Enumerable.Range(1, 4).First(i => hero.gSkill[i].skillType == 0 && hero.gSkill[i].target <= GameSkill.TARGET._GROUP_FOE && hero.gSkill[i].IsCanUse());
 		GameRun.Tap("Skill_Interface/skill " + nSlot);
 		EngineLoop.Wait(0.3f);

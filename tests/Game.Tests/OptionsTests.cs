@@ -72,11 +72,15 @@ public class OptionsTests
 	{
 		Options();
 		Tap(O + "/DLG/tab_account/bt_change_nationality");
-		Tap("NationalitySelectorBox(Clone)/m_listDrag/list_1");
-		Assert.Equal("THAILAND", EngineLoop.Find("NationalitySelectorBox(Clone)/DLG/text_current").GetComponent<TypogenicText>().Text);
+		// the list shows its first rows; dragged up, its first row comes round as the third, Japan
+		Assert.Null(EngineLoop.Find("NationalitySelectorBox(Clone)/m_listDrag/list_2"));
+		Assert.True(EngineLoop.Drag("NationalitySelectorBox(Clone)/m_listDrag/list_0", new Vector2(0, 170)));
+		EngineLoop.Wait(1);
+		Tap("NationalitySelectorBox(Clone)/m_listDrag/list_0");
+		Assert.Equal("JAPAN", EngineLoop.Find("NationalitySelectorBox(Clone)/DLG/text_current").GetComponent<TypogenicText>().Text);
 		Tap("NationalitySelectorBox(Clone)/DLG/bt_close");
 		GameRun.Until(() => EngineLoop.Find("NationalitySelectorBox(Clone)") == null, 5);
-		Assert.Equal("THAILAND", EngineLoop.Find(O + "/DLG/tab_account/text_flag_show_group/text_flag_show").GetComponent<TextMesh>().text);
+		Assert.Equal("JAPAN", EngineLoop.Find(O + "/DLG/tab_account/text_flag_show_group/text_flag_show").GetComponent<TextMesh>().text);
 		Assert.Equal("token1001", GamePlay.data.Player.StrToken);
 
 		// unchanged, the selector closes without a call

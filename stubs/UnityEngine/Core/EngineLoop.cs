@@ -54,7 +54,7 @@ namespace UnityEngine
         /// "Prefab/path/Behaviour" stand for what a prefab held, Prefab being the path Resources.Load
         /// takes or the asset's name in a bundle: the placeholder prefab, and so each clone, holds it.
         /// "…/Behaviour.field=value" holds it with a value that the file gave it, "…/tag=value" gives the
-        /// object the file's tag.</summary>
+        /// object the file's tag, "…/position=x,y" its place.</summary>
         public static void Register(Assembly game, params string[] everySceneHolds)
         {
             if (!gameAssemblies.Contains(game)) gameAssemblies.Add(game);
@@ -483,8 +483,9 @@ namespace UnityEngine
         // what the missing scene or prefab file named so held: an entry "name/Behaviour" is on its root,
         // "name/path/Behaviour" on the object at that path under it (made there, as a look-up makes it);
         // "name/[path/]Behaviour.field=value" is a behaviour held with a value that the file gave it (a
-        // GameObject[] is the paths of objects under its holder, comma separated), "name/[path/]tag=value"
-        // the tag that the file gave an object
+        // GameObject[] is the paths of objects under its holder, comma separated, a Transform the path of
+        // one from the file's root), "name/[path/]tag=value" the tag that the file gave an object and
+        // "name/[path/]position=x,y" the place where it put it
         internal static void Hold(GameObject root, string name)
         {
             foreach (var held in everyScene.Where(h => h.StartsWith(name + "/", StringComparison.OrdinalIgnoreCase)))
@@ -493,14 +494,16 @@ namespace UnityEngine
                 int slash = rest[0].LastIndexOf('/');
                 string[] member = rest[0].Substring(slash + 1).Split('.');
                 Type t = SceneType(member[0]);
-                if (t == null && member[0] != "tag") continue;
+                if (t == null && member[0] != "tag" && member[0] != "position") continue;
                 var go = slash < 0 ? root : root.transform.Find(rest[0].Substring(0, slash)).gameObject;
+                float[] xy = member[0] == "position" ? rest[1].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray() : null;
+                if (xy != null) { go.transform.localPosition = new Vector3(xy[0], xy[1], go.transform.localPosition.z); continue; }
                 if (t == null) { go.tag = rest[1]; continue; }
                 var c = go.components.FirstOrDefault(x => x.GetType() == t) ?? go.AddComponent(t);
                 if (member.Length < 2) continue;
                 var f = t.GetField(member[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 f.SetValue(c, f.FieldType == typeof(GameObject[]) ? rest[1].Split(',').Select(p => go.transform.Find(p).gameObject).ToArray()
-                    : Convert.ChangeType(rest[1], f.FieldType, CultureInfo.InvariantCulture));
+                    : f.FieldType == typeof(Transform) ? root.transform.Find(rest[1]) : Convert.ChangeType(rest[1], f.FieldType, CultureInfo.InvariantCulture));
             }
         }
 
