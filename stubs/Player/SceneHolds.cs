@@ -45,7 +45,7 @@ static class SceneHolds
         "UI/guild/dialog_guild_upgrade/DLG/dialog_buff/buffSlot/BuffSlotBtGroup/bt_buffSlot_4/HudInput",
         "UI/guild/dialog_guild_upgrade/DLG/dialog_buff/dialog_change_buff/buff_type/bt_buffSlot_1/HudInput",
         "UI/guild/dialog_guild_upgrade/DLG/dialog_buff/dialog_change_buff/buff_type/bt_buffSlot_2/HudInput",
-        "Camera/arenaStart_cam/CameraAnimation", "SceneBattle/CenematicCam/camLock/CameraAnimation",
+        "Camera/arenaStart_cam/CameraAnimation", "SceneBattle/CenematicCam/camLock/CameraAnimation", "SceneBattleS/CenematicCam/camLock/CameraAnimation",
         "area_field/areaPos/areaSpot_1/HudInput", "area_field/areaPos/areaSpot_2/HudInput", "area_field/areaPos/areaSpot_3/HudInput",
         "SceneZodiac/ZodiacPrepareBattleWindows/PrepareBattleDialog/PrepareBattleDialog.m_bZodiacMode=true",
         "SceneUnderWorld/UnderWorldPrepareBattleWindows/PrepareBattleDialog/PrepareBattleDialog.m_bUnderWorldMode=true",

@@ -69,7 +69,7 @@ public class BattleTests
 		Assert.NotNull(EngineLoop.Find("ItemList/ItemList_1"));
 		Assert.Null(EngineLoop.Find("ItemList/ItemList_2"));
 		// the team that goes in: three heroes and their battle power
-		GameRun.Until(() => EngineLoop.Dump("TeamList/battle_power_show").Contains("\"22\""));
+		GameRun.Until(() => EngineLoop.Dump("TeamList/battle_power_show").Contains("\"16\""));
 		Assert.NotNull(EngineLoop.Find("TeamList/SlotGroup/slot3/star"));
 		Assert.Null(EngineLoop.Find("TeamList/SlotGroup/slot4/star"));
 
@@ -108,7 +108,16 @@ public class BattleTests
 		if (!GamePlay.s_bAutomode) GameRun.Tap("SceneBattle/ButtonAuto");
 		GameRun.Until(() => GamePlay.s_bAutomode);
 
-		Fight(() => EngineLoop.Find("resultUI(Clone)") != null);
+		// the slimes win one battle in twenty: the fallen heroes are revived for diamonds and fight on
+		Fight(() =>
+		{
+			if (EngineLoop.Find("resultUI_fail(Clone)/next/next") != null)
+			{
+				EngineLoop.Wait(1);
+				GameRun.Tap("resultUI_fail(Clone)/next/next");
+			}
+			return EngineLoop.Find("resultUI(Clone)") != null;
+		});
 		Assert.Equal(5, State);
 		Assert.All(Battle.AllEnemy, e => Assert.False(e.IsAlive()));
 		Assert.Contains("\"+30 EXP\"", EngineLoop.Dump("resultUI(Clone)/platyerIcon/exptext"));

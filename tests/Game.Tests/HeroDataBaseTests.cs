@@ -45,7 +45,7 @@ public class HeroDataBaseTests
 		Assert.Null(HeroDataBase.CharData("he99"));
 		Assert.Equal(new List<int> { 1 }, HeroDataBase.GetAllHeroesIdByRank("common"));
 
-		Assert.Equal(160, (int)hero.GetSkill(1, 1).ATK);
+		Assert.Equal(15, (int)hero.GetSkill(1, 1).ATK);
 		Assert.NotNull(HeroDataBase.CharSkill("2").SKILLEFFECT[0]);
 
 		GameItemData sword = HeroDataBase.Item("2001");

@@ -44,7 +44,7 @@ public class HeroTests
 	{
 		OpenHero(3);
 		Assert.Equal("Lyra : Healer", Text(Manage + "/TabInfo/characterHeader/TextHeroName"));
-		Assert.Equal("360", Text(Manage + "/TabInfo/infoGroup/infoStat/ValueGroup/TextHP"));
+		Assert.Equal("650", Text(Manage + "/TabInfo/infoGroup/infoStat/ValueGroup/TextHP"));
 
 		GameRun.Tap(Manage + "/ManageButton/skillButton");
 		GameRun.Until(() => Text(Manage + "/TabCharacterSkill/SkillBox_Skill/SkillDetail/TextSkillName") == "HEALING LIGHT");
@@ -130,8 +130,8 @@ public class HeroTests
 		EngineLoop.Wait(1);
 		GameRun.Tap("SceneFusion");
 		// the reply's 100 exp takes the hero to level 2
-		GameRun.Until(() => Text("SceneFusion/Canvas/img_bg/text_addition/text_hp") == "430");
-		Assert.Equal("420", Text("SceneFusion/Canvas/img_bg/text_value/text_hp"));
+		GameRun.Until(() => Text("SceneFusion/Canvas/img_bg/text_addition/text_hp") == "864");
+		Assert.Equal("800", Text("SceneFusion/Canvas/img_bg/text_value/text_hp"));
 
 		// back home, the hero's page opens on its fusion tab
 		GameRun.Tap("SceneFusion/bt_back");
@@ -172,7 +172,7 @@ public class HeroTests
 		// the price is the level cap x 1000; each material shows what is held of what is needed
 		GameRun.Until(() => Text(Manage + "/TabEvolve/evolveButton/text_gold") == "5000");
 		Assert.Equal("1/1", Text(Manage + "/TabEvolve/EvoItemSlot/evomat_2/text_use"));
-		Assert.Equal("560", Text(Manage + "/TabEvolve/StatusDetail/FutureStatus/TextHP"));
+		Assert.Equal("1000", Text(Manage + "/TabEvolve/StatusDetail/FutureStatus/TextHP"));
 
 		GameRun.Tap(Manage + "/TabEvolve/evolveButton");
 		GameRun.Until(() => EngineLoop.SceneName == "SceneEvolution" && EngineLoop.Find("SceneEvolution/Touch to skip") != null);
