@@ -88,6 +88,10 @@ public static class GameServer
 			ctx.Response.StatusCode = 404;
 			reply = Encoding.UTF8.GetBytes("no file for " + strPath + " " + form["cmd"]);
 		}
+		// The listener drops a kept-alive connection after 15 s idle, sooner than a client's pool lets
+		// one go (60 s): a request sent on it as it dropped failed ("Broken pipe"). Each reply closes
+		// its connection, so no client holds one that the listener may drop.
+		ctx.Response.KeepAlive = false;
 		ctx.Response.ContentLength64 = reply.Length;
 		ctx.Response.OutputStream.Write(reply, 0, reply.Length);
 		ctx.Response.Close();
