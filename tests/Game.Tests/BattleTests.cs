@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 // The battle as the player reaches it: from the map to the first stage's preparation dialog, then
-// the battle scene's turns, its result and its drops.
+// the battle scene's turns, its options, its result and its drops.
 public class BattleTests
 {
 	static readonly FieldInfo s_fieldState = typeof(SceneBattle).GetField("m_nState", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -256,5 +256,38 @@ public class BattleTests
 		Fight(() => Field("m_nCurentAttacker") != Battle.AllPlayer.ToList().IndexOf(hero) || State != 2);
 		Assert.False((bool)hero.gSkill[nSlot].IsCanUse());
 		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void OptionsTurnTheCameraAndGoHome()
+	{
+		ToPrepare();
+		ToBattle();
+		// the options button answers once the battle is set up
+		GameRun.Until(() => EngineLoop.Tap("SceneBattle/Setting") && EngineLoop.Find("battle_option(Clone)") != null);
+		const string B = "battle_option(Clone)/DLG/";
+		EngineLoop.Wait(0.3f);
+		// the camera goes through its three locks (the term "CAM" shows its number) and back to automatic
+		foreach (string strCam in new[] { "CAM", "CAM", "CAM", "CAM_AUTO" })
+		{
+			TapAndWait(B + "bt_cam");
+			Assert.Equal(strCam, EngineLoop.Find(B + "bt_cam/text").GetComponent<TypogenicText>().Text);
+		}
+		TapAndWait(B + "bt_continue");
+		Assert.Null(EngineLoop.Find("battle_option(Clone)"));
+
+		// home, once confirmed, leaves the stage through the server
+		TapAndWait("SceneBattle/Setting");
+		TapAndWait(B + "bt_home");
+		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
+		GameRun.Until(() => EngineLoop.SceneName == "ScenePrepareS", 10);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	// a button's callback runs once its click animation has played
+	static void TapAndWait(string strPath)
+	{
+		GameRun.Tap(strPath);
+		EngineLoop.Wait(0.3f);
 	}
 }
