@@ -99,19 +99,24 @@ public static class GameServer
 
 	// The reply file holds the whole reply with "data" in plain JSON; "data" goes out encoded as
 	// CallService decodes it. A value "{{field}}" in the file stands for that field of the request.
+	// Where a reply depends on a field's value, data/<cmd>.<field>=<value>.json answers that value.
 	static byte[] Command(string strCmd, string strData)
 	{
+		string strRequest = GameEncryption.Decrypt(strData ?? string.Empty);
+		JsonObject request = (strRequest.StartsWith("{") ? JsonNode.Parse(strRequest) as JsonObject : null) ?? new JsonObject();
 		string strFile = Path.Combine(s_strData, strCmd + ".json");
+		foreach (var field in request)
+		{
+			string strByValue = Path.Combine(s_strData, strCmd + "." + field.Key + "=" + field.Value + ".json");
+			if (field.Value is JsonValue && File.Exists(strByValue))
+				strFile = strByValue;
+		}
 		if (!File.Exists(strFile))
 			return null;
 
 		string strReply = File.ReadAllText(strFile);
-		string strRequest = GameEncryption.Decrypt(strData ?? string.Empty);
-		if (strRequest.StartsWith("{") && JsonNode.Parse(strRequest) is JsonObject request)
-		{
-			foreach (var field in request)
-				strReply = strReply.Replace("\"{{" + field.Key + "}}\"", field.Value?.ToJsonString() ?? "null");
-		}
+		foreach (var field in request)
+			strReply = strReply.Replace("\"{{" + field.Key + "}}\"", field.Value?.ToJsonString() ?? "null");
 
 		JsonNode reply = JsonNode.Parse(strReply);
 		if (reply["data"] is JsonObject || reply["data"] is JsonArray)

@@ -162,7 +162,7 @@ public class ArenaTests
 		Assert.Equal("FLAME PACT", Text("arcane_list(Clone)/arcane_info/text_arcane_name"));
 		Assert.Equal("X 10", Text("arcane_list(Clone)/arcane_info/unlock_section/text_diamondnum"));
 		Assert.Null(EngineLoop.Find("arcane_list(Clone)/arcane_info/bt_arcane_use"));
-		Assert.Equal("0 / 1", Text("arcane_list(Clone)/arcane_info/unlock_section/gain_item/materials_pos_2/text"));
+		Assert.Equal("1 / 1", Text("arcane_list(Clone)/arcane_info/unlock_section/gain_item/materials_pos_2/text"));
 
 		GameRun.Tap("arcane_list(Clone)/arcane_info/unlock_section/bt_arcane_unlock_diamond");
 		GameRun.Until("arcane_list(Clone)/arcane_info/bt_arcane_use");

@@ -1,6 +1,4 @@
-using System.IO;
 using System.Reflection;
-using LitJson;
 using UnityEngine;
 using Xunit;
 
@@ -22,22 +20,7 @@ public class BattleTests
 		return Battle.AllPlayer[Field("m_nCurentAttacker")];
 	}
 
-	/// <summary>A new player from the start to the map, the first area, its first stage's dialog.</summary>
-	/// <summary>The new player's save as one who cleared the stages with three stars, raids left.</summary>
-	static void Cleared(params string[] maps) => Saved(null, maps);
-
-	static void Saved(string strBelt, params string[] maps)
-	{
-		GameRun.ToMap();
-		JsonData js = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "user_register_guest.json")))["data"]["gameplay_data"];
-		js["pass"] = JsonMapper.ToObject("[]");
-		foreach (string m in maps)
-			js["pass"].Add(JsonMapper.ToObject("{\"map_id\":\"" + m + "\",\"score\":[3,0,0]}"));
-		js["rc"] = 5;
-		if (strBelt != null) js["blt"] = JsonMapper.ToObject(strBelt);
-		GamePlay.data.Player.Load(js);
-	}
-
+	/// <summary>From the map (a new player's, from the start, unless told), the first area, a stage's dialog.</summary>
 	static void ToPrepare(bool bNewPlayer = true, int nStage = 1)
 	{
 		if (bNewPlayer) GameRun.ToMap();
@@ -137,6 +120,9 @@ public class BattleTests
 
 		GameRun.Tap("openItem/NextButton/NextButton");
 		GameRun.Until(() => EngineLoop.SceneName == "SceneAreaMap");
+		// the won stage comes back passed and opens the next
+		Assert.True(GamePlay.data.Player.IsPassedMap("8"));
+		GameRun.Until(() => EngineLoop.Find("area_field/areaPos/areaSpot_0_2")?.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("areaSpotIdle") ?? false);
 		Assert.Empty(EngineLoop.Errors);
 	}
 
@@ -175,7 +161,8 @@ public class BattleTests
 	[Fact]
 	public void StageClearedWithThreeStarsIsRaidedAndTheRaidResultShown()
 	{
-		Cleared("101");
+		GameRun.HomeAsSavedPlayer();
+		GameRun.Adventure();
 		ToPrepare(false);
 
 		GameRun.Tap("RaidMenu/button_raid_1");
@@ -197,7 +184,8 @@ public class BattleTests
 	[Fact]
 	public void NextWaveKeepsTheHeroesHpAndItsBossTurnsAngryWhenLow()
 	{
-		Cleared("101", "102");
+		GameRun.HomeAsSavedPlayer();
+		GameRun.Adventure();
 		ToPrepare(false, 3);
 		ToBattle();
 		Assert.Single(Battle.AllEnemy);
@@ -223,8 +211,20 @@ public class BattleTests
 	[Fact]
 	public void HeroTurnUsesTheItemAndTheSkillTheTapsChoose()
 	{
-		// a potion (200 HP) twice on the belt
-		Saved("[{\"ivid\":\"i1\",\"n\":2},{\"ivid\":\"0\",\"n\":0},{\"ivid\":\"0\",\"n\":0},{\"ivid\":\"0\",\"n\":0},{\"ivid\":\"0\",\"n\":0},{\"ivid\":\"0\",\"n\":0}]");
+		// the saved player's three potions (200 HP) set on the belt from the inventory
+		GameRun.HomeAsSavedPlayer();
+		GameRun.Until(() =>
+		{
+			if (!SceneManage.m_bShowFadeIn && EngineLoop.Find("ScenePrepareS") != null) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_inven");
+			return EngineLoop.Find("SceneInventory/main_dlg/m_listDrag/item_0/Icon") != null;
+		});
+		GameRun.Tap("SceneInventory/main_dlg/m_listDrag/item_0/Icon");
+		GameRun.Until(() => EngineLoop.Dump("item_detail/text_header").Contains("\"POTION\""));
+		GameRun.Tap("item_detail/bt_set");
+		GameRun.Until(() => EngineLoop.Dump("belt_dlg/itm_1/text_num").Contains("\"X 3\""));
+		GameRun.Tap("SceneInventory/back_bt");
+		GameRun.Until(() => EngineLoop.Find("SceneInventory") == null);
+		GameRun.Adventure();
 		ToPrepare(false);
 		ToBattle();
 		if (GamePlay.s_bAutomode) GameRun.Tap("SceneBattle/ButtonAuto");
@@ -239,7 +239,7 @@ public class BattleTests
 		EngineLoop.Wait(0.3f);
 		GameRun.Tap(hurt.name);
 		Assert.Equal(250, (int)hurt.chStat.HP);
-		Assert.Contains("\"x1\"", EngineLoop.Dump("Item_Interface/item_1/text"));
+		Assert.Contains("\"x2\"", EngineLoop.Dump("Item_Interface/item_1/text"));
 		GameRun.Tap("Item_Interface/item_done");
 		EngineLoop.Wait(0.3f);
 		Assert.NotEqual(2, Field("m_nPlayerTurn"));

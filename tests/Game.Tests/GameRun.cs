@@ -83,7 +83,12 @@ public static class GameRun
 	public static void ToMap(string strName = "Mira Stone")
 	{
 		Home(strName);
-		// the adventure button, once the home's pop-ups are done
+		Adventure();
+	}
+
+	/// <summary>The home's adventure button, once the home's pop-ups are done, on to the world map.</summary>
+	public static void Adventure()
+	{
 		Until(() =>
 		{
 			if (!SceneManage.m_bShowFadeIn) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_adventure");
@@ -148,6 +153,12 @@ public static class GameRun
 	public static void HomeAsSavedPlayer()
 	{
 		ToHome();
+		LogInAgain();
+	}
+
+	/// <summary>The next launch of the player signed up: the saved player's log-in, on to the home.</summary>
+	public static void LogInAgain()
+	{
 		EngineLoop.LoadScene("SceneSplash");
 		Until("SceneTitle/Touch To Start", 60);
 		Tap("SceneTitle/Touch To Start");

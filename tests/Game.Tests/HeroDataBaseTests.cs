@@ -52,10 +52,10 @@ public class HeroDataBaseTests
 		Assert.Equal("Bronze Sword", sword.Name);
 		Assert.Contains(sword, HeroDataBase.AllCraftItem());
 
-		GameStage stage = HeroDataBase.Stage("102");
+		GameStage stage = HeroDataBase.Stage("9");
 		Assert.Equal(1, stage.m_nMapId);
 		Assert.Equal(2, stage.m_nStageId);
-		Assert.Equal("mo3", HeroDataBase.Stage("103").GetLastBoss().Name);
+		Assert.Equal("mo3", HeroDataBase.Stage("10").GetLastBoss().Name);
 
 		ArcaneCardData arcane = HeroDataBase.get().Arcane("1");
 		Assert.Equal("Flame Pact", arcane.Name);
@@ -76,12 +76,12 @@ public class HeroDataBaseTests
 	[Fact]
 	public void MapIdMakesItsStageCurrentAndUnknownChangesNothing()
 	{
-		Assert.Equal(0, HeroDataBase.CalZoneIDMapIDStageIDFromMapID(201));
-		Assert.Equal("201", GamePlay.GetCurrentStage().MapID);
+		Assert.Equal(0, HeroDataBase.CalZoneIDMapIDStageIDFromMapID(20));
+		Assert.Equal("20", GamePlay.GetCurrentStage().MapID);
 		Assert.Equal(1, GamePlay.data.CurrentMapId);
 
 		Assert.Equal(-1, HeroDataBase.CalZoneIDMapIDStageIDFromMapID(999));
-		Assert.Equal("201", GamePlay.GetCurrentStage().MapID);
+		Assert.Equal("20", GamePlay.GetCurrentStage().MapID);
 		Assert.Equal(-1, (int)HeroDataBase.GetZoneIDMapIDStageIDFromMapID(999)["map_id"]);
 		Assert.Null(HeroDataBase.GetGameStageFromMapID(999));
 	}

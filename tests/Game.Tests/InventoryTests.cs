@@ -90,11 +90,12 @@ public class InventoryTests
 		// the equipment recipes: the sword takes three ore, the armor four, of five held
 		Assert.Equal("BRONZE SWORD", Text("craft_0/item_name_text"));
 		Assert.Equal("5/4", Text("craft_1/materials_pos_1/text"));
-		// a material shows where it drops: two stages not yet passed, so locked
+		// a material shows where it drops: two stages passed, so open
 		GameRun.Tap("craft_1/materials_pos_1");
-		GameRun.Until("craft_dlg_shortcut(Clone)/m_listDrag/list_1/LockButton");
+		GameRun.Until("craft_dlg_shortcut(Clone)/m_listDrag/list_1/text_detail");
 		Assert.Equal("IRON ORE", Text("craft_dlg_shortcut(Clone)/craft_header/text_name"));
 		Assert.Equal("stage 1 - 3", Text("craft_dlg_shortcut(Clone)/m_listDrag/list_1/text_detail"));
+		Assert.Null(EngineLoop.Find("craft_dlg_shortcut(Clone)/m_listDrag/list_1/LockButton"));
 		GameRun.Tap("craft_dlg_shortcut(Clone)/bt_close");
 		GameRun.Until(() => EngineLoop.Find("craft_dlg_shortcut(Clone)") == null);
 		GameRun.Tap("craft_1/bt_craft");
@@ -149,15 +150,15 @@ public class InventoryTests
 		Assert.Null(EngineLoop.Find("Button Summon/bt_summon"));
 
 		GameRun.Until(() => !SceneManage.m_bShowFadeIn);
-		// the legendary summon counts the summons toward its ten
-		Assert.Equal("0/10", Text("bt_summon_legendrary/desc"));
+		// the legendary summon counts the summons toward its ten: the saved player has made them
+		Assert.Equal("READY", Text("bt_summon_legendrary/desc"));
 		GameRun.Tap("Button Stone/bt_stone_1");
 		GameRun.Until("stone1(Clone)");
 		// the first stone costs 5 diamonds a summon, 50 for ten
 		Assert.Equal("5", Text("Button Summon/bt_summon/text_value"));
 		Assert.Equal("50", Text("Button Summon/bt_summon_10/text_value"));
 
-		Assert.Equal(3, GamePlay.data.CharList.NumHero);
+		Assert.Equal(5, GamePlay.data.CharList.NumHero);
 		GameRun.Tap("Button Summon/bt_summon");
 		GameRun.Until("summonStage/effect");
 		GameRun.Until(() =>
@@ -166,7 +167,7 @@ public class InventoryTests
 			return EngineLoop.Find("SummonResultUI/Name/text_name") != null;
 		});
 		Assert.Equal("ARIN", Text("SummonResultUI/Name/text_name"));
-		Assert.Equal(14, GamePlay.data.CharList.NumHero);
+		Assert.Equal(16, GamePlay.data.CharList.NumHero);
 		Assert.Empty(EngineLoop.Errors);
 	}
 }

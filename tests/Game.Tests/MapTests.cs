@@ -1,24 +1,14 @@
-using System.IO;
-using LitJson;
 using UnityEngine;
 using Xunit;
 
 // The world map (chapters, the area map's stages, difficulty and star chests, the journey bar),
-// the underworld and the zodiac, from the start against the server stand-in. The tests stand for
-// what the prefab files held (the area map's stage spots, a list row's own component and art, the
-// journey bar's spots); GameRun registers the scenes' treasure gauges and zodiac button.
+// the underworld and the zodiac, from the start against the server stand-in: the new player, who
+// has passed no stage, and the saved player, who has passed chapters 1 to 7 (three stars each,
+// chapter 1 on hard too). The tests stand for what the prefab files held (a list row's own
+// component and art, the journey bar's spots); GameRun registers the scenes' treasure gauges,
+// stage spots and zodiac button.
 public class MapTests
 {
-    // The player has won these stages with three stars on normal (the stand-in's player has none).
-    static void Passed(params string[] maps)
-    {
-        JsonData js = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "user_register_guest.json")))["data"]["gameplay_data"];
-        js["pass"] = JsonMapper.ToObject("[]");
-        foreach (string m in maps)
-            js["pass"].Add(JsonMapper.ToObject("{\"map_id\":\"" + m + "\",\"score\":[3,0,0]}"));
-        GamePlay.data.Player.Load(js);
-    }
-
     // From the world map into chapter 1's area map.
     static void ToAreaMap()
     {
@@ -63,20 +53,30 @@ public class MapTests
         Tap("TreasureClaimDialog(Clone)/DLG/bt_claim_close");
         Assert.Null(EngineLoop.Find("TreasureClaimDialog(Clone)"));
 
+        // hard waits for a star on every stage
+        Tap("levelAdjust/border");
+        Tap("dialog_dificult_select/hard");
+        EngineLoop.Wait(1);
+        Assert.NotNull(EngineLoop.Find("GameDialog(Clone)"));
+        Assert.Equal(0, GamePlay.GetCurrentMap().m_nCurrentDifficult);
+        GameRun.Ok("GameDialog(Clone)");
+        Tap("dialog_dificult_select/normal");
+
         Tap("area_field/areaPos/areaSpot_0_2");
         Assert.False(EngineLoop.Find("SceneAreaMap/PrepareBattleWindow")?.activeSelf ?? false);
         Tap("area_field/areaPos/areaSpot_0_1");
         EngineLoop.Wait(1);
         Assert.NotNull(EngineLoop.Find("SceneAreaMap/PrepareBattleWindow"));
-        Assert.Equal("101", GamePlay.GetCurrentStage().MapID);
+        Assert.Equal("8", GamePlay.GetCurrentStage().MapID);
     }
 
     [Fact]
-    public void HardOpensOnceEveryStageHasAStarAndAClaimedChestEmpties()
+    public void SavedPlayersChaptersStarsHardAndHellAreOpenAndAClaimedChestEmpties()
     {
-        GameRun.ToMap();
-        Passed("101", "102", "103");
-        EngineLoop.Errors.Clear();
+        GameRun.HomeAsSavedPlayer();
+        GameRun.Adventure();
+        for (int i = 1; i <= 10; i++)
+            Assert.Equal(i <= 8, EngineLoop.Find("SceneMap/Place_" + i).GetComponent<MenuButton>().m_bEnable);
         ToAreaMap();
         Assert.True(Plays("areaSpot_0_3/star", "areaStar_3"));
         Assert.NotNull(EngineLoop.Find("TreasureBar/tresure_3/box_open"));
@@ -84,15 +84,15 @@ public class MapTests
         Tap("levelAdjust/border");
         Tap("dialog_dificult_select/hell");
         EngineLoop.Wait(1);
-        Assert.NotNull(EngineLoop.Find("GameDialog(Clone)"));
-        Assert.Equal(0, GamePlay.GetCurrentMap().m_nCurrentDifficult);
-        GameRun.Ok("GameDialog(Clone)");
+        Assert.Equal(2, GamePlay.GetCurrentMap().m_nCurrentDifficult);
+        Assert.True(Plays("areaSpot_0_3/star", "areaStar_0"));
+        Tap("levelAdjust/border");
         Tap("dialog_dificult_select/hard");
         EngineLoop.Wait(1);
         Assert.Equal(1, GamePlay.GetCurrentMap().m_nCurrentDifficult);
         Assert.NotNull(EngineLoop.Find("border/text_hard"));
         Assert.Null(EngineLoop.Find("border/text_normal"));
-        Assert.True(Plays("areaSpot_0_3/star", "areaStar_0"));
+        Assert.True(Plays("areaSpot_0_3/star", "areaStar_3"));
         Assert.Null(EngineLoop.Find("TreasureBar"));
 
         Tap("levelAdjust/border");
@@ -118,9 +118,8 @@ public class MapTests
     [Fact]
     public void UnderworldOpensAfterMap70AndAGateListsItsStagesToFight()
     {
-        GameRun.ToMap();
-        Tap("SceneMap/back");
-        GameRun.Until(() => EngineLoop.SceneName == "ScenePrepareS" && !SceneManage.m_bShowFadeIn);
+        GameRun.Home();
+        GameRun.Until(() => !SceneManage.m_bShowFadeIn);
         EngineLoop.Wait(1);
         Assert.True(EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_underworld"));
         GameRun.Until("GameDialog(Clone)/DLG/button/buttonOK");
@@ -128,9 +127,13 @@ public class MapTests
         EngineLoop.Wait(1);
         Assert.Equal("ScenePrepareS", EngineLoop.SceneName);
 
-        Passed("70");
-        Assert.True(EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_underworld"));
-        GameRun.Until(() => EngineLoop.SceneName == "SceneUnderWorld");
+        // the saved player has passed map 70
+        GameRun.LogInAgain();
+        GameRun.Until(() =>
+        {
+            if (!SceneManage.m_bShowFadeIn) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_underworld");
+            return EngineLoop.SceneName == "SceneUnderWorld";
+        });
         GameRun.Until("gate_list/m_listDrag/gate_0/text_name");
         Assert.Equal("GATE OF DUSK", Text("gate_list/m_listDrag/gate_0/text_name"));
 
@@ -145,7 +148,7 @@ public class MapTests
         Tap("list_0/bt_fight_0");
         GameRun.Until("SceneUnderWorld/UnderWorldPrepareBattleWindows/PrepareBattleDialog/BattleButton");
         Assert.Null(EngineLoop.Find("SceneUnderWorld/UnderWorldPrepareBattleWindows/PrepareBattleDialog/star"));
-        Assert.Equal("103", GamePlay.GetCurrentStage().MapID);
+        Assert.Equal("10", GamePlay.GetCurrentStage().MapID);
     }
 
     [Fact]
@@ -169,7 +172,7 @@ public class MapTests
         const string P = "SceneZodiac/ZodiacPrepareBattleWindows/PrepareBattleDialog/";
         GameRun.Until(P + "BattleButton");
         Assert.Null(EngineLoop.Find(P + "star"));
-        Assert.Equal("103", GamePlay.GetCurrentStage().MapID);
+        Assert.Equal("10", GamePlay.GetCurrentStage().MapID);
         Tap(P + "BattleButton");
         GameRun.Until(() => EngineLoop.SceneName == "SceneBattle");
     }
@@ -192,7 +195,7 @@ public class MapTests
         Assert.Equal("200", Text("Button Summon/bt_summon_10/text_value"));
     }
 
-    // The journey bar as the battle makes it for the chosen stage (101, one wave): the prefab's
+    // The journey bar as the battle makes it for the chosen stage (8, one wave): the prefab's
     // first and last spots six units apart.
     [Fact]
     public void JourneyIconSlidesFromTheFirstSpotToTheNextWave()
