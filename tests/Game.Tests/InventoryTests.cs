@@ -81,7 +81,7 @@ public class InventoryTests
 	}
 
 	[Fact]
-	public void CraftingTakesTheMaterialsAndTheQueueShowsTheItem()
+	public void CraftingTakesTheMaterialsAndTheQueueShowsTheItemUntilItIsClaimed()
 	{
 		GameRun.HomeAsSavedPlayer();
 		Press("bt_craft", "craft_dialog(Clone)");
@@ -110,6 +110,16 @@ public class InventoryTests
 		GameRun.Until("list/crafting_0/text_crafting");
 		Assert.Equal("BRONZE ARMOR", Text("crafting_0/item_name_text"));
 		Assert.Equal("X50", Text("crafting_1/bg_lock/text_num"));
+
+		// claimed before it is done: the server asks its price in diamonds, then hands the item over
+		GameRun.Tap("crafting_0/bt_claimquick");
+		GameRun.Until("GameDialog_OK_CANCEL_craft_claim(Clone)/DLG/button/buttonOK");
+		GameRun.Ok("GameDialog_OK_CANCEL_craft_claim(Clone)");
+		GameRun.Until("itemDisplayEffect(Clone)/item_detail/text_name");
+		Assert.Equal("BRONZE ARMOR", Text("itemDisplayEffect(Clone)/item_detail/text_name"));
+		Assert.Contains(GamePlay.data.Player.GetAllItemSlot(), i => i.ITEM.Name == "Bronze Armor");
+		GameRun.Tap("itemDisplayEffect(Clone)/item_detail/bt_yes");
+		GameRun.Until(() => EngineLoop.Find("itemDisplayEffect(Clone)") == null);
 		// closing the list brings the home back
 		GameRun.Tap("craft_dlg/bt_close");
 		GameRun.Until(() => EngineLoop.Find("craft_dialog(Clone)") == null);
