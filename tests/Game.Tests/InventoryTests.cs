@@ -180,4 +180,22 @@ public class InventoryTests
 		Assert.Equal(16, GamePlay.data.CharList.NumHero);
 		Assert.Empty(EngineLoop.Errors);
 	}
+
+	[Fact]
+	public void LegendaryDrawOnceReadyBringsASpecialHeroAndStartsTheCountAgain()
+	{
+		GameRun.HomeAsSavedPlayer();
+		Press("bt_summon", "SceneSummon/SummonUI/summon_legendrary/bt_summon_legendrary/desc");
+		GameRun.Until(() => !SceneManage.m_bShowFadeIn);
+		GameRun.Tap("summon_legendrary/bt_summon_legendrary");
+		GameRun.Until("summonStage/effect");
+		GameRun.Until(() =>
+		{
+			EngineLoop.Tap("SceneSummon");
+			return EngineLoop.Find("SummonResultUI/Name/text_name") != null;
+		});
+		Assert.Equal("ARIN THE BLAZE", Text("SummonResultUI/Name/text_name"));
+		Assert.Equal(0, GamePlay.data.Player.SUMMON_COUNT);
+		Assert.Empty(EngineLoop.Errors);
+	}
 }
