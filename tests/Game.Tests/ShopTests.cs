@@ -20,9 +20,16 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void ShopBuysAnItemAndSellsTheSword()
+	public void SavedPlayersBlackMarketShowsItsStockAndTheShopBuysAnItemAndSellsTheSword()
 	{
 		GameRun.HomeAsSavedPlayer();
+		// the saved player's black market, as the log-in brought it
+		GameRun.Until(() => !SceneManage.m_bShowFadeIn);
+		GameRun.Tap("ScenePrepareS/main_obj/PlayerConsole/bt_blackmarket");
+		GameRun.Until("blackmarket_dlg(Clone)/DLG/blackmarket_bar(Clone)/text_itm_name");
+		Assert.Equal("POTION", Text("blackmarket_dlg(Clone)/DLG/blackmarket_bar(Clone)/text_itm_name"));
+		GameRun.Tap("blackmarket_dlg(Clone)/DLG/bt_close");
+		GameRun.Until(() => EngineLoop.Find("blackmarket_dlg(Clone)") == null);
 		Press("bt_shop", "SceneShop");
 		GameRun.Until(() => EngineLoop.Find("SceneShop/dlg_buy/list/shopbuy_1") != null && !SceneManage.m_bShowFadeIn);
 		Assert.Equal("BRONZE ARMOR", Text("SceneShop/dlg_buy/list/shopbuy_1/dialog/text_header"));
