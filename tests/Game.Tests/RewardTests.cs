@@ -85,6 +85,7 @@ public class RewardTests
 		GameRun.Until("GameDialogPlayerLevelUp(Clone)");
 		GameRun.Until("GameDialogPlayerLevelUp(Clone)/DLG/dialog/attribute_value/1");
 		Assert.Equal("50", Text("GameDialogPlayerLevelUp(Clone)/DLG/dialog/attribute_value/1"));
+		Assert.Equal("55", Text("GameDialogPlayerLevelUp(Clone)/DLG/dialog/attribute_next_value/1"));
 		GameRun.Ok("GameDialogPlayerLevelUp(Clone)");
 
 		// then the quest it finished; closing it tells the server the last one was seen
