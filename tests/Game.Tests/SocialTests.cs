@@ -64,9 +64,12 @@ public class SocialTests
 		Assert.Null(EngineLoop.Find("SceneFriend"));
 		Assert.Equal("Rook Vale", EngineLoop.Find("ScenePrepareF/main_obj/PlayerConsole/playerConsole/PlayerName").GetComponent<TextMesh>().text);
 		Assert.True(GamePlay.s_bVisitFriendMode);
-		// the friend's team (here the player's own, as the visit reply sends none) stands first
-		GameRun.Until(() => Text("ScenePrepareF/main_obj/star_3") != null);
+		// the friend's own team stands there: its two heroes, from the visit's save
+		GameRun.Until(() => Text("ScenePrepareF/main_obj/star_2") != null);
 		EngineLoop.Wait(0.1f);
+		Assert.Equal("LV. 10", Text("ScenePrepareF/main_obj/star_1"));
+		Assert.NotNull(EngineLoop.Find("he003_arinblaze(Clone)"));
+		Assert.Null(EngineLoop.Find("ScenePrepareF/main_obj/star_3"));
 		Send("ScenePrepareF", "OnButtonClick", "bt_back");
 		GameRun.Until("SceneFriend");
 		Assert.Null(EngineLoop.Find("ScenePrepareF"));
