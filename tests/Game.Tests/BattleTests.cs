@@ -120,7 +120,9 @@ public class BattleTests
 
 		GameRun.Tap("openItem/NextButton/NextButton");
 		GameRun.Until(() => EngineLoop.SceneName == "SceneAreaMap");
-		// the won stage comes back passed and opens the next
+		// the won stage comes back passed and opens the next; a hero reached its level cap
+		GameRun.Until("popUp_herolevelmax(Clone)/popup/popUp_herolevelmax/icon/text_");
+		Assert.Contains("\"Arin\"", EngineLoop.Dump("popUp_herolevelmax(Clone)/popup/popUp_herolevelmax/icon/text_"));
 		Assert.True(GamePlay.data.Player.IsPassedMap("8"));
 		GameRun.Until(() => EngineLoop.Find("area_field/areaPos/areaSpot_0_2")?.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("areaSpotIdle") ?? false);
 		Assert.Empty(EngineLoop.Errors);
