@@ -3,7 +3,7 @@ using Xunit;
 
 // The world map (chapters, the area map's stages, difficulty and star chests, the journey bar),
 // the underworld and the zodiac, from the start against the server stand-in: the new player, who
-// has passed no stage, and the saved player, who has passed chapters 1 to 7 (three stars each,
+// has passed no stage, and the saved player, who has passed chapters 1 to 9 (three stars each,
 // chapter 1 on hard too). The tests stand for what the prefab files held (a list row's own
 // component and art, the journey bar's spots); GameRun registers the scenes' treasure gauges,
 // stage spots and zodiac button.
@@ -76,7 +76,14 @@ public class MapTests
         GameRun.HomeAsSavedPlayer();
         GameRun.Adventure();
         for (int i = 1; i <= 10; i++)
-            Assert.Equal(i <= 8, EngineLoop.Find("SceneMap/Place_" + i).GetComponent<MenuButton>().m_bEnable);
+            Assert.True(EngineLoop.Find("SceneMap/Place_" + i).GetComponent<MenuButton>().m_bEnable);
+        // the last chapter, past the saved player's, opens on its first stage
+        Tap("SceneMap/Place_10");
+        GameRun.Until(() => EngineLoop.SceneName == "SceneAreaMap" && EngineLoop.Find("area_field/areaPos/areaSpot_9_2") != null);
+        Assert.True(Plays("areaSpot_9_1", "areaSpotIdle"));
+        Assert.True(Plays("areaSpot_9_2", "areaSpotLock"));
+        Tap("SceneAreaMap/btBack");
+        GameRun.Until(() => EngineLoop.SceneName == "SceneMap" && EngineLoop.Find("SceneMap/Place_1") != null);
         ToAreaMap();
         Assert.True(Plays("areaSpot_0_3/star", "areaStar_3"));
         Assert.NotNull(EngineLoop.Find("TreasureBar/tresure_3/box_open"));
