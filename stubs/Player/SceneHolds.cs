@@ -58,6 +58,7 @@ static class SceneHolds
         "Prepare/Enhance_result/EnhanceResult.m_Effect=effect_0,effect_1,effect_2,effect_3,effect_4,effect_5",
         "UI/popUp/popUp_player/popup/popUp_playerLV/bt_ok/bt_ok/tag=alway", "UI/popUp/popUp_quest/popup/popUp_quest/bt_ok/bt_ok/tag=alway",
         "UI/popUp/popUp_herolevelmax/popup/popUp_herolevelmax/bt_ok/bt_ok/tag=alway",
+        "UI/offer/offerPopup/OfferDialog", "UI/offer/offerPopup/popup/popUp_offerDialog/bt_close/bt_close/tag=alway",
         "SceneLibrary/library_heroes/sort_box/sort_rank/HudInput", "SceneLibrary/library_heroes/sort_box/sort_name/HudInput",
         "SceneLibrary/library_heroes/sort_box/sort_race/HudInput", "SceneLibrary/library_heroes/sort_box/sort_atk type/HudInput",
         "SceneInventory/main_dlg/bt_multi_sell/VisittFriendControll", "SceneBattle/action_time/ShowGameDataText.strType=action_time_countdown",

@@ -74,6 +74,10 @@ public class ArenaTests
 		GameRun.Until("RankShowDLG_rankUP(Clone)/DLG/text_rank_num");
 		Assert.Equal("SceneArena", EngineLoop.SceneName);
 		Assert.Null(GamePlay.m_jsRival);
+		// the defeat brings the offer pop-up; its close button takes the tap and ends it
+		GameRun.Until(() => EngineLoop.Find("offerPopup(Clone)/popup/popUp_offerDialog/bt_close/bt_close") != null && !SceneManage.m_bShowFadeIn);
+		GameRun.Tap("offerPopup(Clone)/popup/popUp_offerDialog/bt_close/bt_close");
+		GameRun.Until(() => SceneManage.m_OfferDlg == null, 2);
 		Assert.Empty(EngineLoop.Errors);
 	}
 
