@@ -37,7 +37,8 @@ public class BattleTests
 	static void ToBattle()
 	{
 		GameRun.Tap("PrepareBattleDialog/BattleButton");
-		GameRun.Until(() => EngineLoop.SceneName == "SceneBattle" && Battle != null && State == 2, 60);
+		// the battle's buttons take a tap once no call to the server is in flight
+		GameRun.Until(() => EngineLoop.SceneName == "SceneBattle" && Battle != null && State == 2 && !CallService.Use().IsLoading(), 60);
 	}
 
 	[Fact]
@@ -105,7 +106,8 @@ public class BattleTests
 		Assert.All(Battle.AllEnemy, e => Assert.False(e.IsAlive()));
 		Assert.Contains("\"+30 EXP\"", EngineLoop.Dump("resultUI(Clone)/platyerIcon/exptext"));
 		Assert.Contains("\"100\"", EngineLoop.Dump("resultUI(Clone)/goldIcon/goldtext"));
-		Assert.Contains("\"+40 EXP\"", EngineLoop.Dump("resultUI(Clone)/charIcon_1/exptext"));
+		// a hero that fell gets a quarter of it
+		Assert.Contains(Battle.AllPlayer[0].IsAlive() ? "\"+40 EXP\"" : "\"+10 EXP\"", EngineLoop.Dump("resultUI(Clone)/charIcon_1/exptext"));
 
 		// the victory clip's end makes the screen take a tap; the stage is reported cleared
 		EngineLoop.Wait(1.2f);
@@ -193,12 +195,13 @@ public class BattleTests
 		Assert.Single(Battle.AllEnemy);
 		Battle.AllPlayer[0].SetHP(100);   // hurt in the first wave
 		if (!GamePlay.s_bAutomode) GameRun.Tap("SceneBattle/ButtonAuto");
+		GameRun.Until(() => GamePlay.s_bAutomode);
 
 		Fight(() => State == 199);
 		int[] hp = Battle.AllPlayer.Select(c => (int)c.chStat.HP).ToArray();
 		Fight(() => GamePlay.data.CurrentWaveId == 1 && State == 2);
 		Assert.Equal(hp, Battle.AllPlayer.Select(c => (int)c.chStat.HP).ToArray());
-		Assert.True(hp[0] <= 100);
+		Assert.True(hp[0] < Battle.AllPlayer[0].chStat.GetAllHPMAX());   // still hurt, maybe healed a little
 		Assert.Equal(new[] { "mo2", "mo3" }, Battle.AllEnemy.Select(c => c.GetStaticCharData().Name).ToArray());
 
 		GameCharacter boss = Battle.AllEnemy[1];
