@@ -25,7 +25,7 @@ public class BattleTests
 	{
 		if (bNewPlayer) GameRun.ToMap();
 		GameRun.Tap("SceneMap/Place_1");
-		GameRun.Until(() => EngineLoop.Find("SceneAreaMap/area_field") != null && !SceneManage.m_bShowFadeIn);
+		GameRun.Until(() => EngineLoop.Find("area_field/areaPos/areaSpot_0_" + nStage) != null && !SceneManage.m_bShowFadeIn);
 		EngineLoop.Errors.Clear();
 		GameRun.Tap("area_field/areaPos/areaSpot_0_" + nStage);
 		GameRun.Until(() => EngineLoop.Find("PrepareBattleDialog/BattleButton") != null && !CallService.Use().IsLoading());

@@ -108,10 +108,19 @@ public static class GameRun
 	}
 
 	/// <summary>Closes the special bundle that the home pops up once its chat is connected.</summary>
-	public static void CloseBundle()
+	public static void CloseBundle() => Close("bundlePopup3D(Clone)", "DLG/bt_close/bt_close");
+
+	/// <summary>Taps the object's close button until the object is gone: a button takes no tap while a
+	/// call to the server is in flight or a fade runs (HudInput), and a closing clip may end it.</summary>
+	public static void Close(string strObject, string strButton)
 	{
-		Until("bundlePopup3D(Clone)/DLG/bt_close/bt_close");
-		Tap("bundlePopup3D(Clone)/DLG/bt_close/bt_close");
+		Until(strObject + "/" + strButton);
+		GameObject go = EngineLoop.Find(strObject);
+		Until(() =>
+		{
+			if (go) EngineLoop.Tap(strObject + "/" + strButton);
+			return !go;
+		});
 	}
 
 	/// <summary>The same first launch as far as the home and its check-in calendar, closed.</summary>
@@ -139,13 +148,7 @@ public static class GameRun
 		}, 60);
 
 		// its close button answers once the home is up; its closing clip ends it
-		Until("LogInEvent(Clone)/DLG/bt_close");
-		GameObject calendar = EngineLoop.Find("LogInEvent(Clone)");
-		Until(() =>
-		{
-			if (calendar) EngineLoop.Tap("LogInEvent(Clone)/DLG/bt_close");
-			return !calendar;
-		});
+		Close("LogInEvent(Clone)", "DLG/bt_close");
 	}
 
 	/// <summary>The saved player's next launch, after the sign-up: the log-in, on to the home and its
