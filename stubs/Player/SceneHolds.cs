@@ -7,7 +7,7 @@ static class SceneHolds
     // made there, so that its parent counts it); "Prefab/Behaviour" and "Prefab/path/Behaviour": what
     // a prefab held, by the path Resources.Load takes (or its asset name in a bundle); an entry ending in
     // "Behaviour.field=value" holds the behaviour with a value that the file gave it, one ending in
-    // "tag=value" gives the object the file's tag, one ending in "position=x,y" its place
+    // "tag=value" gives the object the file's tag, one ending in "position=x,y" its place, "active=false" holds it off
     public static readonly string[] Paths =
     {
         "SceneManage",
@@ -48,6 +48,8 @@ static class SceneHolds
         "UI/guild/dialog_guild_upgrade/DLG/dialog_buff/buffSlot/BuffSlotBtGroup/bt_buffSlot_4/HudInput",
         "UI/guild/dialog_guild_upgrade/DLG/dialog_buff/dialog_change_buff/buff_type/bt_buffSlot_1/HudInput",
         "UI/guild/dialog_guild_upgrade/DLG/dialog_buff/dialog_change_buff/buff_type/bt_buffSlot_2/HudInput",
+        // the upgrade dialog opens on its buff tab: the material tab is off until it is chosen
+        "UI/guild/dialog_guild_upgrade/DLG/dialog_material/active=false",
         "Camera/arenaStart_cam/CameraAnimation", "SceneBattle/CenematicCam/camLock/CameraAnimation", "SceneBattleS/CenematicCam/camLock/CameraAnimation",
         "area_field/areaPos/areaSpot_1/HudInput", "area_field/areaPos/areaSpot_2/HudInput", "area_field/areaPos/areaSpot_3/HudInput",
         "SceneZodiac/ZodiacPrepareBattleWindows/PrepareBattleDialog/PrepareBattleDialog.m_bZodiacMode=true",

@@ -54,7 +54,7 @@ namespace UnityEngine
         /// "Prefab/path/Behaviour" stand for what a prefab held, Prefab being the path Resources.Load
         /// takes or the asset's name in a bundle: the placeholder prefab, and so each clone, holds it.
         /// "…/Behaviour.field=value" holds it with a value that the file gave it, "…/tag=value" gives the
-        /// object the file's tag, "…/position=x,y" its place.</summary>
+        /// object the file's tag, "…/position=x,y" its place, "…/active=false" holds it off.</summary>
         public static void Register(Assembly game, params string[] everySceneHolds)
         {
             if (!gameAssemblies.Contains(game)) gameAssemblies.Add(game);
@@ -485,7 +485,7 @@ namespace UnityEngine
         // "name/[path/]Behaviour.field=value" is a behaviour held with a value that the file gave it (a
         // GameObject[] is the paths of objects under its holder, comma separated, a Transform the path of
         // one from the file's root), "name/[path/]tag=value" the tag that the file gave an object and
-        // "name/[path/]position=x,y" the place where it put it
+        // "name/[path/]position=x,y" the place where it put it, "name/[path/]active=false" an object it held off
         internal static void Hold(GameObject root, string name)
         {
             foreach (var held in everyScene.Where(h => h.StartsWith(name + "/", StringComparison.OrdinalIgnoreCase)))
@@ -494,10 +494,11 @@ namespace UnityEngine
                 int slash = rest[0].LastIndexOf('/');
                 string[] member = rest[0].Substring(slash + 1).Split('.');
                 Type t = SceneType(member[0]);
-                if (t == null && member[0] != "tag" && member[0] != "position") continue;
+                if (t == null && member[0] != "tag" && member[0] != "position" && member[0] != "active") continue;
                 var go = slash < 0 ? root : root.transform.Find(rest[0].Substring(0, slash)).gameObject;
                 float[] xy = member[0] == "position" ? rest[1].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray() : null;
                 if (xy != null) { go.transform.localPosition = new Vector3(xy[0], xy[1], go.transform.localPosition.z); continue; }
+                if (member[0] == "active") { go.SetActive(bool.Parse(rest[1])); continue; }
                 if (t == null) { go.tag = rest[1]; continue; }
                 var c = go.components.FirstOrDefault(x => x.GetType() == t) ?? go.AddComponent(t);
                 if (member.Length < 2) continue;
