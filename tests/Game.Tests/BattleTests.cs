@@ -196,6 +196,9 @@ public class BattleTests
 		Battle.AllPlayer[0].SetHP(100);   // hurt in the first wave
 		if (!GamePlay.s_bAutomode) GameRun.Tap("SceneBattle/ButtonAuto");
 		GameRun.Until(() => GamePlay.s_bAutomode);
+		// its monster falls
+		Battle.AllEnemy[0].SetHP(0);
+		Battle.AllEnemy[0].Die();
 
 		Fight(() => State == 199);
 		int[] hp = Battle.AllPlayer.Select(c => (int)c.chStat.HP).ToArray();
