@@ -39,8 +39,9 @@ public class ShopTests
 		// its buttons answer once its opening clip has made it ready
 		EngineLoop.Wait(1.2f);
 		GameRun.Tap("dialog_muti_buy(Clone)/DLG/bt_yes");
-		// the dialog closes once the server took the purchase
+		// the dialog closes once the server took the purchase, paid in gold
 		GameRun.Until(() => EngineLoop.Find("dialog_muti_buy(Clone)") == null, 5);
+		Assert.Equal(4700, GamePlay.data.Player.Gold);
 
 		GameRun.Tap("SceneShop/head_bar/bt_sell");
 		// the list is drawn again once the equipped items are checked
@@ -74,7 +75,7 @@ public class ShopTests
 		GameRun.Tap("blackmarket_dlg(Clone)/DLG/blackmarket_bar(Clone)/bt_buy");
 		GameRun.Until("GameDialog_OK_CANCEL(Clone)/DLG/button/buttonOK");
 		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
-		// the market's stock as the server gives it back
+		// the market's stock as the server gives it back, the potion paid in diamonds
 		GameRun.Until(() => EngineLoop.Find("blackmarket_dlg(Clone)/DLG/blackmarket_bar(Clone)/text_itm_name") is GameObject go
 			&& go.GetComponent<TypogenicText>().Text == "GOBLIN CHARM");
 
@@ -86,7 +87,7 @@ public class ShopTests
 		GameRun.Tap("dlg_inapp(Clone)/m_listDrag/list_0/dialog/inappbuy_bt_inappbuy_0");
 		GameRun.Until("GameDialog(Clone)/DLG/dialog/header");
 		Assert.Equal("purchase_locked_warning_header", Text("GameDialog(Clone)/DLG/dialog/header"));
-		Assert.Equal(50, GamePlay.data.Player.Diamond);
+		Assert.Equal(40, GamePlay.data.Player.Diamond);
 		Assert.Empty(EngineLoop.Errors);
 	}
 
