@@ -45,6 +45,13 @@ public class HeroTests
 		OpenHero(3);
 		Assert.Equal("Lyra : Healer", Text(Manage + "/TabInfo/characterHeader/TextHeroName"));
 		Assert.Equal("650", Text(Manage + "/TabInfo/infoGroup/infoStat/ValueGroup/TextHP"));
+		// the lock and the friend helper show as the save that the server gives back has them
+		GameRun.Tap(Manage + "/TabInfo/bt_lock");
+		GameRun.Until(Manage + "/TabInfo/bt_lock/lock");
+		GameRun.Until(() => !CallService.Use(null).IsLoading());
+		GameRun.Tap(Manage + "/TabInfo/bt_settofriend");
+		GameRun.Until(Manage + "/TabInfo/set_friend_sign");
+		Assert.Equal("c2", GamePlay.data.Player.HEROFORFRIEND);
 
 		GameRun.Tap(Manage + "/ManageButton/skillButton");
 		GameRun.Until(() => Text(Manage + "/TabCharacterSkill/SkillBox_Skill/SkillDetail/TextSkillName") == "HEALING LIGHT");
