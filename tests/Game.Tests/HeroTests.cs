@@ -144,6 +144,9 @@ public class HeroTests
 		GameRun.Tap("SceneFusion/bt_back");
 		GameRun.Until(Fusion + "bt_fusion");
 		Assert.Equal("ARIN", Text(Manage + "/TextHeroName"));
+		// the save that the reply brought: the fed hero is gone, the hero kept its exp
+		Assert.Null(GamePlay.data.CharList.CharSlotFromCharID("c5"));
+		Assert.Equal(100, (int)GamePlay.data.CharList.CharSlotFromCharID("c1").m_nExp);
 		Assert.Empty(EngineLoop.Errors);
 	}
 
@@ -167,6 +170,11 @@ public class HeroTests
 		GameRun.Tap("popUp_limitBreak(Clone)/popup/popUp_/bt_ok/bt_ok");
 		GameRun.Until(() => EngineLoop.Find("popUp_limitBreak(Clone)") == null);
 		GameRun.Until("SceneFusion/bt_back");
+		// the save keeps it: one class up, five levels more, the equal fed
+		CharacterSlot c4 = GamePlay.data.CharList.CharSlotFromCharID("c4");
+		Assert.Equal(1, c4.CLASS);
+		Assert.Equal(10, (int)c4.m_nLevelMax);
+		Assert.Null(GamePlay.data.CharList.CharSlotFromCharID("c5"));
 		Assert.Empty(EngineLoop.Errors);
 	}
 
