@@ -73,9 +73,12 @@ public class InventoryTests
 		GameRun.Tap("Enhance_result(Clone)/DLG");
 		GameRun.Until(() => EngineLoop.Find("Enhance_result(Clone)") == null);
 		Assert.Equal("+1", Text("inventory_enhance(Clone)/img_pic/text_rank"));
+		// the attack it gained is kept: the next enhancement starts from it
+		Assert.Equal("(17 - 19)\n\n", Text("inventory_enhance(Clone)/text_detail_next_value"));
 
 		GameRun.Tap("inventory_enhance(Clone)/bt_close");
 		GameRun.Until(() => Text("item_detail/img_pic/textELV") == "+1");
+		Assert.Equal("+16\n+5\n", Text("item_detail/text_detail_value"));
 		Assert.Null(EngineLoop.Find("inventory_enhance(Clone)"));
 		Assert.Empty(EngineLoop.Errors);
 	}
