@@ -46,6 +46,8 @@ public class LibraryTests
 		GameRun.Tap("SceneLibrary/library_item/list/list_0");
 		GameRun.Until("libItemDetail(Clone)/item_icon_show/text_name");
 		Assert.Equal("BRONZE SWORD", Text("libItemDetail(Clone)/item_icon_show/text_name"));
+		Assert.Equal("IRON ORE", Text("libItemDetail(Clone)/craft_show/show_4/item_1/text_name"));
+		Assert.Equal("X 3", Text("libItemDetail(Clone)/craft_show/show_4/item_1/text_num"));
 		Assert.StartsWith("Bronze set", Text("libItemDetail(Clone)/item_set_show/text_status_detail"));
 
 		// an arcane card whose condition names heroes lists them
