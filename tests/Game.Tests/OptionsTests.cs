@@ -90,7 +90,8 @@ public class OptionsTests
 		Assert.Null(EngineLoop.Find("NationalitySelectorBox(Clone)"));
 		Assert.Equal("kept", GamePlay.data.Player.StrToken);
 
-		// the fifth cell is avatar 5; going back saves it and closes the list
+		// the list is off until its button shows it; the fifth cell is avatar 5; going back saves it and closes the list
+		Assert.Null(EngineLoop.Find(O + "/avatar_dialog_list"));
 		Tap(O + "/DLG/tab_account/bt_profile_change");
 		Tap(O + "/avatar_dialog_list/m_listDrag/list_4");
 		Assert.Equal(5, GamePlay.data.Player.AVATARID);
@@ -105,6 +106,7 @@ public class OptionsTests
 	{
 		Options();
 		Tap(O + "/DLG/button_header/bt_misc");
+		Assert.Null(EngineLoop.Find(O + "/lang_selector"));
 		Tap(O + "/DLG/tab_misc/bt_lang");
 		Tap(O + "/lang_selector/check_box_thai");
 		Assert.Equal(1, OptionSetting.GetCurLanguage());
