@@ -65,6 +65,14 @@ static class SceneHolds
         "UI/offer/offerPopup/OfferDialog", "UI/offer/offerPopup/popup/popUp_offerDialog/bt_close/bt_close/tag=alway",
         "SceneLibrary/library_heroes/sort_box/sort_rank/HudInput", "SceneLibrary/library_heroes/sort_box/sort_name/HudInput",
         "SceneLibrary/library_heroes/sort_box/sort_race/HudInput", "SceneLibrary/library_heroes/sort_box/sort_atk type/HudInput",
+        // the hero list's and the fusion list's sort boxes: a button for each sort that the heroes' comparer
+        // takes (SortAbleArrayList; "elm" goes round the elements), each named by its sort
+        "Prepare/CharacterListPage/HeroList/sort_box/new/HudInput", "Prepare/CharacterListPage/HeroList/sort_box/lv/HudInput", "Prepare/CharacterListPage/HeroList/sort_box/rank/HudInput",
+        "Prepare/CharacterListPage/HeroList/sort_box/name/HudInput", "Prepare/CharacterListPage/HeroList/sort_box/hp/HudInput", "Prepare/CharacterListPage/HeroList/sort_box/elm/HudInput",
+        "Prepare/CharacterListPage/HeroList/sort_box/limit/HudInput", "Prepare/CharacterListPage/HeroList/sort_box/race/HudInput", "Prepare/CharacterListPage/HeroList/sort_box/atk type/HudInput",
+        "Prepare/CharacterManage/TabFusion/fusionlist/sort_box/new/HudInput", "Prepare/CharacterManage/TabFusion/fusionlist/sort_box/lv/HudInput", "Prepare/CharacterManage/TabFusion/fusionlist/sort_box/rank/HudInput",
+        "Prepare/CharacterManage/TabFusion/fusionlist/sort_box/name/HudInput", "Prepare/CharacterManage/TabFusion/fusionlist/sort_box/hp/HudInput", "Prepare/CharacterManage/TabFusion/fusionlist/sort_box/elm/HudInput",
+        "Prepare/CharacterManage/TabFusion/fusionlist/sort_box/limit/HudInput", "Prepare/CharacterManage/TabFusion/fusionlist/sort_box/race/HudInput", "Prepare/CharacterManage/TabFusion/fusionlist/sort_box/atk type/HudInput",
         "SceneInventory/main_dlg/bt_multi_sell/VisittFriendControll",
         // the library's item detail: four and five material slots, and a slot for each of the three
         // equipment types of an item set; the rows are off until an item's materials call for one

@@ -54,6 +54,11 @@ public class HeroTests
 
 		GameRun.Tap(Manage + "/backButton");
 		GameRun.Until(() => EngineLoop.Find(Manage) == null && EngineLoop.Find(List) != null);
+		// sorted by HP, Lyra (650) comes last
+		GameRun.Tap("CharacterListPage(Clone)/HeroList/sort");
+		GameRun.Until("CharacterListPage(Clone)/HeroList/sort_box/hp");
+		GameRun.Tap("CharacterListPage(Clone)/HeroList/sort_box/hp");
+		GameRun.Until(() => Text(List + "/bt_hero_4/TextName") == "Lyra", 2);
 		Assert.Empty(EngineLoop.Errors);
 	}
 
