@@ -20,6 +20,9 @@ static class SceneHolds
         "SceneMap/Place_8/MenuButton.m_nButton=7", "SceneMap/Place_9/MenuButton.m_nButton=8", "SceneMap/Place_10/MenuButton.m_nButton=9",
         "SceneAreaMap/Canvas/adjust/TreasureBar/guage_1/Guage", "SceneAreaMap/Canvas/adjust/TreasureBar/guage_2/Guage",
         "SceneAreaMap/Canvas/adjust/TreasureBar/guage_3/Guage",
+        // a chest's claim dialog: its row of three reward slots, each with its stars
+        "UI/areaMap/TreasureClaimDialog/DLG/items_3/item_1/star/StarShow", "UI/areaMap/TreasureClaimDialog/DLG/items_3/item_2/star/StarShow",
+        "UI/areaMap/TreasureClaimDialog/DLG/items_3/item_3/star/StarShow",
         "SceneShop/ShopDialog", "SceneShop/bottom_bar/bt_usable/HudInput", "SceneShop/bottom_bar/bt_equipment/HudInput",
         "SceneShop/bottom_bar/bt_material/HudInput", "SceneShop/bottom_bar/bt_gam_and_coin/HudInput", "SceneShop/bottom_bar/bt_extra/HudInput",
         "SceneSelectHeroForTest/char_select/CharSelectionForTest",

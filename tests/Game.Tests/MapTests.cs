@@ -111,6 +111,7 @@ public class MapTests
 
         Tap("TreasureBar/tresure_1");
         EngineLoop.Wait(1);
+        Assert.Equal("POTION", Text("TreasureClaimDialog(Clone)/DLG/items_3/item_1/text_name"));
         Tap("TreasureClaimDialog(Clone)/DLG/bt_get");
         EngineLoop.Wait(3);
         Assert.True(GamePlay.data.Player.IsClaimedTreasure(0));
