@@ -66,6 +66,9 @@ static class SceneHolds
         "UI/popUp/popUp_player/popup/popUp_playerLV/bt_ok/bt_ok/tag=alway", "UI/popUp/popUp_quest/popup/popUp_quest/bt_ok/bt_ok/tag=alway",
         "UI/popUp/popUp_herolevelmax/popup/popUp_herolevelmax/bt_ok/bt_ok/tag=alway",
         "UI/offer/offerPopup/OfferDialog", "UI/offer/offerPopup/popup/popUp_offerDialog/bt_close/bt_close/tag=alway",
+        "UI/offer/offerPopup/popup/popUp_offerDialog/offerImages_1/bt_buy/tag=alway",
+        "UI/offer/offerPopup/popup/popUp_offerDialog/offerImages_2/bt_buy/tag=alway",
+        "UI/offer/offerPopup/popup/popUp_offerDialog/offerImages_3/bt_buy/tag=alway",
         "SceneLibrary/library_heroes/sort_box/sort_rank/HudInput", "SceneLibrary/library_heroes/sort_box/sort_name/HudInput",
         "SceneLibrary/library_heroes/sort_box/sort_race/HudInput", "SceneLibrary/library_heroes/sort_box/sort_atk type/HudInput",
         // the hero list's and the fusion list's sort boxes: a button for each sort that the heroes' comparer

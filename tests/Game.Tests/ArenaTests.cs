@@ -74,8 +74,12 @@ public class ArenaTests
 		GameRun.Until("RankShowDLG_rankUP(Clone)/DLG/text_rank_num");
 		Assert.Equal("SceneArena", EngineLoop.SceneName);
 		Assert.Null(GamePlay.m_jsRival);
-		// the defeat brings the offer pop-up; its close button takes the tap and ends it
+		// the defeat brings the offer pop-up; a buy takes the tap and stops at the account's purchase
+		// lock; its close button takes the tap and ends it
 		GameRun.Until(() => EngineLoop.Find("offerPopup(Clone)/popup/popUp_offerDialog/bt_close/bt_close") != null && !SceneManage.m_bShowFadeIn);
+		GameRun.Tap("offerPopup(Clone)/popup/popUp_offerDialog/offerImages_1/bt_buy");
+		GameRun.Until("GameDialog(Clone)/DLG/dialog/header", 2);
+		Assert.Equal("purchase_locked_warning_header", Text("GameDialog(Clone)/DLG/dialog/header"));
 		GameRun.Tap("offerPopup(Clone)/popup/popUp_offerDialog/bt_close/bt_close");
 		GameRun.Until(() => SceneManage.m_OfferDlg == null, 2);
 		Assert.Empty(EngineLoop.Errors);
