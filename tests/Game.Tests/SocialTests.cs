@@ -226,6 +226,13 @@ public class SocialTests
 		// whose own row offers nothing
 		GameRun.Until(strMembers + "guildMemberManage_1/player_info/text_name");
 		Assert.Equal("Rook Vale", EngineLoop.Find(strMembers + "guildMemberManage_1/player_info/text_name").GetComponent<TextMesh>().text);
+		// made vice leader, the member is listed with the new rank, the leader still above
+		Tap(strMembers + "guildMemberManage_1/bt_change_rank");
+		GameRun.Until("GameDialog_OK_CANCEL_check_box(Clone)/DLG/CheckBoxGroup/check_box_2");
+		Tap("GameDialog_OK_CANCEL_check_box(Clone)/DLG/CheckBoxGroup/check_box_2");
+		GameRun.Ok("GameDialog_OK_CANCEL_check_box(Clone)");
+		GameRun.Until(() => Text(strMembers + "guildMemberManage_1/guild_rank_title/text") == "guild_rank_vice_leader");
+		Assert.Equal("guild_rank_leader", Text(strMembers + "guildMemberManage_0/guild_rank_title/text"));
 		Tap(strMembers + "guildMemberManage_1/bt_del");
 		GameRun.Until("GameDialog_OK_CANCEL(Clone)/DLG/button/buttonOK");
 		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
