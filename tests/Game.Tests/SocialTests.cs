@@ -308,6 +308,13 @@ public class SocialTests
 		GameRun.Until(() => Text(strBanner + "text_header") == "GUILD BANNER");
 		Assert.NotNull(EngineLoop.Find(strBanner + "need_unlock"));
 		Assert.Null(EngineLoop.Find(strBanner + "bt_buy"));
+		// the elixir is bought with the player's guild points
+		Assert.Equal(100, GamePlay.data.Player.MyGuildPoint);
+		Tap(Joined + "/dlg_guild_shop/m_listDrag/list_0/dialog/shopbuy_bt_buy_0");
+		GameRun.Until("dialog_muti_buy(Clone)/DLG/bt_yes");
+		EngineLoop.Wait(1.2f);
+		Tap("dialog_muti_buy(Clone)/DLG/bt_yes");
+		GameRun.Until(() => GamePlay.data.Player.GetNumItem("6001") == 1);
 		Assert.Empty(EngineLoop.Errors);
 	}
 
