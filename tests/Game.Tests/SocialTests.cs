@@ -212,6 +212,9 @@ public class SocialTests
 		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
 		GameRun.Until(() => EngineLoop.Find(NotJoined) != null && EngineLoop.Find(Joined) == null);
 		Assert.Equal(0, GamePlay.data.Player.MyGuildId);
+		// the landing offers the open guilds again
+		GameRun.Until(NotJoined + "/dlg_join_guild/m_listDrag/guildjoin_1/dialog/text_guild_name");
+		Assert.Equal("Dawn Watch", EngineLoop.Find(NotJoined + "/dlg_join_guild/m_listDrag/guildjoin_0/dialog/text_guild_name").GetComponent<TextMesh>().text);
 		Assert.Empty(EngineLoop.Errors);
 	}
 
