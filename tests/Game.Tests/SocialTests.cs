@@ -212,6 +212,9 @@ public class SocialTests
 		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
 		GameRun.Until(() => EngineLoop.Find(NotJoined) != null && EngineLoop.Find(Joined) == null);
 		Assert.Equal(0, GamePlay.data.Player.MyGuildId);
+		// the landing offers the open guilds again
+		GameRun.Until(NotJoined + "/dlg_join_guild/m_listDrag/guildjoin_1/dialog/text_guild_name");
+		Assert.Equal("Dawn Watch", EngineLoop.Find(NotJoined + "/dlg_join_guild/m_listDrag/guildjoin_0/dialog/text_guild_name").GetComponent<TextMesh>().text);
 		Assert.Empty(EngineLoop.Errors);
 	}
 
@@ -226,6 +229,13 @@ public class SocialTests
 		// whose own row offers nothing
 		GameRun.Until(strMembers + "guildMemberManage_1/player_info/text_name");
 		Assert.Equal("Rook Vale", EngineLoop.Find(strMembers + "guildMemberManage_1/player_info/text_name").GetComponent<TextMesh>().text);
+		// made vice leader, the member is listed with the new rank, the leader still above
+		Tap(strMembers + "guildMemberManage_1/bt_change_rank");
+		GameRun.Until("GameDialog_OK_CANCEL_check_box(Clone)/DLG/CheckBoxGroup/check_box_2");
+		Tap("GameDialog_OK_CANCEL_check_box(Clone)/DLG/CheckBoxGroup/check_box_2");
+		GameRun.Ok("GameDialog_OK_CANCEL_check_box(Clone)");
+		GameRun.Until(() => Text(strMembers + "guildMemberManage_1/guild_rank_title/text") == "guild_rank_vice_leader");
+		Assert.Equal("guild_rank_leader", Text(strMembers + "guildMemberManage_0/guild_rank_title/text"));
 		Tap(strMembers + "guildMemberManage_1/bt_del");
 		GameRun.Until("GameDialog_OK_CANCEL(Clone)/DLG/button/buttonOK");
 		GameRun.Ok("GameDialog_OK_CANCEL(Clone)");
@@ -301,6 +311,13 @@ public class SocialTests
 		GameRun.Until(() => Text(strBanner + "text_header") == "GUILD BANNER");
 		Assert.NotNull(EngineLoop.Find(strBanner + "need_unlock"));
 		Assert.Null(EngineLoop.Find(strBanner + "bt_buy"));
+		// the elixir is bought with the player's guild points
+		Assert.Equal(100, GamePlay.data.Player.MyGuildPoint);
+		Tap(Joined + "/dlg_guild_shop/m_listDrag/list_0/dialog/shopbuy_bt_buy_0");
+		GameRun.Until("dialog_muti_buy(Clone)/DLG/bt_yes");
+		EngineLoop.Wait(1.2f);
+		Tap("dialog_muti_buy(Clone)/DLG/bt_yes");
+		GameRun.Until(() => GamePlay.data.Player.GetNumItem("6001") == 1);
 		Assert.Empty(EngineLoop.Errors);
 	}
 
