@@ -79,5 +79,8 @@ static class SceneHolds
         "UI/optionSetting/NationalitySelectorBox/m_listDrag/Drag.m_areaDragRef1=drag_top",
         "UI/optionSetting/NationalitySelectorBox/m_listDrag/Drag.m_areaDragRef2=drag_bottom",
         "UI/optionSetting/NationalitySelectorBox/drag_top/position=-2,0.1", "UI/optionSetting/NationalitySelectorBox/drag_bottom/position=2,-1.1",
+        // the fusion slots take a tap by their rect, so a filled one (its backdrop made clear under the hero's icon) opens its material
+        "Prepare/CharacterManage/TabFusion/FusionSlot/Slot_1/HudInput.m_bIsRectOnly=true", "Prepare/CharacterManage/TabFusion/FusionSlot/Slot_2/HudInput.m_bIsRectOnly=true",
+        "Prepare/CharacterManage/TabFusion/FusionSlot/Slot_3/HudInput.m_bIsRectOnly=true", "Prepare/CharacterManage/TabFusion/FusionSlot/Slot_4/HudInput.m_bIsRectOnly=true",
     };
 }

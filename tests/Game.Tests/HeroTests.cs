@@ -124,6 +124,15 @@ public class HeroTests
 		// a level 1 hero with one material: 1 x 1 x 100 gold, and no limit break
 		Assert.Equal("100", Text(Fusion + "bt_fusion/text_money"));
 		Assert.Equal("0", Text(Fusion + "bt_limitbreak/text_money"));
+		// a filled slot takes its material out again, and the cost falls; then it is picked again
+		GameRun.Tap(Fusion + "FusionSlot/Slot_1");
+		GameRun.Until(() => Text(Fusion + "FusionCharDetail/bt_select/Text") == "HEROES_DETAIL_FUSION_REMOVE");
+		GameRun.Tap(Fusion + "FusionCharDetail/bt_select");
+		GameRun.Until(() => Text(Fusion + "bt_fusion/text_money") == "0" && EngineLoop.Find(Fusion + "FusionSlot/iconHero(Clone)") == null);
+		GameRun.Tap(Fusion + "fusionlist/m_listDrag/fusion_slot_0");
+		GameRun.Until(Fusion + "FusionCharDetail/bt_select");
+		GameRun.Tap(Fusion + "FusionCharDetail/bt_select");
+		GameRun.Until(() => Text(Fusion + "bt_fusion/text_money") == "100");
 
 		GameRun.Tap(Fusion + "bt_fusion");
 		GameRun.Until(() => EngineLoop.SceneName == "SceneFusion" && EngineLoop.Find("SceneFusion/Touch to skip") != null);
