@@ -111,6 +111,12 @@ public class ShopTests
 		// the special bundles, priced by the store; a buy stays refused
 		Press("bt_spbundle", "bundlePopup3D(Clone)/m_listDrag/list_0/bt_buy");
 		Assert.Equal("30%", EngineLoop.Find("bundlePopup3D(Clone)/m_listDrag/list_0/bundle_1(Clone)/BG/Discount/Text_Percent").GetComponent<TextMesh>().text);
+		// its detail, titled with the bundle's header, and closed again
+		GameRun.Tap("bundlePopup3D(Clone)/m_listDrag/list_0/bundle_1(Clone)/BG/bt_detail");
+		GameRun.Until("bundlePopupDetail(Clone)/DLG/bt_close/bt_close");
+		Assert.NotNull(EngineLoop.Find("bundlePopupDetail(Clone)/DLG/title/header_text"));
+		GameRun.Tap("bundlePopupDetail(Clone)/DLG/bt_close/bt_close");
+		GameRun.Until(() => EngineLoop.Find("bundlePopupDetail(Clone)") == null);
 		GameRun.Tap("bundlePopup3D(Clone)/m_listDrag/list_0/bt_buy");
 		GameRun.Until("GameDialog(Clone)/DLG/dialog/header");
 		Assert.Equal("purchase_locked_warning_header", Text("GameDialog(Clone)/DLG/dialog/header"));

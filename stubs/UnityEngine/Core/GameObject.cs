@@ -89,6 +89,7 @@ namespace UnityEngine
             AttachComponent(c);
             if (blank) Wire(c);
             if (blank && c is Renderer r) r.blankArt = true;
+            if (blank && c is SpriteRenderer sr) sr.sprite = new Sprite();   // the prefab's art, a blank sprite
             if (c is MonoBehaviour mb && activeInHierarchy) EngineLoop.Activate(mb);
             return c;
         }
