@@ -69,6 +69,10 @@ public class InventoryTests
 
 		GameRun.Tap("inventory_enhance(Clone)/enhance_set/bt_enhance1");
 		GameRun.Until("Enhance_result(Clone)/DLG");
+		// the stat rows, looked up by their shown names: the attack before and after
+		Assert.Equal("ATK\nACC\n", Text("Enhance_result(Clone)/DLG/upgrade_detail/text_detail_header"));
+		Assert.Equal("+15\n+5\n", Text("Enhance_result(Clone)/DLG/upgrade_detail/text_detail_value"));
+		Assert.Equal("+16\n\n", Text("Enhance_result(Clone)/DLG/upgrade_detail/text_detail_next_value"));
 		GameRun.Until(() => Text("Enhance_result(Clone)/DLG/img_pic/text_rank") == "+1");
 		GameRun.Tap("Enhance_result(Clone)/DLG");
 		GameRun.Until(() => EngineLoop.Find("Enhance_result(Clone)") == null);

@@ -1,7 +1,8 @@
 // Replacement of the localisation plug-in (I2.Loc): the current language, its code and the change
-// event. The game ships no file of terms, so every term is missing and gives the empty string
-// (GameUtil.TEXT then shows the key).
+// event, and the terms that the game ships in Resources/I2Languages (a CSV: a row "Key,<language>,…",
+// then a row a term, no quotes); a missing term gives the empty string (GameUtil.TEXT then shows the key).
 using System;
+using System.Linq;
 
 namespace I2.Loc
 {
@@ -42,9 +43,14 @@ namespace I2.Loc
 
 	public static class ScriptLocalization
 	{
+		static string[][] s_rows;
+
 		public static string Get(string term)
 		{
-			return string.Empty;
+			s_rows ??= (UnityEngine.Resources.Load<UnityEngine.TextAsset>("I2Languages")?.ToString() ?? "").Split('\n').Where(l => l.Trim() != "").Select(l => l.TrimEnd('\r').Split(',')).ToArray();
+			int col = s_rows.Length > 0 ? Array.IndexOf(s_rows[0], LocalizationManager.CurrentLanguage) : -1;
+			string[] row = s_rows.Skip(1).FirstOrDefault(r => r[0] == term);
+			return row != null && col > 0 && col < row.Length ? row[col] : string.Empty;
 		}
 	}
 }
