@@ -7,7 +7,8 @@ static class SceneHolds
     // made there, so that its parent counts it); "Prefab/Behaviour" and "Prefab/path/Behaviour": what
     // a prefab held, by the path Resources.Load takes (or its asset name in a bundle); an entry ending in
     // "Behaviour.field=value" holds the behaviour with a value that the file gave it, one ending in
-    // "tag=value" gives the object the file's tag, one ending in "position=x,y" its place, "active=false" holds it off
+    // "tag=value" gives the object the file's tag, one ending in "position=x,y" its place, "active=false" holds it off,
+    // one ending in "Component.event=[path/]Behaviour.Method" wires the event to that method of a behaviour in the file
     public static readonly string[] Paths =
     {
         "SceneManage",
@@ -82,5 +83,7 @@ static class SceneHolds
         // the fusion slots take a tap by their rect, so a filled one (its backdrop made clear under the hero's icon) opens its material
         "Prepare/CharacterManage/TabFusion/FusionSlot/Slot_1/HudInput.m_bIsRectOnly=true", "Prepare/CharacterManage/TabFusion/FusionSlot/Slot_2/HudInput.m_bIsRectOnly=true",
         "Prepare/CharacterManage/TabFusion/FusionSlot/Slot_3/HudInput.m_bIsRectOnly=true", "Prepare/CharacterManage/TabFusion/FusionSlot/Slot_4/HudInput.m_bIsRectOnly=true",
+        // the guild's introduction field ends its edit into the info dialog, which offers to save a changed one
+        "SceneGuild/GuildLandingSelector/dialog_guild_joined/dlg_guild_info/input_field/Dialog/input_FieldIntroduction/InputField.onEndEdit=GuildLandingSelector/dialog_guild_joined/dlg_guild_info/GuildInfoDialog.CBDoneEdit",
     };
 }

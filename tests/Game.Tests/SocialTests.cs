@@ -205,6 +205,12 @@ public class SocialTests
 		Assert.Equal(1, GamePlay.data.Player.MyGuildId);
 		// the leader's leave button disbands
 		Assert.Equal("GUILD_INFO_DISBAND_BT", Text(Joined + "/dlg_guild_info/bt_leave/text"));
+		// a changed introduction offers its save, which sends it
+		Assert.True(EngineLoop.Type(Joined + "/dlg_guild_info/input_field/Dialog/input_FieldIntroduction", "We hold the river too"));
+		GameRun.Until(Joined + "/dlg_guild_info/bt_save_message");
+		Assert.NotNull(EngineLoop.Find(Joined + "/dlg_guild_info/bt_cancel_message"));
+		Tap(Joined + "/dlg_guild_info/bt_save_message");
+		GameRun.Until(() => EngineLoop.Find(Joined + "/dlg_guild_info/bt_save_message") == null && !CallService.Use(null).IsLoading());
 
 		Tap(Joined + "/dlg_guild_info/bt_leave");
 		GameRun.Until("GameDialog_OK_CANCEL(Clone)/DLG/button/buttonOK");

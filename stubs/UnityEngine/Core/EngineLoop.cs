@@ -54,7 +54,8 @@ namespace UnityEngine
         /// "Prefab/path/Behaviour" stand for what a prefab held, Prefab being the path Resources.Load
         /// takes or the asset's name in a bundle: the placeholder prefab, and so each clone, holds it.
         /// "…/Behaviour.field=value" holds it with a value that the file gave it, "…/tag=value" gives the
-        /// object the file's tag, "…/position=x,y" its place, "…/active=false" holds it off.</summary>
+        /// object the file's tag, "…/position=x,y" its place, "…/active=false" holds it off,
+        /// "…/Component.event=[path/]Behaviour.Method" wires an event there to a method in the file.</summary>
         public static void Register(Assembly game, params string[] everySceneHolds)
         {
             if (!gameAssemblies.Contains(game)) gameAssemblies.Add(game);
@@ -485,7 +486,9 @@ namespace UnityEngine
         // "name/[path/]Behaviour.field=value" is a behaviour held with a value that the file gave it (a
         // GameObject[] is the paths of objects under its holder, comma separated, a Transform the path of
         // one from the file's root), "name/[path/]tag=value" the tag that the file gave an object and
-        // "name/[path/]position=x,y" the place where it put it, "name/[path/]active=false" an object it held off
+        // "name/[path/]position=x,y" the place where it put it, "name/[path/]active=false" an object it held off;
+        // "name/[path/]Component.event=[path/]Behaviour.Method" a listener that it wired to an event of a
+        // component there (an engine one too): the method of that behaviour on the object at that path
         internal static void Hold(GameObject root, string name)
         {
             foreach (var held in everyScene.Where(h => h.StartsWith(name + "/", StringComparison.OrdinalIgnoreCase)))
@@ -493,7 +496,7 @@ namespace UnityEngine
                 string[] rest = held.Substring(name.Length + 1).Split('=', 2);
                 int slash = rest[0].LastIndexOf('/');
                 string[] member = rest[0].Substring(slash + 1).Split('.');
-                Type t = SceneType(member[0]);
+                Type t = SceneType(member[0]) ?? typeof(Object).Assembly.GetTypes().FirstOrDefault(x => x.Name == member[0] && typeof(Component).IsAssignableFrom(x));
                 if (t == null && member[0] != "tag" && member[0] != "position" && member[0] != "active") continue;
                 var go = slash < 0 ? root : root.transform.Find(rest[0].Substring(0, slash)).gameObject;
                 float[] xy = member[0] == "position" ? rest[1].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray() : null;
@@ -503,9 +506,31 @@ namespace UnityEngine
                 var c = go.components.FirstOrDefault(x => x.GetType() == t) ?? go.AddComponent(t);
                 if (member.Length < 2) continue;
                 var f = t.GetField(member[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (f.FieldType.GetMethod("AddListener") is MethodInfo add) { add.Invoke(f.GetValue(c), new object[] { Wired.Listener(add, root, rest[1]) }); continue; }
                 f.SetValue(c, f.FieldType == typeof(GameObject[]) ? rest[1].Split(',').Select(p => go.transform.Find(p).gameObject).ToArray()
                     : f.FieldType == typeof(Transform) ? root.transform.Find(rest[1]) : Convert.ChangeType(rest[1], f.FieldType, CultureInfo.InvariantCulture));
             }
+        }
+
+        // a listener that the file wired: the method of a behaviour on an object of the file, called by name
+        // (with the event's argument where it takes one), on the behaviour that the object holds by then
+        sealed class Wired
+        {
+            GameObject target; Type type; string method;
+
+            internal static Delegate Listener(MethodInfo add, GameObject root, string value)
+            {
+                int dot = value.LastIndexOf('.'), slash = value.LastIndexOf('/', dot);
+                var w = new Wired { target = slash < 0 ? root : root.transform.Find(value.Substring(0, slash)).gameObject,
+                    type = SceneType(value.Substring(slash + 1, dot - slash - 1)), method = value.Substring(dot + 1) };
+                Type action = add.GetParameters()[0].ParameterType;
+                return Delegate.CreateDelegate(action, w, action.IsGenericType
+                    ? typeof(Wired).GetMethod(nameof(Call1)).MakeGenericMethod(action.GetGenericArguments()) : typeof(Wired).GetMethod(nameof(Call0)));
+            }
+
+            public void Call0() => Call(null, false);
+            public void Call1<T>(T arg) => Call(arg, true);
+            void Call(object arg, bool hasArg) { if (target.GetComponent(type) is MonoBehaviour mb) EngineLoop.Call(mb, method, arg, hasArg, true); }
         }
 
         internal static bool UnloadScene(string name)
