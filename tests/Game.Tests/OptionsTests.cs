@@ -211,6 +211,18 @@ public class OptionsTests
 		Assert.True(EngineLoop.Send("SceneEditScript", "ButtonAtk", "0"));
 		GameRun.Until(() => hero.position.x > 4.5f, 3);
 		GameRun.Until(() => hero.position.x < 0.1f, 3);
+		// Arin's other four: a strike, the passive (nothing to play), the guard in place, and the strike of
+		// the fifth slot, taken only once the guard has ended
+		Assert.True(EngineLoop.Send("SceneEditScript", "ButtonAtk", "1"));
+		GameRun.Until(() => hero.position.x > 4.5f, 3);
+		GameRun.Until(() => hero.position.x < 0.1f, 3);
+		Assert.True(EngineLoop.Send("SceneEditScript", "ButtonAtk", "2"));
+		Assert.True(EngineLoop.Send("SceneEditScript", "ButtonAtk", "3"));
+		EngineLoop.Wait(1.5f);
+		Assert.True(hero.position.x < 0.1f);
+		Assert.True(EngineLoop.Send("SceneEditScript", "ButtonAtk", "4"));
+		GameRun.Until(() => hero.position.x > 4.5f, 3);
+		GameRun.Until(() => hero.position.x < 0.1f, 3);
 		SceneEditScript.bEditMode = false;
 		Assert.Empty(EngineLoop.Errors);
 	}
