@@ -9,6 +9,7 @@ static class SceneHolds
     // "Behaviour.field=value" holds the behaviour with a value that the file gave it, one ending in
     // "tag=value" gives the object the file's tag, one ending in "position=x,y" its place, "active=false" holds it off,
     // one ending in "Component.event=[path/]Behaviour.Method" wires the event to that method of a behaviour in the file
+    // ("ExecutionOrder/Behaviour=N": the project's script execution order, in which the starts of a frame run)
     public static readonly string[] Paths =
     {
         "SceneManage",
@@ -83,6 +84,9 @@ static class SceneHolds
         // the fusion slots take a tap by their rect, so a filled one (its backdrop made clear under the hero's icon) opens its material
         "Prepare/CharacterManage/TabFusion/FusionSlot/Slot_1/HudInput.m_bIsRectOnly=true", "Prepare/CharacterManage/TabFusion/FusionSlot/Slot_2/HudInput.m_bIsRectOnly=true",
         "Prepare/CharacterManage/TabFusion/FusionSlot/Slot_3/HudInput.m_bIsRectOnly=true", "Prepare/CharacterManage/TabFusion/FusionSlot/Slot_4/HudInput.m_bIsRectOnly=true",
+        // the inventory scene holds its belt dialog, which the project's script execution order starts before the
+        // inventory dialog (whose start greys the belt out on a friend's visit)
+        "SceneInventory/belt_dlg/InventoryBeltDialog", "ExecutionOrder/InventoryBeltDialog=-1",
         // the guild's introduction field ends its edit into the info dialog, which offers to save a changed one
         "SceneGuild/GuildLandingSelector/dialog_guild_joined/dlg_guild_info/input_field/Dialog/input_FieldIntroduction/InputField.onEndEdit=GuildLandingSelector/dialog_guild_joined/dlg_guild_info/GuildInfoDialog.CBDoneEdit",
     };

@@ -70,6 +70,12 @@ public class SocialTests
 		Assert.Equal("LV. 10", Text("ScenePrepareF/main_obj/star_1"));
 		Assert.NotNull(EngineLoop.Find("he003_arinblaze(Clone)"));
 		Assert.Null(EngineLoop.Find("ScenePrepareF/main_obj/star_3"));
+		// the friend's inventory opens over it with the belt greyed out, held off, and closes back to it
+		Send("ScenePrepareF", "OnButtonClick", "bt_inven");
+		GameRun.Until("SceneInventory/main_dlg/m_listDrag/item_0");
+		Assert.Equal(new Color(0.6f, 0.6f, 0.6f), EngineLoop.Find("SceneInventory/belt_dlg/itm_1").GetComponent<SpriteRenderer>().color);
+		Tap("SceneInventory/back_bt");
+		GameRun.Until(() => EngineLoop.Find("SceneInventory") == null && EngineLoop.Find("ScenePrepareF/main_obj") != null);
 		Send("ScenePrepareF", "OnButtonClick", "bt_back");
 		GameRun.Until("SceneFriend");
 		Assert.Null(EngineLoop.Find("ScenePrepareF"));

@@ -55,7 +55,8 @@ namespace UnityEngine
         /// takes or the asset's name in a bundle: the placeholder prefab, and so each clone, holds it.
         /// "…/Behaviour.field=value" holds it with a value that the file gave it, "…/tag=value" gives the
         /// object the file's tag, "…/position=x,y" its place, "…/active=false" holds it off,
-        /// "…/Component.event=[path/]Behaviour.Method" wires an event there to a method in the file.</summary>
+        /// "…/Component.event=[path/]Behaviour.Method" wires an event there to a method in the file;
+        /// "ExecutionOrder/Behaviour=N" is the project's script execution order (0 for the rest).</summary>
         public static void Register(Assembly game, params string[] everySceneHolds)
         {
             if (!gameAssemblies.Contains(game)) gameAssemblies.Add(game);
@@ -223,7 +224,7 @@ namespace UnityEngine
             Input.SendTap();
 
             var live = Behaviours();
-            foreach (var b in live)
+            foreach (var b in live.Where(b => !b.started && b.isActiveAndEnabled).OrderBy(ExecutionOrder).ToList())
                 if (!b.started && b.isActiveAndEnabled && !b.destroyed) { b.started = true; Call(b, "Start"); }
             foreach (var b in live)
                 if (b.started && b.isActiveAndEnabled && !b.destroyed) Call(b, "Update");
@@ -246,6 +247,11 @@ namespace UnityEngine
             }
             RunSceneLoads();
         }
+
+        // the project's script execution order, as registered ("ExecutionOrder/Behaviour=N"; 0 for the rest):
+        // the behaviours that start in one frame start in that order, else in the hierarchy's
+        static int ExecutionOrder(MonoBehaviour b) =>
+            everyScene.Where(h => h.StartsWith("ExecutionOrder/" + b.GetType().Name + "=")).Select(h => int.Parse(h.Split('=')[1])).FirstOrDefault();
 
         static List<MonoBehaviour> Behaviours()
         {
