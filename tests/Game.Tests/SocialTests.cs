@@ -70,6 +70,12 @@ public class SocialTests
 		Assert.Equal("LV. 10", Text("ScenePrepareF/main_obj/star_1"));
 		Assert.NotNull(EngineLoop.Find("he003_arinblaze(Clone)"));
 		Assert.Null(EngineLoop.Find("ScenePrepareF/main_obj/star_3"));
+		// the friend's inventory opens over it with the belt greyed out, held off, and closes back to it
+		Send("ScenePrepareF", "OnButtonClick", "bt_inven");
+		GameRun.Until("SceneInventory/main_dlg/m_listDrag/item_0");
+		Assert.Equal(new Color(0.6f, 0.6f, 0.6f), EngineLoop.Find("SceneInventory/belt_dlg/itm_1").GetComponent<SpriteRenderer>().color);
+		Tap("SceneInventory/back_bt");
+		GameRun.Until(() => EngineLoop.Find("SceneInventory") == null && EngineLoop.Find("ScenePrepareF/main_obj") != null);
 		Send("ScenePrepareF", "OnButtonClick", "bt_back");
 		GameRun.Until("SceneFriend");
 		Assert.Null(EngineLoop.Find("ScenePrepareF"));
@@ -205,6 +211,12 @@ public class SocialTests
 		Assert.Equal(1, GamePlay.data.Player.MyGuildId);
 		// the leader's leave button disbands
 		Assert.Equal("GUILD_INFO_DISBAND_BT", Text(Joined + "/dlg_guild_info/bt_leave/text"));
+		// a changed introduction offers its save, which sends it
+		Assert.True(EngineLoop.Type(Joined + "/dlg_guild_info/input_field/Dialog/input_FieldIntroduction", "We hold the river too"));
+		GameRun.Until(Joined + "/dlg_guild_info/bt_save_message");
+		Assert.NotNull(EngineLoop.Find(Joined + "/dlg_guild_info/bt_cancel_message"));
+		Tap(Joined + "/dlg_guild_info/bt_save_message");
+		GameRun.Until(() => EngineLoop.Find(Joined + "/dlg_guild_info/bt_save_message") == null && !CallService.Use(null).IsLoading());
 
 		Tap(Joined + "/dlg_guild_info/bt_leave");
 		GameRun.Until("GameDialog_OK_CANCEL(Clone)/DLG/button/buttonOK");
