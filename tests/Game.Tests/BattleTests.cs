@@ -122,11 +122,14 @@ public class BattleTests
 
 		GameRun.Tap("openItem/NextButton/NextButton");
 		GameRun.Until(() => EngineLoop.SceneName == "SceneAreaMap");
-		// the won stage comes back passed and opens the next; a hero reached its level cap
-		GameRun.Until("popUp_herolevelmax(Clone)/popup/popUp_herolevelmax/icon/text_");
-		Assert.Contains("\"Arin\"", EngineLoop.Dump("popUp_herolevelmax(Clone)/popup/popUp_herolevelmax/icon/text_"));
+		// the won stage comes back passed and opens the next; no hero reached its level cap (the Arin
+		// at his was already at it at the log-in)
 		Assert.True(GamePlay.data.Player.IsPassedMap("8"));
 		GameRun.Until(() => EngineLoop.Find("area_field/areaPos/areaSpot_0_2")?.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("areaSpotIdle") ?? false);
+		// its camera's move ends where no pop-up is to show
+		SceneAreaMap area = UnityEngine.Object.FindObjectsOfType<SceneAreaMap>().First();
+		GameRun.Until(() => (int)typeof(SceneAreaMap).GetField("m_nState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(area) == 6);
+		Assert.Null(EngineLoop.Find("popUp_herolevelmax(Clone)"));
 		Assert.Empty(EngineLoop.Errors);
 	}
 
