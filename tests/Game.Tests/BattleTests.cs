@@ -109,6 +109,8 @@ public class BattleTests
 		// a hero that fell gets a quarter of it
 		Assert.Contains(Battle.AllPlayer[0].IsAlive() ? "\"+40 EXP\"" : "\"+10 EXP\"", EngineLoop.Dump("resultUI(Clone)/charIcon_1/exptext"));
 
+		int nStars = Enumerable.Range(1, 3).Count(i => EngineLoop.Find("resultUI(Clone)/star/star0" + i) != null);
+
 		// the victory clip's end makes the screen take a tap; the stage is reported cleared
 		EngineLoop.Wait(1.2f);
 		GameRun.Tap("resultUI(Clone)");
@@ -122,10 +124,10 @@ public class BattleTests
 
 		GameRun.Tap("openItem/NextButton/NextButton");
 		GameRun.Until(() => EngineLoop.SceneName == "SceneAreaMap");
-		// the won stage comes back passed and opens the next; no hero reached its level cap (the Arin
-		// at his was already at it at the log-in)
-		Assert.True(GamePlay.data.Player.IsPassedMap("8"));
+		// the won stage comes back passed with the stars won and opens the next; no hero reached its
+		// level cap (the Arin at his was already at it at the log-in)
 		GameRun.Until(() => EngineLoop.Find("area_field/areaPos/areaSpot_0_2")?.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("areaSpotIdle") ?? false);
+		Assert.Equal(nStars, GamePlay.data.Player.GetPassedMap("8").GetScore(0));
 		// its camera's move ends where no pop-up is to show
 		SceneAreaMap area = UnityEngine.Object.FindObjectsOfType<SceneAreaMap>().First();
 		GameRun.Until(() => (int)typeof(SceneAreaMap).GetField("m_nState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(area) == 6);
