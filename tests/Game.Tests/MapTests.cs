@@ -117,6 +117,16 @@ public class MapTests
         Assert.NotNull(EngineLoop.Find("TreasureBar/tresure_1/box_empty"));
         Assert.NotNull(EngineLoop.Find("TreasureBar/tresure_2/box_open"));
         Assert.Null(EngineLoop.Find("TreasureClaimDialog(Clone)/DLG/bt_get"));
+
+        // the next chest claimed empties too, the first stays so
+        GameRun.Ok("GameDialog(Clone)");
+        Tap("TreasureClaimDialog(Clone)/DLG/bt_claim_close");
+        Tap("TreasureBar/tresure_2");
+        EngineLoop.Wait(1);
+        Tap("TreasureClaimDialog(Clone)/DLG/bt_get");
+        EngineLoop.Wait(3);
+        Assert.NotNull(EngineLoop.Find("TreasureBar/tresure_2/box_empty"));
+        Assert.NotNull(EngineLoop.Find("TreasureBar/tresure_1/box_empty"));
         Assert.Empty(EngineLoop.Errors);
     }
 
