@@ -65,6 +65,8 @@ static class SceneHolds
         "SceneLibrary/library_heroes/sort_box/sort_race/HudInput", "SceneLibrary/library_heroes/sort_box/sort_atk type/HudInput",
         "SceneInventory/main_dlg/bt_multi_sell/VisittFriendControll", "SceneBattle/action_time/ShowGameDataText.strType=action_time_countdown",
         "UI/arena/ArenaMatchingBox/DLG/bt_refresh/text_time/ShowGameDataText.strType=arena_refresh_countdown",
+        "UI/arena/ArenaRankBarWeek/ArenaRankBar", "UI/arena/ArenaRankBarLegend/ArenaRankBar", "UI/arena/ArenaRankGuildBarWeek/ArenaRankGuildBar",
+        "UI/arena/ArenaRankGuildBarLegend/ArenaRankGuildBar", "UI/guild/ArenaGuildRewardBar/GuildArenaRewardBar",
         "UI/popUp/popUp_arena_victory/popUp_playerLV/bt_ok/text_time/ShowGameDataText.strType=arena_popup_countdown",
         "UI/popUp/popUp_arena_defeat/popUp_playerLV/bt_ok/text_time/ShowGameDataText.strType=arena_popup_countdown",
         // the battle's skill bar at the screen's foot, below the line under which a touch is the bar's, its

@@ -92,6 +92,10 @@ public class ArenaTests
 		Assert.Equal("Rook", Mesh("ArenaRankBox(Clone)/m_listDrag/list_0/player_info/text_name"));
 		Assert.Null(EngineLoop.Find("ArenaRankBox(Clone)/m_listDrag/list_0/rank_num/r"));
 		Assert.Equal("25", Text("ArenaRankBox(Clone)/DLG/player_info/text_rank"));
+		// the guild tab ranks the guilds, each row its own
+		GameRun.Tap("ArenaRankBox(Clone)/DLG/bt_guild");
+		GameRun.Until("ArenaRankBox(Clone)/m_listDrag/list_1/rank_num/2");
+		Assert.Equal("Dawn Watch", Mesh("ArenaRankBox(Clone)/m_listDrag/list_1/player_info/text_name"));
 		Close("ArenaRankBox(Clone)");
 
 		// the reward row whose ranks hold the player's is lit
@@ -99,6 +103,9 @@ public class ArenaTests
 		GameRun.Until("ArenaRewardBox(Clone)/m_listDrag/list_0/bg/active");
 		Assert.Equal("21 - 30", Text("ArenaRewardBox(Clone)/m_listDrag/list_0/text_scorepoint"));
 		Assert.Equal("X 2", Text("ArenaRewardBox(Clone)/m_listDrag/list_0/item_1/num"));
+		GameRun.Tap("ArenaRewardBox(Clone)/DLG/bt_guild");
+		GameRun.Until("ArenaRewardBox(Clone)/m_listDrag/list_1");
+		Assert.Equal("2 - 10", Text("ArenaRewardBox(Clone)/m_listDrag/list_1/text_scorepoint"));
 		Close("ArenaRewardBox(Clone)");
 
 		// the year's one season: its champion, no guild, no second season button
