@@ -161,7 +161,8 @@ public class MapTests
     [Fact]
     public void ZodiacShowsTheOpenSignCountingDownAndItsStagesToFight()
     {
-        GameRun.ToMap();
+        GameRun.HomeAsSavedPlayer();
+        GameRun.Adventure();
         Tap("SceneMap/bt_zodiac");
         GameRun.Until(() => EngineLoop.SceneName == "SceneZodiac");
         GameRun.Until("symbol_group/symbol_0/text_time");
@@ -175,11 +176,15 @@ public class MapTests
         GameRun.Until("list_0/player_info/text_level", 2);
         Assert.Equal("Level 3", Text("list_0/player_info/text_level"));
         Tap("list_0/bt_fight_0");
-        // the zodiac's own preparation (no star row) sends the zodiac's battle
+        // the zodiac's own preparation (no star row) sends the zodiac's battle; its own stage, which
+        // the saved player has not passed, offers no raid
         const string P = "SceneZodiac/ZodiacPrepareBattleWindows/PrepareBattleDialog/";
         GameRun.Until(P + "BattleButton");
         Assert.Null(EngineLoop.Find(P + "star"));
-        Assert.Equal("10", GamePlay.GetCurrentStage().MapID);
+        Assert.Equal("270", GamePlay.GetCurrentStage().MapID);
+        GameRun.Tap(P + "RaidMenu/button_raid_1");
+        EngineLoop.Wait(0.5f);
+        Assert.Null(EngineLoop.Find("GameDialog_OK_CANCEL(Clone)"));
         Tap(P + "BattleButton");
         GameRun.Until(() => EngineLoop.SceneName == "SceneBattle");
     }
