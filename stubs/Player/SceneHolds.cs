@@ -34,6 +34,8 @@ static class SceneHolds
         "SceneGuild/GuildLandingSelector/dialog_guild_joined/dlg_guild_quest/bottom_bar/bt_guild_daily/HudInput",
         "SceneGuild/GuildLandingSelector/dialog_guild_joined/dlg_guild_quest/bottom_bar/bt_guild_weekly/HudInput",
         "UI/optionSetting/vip_dialog_list/VipListBox", "UI/dialog/GameDialogPlayerLevelUp/PlayerLevelUpBonus",
+        // an item icon's stars sit on its picture, as on every other icon
+        "Prepare/itemIcon/Icon/star/StarShow",
         "Prepare/craft_dialog/PrepareCraftDialog", "Prepare/craft_dialog/craft_dlg/InventoryCraftDialog",
         "Prepare/craft_dialog/craft_detail/InventoryCraftDetail", "UI/inventory/craft_box/InventoryCraftItem",
         "UI/inventory/crafting_box/InventoryCraftingItem", "Prepare/craft_dlg_shortcut_item/CraftDialogShortcutItem",

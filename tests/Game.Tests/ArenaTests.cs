@@ -126,6 +126,16 @@ public class ArenaTests
 		Assert.Equal("25", Text("SceneArena/arena_bonus/text_num"));
 		GameRun.Tap("SceneArena/arena_bonus/bt_claim");
 		GameRun.Until(() => Text("SceneArena/arena_bonus/text_num") == "0");
+		// the bonus's 25 points buy a 20-point Hi-Potion
+		Assert.Equal(25, GamePlay.data.Player.ArenaPoint);
+		Open("bt_shop", "ArenaShopBox(Clone)/m_listDrag/list_0/dialog/shopbuy_bt_buy_0");
+		GameRun.Tap("ArenaShopBox(Clone)/m_listDrag/list_0/dialog/shopbuy_bt_buy_0");
+		GameRun.Until("dialog_muti_buy(Clone)/DLG/bt_yes");
+		EngineLoop.Wait(1.2f);
+		GameRun.Tap("dialog_muti_buy(Clone)/DLG/bt_yes");
+		GameRun.Until(() => EngineLoop.Find("dialog_muti_buy(Clone)") == null, 5);
+		Assert.Null(EngineLoop.Find("GameDialog(Clone)"));
+		Assert.Equal(5, GamePlay.data.Player.ArenaPoint);
 		Assert.Empty(EngineLoop.Errors);
 	}
 
