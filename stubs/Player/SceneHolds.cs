@@ -41,6 +41,8 @@ static class SceneHolds
         // the options window's avatar list and language selector are off until their buttons show them
         "UI/optionSetting/option_setting/avatar_dialog_list/active=false", "UI/optionSetting/option_setting/lang_selector/active=false",
         "UI/optionSetting/vip_dialog_list/VipListBox", "UI/dialog/GameDialogPlayerLevelUp/PlayerLevelUpBonus",
+        // an item icon's stars sit on its picture, as on every other icon
+        "Prepare/itemIcon/Icon/star/StarShow",
         "Prepare/craft_dialog/PrepareCraftDialog", "Prepare/craft_dialog/craft_dlg/InventoryCraftDialog",
         "Prepare/craft_dialog/craft_detail/InventoryCraftDetail", "UI/inventory/craft_box/InventoryCraftItem",
         "UI/inventory/crafting_box/InventoryCraftingItem", "Prepare/craft_dlg_shortcut_item/CraftDialogShortcutItem",
@@ -94,6 +96,8 @@ static class SceneHolds
         "UI/library/libItemDetail/item_set_show/item_set_item_icon/item_2/IconGameItemData",
         "UI/library/libItemDetail/item_set_show/item_set_item_icon/item_3/IconGameItemData", "SceneBattle/action_time/ShowGameDataText.strType=action_time_countdown",
         "UI/arena/ArenaMatchingBox/DLG/bt_refresh/text_time/ShowGameDataText.strType=arena_refresh_countdown",
+        "UI/arena/ArenaRankBarWeek/ArenaRankBar", "UI/arena/ArenaRankBarLegend/ArenaRankBar", "UI/arena/ArenaRankGuildBarWeek/ArenaRankGuildBar",
+        "UI/arena/ArenaRankGuildBarLegend/ArenaRankGuildBar", "UI/guild/ArenaGuildRewardBar/GuildArenaRewardBar",
         "UI/popUp/popUp_arena_victory/popUp_playerLV/bt_ok/text_time/ShowGameDataText.strType=arena_popup_countdown",
         "UI/popUp/popUp_arena_defeat/popUp_playerLV/bt_ok/text_time/ShowGameDataText.strType=arena_popup_countdown",
         // the battle's skill bar at the screen's foot, below the line under which a touch is the bar's, its

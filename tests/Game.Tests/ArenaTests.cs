@@ -96,6 +96,10 @@ public class ArenaTests
 		Assert.Equal("Rook", Mesh("ArenaRankBox(Clone)/m_listDrag/list_0/player_info/text_name"));
 		Assert.Null(EngineLoop.Find("ArenaRankBox(Clone)/m_listDrag/list_0/rank_num/r"));
 		Assert.Equal("25", Text("ArenaRankBox(Clone)/DLG/player_info/text_rank"));
+		// the guild tab ranks the guilds, each row its own
+		GameRun.Tap("ArenaRankBox(Clone)/DLG/bt_guild");
+		GameRun.Until("ArenaRankBox(Clone)/m_listDrag/list_1/rank_num/2");
+		Assert.Equal("Dawn Watch", Mesh("ArenaRankBox(Clone)/m_listDrag/list_1/player_info/text_name"));
 		Close("ArenaRankBox(Clone)");
 
 		// the reward row whose ranks hold the player's is lit
@@ -103,6 +107,9 @@ public class ArenaTests
 		GameRun.Until("ArenaRewardBox(Clone)/m_listDrag/list_0/bg/active");
 		Assert.Equal("21 - 30", Text("ArenaRewardBox(Clone)/m_listDrag/list_0/text_scorepoint"));
 		Assert.Equal("X 2", Text("ArenaRewardBox(Clone)/m_listDrag/list_0/item_1/num"));
+		GameRun.Tap("ArenaRewardBox(Clone)/DLG/bt_guild");
+		GameRun.Until("ArenaRewardBox(Clone)/m_listDrag/list_1");
+		Assert.Equal("2 - 10", Text("ArenaRewardBox(Clone)/m_listDrag/list_1/text_scorepoint"));
 		Close("ArenaRewardBox(Clone)");
 
 		// the year's one season: its champion, no guild, no second season button
@@ -123,6 +130,16 @@ public class ArenaTests
 		Assert.Equal("25", Text("SceneArena/arena_bonus/text_num"));
 		GameRun.Tap("SceneArena/arena_bonus/bt_claim");
 		GameRun.Until(() => Text("SceneArena/arena_bonus/text_num") == "0");
+		// the bonus's 25 points buy a 20-point Hi-Potion
+		Assert.Equal(25, GamePlay.data.Player.ArenaPoint);
+		Open("bt_shop", "ArenaShopBox(Clone)/m_listDrag/list_0/dialog/shopbuy_bt_buy_0");
+		GameRun.Tap("ArenaShopBox(Clone)/m_listDrag/list_0/dialog/shopbuy_bt_buy_0");
+		GameRun.Until("dialog_muti_buy(Clone)/DLG/bt_yes");
+		EngineLoop.Wait(1.2f);
+		GameRun.Tap("dialog_muti_buy(Clone)/DLG/bt_yes");
+		GameRun.Until(() => EngineLoop.Find("dialog_muti_buy(Clone)") == null, 5);
+		Assert.Null(EngineLoop.Find("GameDialog(Clone)"));
+		Assert.Equal(5, GamePlay.data.Player.ArenaPoint);
 		Assert.Empty(EngineLoop.Errors);
 	}
 
