@@ -121,6 +121,19 @@ public class InventoryTests
 		GameRun.Until("itemDisplayEffect(Clone)/item_detail/text_name");
 		Assert.Equal("BRONZE ARMOR", Text("itemDisplayEffect(Clone)/item_detail/text_name"));
 		Assert.Contains(GamePlay.data.Player.GetAllItemSlot(), i => i.ITEM.Name == "Bronze Armor");
+		Assert.Equal(40, GamePlay.data.Player.Diamond);
+		GameRun.Tap("itemDisplayEffect(Clone)/item_detail/bt_yes");
+		GameRun.Until(() => EngineLoop.Find("itemDisplayEffect(Clone)") == null);
+
+		// a quick craft brings the item at once, for its diamonds
+		GameRun.Tap("main_bt/bt_equipment");
+		GameRun.Until("craft_dlg/list/craft_0/bt_quick_craft");
+		GameRun.Tap("craft_0/bt_quick_craft");
+		GameRun.Until("GameDialog_OK_CANCEL_craft_claim(Clone)/DLG/button/buttonOK");
+		GameRun.Ok("GameDialog_OK_CANCEL_craft_claim(Clone)");
+		GameRun.Until("itemDisplayEffect(Clone)/item_detail/text_name");
+		Assert.Equal("BRONZE SWORD", Text("itemDisplayEffect(Clone)/item_detail/text_name"));
+		Assert.Equal(45, GamePlay.data.Player.Diamond);
 		GameRun.Tap("itemDisplayEffect(Clone)/item_detail/bt_yes");
 		GameRun.Until(() => EngineLoop.Find("itemDisplayEffect(Clone)") == null);
 		// closing the list brings the home back
