@@ -193,7 +193,9 @@ public class InventoryTests
 			return EngineLoop.Find("SummonResultUI/Name/text_name") != null;
 		});
 		Assert.Equal("ARIN", Text("SummonResultUI/Name/text_name"));
-		Assert.Equal(16, GamePlay.data.CharList.NumHero);
+		// one summon brings one hero and is paid
+		Assert.Equal(6, GamePlay.data.CharList.NumHero);
+		Assert.Equal(45, GamePlay.data.Player.Diamond);
 		Assert.Empty(EngineLoop.Errors);
 	}
 
