@@ -111,6 +111,7 @@ public class RewardTests
 		GameRun.Until("OpenAllChestShow(Clone)/DLG/item_icon_0/text_name");
 		Assert.Equal("POTION", Text("OpenAllChestShow(Clone)/DLG/item_icon_0/text_name"));
 		Assert.Equal("X 1", Text("OpenAllChestShow(Clone)/DLG/item_icon_0/text_num"));
+		Assert.DoesNotContain(GamePlay.data.Player.GetAllItemSlot(), i => i.ITEM.Name == "Wooden Chest");
 		Assert.Empty(EngineLoop.Errors);
 	}
 }
