@@ -97,7 +97,7 @@ public class RewardTests
 	}
 
 	[Fact]
-	public void OpeningAStackOfChestsShowsWhatTheyHeld()
+	public void OpeningAStackOfChestsShowsWhatTheyHeldAndAWishShowsItsReward()
 	{
 		GameRun.HomeAsSavedPlayer();
 		GameRun.Until(() =>
@@ -112,6 +112,18 @@ public class RewardTests
 		Assert.Equal("POTION", Text("OpenAllChestShow(Clone)/DLG/item_icon_0/text_name"));
 		Assert.Equal("X 1", Text("OpenAllChestShow(Clone)/DLG/item_icon_0/text_num"));
 		Assert.DoesNotContain(GamePlay.data.Player.GetAllItemSlot(), i => i.ITEM.Name == "Wooden Chest");
+
+		// the saved player's wish: no day's bonus at this log-in, the reward is shown all the same
+		GameRun.Close("OpenAllChestShow(Clone)", "DLG/bt_next");
+		GameRun.Tap("SceneInventory/back_bt");
+		GameRun.Until(() =>
+		{
+			if (!SceneManage.m_bShowFadeIn && EngineLoop.Find("ScenePrepareS") != null) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_wishing");
+			return EngineLoop.Find("lucky_spin_dialog(Clone)/DLG/bt_wish") != null;
+		});
+		GameRun.Tap("lucky_spin_dialog(Clone)/DLG/bt_wish");
+		GameRun.Until("SpinRewardShow(Clone)/bt_yes");
+		Assert.Equal(5100, GamePlay.data.Player.Gold);
 		Assert.Empty(EngineLoop.Errors);
 	}
 }
