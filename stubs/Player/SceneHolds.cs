@@ -11,6 +11,9 @@ static class SceneHolds
     public static readonly string[] Paths =
     {
         "SceneManage",
+        // the home's player bar shows the gold and diamonds held
+        "ScenePrepareS/main_obj/PlayerConsole/playerConsole/text_gold/ShowGameDataText.strType=money",
+        "ScenePrepareS/main_obj/PlayerConsole/playerConsole/text_diamond/ShowGameDataText.strType=diamond",
         "SceneInventory/InventoryDialog", "ScenePrepareS/main_obj/PlayerConsole/bt_chat/ChatButtonBar", "SceneLibrary/LibraryDlg", "SceneLibrary/library_heroes/LibHeroListView",
         "SceneLibrary/library_item/LibItemListView", "SceneLibrary/library_arcane/LibArcaneListView",
         "SceneLibrary/library_story/LibStoryListView", "SceneAreaMap/PrepareBattleWindow/PrepareBattleDialog/PrepareBattleDialog",
