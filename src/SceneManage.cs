@@ -735,7 +735,7 @@ public class SceneManage : MonoBehaviour {
     }
 
     public static bool ShowSpinRewardBonus(JsonData jsDat) {
-        if (IsNoSystemDialog()) {
+        if (IsNoSystemDialog() && ActivityResult.Obj.m_jsDailyBonus != null) {
             m_DailyBonusDlg = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/event/SpinRewardShow"));
             m_DailyBonusDlg.GetComponent<DialogDailyBonus>().InitDataWitJson(jsDat);
             return true;
