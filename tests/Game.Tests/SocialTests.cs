@@ -172,6 +172,31 @@ public class SocialTests
 
 		GameRun.Tap("ChatBox/DLG/bt_close");
 		GameRun.Until(() => EngineLoop.Find("ChatBox") == null);
+
+		// the next launch, the saved player, has an id of its own; the chat, still connected in this
+		// run, lists what the new player said: from home, that card takes a friend request and a
+		// visit, which shows the new player's home
+		GameRun.LogInAgain();
+		const string Card = "ScenePrepareS/main_obj/ChatBox/DLG/feed_show/dlg_feed_player/DLG/";
+		Tap("ScenePrepareS/main_obj/PlayerConsole/bt_chat");
+		GameRun.Until("ScenePrepareS/main_obj/ChatBox/DLG/Scroll View/Viewport/Content/1");
+		Assert.True(EngineLoop.Drag("ScenePrepareS/main_obj/ChatBox/DLG/Scroll View/Viewport/Content", new Vector2(0, 300)));
+		EngineLoop.Frame();
+		foreach (Transform row in EngineLoop.Find("ScenePrepareS/main_obj/ChatBox/DLG/Scroll View/Viewport/Content").transform)
+			if (row.gameObject.activeSelf && row.Find("TextTalk").GetComponent<UnityEngine.UI.Text>().text.EndsWith(" : third")) strRow = row.name;
+		Tap("ScenePrepareS/main_obj/ChatBox/DLG/Scroll View/Viewport/Content/" + strRow + "/name");
+		GameRun.Until(Card + "text_player_name");
+		Assert.Equal("Mira Stone", EngineLoop.Find(Card + "text_player_name").GetComponent<TextMesh>().text);
+		Tap(Card + "bt_request");
+		GameRun.Until("GameDialog(Clone)/DLG/dialog/message");
+		Assert.Equal("FRIEND", Text("GameDialog(Clone)/DLG/dialog/header"));
+		GameRun.Ok("GameDialog(Clone)");
+		Tap(Card + "bt_visit");
+		GameRun.Until("ScenePrepareF/main_obj/PlayerConsole/playerConsole/PlayerName");
+		Assert.Equal("Mira Stone", EngineLoop.Find("ScenePrepareF/main_obj/PlayerConsole/playerConsole/PlayerName").GetComponent<TextMesh>().text);
+		// the visit holds the new player's own save: its team of three at level 1
+		GameRun.Until(() => Text("ScenePrepareF/main_obj/star_3") != null);
+		Assert.Equal("LV. 1", Text("ScenePrepareF/main_obj/star_1"));
 		Assert.Empty(EngineLoop.Errors);
 	}
 
