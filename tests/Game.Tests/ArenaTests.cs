@@ -175,6 +175,7 @@ public class ArenaTests
 		GameRun.Tap("arcane_list(Clone)/arcane_info/unlock_section/bt_arcane_unlock_diamond");
 		GameRun.Until("arcane_list(Clone)/arcane_info/bt_arcane_use");
 		Assert.Null(EngineLoop.Find("arcane_list(Clone)/arcane_info/unlock_section"));
+		Assert.Equal(40, GamePlay.data.Player.Diamond);
 		GameRun.Tap("arcane_list(Clone)/arcane_info/bt_arcane_use");
 
 		// the team saved, the list closes and the card's set effect plays; its end wears the card
