@@ -38,6 +38,8 @@ static class SceneHolds
         "SceneGuild/GuildLandingSelector/dialog_guild_joined/dlg_guild_quest/bottom_bar/bt_guild_weekly/HudInput",
         // the options window's avatar list and language selector are off until their buttons show them
         "UI/optionSetting/option_setting/avatar_dialog_list/active=false", "UI/optionSetting/option_setting/lang_selector/active=false",
+        // its account tab's name label shows the player's name
+        "UI/optionSetting/option_setting/DLG/tab_account/text_user_name_show/ShowGameDataText.strType=player_name",
         "UI/optionSetting/vip_dialog_list/VipListBox", "UI/dialog/GameDialogPlayerLevelUp/PlayerLevelUpBonus",
         "Prepare/craft_dialog/PrepareCraftDialog", "Prepare/craft_dialog/craft_dlg/InventoryCraftDialog",
         "Prepare/craft_dialog/craft_detail/InventoryCraftDetail", "UI/inventory/craft_box/InventoryCraftItem",

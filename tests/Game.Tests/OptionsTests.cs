@@ -71,6 +71,7 @@ public class OptionsTests
 	public void NationalityAndAvatarAreSavedByTheServerOnlyWhenChanged()
 	{
 		Options();
+		Assert.Equal("Mira Stone", EngineLoop.Find(O + "/DLG/tab_account/text_user_name_show").GetComponent<TextMesh>().text);
 		Tap(O + "/DLG/tab_account/bt_change_nationality");
 		// the list shows its first rows; dragged up, its first row comes round as the third, Japan
 		Assert.Null(EngineLoop.Find("NationalitySelectorBox(Clone)/m_listDrag/list_2"));
