@@ -26,6 +26,10 @@ static class SceneHolds
         "SceneShop/ShopDialog", "SceneShop/bottom_bar/bt_usable/HudInput", "SceneShop/bottom_bar/bt_equipment/HudInput",
         "SceneShop/bottom_bar/bt_material/HudInput", "SceneShop/bottom_bar/bt_gam_and_coin/HudInput", "SceneShop/bottom_bar/bt_extra/HudInput",
         "SceneSelectHeroForTest/char_select/CharSelectionForTest",
+        // the test account scene's options, each a toggle on its canvas
+        "SceneAccount/Canvas/Toggle_Eng/Toggle", "SceneAccount/Canvas/Toggle_Thai/Toggle", "SceneAccount/Canvas/Toggle/Toggle",
+        "SceneAccount/Canvas/Toggle_AllowDebug/Toggle", "SceneAccount/Canvas/Toggle_res_low/Toggle", "SceneAccount/Canvas/Toggle_res_med/Toggle",
+        "SceneAccount/Canvas/Toggle_res_hi/Toggle", "SceneAccount/Canvas/Toggle_res_ultra/Toggle",
         "SceneGuild/GuildLandingSelector/dialog_guild_not_join/bottom_bar/bt_join/HudInput",
         "SceneGuild/GuildLandingSelector/dialog_guild_not_join/bottom_bar/bt_create/HudInput",
         "SceneGuild/GuildLandingSelector/dialog_guild_not_join/dlg_create/GuildCreate",

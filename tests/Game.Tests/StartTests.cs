@@ -101,11 +101,12 @@ public class StartTests
 		GameRun.Until("SceneAccount/Text_server");
 		Assert.Equal("Server sea", EngineLoop.Find("SceneAccount/Text_server").GetComponent<Text>().text);
 
+		// the scene shows its options from the start
+		GameRun.Tap("SceneAccount/Canvas/Toggle_Thai");
 		Assert.True(EngineLoop.Send("SceneAccount", "OnClick", "1"));
 		Assert.Equal("Server thaidev", EngineLoop.Find("SceneAccount/Text_server").GetComponent<Text>().text);
 		Assert.Equal("thaidev", PlayerPrefs.GetString("server"));
 
-		GameRun.Tap("SceneAccount/Canvas/Toggle_Thai");
 		Assert.True(EngineLoop.Send("SceneAccount", "OnClick", "4"));
 		GameRun.Until(() => EngineLoop.SceneName == "SceneTitle");
 		Assert.Equal(1, OptionSetting.GetCurLanguage());

@@ -493,7 +493,8 @@ namespace UnityEngine
                 string[] rest = held.Substring(name.Length + 1).Split('=', 2);
                 int slash = rest[0].LastIndexOf('/');
                 string[] member = rest[0].Substring(slash + 1).Split('.');
-                Type t = SceneType(member[0]);
+                // a behaviour of the game, or one of the engine's (a UI toggle)
+                Type t = SceneType(member[0]) ?? typeof(Behaviour).Assembly.GetTypes().FirstOrDefault(x => typeof(Behaviour).IsAssignableFrom(x) && x.Name == member[0]);
                 if (t == null && member[0] != "tag" && member[0] != "position" && member[0] != "active") continue;
                 var go = slash < 0 ? root : root.transform.Find(rest[0].Substring(0, slash)).gameObject;
                 float[] xy = member[0] == "position" ? rest[1].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray() : null;
