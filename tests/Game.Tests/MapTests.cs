@@ -145,6 +145,17 @@ public class MapTests
         GameRun.Until("gate_list/m_listDrag/gate_0/text_name");
         Assert.Equal("GATE OF DUSK", Text("gate_list/m_listDrag/gate_0/text_name"));
 
+        // a silver gate, shut to a player with no silver key, opens for diamonds
+        Tap("gate_list/m_listDrag/gate_1");
+        GameRun.Until("GameDialog_OK_CANCEL_Lock(Clone)/DLG/button/buttonOK");
+        GameRun.Ok("GameDialog_OK_CANCEL_Lock(Clone)");
+        GameRun.Until("UnderWorldBox(Clone)/DLG/bt_close");
+        Assert.Equal("GATE OF EMBERS", Text("UnderWorldBox(Clone)/DLG/haeder_bar/text"));
+        Assert.Equal(40, GamePlay.data.Player.Diamond);
+        Assert.NotNull(EngineLoop.Find("UnderWorldBox(Clone)/DLG/text_time"));
+        Tap("UnderWorldBox(Clone)/DLG/bt_close");
+        GameRun.Until(() => EngineLoop.Find("UnderWorldBox(Clone)") == null);
+
         Tap("gate_list/m_listDrag/gate_0");
         GameRun.Until("UnderWorldBox(Clone)");
         Assert.Null(EngineLoop.Find("underworldMain/gate_list"));
