@@ -31,6 +31,10 @@ static class SceneHolds
         "SceneShop/ShopDialog", "SceneShop/bottom_bar/bt_usable/HudInput", "SceneShop/bottom_bar/bt_equipment/HudInput",
         "SceneShop/bottom_bar/bt_material/HudInput", "SceneShop/bottom_bar/bt_gam_and_coin/HudInput", "SceneShop/bottom_bar/bt_extra/HudInput",
         "SceneSelectHeroForTest/char_select/CharSelectionForTest",
+        // the test account scene's options, each a toggle on its canvas
+        "SceneAccount/Canvas/Toggle_Eng/Toggle", "SceneAccount/Canvas/Toggle_Thai/Toggle", "SceneAccount/Canvas/Toggle/Toggle",
+        "SceneAccount/Canvas/Toggle_AllowDebug/Toggle", "SceneAccount/Canvas/Toggle_res_low/Toggle", "SceneAccount/Canvas/Toggle_res_med/Toggle",
+        "SceneAccount/Canvas/Toggle_res_hi/Toggle", "SceneAccount/Canvas/Toggle_res_ultra/Toggle",
         "SceneGuild/GuildLandingSelector/dialog_guild_not_join/bottom_bar/bt_join/HudInput",
         "SceneGuild/GuildLandingSelector/dialog_guild_not_join/bottom_bar/bt_create/HudInput",
         "SceneGuild/GuildLandingSelector/dialog_guild_not_join/dlg_create/GuildCreate",
@@ -43,6 +47,8 @@ static class SceneHolds
         "SceneGuild/GuildLandingSelector/dialog_guild_joined/dlg_guild_quest/bottom_bar/bt_guild_weekly/HudInput",
         // the options window's avatar list and language selector are off until their buttons show them
         "UI/optionSetting/option_setting/avatar_dialog_list/active=false", "UI/optionSetting/option_setting/lang_selector/active=false",
+        // its account tab's name label shows the player's name
+        "UI/optionSetting/option_setting/DLG/tab_account/text_user_name_show/ShowGameDataText.strType=player_name",
         "UI/optionSetting/vip_dialog_list/VipListBox", "UI/dialog/GameDialogPlayerLevelUp/PlayerLevelUpBonus",
         // an item icon's stars sit on its picture, as on every other icon
         "Prepare/itemIcon/Icon/star/StarShow",

@@ -502,6 +502,7 @@ namespace UnityEngine
                 string[] rest = held.Substring(name.Length + 1).Split('=', 2);
                 int slash = rest[0].LastIndexOf('/');
                 string[] member = rest[0].Substring(slash + 1).Split('.');
+                // a behaviour of the game, or a component of the engine's (a UI toggle, an input field)
                 Type t = SceneType(member[0]) ?? typeof(Object).Assembly.GetTypes().FirstOrDefault(x => x.Name == member[0] && typeof(Component).IsAssignableFrom(x));
                 if (t == null && member[0] != "tag" && member[0] != "position" && member[0] != "active") continue;
                 var go = slash < 0 ? root : root.transform.Find(rest[0].Substring(0, slash)).gameObject;
