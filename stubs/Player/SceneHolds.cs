@@ -75,6 +75,8 @@ static class SceneHolds
         "SceneAreaMap/PrepareBattleWindow/PrepareBattleDialog/TeamList/PrepareTeamList.m_bPrepareBattleMode=true",
         "Prepare/CharacterManage/CharacterEquipment/EquipmentBox_Remove/EquipmentDetailWindows.m_bForRemove=true",
         "UI/popUp/popUp_arena_defeat/ArenaVictoryDLG.m_nMode=1", "SceneEditScript/SceneEditScript.strNameChar=he001_arin",
+        // the script editor's dummy stands six units off the character, for a skill to run to
+        "SceneEditScript/pos_mon/position=6,0",
         "Prepare/Enhance_result/EnhanceResult.m_Effect=effect_0,effect_1,effect_2,effect_3,effect_4,effect_5",
         "UI/popUp/popUp_player/popup/popUp_playerLV/bt_ok/bt_ok/tag=alway", "UI/popUp/popUp_quest/popup/popUp_quest/bt_ok/bt_ok/tag=alway",
         "UI/popUp/popUp_herolevelmax/popup/popUp_herolevelmax/bt_ok/bt_ok/tag=alway",

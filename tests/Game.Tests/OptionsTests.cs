@@ -208,7 +208,6 @@ public class OptionsTests
 		// the skill script editor, on the character its scene names and a dummy six units off,
 		// plays the first skill: a run to the dummy, the attack, and back at the attack's end event
 		EngineLoop.LoadScene("SceneEditScript");
-		GameObject.Find("pos_mon").transform.position = new Vector3(6, 0, 0);
 		GameRun.Until("he001_arin(Clone)");
 		Transform hero = EngineLoop.Find("he001_arin(Clone)").transform;
 		Assert.True(EngineLoop.Send("SceneEditScript", "ButtonAtk", "0"));
