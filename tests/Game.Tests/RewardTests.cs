@@ -46,6 +46,8 @@ public class RewardTests
 		Assert.Null(EngineLoop.Find("GiftBox(Clone)/DLG/list/list_0"));
 		GameRun.Tap("GiftBox(Clone)/DLG/bt_close");
 		GameRun.Until(() => EngineLoop.Find("GiftBox(Clone)") == null, 2);
+		// the gifts' 500 gold came (on the saved 5,000), not a quest's claim
+		Assert.Equal(5500, GamePlay.data.Player.Gold);
 
 		// the check-in calendar again: today, day 1, is taken
 		GameRun.Until(() =>
@@ -75,6 +77,10 @@ public class RewardTests
 		Assert.Equal("X 300", Text("itemDisplayEffect(Clone)/item_detail/item_sprite/text_num"));
 		Assert.NotNull(EngineLoop.Find("AchievementBox(Clone)/list/AchievementBar(Clone)/text_recieved"));
 		GameRun.Tap("itemDisplayEffect(Clone)/item_detail/bt_yes");
+		// the other tabs list what they listed before the claim
+		GameRun.Tap("AchievementBox(Clone)/bt_quest");
+		GameRun.Until(() => EngineLoop.Find("AchievementBox(Clone)/list/AchievementBar(Clone)/bt_shortcut") != null);
+		Assert.Equal("Clear chapter 10", Text("AchievementBox(Clone)/list/AchievementBar(Clone)/text_name"));
 		GameRun.Tap("AchievementBox(Clone)/bt_close");
 
 		// the claim raised the player to level 2: its pop-up, then the bonus dialog
