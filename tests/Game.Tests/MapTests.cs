@@ -170,14 +170,18 @@ public class MapTests
         GameRun.Until("UnderWorldBox(Clone)");
         Assert.Null(EngineLoop.Find("underworldMain/gate_list"));
         GameRun.Until("list_0/player_info/text_name", 2);
-        Assert.Equal("Green Field [3]", Text("list_0/player_info/text_name"));
+        Assert.Equal("Dusk Hollow", Text("list_0/player_info/text_name"));
         Assert.Equal("3", Text("list_0/bt_fight_0/text_energy"));
         Assert.Null(EngineLoop.Find("list_0/text_time"));
 
+        // the gate's own stage, which the saved player has not passed, offers no raid
         Tap("list_0/bt_fight_0");
         GameRun.Until("SceneUnderWorld/UnderWorldPrepareBattleWindows/PrepareBattleDialog/BattleButton");
         Assert.Null(EngineLoop.Find("SceneUnderWorld/UnderWorldPrepareBattleWindows/PrepareBattleDialog/star"));
-        Assert.Equal("10", GamePlay.GetCurrentStage().MapID);
+        Assert.Equal("200", GamePlay.GetCurrentStage().MapID);
+        GameRun.Tap("SceneUnderWorld/UnderWorldPrepareBattleWindows/PrepareBattleDialog/RaidMenu/button_raid_1");
+        EngineLoop.Wait(0.5f);
+        Assert.Null(EngineLoop.Find("GameDialog_OK_CANCEL(Clone)"));
     }
 
     [Fact]
