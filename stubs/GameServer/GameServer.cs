@@ -1,10 +1,12 @@
 // The game server stand-in (README): a plain stand-in for the game's servers, not a rebuilt
 // server. It answers each command that CallService posts from data/<cmd>.json, serves the files
-// under data/static/ at their paths, and the chat (Chat.cs), on 127.0.0.1.
+// under data/static/ at their paths, and the chat (Chat.cs), on 127.0.0.1. A reply's save holds
+// only what its command changes: the rest is the saved player's, from the log-in's reply.
 using System;
 using System.Collections.Specialized;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.Json.Nodes;
@@ -119,6 +121,15 @@ public static class GameServer
 			strReply = strReply.Replace("\"{{" + field.Key + "}}\"", field.Value?.ToJsonString() ?? "null");
 
 		JsonNode reply = JsonNode.Parse(strReply);
+		// A reply's save holds only the keys its command changes; each key it lacks is the log-in's.
+		JsonObject login = JsonNode.Parse(File.ReadAllText(Path.Combine(s_strData, "user_login_with_user_id.json")))["data"]["gameplay_data"].AsObject();
+		if ((reply["data"] as JsonObject)?["gameplay_data"] is JsonObject save && save.All(key => login.ContainsKey(key.Key)))
+		{
+			JsonObject full = new JsonObject();
+			foreach (var key in login)
+				full[key.Key] = (save.ContainsKey(key.Key) ? save[key.Key] : key.Value)?.DeepClone();
+			reply["data"]["gameplay_data"] = full;
+		}
 		if (reply["data"] is JsonObject || reply["data"] is JsonArray)
 			reply["data"] = GameEncryption.Encrypt(reply["data"].ToJsonString());
 		return Encoding.UTF8.GetBytes(reply.ToJsonString());
