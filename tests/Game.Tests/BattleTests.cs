@@ -93,15 +93,17 @@ public class BattleTests
 		GameRun.Until(() => GamePlay.s_bAutomode);
 
 		// the slimes win one battle in twenty: the fallen heroes are revived for diamonds and fight on
-		Fight(() =>
+		Func<bool> won = () =>
 		{
 			if (EngineLoop.Find("resultUI_fail(Clone)/next/next") != null)
 			{
 				EngineLoop.Wait(1);
 				GameRun.Tap("resultUI_fail(Clone)/next/next");
+				GameRun.Until(() => EngineLoop.Find("resultUI_fail(Clone)") == null);
 			}
 			return EngineLoop.Find("resultUI(Clone)") != null;
-		});
+		};
+		Fight(won);
 		Assert.Equal(5, State);
 		Assert.All(Battle.AllEnemy, e => Assert.False(e.IsAlive()));
 		Assert.Contains("\"+30 EXP\"", EngineLoop.Dump("resultUI(Clone)/platyerIcon/exptext"));
@@ -124,11 +126,28 @@ public class BattleTests
 
 		GameRun.Tap("openItem/NextButton/NextButton");
 		GameRun.Until(() => EngineLoop.SceneName == "SceneAreaMap");
-		// the won stage comes back passed with the stars won and opens the next; no hero reached its
-		// level cap (the Arin at his was already at it at the log-in)
+		// the won stage comes back passed with the stars won and opens the next; its save has Arin at
+		// his level cap, a level above the sign-up's: his pop-up, closed by its OK
 		GameRun.Until(() => EngineLoop.Find("area_field/areaPos/areaSpot_0_2")?.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("areaSpotIdle") ?? false);
 		Assert.Equal(nStars, GamePlay.data.Player.GetPassedMap("8").GetScore(0));
-		// its camera's move ends where no pop-up is to show
+		GameRun.Until(() => EngineLoop.Find("popUp_herolevelmax(Clone)/popup/popUp_herolevelmax/icon/text_") != null && !SceneManage.m_bShowFadeIn && !CallService.Use().IsLoading());
+		Assert.Contains("\"Arin\"", EngineLoop.Dump("popUp_herolevelmax(Clone)/popup/popUp_herolevelmax/icon/text_"));
+		GameRun.Tap("popUp_herolevelmax(Clone)/popup/popUp_herolevelmax/bt_ok/bt_ok");
+		GameRun.Until(() => EngineLoop.Find("popUp_herolevelmax(Clone)") == null, 2);
+
+		// a second won stage tells of no hero: its camera's move ends where no pop-up is to show
+		GameRun.Tap("area_field/areaPos/areaSpot_0_2");
+		GameRun.Until(() => EngineLoop.Find("PrepareBattleDialog/BattleButton") != null && !CallService.Use().IsLoading());
+		ToBattle();
+		Fight(won);
+		EngineLoop.Wait(1.2f);
+		GameRun.Tap("resultUI(Clone)");
+		GameRun.Until(() => EngineLoop.SceneName == "SceneItemDrop" && !SceneManage.m_bShowFadeIn);
+		EngineLoop.Wait(0.6f);
+		GameRun.Tap("resultItem/chestAll/chest");
+		GameRun.Until("openItem/NextButton/NextButton", 3);
+		GameRun.Tap("openItem/NextButton/NextButton");
+		GameRun.Until(() => EngineLoop.SceneName == "SceneAreaMap");
 		SceneAreaMap area = UnityEngine.Object.FindObjectsOfType<SceneAreaMap>().First();
 		GameRun.Until(() => (int)typeof(SceneAreaMap).GetField("m_nState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(area) == 6);
 		Assert.Null(EngineLoop.Find("popUp_herolevelmax(Clone)"));

@@ -3,8 +3,8 @@ using Xunit;
 
 // Heroes, fusion, evolution and limit break, as the player reaches them from the home screen
 // (ScenePrepareS) against the server stand-in. The new player's list, newest first: 0 and 1 two
-// Arins at their level cap (c5, c4, out of the team), 2 Arin the Blaze, 3 Lyra, 4 Arin at level 1
-// (c1).
+// Arins out of the team (c5; c4 a level below his cap of 5, at it in the saved player's save), 2
+// Arin the Blaze, 3 Lyra, 4 Arin at level 1 (c1).
 public class HeroTests
 {
 	const string List = "CharacterListPage(Clone)/HeroList/m_listDrag";
@@ -14,10 +14,11 @@ public class HeroTests
 
 	static string Text(string strPath) => EngineLoop.Find(strPath)?.GetComponent<TypogenicText>().Text;
 
-	// the new player's home, its pop-ups closed, then the hero button and a hero of the list
-	static void OpenHero(int nListId)
+	// the new (or the saved) player's home, its pop-ups closed, then the hero button and a hero of the list
+	static void OpenHero(int nListId, bool bSavedPlayer = false)
 	{
-		GameRun.Home();
+		if (bSavedPlayer) GameRun.HomeAsSavedPlayer();
+		else GameRun.Home();
 		GameRun.Until(() =>
 		{
 			if (!SceneManage.m_bShowFadeIn) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_hero");
@@ -167,7 +168,7 @@ public class HeroTests
 	[Fact]
 	public void LimitBreakIsAskedForAndShown()
 	{
-		OpenHero(1);
+		OpenHero(1, true);
 		PickMaterial("he001_arin");
 		// a capped hero fed one of its equal: limit break at 5 x 1 x 100 gold
 		Assert.Equal("500", Text(Fusion + "bt_limitbreak/text_money"));
@@ -195,7 +196,7 @@ public class HeroTests
 	[Fact]
 	public void EvolutionTurnsAHeroIntoItsNextForm()
 	{
-		OpenHero(1);
+		OpenHero(1, true);
 		GameRun.Until(() => EngineLoop.Find(Manage + "/he001_arin(Clone)") != null);
 		GameRun.Tap(Manage + "/ManageButton/evolveTab");
 		// the price is the level cap x 1000; each material shows what is held of what is needed

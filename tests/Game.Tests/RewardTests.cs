@@ -94,6 +94,11 @@ public class RewardTests
 		Assert.Equal("55", Text("GameDialogPlayerLevelUp(Clone)/DLG/dialog/attribute_next_value/1"));
 		GameRun.Ok("GameDialogPlayerLevelUp(Clone)");
 
+		// the claim's save has Arin at his level cap, a level above the sign-up's: his pop-up
+		GameRun.Until(() => EngineLoop.Find("popUp_herolevelmax(Clone)/popup/popUp_herolevelmax/icon/text_") != null && !CallService.Use().IsLoading());
+		Assert.Equal("Arin", Text("popUp_herolevelmax(Clone)/popup/popUp_herolevelmax/icon/text_"));
+		GameRun.Tap("popUp_herolevelmax(Clone)/popup/popUp_herolevelmax/bt_ok/bt_ok");
+
 		// then the quest it finished; closing it tells the server the last one was seen
 		GameRun.Until("popUp_quest(Clone)/popup/popUp_quest/icon/text_questname");
 		Assert.Equal("Win a battle", Text("popUp_quest(Clone)/popup/popUp_quest/icon/text_questname"));
