@@ -132,6 +132,8 @@ public class RewardTests
 			if (!SceneManage.m_bShowFadeIn && EngineLoop.Find("ScenePrepareS") != null) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_wishing");
 			return EngineLoop.Find("lucky_spin_dialog(Clone)/DLG/bt_wish") != null;
 		});
+		// the button takes no tap while a fade runs or a call to the server is in flight (HudInput)
+		GameRun.Until(() => !SceneManage.m_bShowFadeIn && !CallService.Use(null).IsLoading());
 		GameRun.Tap("lucky_spin_dialog(Clone)/DLG/bt_wish");
 		GameRun.Until("SpinRewardShow(Clone)/bt_yes");
 		Assert.Equal(5100, GamePlay.data.Player.Gold);
