@@ -7,7 +7,7 @@ static class SceneHolds
     // made there, so that its parent counts it); "Prefab/Behaviour" and "Prefab/path/Behaviour": what
     // a prefab held, by the path Resources.Load takes (or its asset name in a bundle); an entry ending in
     // "Behaviour.field=value" holds the behaviour with a value that the file gave it, one ending in
-    // "tag=value" gives the object the file's tag, one ending in "position=x,y" its place, "active=false" holds it off,
+    // "tag=value" gives the object the file's tag, one ending in "position=x,y" its place, "size=w,h" its rect's size, "active=false" holds it off,
     // one ending in "Component.event=[path/]Behaviour.Method" wires the event to that method of a behaviour in the file
     // ("ExecutionOrder/Behaviour=N": the project's script execution order, in which the starts of a frame run)
     public static readonly string[] Paths =
@@ -58,6 +58,10 @@ static class SceneHolds
         "UI/underworld/UnderWorldBar/UnderWorldListItem", "UI/zodiac/ZodiacStageBar/ZodiacStageListItem", "UI/SummonItem/summon_bar/ZodiacStoneBar",
         "UI/chat/ChatBox/DLG/bottom_bar/bt_tab_normal/HudInput", "UI/chat/ChatBox/DLG/bottom_bar/bt_tab_guild/HudInput",
         "UI/chat/chat_item_list/ChatUIListItem",
+        // the chat's scroll view is six rows tall: its rows start at its top, where its content rests (the origin, as
+        // limit_top and list_item stand), and wrap a row past its top or a row below its foot (limit_bottom)
+        "UI/chat/ChatBox/DLG/Scroll View/size=100,600", "UI/chat/ChatBox/DLG/Scroll View/Viewport/size=100,600",
+        "UI/chat/ChatBox/DLG/Scroll View/limit_bottom/position=0,-700",
         "UI/guild/dialog_guild_upgrade/DLG/bottom_bar/bt_buff/HudInput", "UI/guild/dialog_guild_upgrade/DLG/bottom_bar/bt_material/HudInput",
         "UI/guild/dialog_guild_upgrade/DLG/bottom_bar/bt_upkeep/HudInput",
         "UI/guild/dialog_guild_upgrade/DLG/dialog_buff/buffSlot/BuffSlotBtGroup/bt_buffSlot_1/HudInput",

@@ -158,7 +158,7 @@ public class SocialTests
 		Tap("ChatBox/DLG/feed_show/dlg_feed_player/DLG/bt_close");
 		GameRun.Until(() => EngineLoop.Find("ChatBox/DLG/feed_show") == null);
 
-		// the list scrolls to the fourth line, past the rows it holds; a drag down brings the first back
+		// two lines more: a drag down shows the first line, a drag back up the last
 		Assert.True(EngineLoop.Type("ChatBox/DLG/InputField", "second"));
 		GameRun.Until(() => socketmanager.getLatedMsg().text == "second");
 		Assert.True(EngineLoop.Type("ChatBox/DLG/InputField", "third"));
@@ -409,9 +409,10 @@ public class SocialTests
 		GameRun.Until(() => EngineLoop.Dump("ChatBox/DLG/Scroll View").Contains("(Guild)</color> : to arms\""));
 		Assert.DoesNotContain(socketmanager.getListMsg(), m => m.text == "to arms");
 		Assert.EndsWith(" : to arms", EngineLoop.Find("ScenePrepareS/main_obj/PlayerConsole/bt_chat/TextTalk").GetComponent<UnityEngine.UI.Text>().text);
-		// back on the public tab, the bar shows the public room's last line again
+		// back on the public tab, the list shows the public room's welcome, the bar its last line again
 		Tap("ChatBox/DLG/bottom_bar/bt_tab_normal");
 		GameRun.Until(() => ChatBox.s_nRoomTypeMode == 0);
+		Assert.Contains("[Welcome to the chat room]</color>\"", EngineLoop.Dump("ChatBox/DLG/Scroll View/Viewport/Content"));
 		Assert.EndsWith("[Welcome to the chat room]</color>", EngineLoop.Find("ScenePrepareS/main_obj/PlayerConsole/bt_chat/TextTalk").GetComponent<UnityEngine.UI.Text>().text);
 		Assert.Empty(EngineLoop.Errors);
 	}

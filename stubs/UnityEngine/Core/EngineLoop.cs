@@ -54,7 +54,7 @@ namespace UnityEngine
         /// "Prefab/path/Behaviour" stand for what a prefab held, Prefab being the path Resources.Load
         /// takes or the asset's name in a bundle: the placeholder prefab, and so each clone, holds it.
         /// "…/Behaviour.field=value" holds it with a value that the file gave it, "…/tag=value" gives the
-        /// object the file's tag, "…/position=x,y" its place, "…/active=false" holds it off,
+        /// object the file's tag, "…/position=x,y" its place, "…/size=w,h" its rect's size, "…/active=false" holds it off,
         /// "…/Component.event=[path/]Behaviour.Method" wires an event there to a method in the file;
         /// "ExecutionOrder/Behaviour=N" is the project's script execution order (0 for the rest).</summary>
         public static void Register(Assembly game, params string[] everySceneHolds)
@@ -492,7 +492,8 @@ namespace UnityEngine
         // "name/[path/]Behaviour.field=value" is a behaviour held with a value that the file gave it (a
         // GameObject[] is the paths of objects under its holder, comma separated, a Transform the path of
         // one from the file's root), "name/[path/]tag=value" the tag that the file gave an object and
-        // "name/[path/]position=x,y" the place where it put it, "name/[path/]active=false" an object it held off;
+        // "name/[path/]position=x,y" the place where it put it, "name/[path/]size=w,h" the size of its rect,
+        // "name/[path/]active=false" an object it held off;
         // "name/[path/]Component.event=[path/]Behaviour.Method" a listener that it wired to an event of a
         // component there (an engine one too): the method of that behaviour on the object at that path
         internal static void Hold(GameObject root, string name)
@@ -504,9 +505,10 @@ namespace UnityEngine
                 string[] member = rest[0].Substring(slash + 1).Split('.');
                 // a behaviour of the game, or a component of the engine's (a UI toggle, an input field)
                 Type t = SceneType(member[0]) ?? typeof(Object).Assembly.GetTypes().FirstOrDefault(x => x.Name == member[0] && typeof(Component).IsAssignableFrom(x));
-                if (t == null && member[0] != "tag" && member[0] != "position" && member[0] != "active") continue;
+                if (t == null && member[0] != "tag" && member[0] != "position" && member[0] != "size" && member[0] != "active") continue;
                 var go = slash < 0 ? root : root.transform.Find(rest[0].Substring(0, slash)).gameObject;
-                float[] xy = member[0] == "position" ? rest[1].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray() : null;
+                float[] xy = member[0] == "position" || member[0] == "size" ? rest[1].Split(',').Select(v => float.Parse(v, CultureInfo.InvariantCulture)).ToArray() : null;
+                if (member[0] == "size") { ((RectTransform)go.transform).sizeDelta = new Vector2(xy[0], xy[1]); continue; }
                 if (xy != null) { go.transform.localPosition = new Vector3(xy[0], xy[1], go.transform.localPosition.z); continue; }
                 if (member[0] == "active") { go.SetActive(bool.Parse(rest[1])); continue; }
                 if (t == null) { go.tag = rest[1]; continue; }
