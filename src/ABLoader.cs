@@ -428,8 +428,8 @@ public class ABLoader
     }
 
     /// <summary>
-    /// Loads bundles through Unity's versioned cache. The CRC string is parsed as the cache
-    /// version, so it must fit in an int or int.Parse throws.
+    /// Loads bundles through Unity's versioned cache. The CRC string is parsed as an unsigned
+    /// value and its bits are used as the int cache version.
     /// </summary>
     static IEnumerator DownloadAndCache()
     {
@@ -455,7 +455,7 @@ public class ABLoader
             }
             else
             {
-                using (WWW www = WWW.LoadFromCacheOrDownload(urlCurLoad, int.Parse(verCurLoad)))
+                using (WWW www = WWW.LoadFromCacheOrDownload(urlCurLoad, unchecked((int)uint.Parse(verCurLoad))))
                 {
                     progress = 0;
 
@@ -467,7 +467,7 @@ public class ABLoader
 
                     if (!string.IsNullOrEmpty(www.error))
                     {
-                        yield return true;
+                        yield break;
                     }
 
                     if (www.assetBundle == null && !string.IsNullOrEmpty(www.error))
@@ -952,12 +952,13 @@ public class ABLoader
                     if (acModelError != null)
                     {
                         acModelError(strFilePath);
-                        // The placeholder is removed only when acModelError is given. Otherwise it
-                        // stays null, and later calls for the same bundle wait at the loop below.
+                        // The placeholder is removed on failure, so later calls for the same
+                        // bundle do not wait at the loop below.
                         m_lstBundle.Remove(strBundleName);
                     }
                     else
                     {
+                        m_lstBundle.Remove(strBundleName);
                         GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("alert_download_error_zero_byte") + "\n" + strFilePath, () =>
                         {
                             CallService.Use().ForceLogOut();
@@ -1055,7 +1056,7 @@ public class ABLoader
             string[] strAssets = obj.GetAllAssetNames();
             objRet = obj.LoadAsset(strUse[strUse.Length - 1], type);
 
-            if (objRet != null && objRet.GetType() == type)
+            if (objRet != null && type.IsInstanceOfType(objRet))
             {
                 break;
             }
