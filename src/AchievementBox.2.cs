@@ -7,8 +7,8 @@ public partial class AchievementBox : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		// Nothing is set up when the loader is not ready, and Update leaves the same way, so no
-		// field is used before it exists.
+		// Nothing is set up when the loader is not ready; Update runs this setup once the loader
+		// becomes ready, so no field is used before it exists.
 		if(!ABLoader.IsReady())
 			return;
 		m_arrItemIcon = new ArrayList();
@@ -70,6 +70,8 @@ public partial class AchievementBox : MonoBehaviour
 
 		if(!ABLoader.IsReady())
 			return;
+		if (m_btType == null)
+			Start ();
 		// While a request is running, button presses are cleared so that taps made during loading
 		// are not acted on afterwards.
 		if (CallService.Use(this).IsLoading ()) {
@@ -92,7 +94,8 @@ public partial class AchievementBox : MonoBehaviour
 
 				UpdateButtonType();
 
-				UpdateItemSlot();
+				if (m_jsEvent != null)
+					UpdateItemSlot();
 			}
 			m_btType [i].ClearBtn ();
 		}
