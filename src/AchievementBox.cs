@@ -29,8 +29,7 @@ public class AchievementBox : MonoBehaviour
     
     // Use this for initialization
     void Start () {
-        // If assets are not ready, setup is skipped; Update also returns early, so the panel stays
-        // inert.
+        // If assets are not ready, setup is skipped; Update runs it once they are.
         if (!ABLoader.IsReady()) return;  //android back
         m_arrItemIcon = new ArrayList();
         
@@ -81,6 +80,7 @@ public class AchievementBox : MonoBehaviour
     }	// Update is called once per frame
     void Update () {
         if (!ABLoader.IsReady()) return;  //android back
+        if (m_btType == null) Start();
        // Tab presses during a server call are dropped, so the list cannot be rebuilt from stale
        // data.
        if(CallService.Use(this).IsLoading())
@@ -138,10 +138,11 @@ public class AchievementBox : MonoBehaviour
     }
     /// <summary>
     /// Destroys and rebuilds every row for the current tab. Needs m_jsEvent from the server to hold
-    /// all three lists; before that arrives, switching tabs throws.
+    /// all three lists; before that arrives, it does nothing.
     /// </summary>
     public void UpdateItemSlot()
     {
+        if (this.m_jsEvent == null) return;
         // drag container setstart
         this.m_Drag.SetStart();
         this.m_Drag.DragReady();
