@@ -62,6 +62,9 @@ public partial class ArenaHallOfFameBox : MonoBehaviour
         if (!ABLoader.IsReady())
             return;
 
+        if (m_btClose == null)
+            Start();
+
         //play the closing animation when the close button is pressed
         if (m_btClose.Up)
             GetComponent<Animator>().Play("dialogOut");
