@@ -106,6 +106,10 @@ public class ArenaHallOfFameBox : MonoBehaviour {
 		}
 
 
+		if(m_btClose == null) {
+			Start ();
+		}
+
 		if(m_btClose.Up) {
 			// Closing only starts the "dialogOut" animation; the animation event then calls
 			// EndDialog, which destroys the dialog.
@@ -156,8 +160,8 @@ public class ArenaHallOfFameBox : MonoBehaviour {
 		bool bHasGuild = GameUtil.JsonDataContainsKey(m_jsHallOfFame, "guild");
 		bool bHasArena = GameUtil.JsonDataContainsKey(m_jsHallOfFame, "arena");
 		// A year with neither guild nor arena data triggers a new request for the last available
-		// year. If that year is empty too, the request repeats.
-		if(!bHasGuild && !bHasArena) {
+		// year. If that year is empty too, it is shown with no ranks.
+		if(!bHasGuild && !bHasArena && m_nSelectYear != m_nEndYear) {
 			m_nSelectYear = m_nEndYear;
 			CallService.Use (this).ArenaHallOfFame (m_nSelectYear, CBGetHallOfFameDone);
 			return;
