@@ -119,6 +119,7 @@ public class ArenaRewardBox : GameListView
     void Update()
     {
         if (!ABLoader.IsReady()) return;
+        if (m_btBack == null) SubStart();
 
         // Closing only starts the out animation; bReady is cleared so the countdown stops
         // updating.
