@@ -51,7 +51,7 @@ public class BattleItemBag
             if (m_Slot[i].sInvId.Equals("0") == false && m_Slot[i].nNum > 0)
             {
                 ItemSlot itm = GamePlay.data.Player.GetItemSlotFromInvId(m_Slot[i].sInvId);
-                 for (int j = 0; j < itm.ITEM.NumSkill(); j++)
+                 for (int j = 0; itm != null && j < itm.ITEM.NumSkill(); j++)
                 {
                     if (itm.ITEM.Skill(j).IsAutoResurrect())
                     {
@@ -357,7 +357,7 @@ public class BattleItemButton : MonoBehaviour
                 if (Iitm != null)
                 {
                     m_gItem[i].GetComponent<SpriteRenderer>().sprite = Iitm.GetItemSprite();
-                    m_gItem[i].transform.Find("text").GetComponent<TypogenicText>().Text = "x" + Iitm.Count;
+                    m_gItem[i].transform.Find("text").GetComponent<TypogenicText>().Text = "x" + m_BattleBag.Num(i);
                 }
                 else
                 {
