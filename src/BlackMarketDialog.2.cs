@@ -32,6 +32,9 @@ public partial class BlackMarketDialog : MonoBehaviour
         if (!ABLoader.IsReady())
             return;
 
+        if (m_btrefresh == null)
+            Start();
+
         // Scene buttons and character interaction are switched off every frame while the shop is
         // open and restored in OnDestroy.
         SceneManage.curScene.m_bEnableUIButtonControl = false;
