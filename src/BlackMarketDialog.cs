@@ -50,6 +50,11 @@ public class BlackMarketDialog : MonoBehaviour
             return;
         }
 
+        if (m_btrefresh == null)
+        {
+            Start();
+        }
+
         // Scene UI and characters are disabled every frame so nothing opened elsewhere turns them
         // back on.
         SceneManage.curScene.m_bEnableUIButtonControl = false;
