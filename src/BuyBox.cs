@@ -149,7 +149,8 @@ public class BuyBox : GameListItem {
 
 			//special effect
 			string s_SE = gItem.GetSpecialEffectName();
-				// The special effect name always takes the fourth header row, overwriting any
+			if( !string.IsNullOrEmpty(s_SE) )
+				// A special effect name, when present, takes the fourth header row, overwriting any
 				// attribute header there while leaving its value text.
 				m_DetailHeaderText[3].Text = s_SE;
 
