@@ -316,12 +316,15 @@ public class CallService
 		DateTime jetzt = DateTime.Now;
 		long startTick = jetzt.Ticks;
 		m_strCurrentUrl = wwwRetryUrl;
+		string strRetryUrl = wwwRetryUrl;
+		WWWForm retryForm = wwwRetryForm;
+		string strData = null;
 		bool bFinish = false;
 		HttpClient client = new HttpClient();
 		ByteArrayContent byteArr = new ByteArrayContent(wwwRetryForm.data, "application/x-www-form-urlencoded");
 		HttpResponseMessage<string> hRes = null;
 		client.Post( new System.Uri(m_strCurrentUrl) , byteArr , (HttpResponseMessage<string> r) =>{
-				m_strData = r.Data;
+				strData = r.Data;
 				hRes = r;
 				r = null;
 				bFinish = true;
@@ -333,10 +336,11 @@ public class CallService
 			yield return new  WaitForEndOfFrame();
 		}
 		client.Abort();
+		this.m_strData = strData;
 		GC.Collect();
 		GC.WaitForPendingFinalizers();
 
-		if( HttpERROR( hRes , () => {unitySystem.StartCoroutine(WaitForRequestText(cbHandle));} , cbHandle))
+		if( HttpERROR( hRes , () => {wwwRetryUrl = strRetryUrl; wwwRetryForm = retryForm; unitySystem.StartCoroutine(WaitForRequestText(cbHandle));} , cbHandle))
 		{
 
 		}else{
@@ -397,6 +401,8 @@ public class CallService
 		long startTick = jetzt.Ticks;
 		bool bFinish = false;
 		m_strCurrentUrl = wwwRetryUrl;
+		string strRetryUrl = wwwRetryUrl;
+		WWWForm retryForm = wwwRetryForm;
 		HttpClient client = new HttpClient();
 		ByteArrayContent byteArr = new ByteArrayContent(wwwRetryForm.data, "application/x-www-form-urlencoded");
 		HttpResponseMessage<string> hRes = null;
@@ -414,7 +420,7 @@ public class CallService
 		}
 		client.Abort();
 	
-		if( HttpERROR( hRes , () => { unitySystem.StartCoroutine(this.WaitForRequestWWWText(cbHandle)); } , cbHandle))
+		if( HttpERROR( hRes , () => { wwwRetryUrl = strRetryUrl; wwwRetryForm = retryForm; unitySystem.StartCoroutine(this.WaitForRequestWWWText(cbHandle)); } , cbHandle))
 		{
 
 		}else{
@@ -483,12 +489,18 @@ public class CallService
 		
 		long startTick = DateTime.Now.Ticks;
 		bool bFinish = false;
+		bool bReceived = false;
 		HttpClient client = new HttpClient();
 		client.GetByteArray(new System.Uri(m_strCurrentUrl), HttpCompletionOption.AllResponseContent , ( HttpResponseMessage<byte[]> r )=>{ 
 			if(r != null && r.Exception == null)
 			{
 				m_strData = GetStringFromGzip( r.Data );
 				r = null;
+				bReceived = true;
+			}
+			else
+			{
+				m_strData = string.Empty;
 			}
 			bFinish = true;
 		});
@@ -504,7 +516,7 @@ public class CallService
 		try{
 			if( bTextOnly ) {
 				if( cbHandle != null )
-					cbHandle( true , this.m_strData );
+					cbHandle( bReceived , this.m_strData );
 			}else{
 				JsonReader jr = new JsonReader(this.m_strData);
 				JsonData jsStatic = JsonMapper.ToObject( jr );
@@ -593,7 +605,7 @@ public class CallService
 		HttpResponseMessage<byte[]> res = null;
 		client.GetByteArray(new System.Uri(m_strCurrentUrl), HttpCompletionOption.AllResponseContent , ( HttpResponseMessage<byte[]> r )=>{ 
 			res = r;
-			m_strData =  GetStringFromGzip( r.Data );
+			m_strData =  r.Data != null ? GetStringFromGzip( r.Data ) : string.Empty;
 			r = null;
 			bFinish = true;
 		});
