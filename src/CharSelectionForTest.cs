@@ -36,6 +36,7 @@ public class CharSelectionForTest : MonoBehaviour
 		{
 			int nId = i;
 			this.m_btHero[i] = base.transform.Find("hero_group/bt_" + i).GetComponent<Button>();
+			this.m_btHero[i].onClick.RemoveAllListeners();
 			this.m_btHero[i].onClick.AddListener(delegate()
 			{
 				this.OnHeroButton(nId);
@@ -137,7 +138,7 @@ public class CharSelectionForTest : MonoBehaviour
 			this.m_nPage++;
 			if (this.m_nPage >= this.m_nMaxPage)
 			{
-				this.m_nPage = this.m_nMaxPage - 1;
+				this.m_nPage = Mathf.Max(0, this.m_nMaxPage - 1);
 			}
 			this.UpdateHeroPage();
 		}
