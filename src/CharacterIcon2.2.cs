@@ -103,9 +103,8 @@ public partial class CharacterIcon2 : GameListItem
                     m_bClickAnimate = false;
                     m_bClickAlready = false;
 
-                    // This is overwritten at the end of the method by the scale read at the start,
-                    // so the final frame keeps the shrunk value instead of the original.
-                    transform.localScale = vOriginScale;
+                    // The final frame restores the original scale saved in SetData.
+                    scale = vOriginScale;
                 }
                 else
                 {
@@ -282,7 +281,7 @@ public partial class CharacterIcon2 : GameListItem
         // 클릭 되면 안되는거 추가함
         if (m_bEnable == false || m_bClickAlready == true || StoryRuntime.Get().IsTalking()
             || CallService.Use(this).IsLoading() || Purchase.IsPurchaseWorking()
-            || m_CharSlotData.CharData.RTYPE != 0
+            || m_CharSlotData == null || m_CharSlotData.CharData.RTYPE != 0
             )
         {
             return;
