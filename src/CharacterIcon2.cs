@@ -297,7 +297,7 @@ public class CharacterIcon2 : GameListItem
 		// Trial heroes (RTYPE other than 0) never respond to taps, and neither do cards while a
 		// story, a server call or a purchase is running.
 		if (!m_bEnable || m_bClickAlready || StoryRuntime.Get().IsTalking() || CallService.Use(this).IsLoading() || Purchase.IsPurchaseWorking()
-			|| m_CharSlotData.CharData.RTYPE != 0
+			|| m_CharSlotData == null || m_CharSlotData.CharData.RTYPE != 0
 			) return;
 		
 		if( StoryRuntime.Get().IsLock( "bt_hero_" + ItemId ) == true )
