@@ -242,7 +242,17 @@ public partial class CharacterListPage : MonoBehaviour
                     ShowCharManageFromTeamSelect( m_charSlotFromTeamInfo );
                 }
             }
+            else if (m_nToCharManageMode == 1)
+            {
+                m_nToCharManageMode = 0;
+                m_CharacterList.CurrentSlotId = -1;
+            }
         } else {
+            if (m_nToCharManageMode == 1)
+            {
+                m_nToCharManageMode = 0;
+                m_CharacterList.CurrentSlotId = -1;
+            }
             GameUtil.ShowMessageBox(
                 GameUtil.TEXT("ERROR"),
                 GameUtil.TEXT("alert_access_server_fail"),
@@ -393,11 +403,12 @@ public partial class CharacterListPage : MonoBehaviour
             if (m_CharSlotLoad != null && m_CharSlotLoad.IsHaveChar())
             {
                 m_CharSlotLoad.PrepareModel(this, this.ModelLoadDone);
+
+                // State 2 stops per-frame selection processing while the model loads. The screen
+                // then stays idle until Show resets the state to 0.
+                m_nState = 2;
             }
 
-            // State 2 stops per-frame selection processing even when the slot has no hero and no
-            // model load starts. The screen then stays idle until Show resets the state to 0.
-            m_nState = 2;
             return;
         }
 
