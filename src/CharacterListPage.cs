@@ -242,7 +242,7 @@ public class CharacterListPage : MonoBehaviour
     /// <summary>
     /// Server reply for ManageTeam. Only status "1" updates the save and takes the new snapshot,
     /// and that must happen before the follow-up actions, or they would see changes again. A
-    /// non-"1" status does nothing, and the pending action stays set.
+    /// non-"1" status clears the pending exit and page request.
     /// </summary>
     void CBManageTeam(bool access, string result)
     {
@@ -284,6 +284,11 @@ public class CharacterListPage : MonoBehaviour
                     m_nToCharManageMode = 0;
                     ShowCharManageFromTeamSelect(m_charSlotFromTeamInfo);
                 }
+            }
+            else
+            {
+                m_bExit = false;
+                m_nToCharManageMode = 0;
             }
         }
         else
@@ -346,8 +351,8 @@ public class CharacterListPage : MonoBehaviour
                 m_currentCharSlot = GamePlay.data.CharList.CharFromSlot(m_CharacterList.CurrentSlotId);
                 if (m_currentCharSlot != null && m_currentCharSlot.IsHaveChar())
                 {
-                    // m_nState stays 0 while the save is pending, so the same pick is seen again
-                    // next frame; the IsLoading check keeps this from sending duplicate requests.
+                    // m_nState stays 0 while the save is pending; the pick is cleared so it is
+                    // handled once, and the reply opens the page for m_currentCharSlot.
                     if (IsDataChange())
                     {
                         m_nToCharManageMode = 1;
@@ -355,6 +360,7 @@ public class CharacterListPage : MonoBehaviour
                         {
                             CallService.Use(this).ManageTeam(CBManageTeam, GamePlay.data.GetAllTeamSave());
                         }
+                        m_CharacterList.CurrentSlotId = -1;
                     }
                     else
                     {
@@ -436,7 +442,8 @@ public class CharacterListPage : MonoBehaviour
 
 
     /// <summary>
-    /// m_nState becomes 2 even for an empty slot, which stops list processing until Show resets it.
+    /// m_nState becomes 2 only for a slot with a character, which stops list processing until Show
+    /// resets it.
     /// </summary>
     public void ShowCharManageFromTeamSelect(CharacterSlot cSlot)
     {
@@ -447,8 +454,8 @@ public class CharacterListPage : MonoBehaviour
             if (m_CharSlotLoad != null && m_CharSlotLoad.IsHaveChar())
             {
                 m_CharSlotLoad.PrepareModel(this, ModelLoadDone);
+                m_nState = 2;
             }
-            m_nState = 2;
         }
     }
 
