@@ -289,6 +289,11 @@ public class CharacterListPageArena : MonoBehaviour
                     ShowCharManageFromTeamSelect(m_charSlotFromTeamInfo);
                 }
             }
+            else
+            {
+                m_bExit = false;
+                m_nToCharManageMode = 0;
+            }
         }
         else
         {
@@ -348,8 +353,8 @@ public class CharacterListPageArena : MonoBehaviour
                 m_currentCharSlot = GamePlay.data.CharList.CharFromSlot(m_CharacterList.CurrentSlotId);
                 if (m_currentCharSlot != null && m_currentCharSlot.IsHaveChar())
                 {
-                    // Pending saves leave m_nState at 0, so the pick repeats each frame until the
-                    // reply; IsLoading stops repeat requests.
+                    // Pending saves leave m_nState at 0; the pick is cleared so it is handled once,
+                    // and the reply opens the page for m_currentCharSlot.
                     if (IsDataChange())
                     {
                         m_nToCharManageMode = 1;
@@ -357,6 +362,7 @@ public class CharacterListPageArena : MonoBehaviour
                         {
                             CallService.Use(this).ManageTeam(CBManageTeam, GamePlay.data.GetAllTeamSave());
                         }
+                        m_CharacterList.CurrentSlotId = -1;
                     }
                     else
                     {
@@ -437,7 +443,7 @@ public class CharacterListPageArena : MonoBehaviour
 
 
     /// <summary>
-    /// State goes to 2 for any non-null slot, even one without a character, blocking picks until
+    /// State goes to 2 only for a slot with a character, blocking picks until
     /// Show.
     /// </summary>
     public void ShowCharManageFromTeamSelect(CharacterSlot cSlot)
@@ -449,8 +455,8 @@ public class CharacterListPageArena : MonoBehaviour
             if (m_CharSlotLoad != null && m_CharSlotLoad.IsHaveChar())
             {
                 m_CharSlotLoad.PrepareModel(this, ModelLoadDone);
+                m_nState = 2;
             }
-            m_nState = 2;
         }
     }
 
