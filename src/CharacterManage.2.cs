@@ -215,8 +215,7 @@ public partial class CharacterManage : MonoBehaviour
 			{
 				StorySystem.SendGameMessage("bt_charmanage_prev");
 				// Walks back from the current position, skipping entries that are not Normal
-				// rarity. Entries whose slot is null do not move nId, so that case keeps the loop
-				// on the same index.
+				// rarity. Entries whose slot is null are skipped as well.
 				bool bFind = false;
 				int nId = m_nCurrentSlotId;
 				nId--;
@@ -242,6 +241,10 @@ public partial class CharacterManage : MonoBehaviour
 								break;
 							}
 						}
+					}
+					else
+					{
+						nId--;
 					}
 				}
 
@@ -294,6 +297,10 @@ public partial class CharacterManage : MonoBehaviour
 								break;
 							}
 						}
+					}
+					else
+					{
+						nId++;
 					}
 				}
 
