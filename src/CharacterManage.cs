@@ -741,6 +741,8 @@ public class CharacterManage : MonoBehaviour
     }
 
     void ChangeData() {
+        if (m_characterSelected == null && m_arrListSort != null)
+            m_characterSelected = GamePlay.data.CharList.CharFromSlot(GetRealId(m_nCurrentSlotId));
         SortIdUse();
         PrepareCurrentSlotIdFromCharacterSlot();
 
