@@ -259,10 +259,12 @@ public class CharacterSlot
         m_nSkillLevel[2] = UnityEngine.Random.Range(0, 2);
         m_nSkillLevel[3] = UnityEngine.Random.Range(0, 2);
         // Range(0, 300) gives 0 to 299; above 270 means 29 of 300 values, about 9.7%, unlock the
-        // last skill, otherwise it keeps its current level.
+        // last skill, otherwise it is set to 0.
         int nOdss = UnityEngine.Random.Range(0, 300);
         if (nOdss > (270)) {
             m_nSkillLevel[4] = 1;
+        } else {
+            m_nSkillLevel[4] = 0;
         }
     }
 
@@ -768,9 +770,9 @@ public class CharacterSlot
             }
         }
 
-        // Called without force, so a slot already filled keeps its old level, stats and rank data
+        // Called with force, so a slot already filled refreshes its level, stats and rank data
         // after a reload.
-        UpdateData();
+        UpdateData(true);
     }
 
     //-------------------------------------------------------------------
