@@ -580,7 +580,8 @@ public class CharacterStat
 	}
 
 	/// <summary>
-	/// Passes a null skill, and the two-argument overload reads gs.ACC and gs.AtkTpe.
+	/// Passes a null skill, so the two-argument overload uses the attacker's ACC alone and the
+	/// physical factor.
 	/// </summary>
 	public int GetHitRate(CharacterStat cs)
 	{
@@ -594,10 +595,10 @@ public class CharacterStat
 	/// </summary>
 	public int GetHitRate(CharacterStat cs, GameSkill gs)
 	{
-		float num = cs.GetAllACC() + gs.ACC;
+		float num = (gs != null) ? (float)(cs.GetAllACC() + gs.ACC) : (float)cs.GetAllACC();
 		float num2 = GetAllEVD();
 		float num3 = 0.45f;
-		if (gs.AtkTpe == 1)
+		if (gs != null && gs.AtkTpe == 1)
 		{
 			// AtkTpe 1 (magic) uses a larger ACC factor, so magic hits more easily for the same
 			// stats.
@@ -1496,11 +1497,11 @@ public class CharacterStat
 				}
 				if (strStat.Equals("ATK"))
 				{
-					obscuredInt += itemSlot.ATK + 10000;
+					obscuredInt += itemSlot.ATK;
 				}
 				if (strStat.Equals("DEF"))
 				{
-					obscuredInt += itemSlot.DEF + 10000;
+					obscuredInt += itemSlot.DEF;
 				}
 				if (strStat.Equals("ACC"))
 				{
@@ -1512,7 +1513,7 @@ public class CharacterStat
 				}
 				if (strStat.Equals("MAG"))
 				{
-					obscuredInt += itemSlot.MAG + 10000;
+					obscuredInt += itemSlot.MAG;
 				}
 			}
 		}
