@@ -91,12 +91,12 @@ public partial class ChatBox : MonoBehaviour
 		{
 			this.m_gchars = UnityEngine.Object.FindObjectsOfType<GameCharacter>();
 		}
-		// The on-screen keyboard is polled here because it has no callback. A done keyboard is not
-		// cleared, so the channel change repeats each frame, but JoinRoom skips a room that is
-		// already joined.
+		// The on-screen keyboard is polled here because it has no callback. A done keyboard is
+		// cleared after its text is applied, so the channel change runs only once.
 		if (this.m_tKey != null && this.m_tKey.done && !this.m_tKey.wasCanceled)
 		{
 			this.OnChangeChannel(this.m_tKey.text);
+			this.m_tKey = null;
 		}
 		// The guild notification dot only shows while viewing public chat. Viewing the guild tab
 		// clears the pending flag.
