@@ -194,9 +194,9 @@ public class ChatUIListItem : GameUIListItem {
 				
 				strTalkerName = GetTalkerName(msg);
 			}else if(msg.content.verb.action == "wishcraft"){
-                // Type 4 rows do not set m_msg, so a click uses whatever message this recycled row
-                // last held, or does nothing if m_msg was never set.
+                // Type 4 rows set m_msg, so a click acts on the message this row shows.
                 m_nFeedType = 4;
+				m_msg = msg;
 				string strItemTitle = string.Empty;
 				if(msg.content.verb.info3.Equals("itm")){
 					GameItemData itm = HeroDataBase.Item(msg.content.verb.info1);
@@ -210,6 +210,7 @@ public class ChatUIListItem : GameUIListItem {
 				strTalkerName = GetTalkerName(msg);
 			}else if(msg.content.verb.action == "clear stage"){
                 m_nFeedType = 4;
+				m_msg = msg;
 				
 				char[] charSeparators = new char[] {'_'};
 				// info1 has the form "mapId_level", for example "12_h" for map 12 on hard. A
