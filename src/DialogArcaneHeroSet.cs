@@ -54,7 +54,7 @@ public class DialogArcaneHeroSet : GameListView
     {
         // Slots past the data count or negative are hidden so the grid can hold more items than
         // there are heroes.
-        if (goList.ItemId >= m_nDataCount || goList.ItemId < 0)
+        if (goList.ItemId >= m_nDataCount || goList.ItemId >= m_ListChar.Count || goList.ItemId < 0)
         {
             goList.gameObject.SetActive(false);
             return;
