@@ -23,14 +23,17 @@ public class DialogRaidResult : MonoBehaviour
     private Animator m_anim;
     private int m_nState;
     private float m_fTime;
+    private bool m_bStarted;
 
     void Start()
     {
-        // Does nothing until asset bundles are ready; Update makes the same check.
+        // Does nothing until asset bundles are ready; Update makes the same check and runs Start
+        // once they are.
         if (ABLoader.IsReady() == false)
         {
             return;
         }
+        m_bStarted = true;
         m_anim = GetComponent<Animator>();
         m_nState = 0;
         // Fallback values are used when m_jsRaid is null.
@@ -154,6 +157,11 @@ public class DialogRaidResult : MonoBehaviour
     {
         if (ABLoader.IsReady() == false)
             return;
+        if (!m_bStarted)
+        {
+            Start();
+            return;
+        }
         if (m_nState == 0)
         {
             // Each time the bar fills, one pending level-up is consumed and the bar refills in the
