@@ -39,7 +39,7 @@ class EnemyList
 		{
 			sprMonIcon.gameObject.SetActive(true);
 			sprElemIcom.gameObject.SetActive(true);
-			textName.gameObject.SetActive(false);
+			textName.gameObject.SetActive(true);
 			sprMonIcon.sprite = enemy.GetCharEnemyIcon() ;
 			sprElemIcom.sprite = enemy.GetElementIcon();
 			textName.Text = enemy.Title.ToUpper();
