@@ -304,7 +304,10 @@ public partial class GameCamera : MonoBehaviour
 			ProcessCinematicCamera();
 			if (!m_bCinematicMode)
 			{
-				ProcessEditCam();
+				if (SceneEditScript.bEditMode)
+				{
+					ProcessEditCam();
+				}
 				ProcessNormalCamera2();
 			}
 			// The critical flag is consumed here so each hit starts one shake.
