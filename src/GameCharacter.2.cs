@@ -2577,11 +2577,11 @@ public partial class GameCharacter : MonoBehaviour
         if (m_arrEffectPool.ContainsKey(strpar))
         {
             gobjLoaded = (GameObject)m_arrEffectPool[strpar];
-            // This loop reads the same local and never reads the pool again, so it only ends if
-            // the value was already set.
+            // This loop reads the pool again each frame, so it ends once the value is set.
             while (gobjLoaded == null)
             {
                 yield return new WaitForEndOfFrame();
+                gobjLoaded = (GameObject)m_arrEffectPool[strpar];
             }
             gobjLoaded = (GameObject)m_arrEffectPool[strpar];
         }
