@@ -469,7 +469,8 @@ public class GameCharacter : MonoBehaviour {
 						Random.Range(0,100) > 60 ){
 						{
 							if( m_GameSkill[i].SKILLEFFECT != null ){
-								for( int j = 0; j < m_GameSkill[i].SKILLEFFECT.Length; j++ ){
+								int j = 0;
+								for( ; j < m_GameSkill[i].SKILLEFFECT.Length; j++ ){
 									SkillEffect sfk = m_GameSkill[i].SKILLEFFECT[j];
 									if( sfk.IsStatus( "swap_hp" ) ){
 										float fHpRatio = chStat.HP / (float)chStat.HPMAX;
@@ -479,6 +480,8 @@ public class GameCharacter : MonoBehaviour {
 										break;
 									}
 								}
+								if( j == m_GameSkill[i].SKILLEFFECT.Length )
+									return i;
 							}else{
 								return i;
 							}
@@ -1804,6 +1807,8 @@ public class GameCharacter : MonoBehaviour {
 			sFkU = getCurrentSkill().SKILLEFFECT[0];
 			if( sFkU.IsSP_1Value("drain") )
 				bDrain = true;
+			else
+				sFkU = null;
 		}
 		
 		SkillEffect sFkUAll = null;
