@@ -160,7 +160,7 @@ public class GameCharacterData
 					evoItmId_c1 = evoItmId_c2 = evoItmId_c3 = evoItmId_c4 = evoItmId_c5 = evoItmId;
 					
 					
-					string aCon = aMat["con"].ToString();
+					string aCon = aMat["con"] == null ? null : aMat["con"].ToString();
 					if(aCon == null)
 					{
 						evoItmNum[i]	= 0;
@@ -175,7 +175,7 @@ public class GameCharacterData
 					}
 				}
 				
-				JsonData evo_gold = evo_mat[5];
+				JsonData evo_gold = evo_mat.Count > 5 ? evo_mat[5] : null;
 			}
 		}
 		
