@@ -485,7 +485,11 @@ public partial class GameHpBar : MonoBehaviour
                     }
                     else
                     {
-                        // With no effects at all, every slot is hidden.
+                        // With no effects at all, max HP is read again, the list is cleared and
+                        // every slot is hidden.
+                        m_guage.m_fMaxValue = (int)m_gcOwner.chStat.GetAllHPMAX();
+                        if (m_arrIconStr != null)
+                            m_arrIconStr.Clear();
                         for (int i = 0; i < m_sprStatus.Length; i++)
                             m_sprStatus[i].gameObject.SetActive(false);
                     }
