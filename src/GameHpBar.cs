@@ -508,8 +508,12 @@ public class GameHpBar : MonoBehaviour {
             }
             ChangeMatColor();
           } else {
-            // With no effects left, every icon slot is hidden. The list itself is not cleared
-            // here.
+            // With no effects left, max HP is read again, the list is cleared and every icon slot
+            // is hidden.
+            m_guage.m_fMaxValue = (int)m_gcOwner.chStat.GetAllHPMAX();
+            if (m_arrIconStr != null) {
+              m_arrIconStr.Clear();
+            }
             for (int i = 0; i < m_sprStatus.Length; i++) {
               m_sprStatus[i].gameObject.SetActive(false);
             }
