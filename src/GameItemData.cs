@@ -643,6 +643,7 @@ public class GameItemData {
         }
         string strStatusName = string.Empty;
         CharacterStat statItem = GetStat(0);
+        if (statItem == null) return strStatusName;
         List<SortStringMapInt> liStat = GetSortingStatWithItemAttr(statItem, itmAttr);
 
         for (int i = 0; i < liStat.Count; i++) {
@@ -769,9 +770,8 @@ public class GameItemData {
     }
 
     /// <summary>
-    /// Positive stats are listed first, then positive HP, then negative stats, then negative HP.
-    /// This is a different order from GetAttributeHeader, which lists all nonzero stats by value
-    /// and then HP.
+    /// Positive stats are listed first, then negative stats, then HP. This is the same order as
+    /// GetAttributeHeader, which lists all nonzero stats by value and then HP.
     /// </summary>
     internal string GetAttributeValue() {
         string strStatusNum = string.Empty;
@@ -783,14 +783,14 @@ public class GameItemData {
             }
         }
 
-        if ((int)statItem.HPMAX > 0) {
-            strStatusNum += "+" + statItem.HPMAX + "\n";
-        }
-
         for (int i = 0; i < liStat.Count; i++) {
             if (liStat[i].m_nVal < 0) {
                 strStatusNum += "-" + liStat[i].m_nVal + "\n";
             }
+        }
+
+        if ((int)statItem.HPMAX > 0) {
+            strStatusNum += "+" + statItem.HPMAX + "\n";
         }
 
         if ((int)statItem.HPMAX < 0) {
@@ -805,6 +805,7 @@ public class GameItemData {
         }
         string strStatusNum = string.Empty;
         CharacterStat statItem = GetStat(0);
+        if (statItem == null) return strStatusNum;
         List<SortStringMapInt> liStat = GetSortingStatWithItemAttr(statItem, itmAttr);
         for (int i = 0; i < liStat.Count; i++) {
             if (liStat[i].m_nVal > 0) {
@@ -812,14 +813,14 @@ public class GameItemData {
             }
         }
 
-        if ((int)statItem.HPMAX + itmAttr.HP > 0) {
-            strStatusNum += "+" + ((int)statItem.HPMAX + itmAttr.HP) + "\n";
-        }
-
         for (int i = 0; i < liStat.Count; i++) {
             if (liStat[i].m_nVal < 0) {
                 strStatusNum += "-" + liStat[i].m_nVal + "\n";
             }
+        }
+
+        if ((int)statItem.HPMAX + itmAttr.HP > 0) {
+            strStatusNum += "+" + ((int)statItem.HPMAX + itmAttr.HP) + "\n";
         }
 
         if ((int)statItem.HPMAX + itmAttr.HP < 0) {
