@@ -201,6 +201,7 @@ public partial class GameListView : MonoBehaviour
         Vector3 vProcessPos = vPos;
         bool bRef = false;
         int nItemIdNow = 0;
+        i = 0;
         for (int j = 0; j < m_nDataCount; ++j)
         {
             if (vPos.y < (vPosRef.y + fHeight) && !bRef)
