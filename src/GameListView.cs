@@ -21,15 +21,19 @@ public class GameListView : MonoBehaviour {
 
     private bool m_bProcess = true;
 
+    private bool m_bStartPending = false;
+
     HudInput[] m_allHudInput;
 
     // Use this for initialization
     void Start() {
-        // Without this, Start exits before the drag and the pool are set up, and LateUpdate does
-        // nothing until InitItem is called.
+        // Until the loader is ready, Start defers setting up the drag and the pool, and LateUpdate
+        // runs it again once the loader reports ready.
         if (!ABLoader.IsReady()) {
+            m_bStartPending = true;
             return;
         }
+        m_bStartPending = false;
         if (m_listDrag == null) {
             m_listDrag = transform.Find("list");
         }
@@ -69,6 +73,9 @@ public class GameListView : MonoBehaviour {
     }
 
     void LateUpdate() {
+        if (m_bStartPending && ABLoader.IsReady()) {
+            Start();
+        }
         if (m_listItemBuffer == null || !m_bProcess) {
             return;
         }
