@@ -9,7 +9,7 @@ public partial class GameRenderSetting : MonoBehaviour
         RenderSettings.fogColor = m_fogColor;
         RenderSettings.fogDensity = m_fogDen;
         RenderSettings.fogMode = m_fogMode;
-        RenderSettings.ambientEquatorColor = m_clAmbient;
+        RenderSettings.ambientLight = m_clAmbient;
     }
 
     void OnDestroy()
