@@ -94,6 +94,7 @@ public partial class GameTargetBar : MonoBehaviour {
                 { 
                     if (bShowAfterHide == true)
                     {
+                        bShowAfterHide = false;
                         m_nState = 1;
                         m_fScaleTarget = (float)(int)m_gcOwner.chStat.HP / (float)(int)m_gcOwner.chStat.HPMAX;
                         m_fScale = m_fScaleTarget;
