@@ -123,6 +123,7 @@ public class GameTargetBar : MonoBehaviour
                     {
                         if (this.bShowAfterHide)
                         {
+                            this.bShowAfterHide = false;
                             this.m_nState = 1;
                             this.m_fScaleTarget = (float)(int)this.m_gcOwner.chStat.HP / (float)(int)this.m_gcOwner.chStat.HPMAX;
                             // Re-showing snaps both bars to current HP, so no leftover damage
