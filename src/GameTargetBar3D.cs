@@ -81,6 +81,10 @@ public class GameTargetBar3D : MonoBehaviour
         else
         {
             base.gameObject.SetActive(true);
+            if (this.m_gcOwner != null)
+            {
+                this.m_gcOwner.m_CBDamage = null;
+            }
             this.m_gcOwner = gcOwner;
             this.m_HpBar = base.transform.Find("OBJ/HPBarBG/HPBar").gameObject.GetComponent<SpriteRenderer>();
             this.m_HpBarDamage = base.transform.Find("OBJ/HPBarBG/HPBarDM").gameObject.GetComponent<SpriteRenderer>();
