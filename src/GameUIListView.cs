@@ -150,7 +150,7 @@ public class GameUIListView : MonoBehaviour {
 
         float fLength = GetComponent<RectTransform>().rect.height;
         // Adding one item height to the view height gives a spare row for wrapping.
-        int nNumPossibleRow = Mathf.RoundToInt((fLength + fItemHeight) / (fItemHeight + m_fOffsetY));
+        int nNumPossibleRow = Mathf.CeilToInt((fLength + fItemHeight) / (fItemHeight + m_fOffsetY));
         int nNumPossibleItem = nNumPossibleRow * m_nNumColInRow;
         Destroy(goItem);
 
@@ -164,7 +164,7 @@ public class GameUIListView : MonoBehaviour {
         
         m_vMinPosY = (fItemHeight + m_fOffsetY) * nNumPossibleRow;
         // Content height includes one extra row beyond the data rows.
-        m_fMaxHeight = ((fItemHeight + m_fOffsetY) * m_nDataCount) + (fItemHeight + m_fOffsetY);
+        m_fMaxHeight = ((fItemHeight + m_fOffsetY) * ((m_nDataCount + m_nNumColInRow - 1) / m_nNumColInRow)) + (fItemHeight + m_fOffsetY);
 
         m_Content.sizeDelta = new Vector2(0, m_fMaxHeight);
 
