@@ -267,19 +267,19 @@ public class GameUtil
 
     public static bool IsRatio4_3()
     {
-        string strRatio = GetAspect();
+        string strRatio = GetAspect().Replace(',', '.');
         return strRatio.Equals("1.33");
     }
 
     public static bool IsRatio3_2()
     {
-        string strRatio = GetAspect();
+        string strRatio = GetAspect().Replace(',', '.');
         return strRatio.Equals("1.50");
     }
 
     public static bool IsRatio16_9()
     {
-        string strRatio = GetAspect();
+        string strRatio = GetAspect().Replace(',', '.');
 
         return strRatio.Equals("1.78") || strRatio.Equals("1.77");
     }
