@@ -229,6 +229,7 @@ public partial class GiftBar : GameListItem
 		m_refreshDate = tick.AddSeconds (dTimeLeft);
 
 		m_nStatus = int.Parse (js ["status"].ToString());
+		m_btAccept.gameObject.SetActive (true);
 		if (m_nStatus == 5)
 		{
 			// complete
