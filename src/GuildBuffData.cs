@@ -90,11 +90,11 @@ public class GuildBuffData
     }
 
     /// <summary>
-    /// Matches by substring, so id 1 also matches "effect_12" or "effect_21".
+    /// Matches the whole id after "effect_", so id 1 does not match "effect_12" or "effect_21".
     /// </summary>
     public static bool HaveBuffEffetId(int nId)
     {
-        return Array.Exists(BuffEffectKey, element => element.ToString().Contains(nId.ToString()));
+        return Array.Exists(BuffEffectKey, element => element.ToString().Replace("effect_", string.Empty) == nId.ToString());
     }
 
     public static int GetNumberSlot()
