@@ -20,8 +20,7 @@ public class GuildDialogNotJoin : MonoBehaviour
     {
         Debug.Log("GuildDialogNotJoin start()");
 
-        // If assets are not ready, setup is skipped and never retried, and init would wait forever
-        // for the buttons.
+        // If assets are not ready, setup is skipped here and retried from Update once they are.
         if(! ABLoader.IsReady())
             return;
 
@@ -53,6 +52,9 @@ public class GuildDialogNotJoin : MonoBehaviour
 	{
         if (!ABLoader.IsReady())
             return;
+
+        if (m_btType == null)
+            Start();
 
         // Button input is handled only while no dialog is open through GameUtil.gd.
         if (GameUtil.gd == null)
