@@ -65,6 +65,11 @@ public partial class GuildJoinedDialog : MonoBehaviour
             return;
         }
 
+        if (m_btType == null)
+        {
+            Start();
+        }
+
         // Tab and back buttons are only handled while GameUtil.gd is null.
         if (GameUtil.gd == null)
         {
