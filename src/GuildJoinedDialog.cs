@@ -72,6 +72,7 @@ public class GuildJoinedDialog : MonoBehaviour
 	void Update()
 	{
 		if(!ABLoader.IsReady()) return;
+		if(null == m_btType) Start();
 		// Tab and back input are only handled while GameUtil.gd is null.
 		if( null == GameUtil.gd )
 		{
