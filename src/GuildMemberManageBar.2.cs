@@ -105,7 +105,7 @@ public partial class GuildMemberManageBar : GameListItem {
 		int nRoleExp = 0;
 		JsonData jsonSkill;
 		JsonData jsonEquip;
-		JsonData jsonHyperFight = m_jsGuildMember["hff"];
+		JsonData jsonHyperFight = ((System.Collections.IDictionary)m_jsGuildMember).Contains("hff") ? m_jsGuildMember["hff"] : null;
 		// Members with no partner hero have no "hff" entry, so the whole hero panel is hidden
 		// instead of showing the previous bar's hero.
 		if(jsonHyperFight != null) {
