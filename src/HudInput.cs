@@ -221,9 +221,14 @@ public class HudInput : MonoBehaviour
 			SceneManage.PlaySound(soundClick);
 			StorySystem.SendGameMessage(this.name);
 			Invoke("ActiveMouseUP", 0.0700f);
-			m_bClickAnimate = true;
-			m_nScaleState = 0;
-			m_fScaleTime = 0f;
+			if(m_bUseAnimate)
+			{
+				m_bClickAnimate = true;
+				m_fScaleTargetX = m_vOriScale.x;
+				m_fScaleTargetY = m_vOriScale.y;
+				m_nScaleState = 0;
+				m_fScaleTime = 0f;
+			}
 		}
 		
 	}
