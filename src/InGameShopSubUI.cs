@@ -486,6 +486,7 @@ public partial class FriendRequestBar : GameListItem
         int nEXP = 0;
         if (jshff != null)
         {
+            transform.Find("hero_info").gameObject.SetActive(true);
             nHID = jshff["hid"].ToString();
             nEXP = int.Parse(jshff["exp"].ToString());
 
