@@ -361,7 +361,7 @@ public partial class InventoryCraftDialog : GameListView
 	public void Show(int nType)
 	{
 		// Asking for the tab already shown does nothing, so the list is not rebuilt or re-fetched.
-		if(m_nItemType == nType)
+		if(m_nItemType == nType && gameObject.activeSelf)
 			{ return; }
 
 		m_nItemType = nType;
