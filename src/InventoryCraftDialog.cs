@@ -265,7 +265,7 @@ public class InventoryCraftDialog : GameListView {
 	public void Show(int nType){
 		// Showing the current type again does nothing, so the list is not reloaded when the same
 		// tab is pressed.
-		if(m_nItemType == nType) {
+		if(m_nItemType == nType && gameObject.activeSelf) {
 			return;
 		}
 		m_nItemType = nType;
