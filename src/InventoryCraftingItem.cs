@@ -310,6 +310,8 @@ public class InventoryCraftingItem : GameListItem
 				realNum.Text = "X" + crtSlot.UNLOCK;
 				btClaim.SetMouseUpCallback(OnUnlockCraftingSlot);
 			}
+			m_btClaim.gameObject.SetActive(false);
+			m_btClaimQuick.gameObject.SetActive(false);
 			m_anvil.SetActive(false);
 		}
 		// The lock background follows ISLOCK in every branch, including occupied slots.
