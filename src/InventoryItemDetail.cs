@@ -445,14 +445,12 @@ public class InventoryItemDetail : MonoBehaviour {
 
 					BattleItemBag bb				= GamePlay.data.Player.ItemBag;
 					TypogenicText txtSetBT			= m_btSetToBelt.GetComponentInChildren<TypogenicText>();
-					// Items on the belt, locked, or priced at 0 or less switch the button to unset
-					// and cannot be sold.
-					if( bb.IsItemInBag(itmSelected.InvId) || itmSelected.IsLock || itmSelected.SellPrice <= 0)
+					// Items on the belt switch the button to unset. Items on the belt, locked, or
+					// priced at 0 or less cannot be sold.
+					if( bb.IsItemInBag(itmSelected.InvId))
 					{
 						nBeltMode					= 1;
 						txtSetBT.Text				= GameUtil.TEXT("inventory_bt_setbelt_unset").ToUpper();
-						GameUtil.UpdateBtnSelected(m_btSell, clClose);
-						m_btSell.m_bEnable			= false;
 					}
 					else
 					{
@@ -461,6 +459,14 @@ public class InventoryItemDetail : MonoBehaviour {
 						itmSelected.Equiped			= -1;
 						nBeltMode					= 0;
 						txtSetBT.Text				= GameUtil.TEXT("inventory_bt_setbelt_set").ToUpper();
+					}
+					if( bb.IsItemInBag(itmSelected.InvId) || itmSelected.IsLock || itmSelected.SellPrice <= 0)
+					{
+						GameUtil.UpdateBtnSelected(m_btSell, clClose);
+						m_btSell.m_bEnable			= false;
+					}
+					else
+					{
 						GameUtil.UpdateBtnSelected(m_btSell, new Color(1, 1, 1));
 						m_btSell.m_bEnable			= true;
 					}
