@@ -411,7 +411,7 @@ public partial class InventoryMainList : GameListView {
 			id = m_listItemBuffer[i].GetComponent<GameListItem>().ItemId;
 			goSClear = m_listItemBuffer[i].GetComponent<ItemIcon>();
 			goSClear.SetSelectedColor(Color.white);
-			if (id < m_arrItemShownId.Count && m_nItemIdSeleted[m_nTypeItm] == m_arrItemShownId[id].id) {
+			if (id >= 0 && id < m_arrItemShownId.Count && m_nItemIdSeleted[m_nTypeItm] == m_arrItemShownId[id].id) {
 				goSClear.m_bSelected = true;
 			}
 		}
