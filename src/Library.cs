@@ -34,7 +34,7 @@ public class Library : MonoBehaviour {
 	private GameObject member_fade;
 
 	/// <summary>
-	/// strParam is not read here; pAnsClose is only stored on the new instance.
+	/// strParam is not read here; pAnsClose is stored on the new instance and called by Close.
 	/// </summary>
 	public static Library ShowLibrary(string strParam = "", OnCloseLib pAnsClose = null)	{
 		GameObject goLibrary = (GameObject)GameObject.Instantiate(Resources.Load("UI/Library/librarydlg"));
@@ -51,6 +51,9 @@ public class Library : MonoBehaviour {
 
 	public void Close()	{
 		sSortOrder--;
+		if (m_pAnsClose != null) {
+			m_pAnsClose();
+		}
 		Destroy(gameObject);
 	}
 
