@@ -107,7 +107,7 @@ public class LogInEvent : MonoBehaviour {
             n++;
         }
         // animation time.
-        if (s_bFirstLogIn) {
+        if (s_bFirstLogIn && n_clear_already >= 0) {
             ((LogInEventIcon)m_arrItemIcon [n_clear_already]).ShowClearAnimation ();
         }
         s_bFirstLogIn = false;
