@@ -358,15 +358,20 @@ public partial class LuckySpinDialog : MonoBehaviour
                 // countdown.
                 SetJsonData(JSDATA["wishing"]);
 
-                // The spin starts only on a status-1 reply; any other status leaves both buttons
-                // disabled.
+                // The spin starts only on a status-1 reply; any other status turns the buttons
+                // back on.
                 m_bBeginSpin = true;
                 m_fVelo = 0;
                 m_fSpeed = 0;
             }
+            else
+            {
+                CallLuckySpinAPI(false);
+            }
         }
         else
         {
+            CallLuckySpinAPI(false);
             GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("alert_access_server_fail"), () =>
             {
             }, "UI_12");
