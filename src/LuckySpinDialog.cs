@@ -339,7 +339,7 @@ public class LuckySpinDialog : MonoBehaviour
             // value when the minute rolls over.
             m_elapsedtime = (ObscuredUInt)DateTime.Now.Second;
             // The close button is locked while the request and animation run. It is re-enabled
-            // when the spin lands.
+            // when the spin lands or the request fails.
             CallLuckySpinAPI(true);
             m_btClose.m_bEnable = false;
             m_btClose.SetMouseUpCallback(null);
@@ -377,8 +377,8 @@ public class LuckySpinDialog : MonoBehaviour
         {
             JsonReader reader = new JsonReader(result);
             JsonData data = JsonMapper.ToObject(reader);
-            // The animation starts only on status "1". Any other status leaves the buttons
-            // disabled.
+            // The animation starts only on status "1". Any other status resets the buttons
+            // and state.
             if (data["status"].ToString() == "1")
             {
                 JsonData jsData = data["data"];
@@ -389,10 +389,15 @@ public class LuckySpinDialog : MonoBehaviour
                 m_fVelo = 0;
                 m_fSpeed = 0;
             }
+            else
+            {
+                CallLuckySpinAPI(false);
+            }
         }
         else
         {
-            // On a network failure the close button and wish button stay disabled.
+            // On a network failure the buttons and state are reset.
+            CallLuckySpinAPI(false);
             GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"),
                                     GameUtil.TEXT("alert_access_server_fail"), () =>
                                     {
