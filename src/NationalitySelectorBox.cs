@@ -105,6 +105,10 @@ public class NationalitySelectorBox : GameListView
 				this.m_gchars[i].m_bInteracable = false;
 			}
 		}
+		if (this.m_btClose == null)
+		{
+			return;
+		}
 		// A negative id means no nationality is set yet, so closing is hidden until one is picked.
 		if (GamePlay.data.Player.NATIONALITYID < 0)
 		{
