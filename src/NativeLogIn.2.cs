@@ -205,6 +205,10 @@ public partial class NativeLogIn : MonoBehaviour
                     m_acSubmitDone();
                 GameObject.Destroy(this.gameObject);
             }
+            else
+            {
+                GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("alert_access_server_fail"), EnableInputField);
+            }
         }
         else
         {
