@@ -143,7 +143,7 @@ public class NativeRegis : MonoBehaviour
 	public void CBRegisFunDone(bool access, string result)
 	{
 		// Fields are unlocked as soon as the server answers; a status other than "1" leaves the
-		// dialog open with no message.
+		// dialog open, shows an error message and reports the failure.
 		if (access)
 		{
 			this.EnableInputfield(true);
@@ -157,6 +157,17 @@ public class NativeRegis : MonoBehaviour
 					this.m_acSubmitDone();
 				}
 				UnityEngine.Object.Destroy(base.gameObject);
+			}
+			else
+			{
+				GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("alert_access_server_fail"), delegate()
+				{
+					this.EnableInputfield(true);
+				}, "UI_12");
+				if (this.m_acSubmitFailed != null)
+				{
+					this.m_acSubmitFailed();
+				}
 			}
 		}
 		else
