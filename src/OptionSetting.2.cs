@@ -678,7 +678,7 @@ public partial class OptionSetting : MonoBehaviour {
 
 			if (bNotiUpdate != GameOption.NOTI && !GameOption.STRNOTI_ID.Equals(string.Empty))
 			{
-				CallService.Use(this).RegisNoti(null, UserDetails.get().init_id);
+				CallService.Use(this).RegisNoti(CBRegisNoti, UserDetails.get().init_id);
 			}
 			else
 			{
