@@ -447,6 +447,10 @@ public class PrepareBattleDialog : MonoBehaviour
 					// be sent.
 					if (!CallService.Use (this).IsLoading ())
 					{
+						this.m_bExit = false;
+						this.m_bToInven = false;
+						this.m_bToRaid = false;
+						this.m_bRefillEn = false;
 						this.m_nOldTeamID = GamePlay.data.CurrentTeamId;
 						CallService.Use (this).ManageTeam (CBManageTeam,GamePlay.data.GetAllTeamSave());
 					}
@@ -674,9 +678,14 @@ public class PrepareBattleDialog : MonoBehaviour
 					this.GotoBattle ();
 				}
 			}
+			else
+			{
+				this.m_nOldTeamID = -1;
+			}
 		}
 		else
 		{
+			this.m_nOldTeamID = -1;
 			GameUtil.ShowMessageBox (GameUtil.TEXT ("ERROR"), GameUtil.TEXT ("alert_access_server_fail"),null,"UI_12");
 		}
 	}
