@@ -37,6 +37,9 @@ public partial class PrepareEvo : MonoBehaviour
 		if(!ABLoader.IsReady())
 			return;
 		
+		if(m_uiCam == null)
+			Start();
+		
 		ProcessTouchMaterialBox();
 	}
 	void ProcessTouchMaterialBox()
