@@ -23,8 +23,8 @@ public class PrepareEvo : MonoBehaviour
     void Start()
     {
 
-        // With the loader not ready, Start leaves its lookups undone. Update also skips touch
-        // handling in that state, so the null camera is not used.
+        // With the loader not ready, Start leaves its lookups undone. Update skips touch
+        // handling in that state and runs Start again once the loader is ready.
         if (!ABLoader.IsReady())
         {
             return;
@@ -59,6 +59,11 @@ public class PrepareEvo : MonoBehaviour
         if (!ABLoader.IsReady())
         {
             return;
+        }
+
+        if (m_uiCam == null)
+        {
+            Start();
         }
 
         ProcessTouchMaterialBox();
