@@ -292,7 +292,10 @@ public partial class PrepareInfo : MonoBehaviour
 			}
 		}
 
-		// The code from here on runs even when no hero is found, and then reads Char and
+		if (Char == null)
+			return;
+
+		// The code from here on runs only when a hero is found, and then reads Char and
 		// m_CharSlot; the buttons are looked up and their callbacks set again on every call.
 		m_SignSetToFriend = transform.Find("set_friend_sign").gameObject;
 		m_SignSetToFriend.SetActive(false);
