@@ -271,7 +271,9 @@ public class PrepareInfo : MonoBehaviour {
 		m_btLock.SetMouseUpCallback( ACLockClick );
 		m_btLock.transform.Find("lock").gameObject.SetActive(false);
 		m_btLock.transform.Find("unlock").gameObject.SetActive(false);
-		// If no hero is found in the slot, cs is null here and this line throws.
+		// If no hero is found in the slot, both lock icons stay hidden and the rest is skipped.
+		if( cs == null )
+			return;
 		if( cs.IsLock )
 			m_btLock.transform.Find("lock").gameObject.SetActive(true);
 		else
