@@ -7,8 +7,8 @@ public partial class PrepareTeamList : MonoBehaviour
 {
     /// <summary>
     /// Builds the four slot plates and the arrow and special-card buttons, then shows the current
-    /// team. Does nothing if the asset loader is not ready, and in that case Update also returns
-    /// early, so the arrays are never touched.
+    /// team. Does nothing if the asset loader is not ready, and in that case Update calls it again
+    /// once the loader is ready, before the arrays are touched.
     /// </summary>
     void Start()
     {
@@ -325,8 +325,8 @@ public partial class PrepareTeamList : MonoBehaviour
             m_textAdven = transform.Find("teamAdvt").GetComponent<TypogenicText>();
             m_uiCam = GameObject.Find("UI_Camera").GetComponent<Camera>();
         }
-        // ts is read here before the null check further down, so a null team throws at this point.
-        string teamName = ts.strName;
+        // A null team shows an empty name here, and the null check further down shows 0.
+        string teamName = ts != null ? ts.strName : string.Empty;
         // A team named "X" is shown under the localized arena team name.
         if (teamName == "X")
         {
@@ -336,7 +336,7 @@ public partial class PrepareTeamList : MonoBehaviour
 
         m_textAdven.Text = string.Empty;
         // load arcane use
-        LoadTeamArcane(bArcaneCheck);
+        if (ts != null) LoadTeamArcane(bArcaneCheck);
 
         GamePlay.data.UpdateCharacerInTeam();
         if (ts == null)
@@ -422,6 +422,7 @@ public partial class PrepareTeamList : MonoBehaviour
     void Update()
     {
         if (!ABLoader.IsReady() || StoryRuntime.Get().IsTalking()) return;
+        if (m_gPlate == null) Start();
 
         // On the team page a tap reports the character in that slot to the select callback, and
         // the value may be null for an empty slot.
