@@ -115,7 +115,7 @@ public partial class QueList : MonoBehaviour
 			for (int i = 1; i < ListQueIcon.Count; i++)
 			{
 				QueueData queueData = (QueueData)ListQueIcon[i];
-				if (queueData.m_nId == nId - m_gPlayer.Length)
+				if (queueData.m_nId == nId)
 				{
 					queueData.m_nTurnOffset = turnUse * 3; //3 turn use move before 2 UNIT
 				}
@@ -534,7 +534,7 @@ public partial class QueList : MonoBehaviour
 
 	
 	/// <summary>
-	/// The enemy mirror of GetNumBurst. It stops at the first player plate.
+	/// The enemy mirror of GetNumBurst. It stops at the first player or item plate.
 	/// </summary>
 	public int GetNumRivalBurst()
 	{
@@ -544,7 +544,7 @@ public partial class QueList : MonoBehaviour
 		for (int i = 0; i < ListQueIcon.Count; i++)
 		{
 			QueueData queueData = (QueueData)ListQueIcon[i];
-			if (queueData.m_nId < m_gPlayer.Length)
+			if (queueData.m_nId < m_gPlayer.Length || queueData.m_nId >= m_gPlayer.Length + m_gEnemy.Length)
 			{
 				break;
 			}
