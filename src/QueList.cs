@@ -123,9 +123,8 @@ public class QueList : MonoBehaviour
 		}else{
 			for (int i = 1; i < ListQueIcon.Count; ++i) {
 				QueueData q = (QueueData)ListQueIcon [i];
-				// Enemy plates store the offset id, so comparing against nId minus the player
-				// count only matches when the caller passes an id of that form.
-				if ( q.m_nId == nId-m_gPlayer.Length) {
+				// Enemy plates store the offset id, the same form the caller passes.
+				if ( q.m_nId == nId) {
 					q.m_nTurnOffset = turnUse*3;
 				}
 
