@@ -103,11 +103,11 @@ public partial class ResultUI : MonoBehaviour
             {
                 PlayerLVText.Text = GameUtil.TEXT("LV.") + m_nCurrentPlayerLevel;
 
-                // Table entry level - 1 is the total experience at the start of the new level, so
+                // Table entry level - 2 is the total experience at the start of the new level, so
                 // the gauge shows progress within that level.
-                m_nPlayerOldExp         = m_arrPlayerExpTable[m_nCurrentPlayerLevel - 1];
+                m_nPlayerOldExp         = m_arrPlayerExpTable[m_nCurrentPlayerLevel - 2];
 
-                PlayerExpGuage.SetValue(m_nPlayerExp - m_nPlayerOldExp, m_nPlayerOldExp, 2);
+                PlayerExpGuage.SetValue(m_nPlayerExp - m_nPlayerOldExp, m_arrPlayerExpTable[m_nCurrentPlayerLevel - 1] - m_nPlayerOldExp, 2);
             }
             
         }
@@ -183,9 +183,9 @@ public partial class ResultUI : MonoBehaviour
         PlayerGoldText.Text         = string.Empty + nMoney;
         PlayerExpText.Text          = "+" + nPlayerExpReceive + " EXP";
 
-        // Levels 1 and 2 begin from zero experience; above that, table entry level - 2 is the
+        // Level 1 begins from zero experience; above that, table entry level - 2 is the
         // previous level's threshold.
-        if (m_nCurrentPlayerLevel - 2 <= 0)
+        if (m_nCurrentPlayerLevel - 2 < 0)
         {
             m_nPlayerOldExp = 0;
         }
