@@ -124,11 +124,10 @@ public class ResultUI : MonoBehaviour
                 else
                 {
                     PlayerLVText.Text = GameUtil.TEXT("LV.") + m_nCurrentPlayerLevel;
-                    // Table entry level-1 is the exp at which the new level starts, so the bar
-                    // refills from there, e.g. table [100,250], level 2: start 100, shown exp-100
-                    // of 100.
-                    m_nPlayerOldExp = m_arrPlayerExpTable[m_nCurrentPlayerLevel -1];
-                    g.SetValue((int)m_nPlayerExp - (int)m_nPlayerOldExp, (int)m_nPlayerOldExp, 2);
+                    // As in PlayVictory, the new level starts at table entry level-2, so the bar
+                    // refills from there up to table entry level-1.
+                    m_nPlayerOldExp = m_arrPlayerExpTable[m_nCurrentPlayerLevel - 2];
+                    g.SetValue((int)m_nPlayerExp - (int)m_nPlayerOldExp, m_arrPlayerExpTable[m_nCurrentPlayerLevel - 1] - (int)m_nPlayerOldExp, 2);
                 }
             }
         }  
@@ -201,9 +200,9 @@ public class ResultUI : MonoBehaviour
         PlayerGoldText.Text     = string.Empty + nMoney;
         PlayerExpText.Text      = "+" + nPlayerExpReceive + " EXP";
 
-        // Levels 1 and 2 count from 0; level n's bar counts from table entry n-2, e.g. level 3
-        // starts at table[1].
-        if ( (m_nCurrentPlayerLevel - 2) <= 0)
+        // Level 1 counts from 0; level n's bar counts from table entry n-2, e.g. level 2
+        // starts at table[0].
+        if ( (m_nCurrentPlayerLevel - 2) < 0)
         {
             m_nPlayerOldExp     = 0;
         }
