@@ -31,14 +31,18 @@ public partial class SceneAreaMap : SceneManage
 
     public override void Start()
     {
-        base.Start();
+        if (!this.m_bStartWaited)
+        {
+            base.Start();
+        }
         GamePlay.m_nCurrentAdventureMode = 1;
         GamePlay.m_jsRival = null;
         GamePlay.m_jsFriendUse = null;
-        // If bundles are not ready, Start stops before any lookup, and Update also waits until
-        // ABLoader is ready.
+        // If bundles are not ready, Start stops before any lookup and runs again once they are,
+        // and Update also waits until ABLoader is ready.
         if (!ABLoader.IsReady())
         {
+            base.StartCoroutine(this.StartWhenReady());
             return;
         }
         StoryRuntime.Get().StopStory();
@@ -106,6 +110,18 @@ public partial class SceneAreaMap : SceneManage
         // This flag makes Update skip its work until PrepareDone clears it.
         SceneManage.m_bLoadResource = true;
         base.StartCoroutine(ABLoader.InstFromAssetBundleAsync(currentMap.Prefab.ToLower(), currentMap.Prefab.ToLower(), new Action<GameObject, int>(this.PrepareDone), 0, null));
+    }
+
+    private bool m_bStartWaited;
+
+    private System.Collections.IEnumerator StartWhenReady()
+    {
+        while (!ABLoader.IsReady())
+        {
+            yield return null;
+        }
+        this.m_bStartWaited = true;
+        this.Start();
     }
 
     private void ShowChatBox()
