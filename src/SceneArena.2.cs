@@ -56,8 +56,8 @@ public partial class SceneArena : MonoBehaviour
 			return;
 		}
 		// The offer dialog is requested every frame while no box, team list or energy display is
-		// open, a rank dialog exists, and no service call is loading.
-		if (!this.m_charListArena.IsShow() && this.m_ArenaBox == null && this.m_ArenaRankShowBox != null && this.m_gEnShow == null && !CallService.Use(null).IsLoading())
+		// open, no rank dialog exists, and no service call is loading.
+		if (!this.m_charListArena.IsShow() && this.m_ArenaBox == null && this.m_ArenaRankShowBox == null && this.m_gEnShow == null && !CallService.Use(null).IsLoading())
 		{
 			SceneManage.ShowOfferDialog();
 		}
@@ -140,7 +140,7 @@ public partial class SceneArena : MonoBehaviour
 		}
 		else if (go.name.Equals("bt_hall_of_fame"))
 		{
-			this.m_btChat.gameObject.SetActive(false);
+			this.m_btChat.gameObject.SetActive(true);
 			// This box gets no close callback, so the chat button stays active while it is shown.
 			this.m_ArenaBox = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/arena/ArenaHallOfFrameBox"));
 			this.m_ArenaBox.transform.Translate(new Vector3(0f, 0f, -1f));
