@@ -23,8 +23,8 @@ public class SceneArena : UnityEngine.MonoBehaviour
 
 	private void Start()
 	{
-		// The scene does nothing until asset bundles are ready, and Update checks the same
-		// condition so it never touches fields that Start has not set.
+		// The scene does nothing until asset bundles are ready, and Update runs this again
+		// once they are, so it never touches fields that Start has not set.
 		if (ABLoader.IsReady() == false) {
 			return;
 		}
@@ -83,12 +83,15 @@ public class SceneArena : UnityEngine.MonoBehaviour
 		if (ABLoader.IsReady() == false) {
 			return;
 		}
+		if (m_charListArena == null) {
+			Start();
+			return;
+		}
 		
-		// The offer dialog is shown only once the rank popup exists, no window or energy display
-		// is open and no server call is loading. m_ArenaRankShowBox stays null when
-		// position_status is neither "up" nor "down", so in that case this never fires.
+		// The offer dialog is shown only when no rank popup, window or energy display
+		// is open and no server call is loading.
 		if (m_charListArena.IsShow() == false && m_ArenaBox == null && 
-			m_ArenaRankShowBox != null && m_gEnShow == null && 
+			m_ArenaRankShowBox == null && m_gEnShow == null && 
 			CallService.Use().IsLoading() == false) {
 
 			SceneManage.ShowOfferDialog();
