@@ -2433,16 +2433,16 @@ public class SceneBattle : MonoBehaviour
 
     private void CBEndArena(bool access, string result)
 	{
-        // The arena mode and log id are cleared before the reply is checked, so they do not carry
-        // over to the next match.
-        s_ArenaBattleMode = 0;
-        s_strArenaLogId = string.Empty;
+        // The arena mode and log id are cleared once the server confirms the result, so they do
+        // not carry over to the next match.
 		if (access)
 		{
 			LitJson.JsonReader reader = new LitJson.JsonReader(result);
 			LitJson.JsonData jsRecv = LitJson.JsonMapper.ToObject(reader);
 			if (jsRecv["status"].ToString() == "1")
 			{
+                s_ArenaBattleMode = 0;
+                s_strArenaLogId = string.Empty;
 				LitJson.JsonData jsResult = jsRecv["data"];
 				GamePlay.data.UpdateGameSave(jsResult,true);
                 GamePlay.s_bAutomode = m_bArenaAutoModeBackUp;
@@ -2457,7 +2457,15 @@ public class SceneBattle : MonoBehaviour
                 System.GC.WaitForPendingFinalizers();
                 SceneManage.SetNextSceneNameFade("SceneArena", true, false);
 			}
+            else
+            {
+                GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), "access to serv. fail", delegate() { FinishArena(); }, "UI_12");
+            }
 		}
+        else
+        {
+            GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), "access to serv. fail", delegate() { FinishArena(); }, "UI_12");
+        }
 	}
 
     public static bool s_bCountDownend = false;
@@ -2558,7 +2566,7 @@ public class SceneBattle : MonoBehaviour
                 CheckPlayerTurn();
                 ProcessCursor();
 
-                ShowTargetCursor(true);
+                ShowTargetCursor(m_nPlayerTurn == 0);
                 m_QueList.Show(true);
 
                 Destroy(m_resultUI.gameObject);
@@ -2764,11 +2772,16 @@ public class SceneBattle : MonoBehaviour
     }
 
     /// <summary>
-    /// Cancelling an item goes back to the hero's command menu with slot 0 selected. The queue head
-    /// is not consumed.
+    /// Cancelling an item chosen from a hero's menu goes back to that menu with slot 0 selected,
+    /// and the queue head is not consumed. On a queue item turn it ends the turn like OnItemDone.
     /// </summary>
     private void OnItemCancel()
     {
+        if (m_nCurentAttacker == 100)
+        {
+            OnItemDone();
+            return;
+        }
         m_nItemState = 3;
         int nNumBurst = m_QueList.GetNumBurst();
 		m_nSkillSlotChoose = 0;
