@@ -2365,6 +2365,12 @@ public class SceneBattleS : SceneBattle
 
     private void OnItemCancel()
     {
+        if (m_nCurentAttacker == 100)
+        {
+            // The reserved item turn has no hero to return to, so cancelling ends the item turn.
+            OnItemDone();
+            return;
+        }
         m_nItemState = 3;
         int nBurstCount = m_QueList.GetNumBurst();
         m_nSkillSlotChoose = 0;
