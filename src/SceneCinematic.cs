@@ -81,6 +81,7 @@ public class SceneCinematic : MonoBehaviour
 		{
 			return;
 		}
+		this.m_bNoCallBackMode = false;
 		SceneManage.StopSound();
 		StorySystem.SendGameMessage("cinematic_end");
 		// Music and the script are reset so the next cinematic does not inherit them.
