@@ -254,6 +254,10 @@ public class SceneEditScript : MonoBehaviour
 			{
 				return;
 			}
+			if (SceneEditScript.skillEdit[a] == null)
+			{
+				return;
+			}
 			// Set before the passive check, so picking a passive skill still changes what
 			// GetSkillEdit returns.
 			SceneEditScript.m_nCurrentCommand = a;
