@@ -1162,7 +1162,7 @@ public partial class ScenePrepareS : SceneManage
 
 	/// <summary>
 	/// Closing through the web view's own control ignores views other than the current one. It does
-	/// not set the frame rate back or refresh login data as the message handler does.
+	/// not refresh login data as the message handler does.
 	/// </summary>
 	private bool OnWebViewShouldClose(UniWebView webView)
 	{
@@ -1171,6 +1171,7 @@ public partial class ScenePrepareS : SceneManage
 			this.m_WebView.CleanCache();
 			this.m_WebView.OnReceivedMessage -= this.OnWebViewReceivedMessage;
 			this.m_WebView.OnWebViewShouldClose -= this.OnWebViewShouldClose;
+			Application.targetFrameRate = 60;
 			this.m_bShowWebView = false;
 			this.SetUIButtonState(true);
 			this.m_WebView = null;
