@@ -1273,6 +1273,7 @@ public class ScenePrepareS : SceneManage
 		// messages reach this scene.
 		if (webView == m_WebView)
 		{
+			Application.targetFrameRate = 60;
 			m_WebView.CleanCache();
 			m_WebView.OnReceivedMessage -= OnWebViewReceivedMessage;
 			m_WebView.OnWebViewShouldClose -= OnWebViewShouldClose;
