@@ -151,6 +151,7 @@ public partial class SceneSummon : MonoBehaviour
 				UnityEngine.Object.Destroy(m_summonStone.gameObject);
 			}
 			StorySystem.SendGameMessage("summon");
+			m_nNumSummon = 1;
 			StorySystem.SendGameMessage("summon legend");
 			CallService.Use(this).Summon(CBSummon, "legen", 1);
 		}
@@ -165,6 +166,7 @@ public partial class SceneSummon : MonoBehaviour
 				UnityEngine.Object.Destroy(m_summonStone.gameObject);
 			}
 			StorySystem.SendGameMessage("summon");
+			m_nNumSummon = 1;
 			StorySystem.SendGameMessage("summon free");
 			CallService.Use(this).Summon(CBSummon, "free", 2);
 		}
