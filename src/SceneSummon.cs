@@ -353,6 +353,8 @@ public class SceneSummon : MonoBehaviour
 			StorySystem.SendGameMessage("summon");
 			StorySystem.SendGameMessage("summon legend");
 
+			m_nNumSummon = 1;
+
 			// The third argument picks the draw type: 0 single, 1 legendary, 2 free, 3 ten draws.
 			CallService.Use(this).Summon(CBSummon, "legen", 1);
 		}
@@ -373,6 +375,8 @@ public class SceneSummon : MonoBehaviour
 
 			StorySystem.SendGameMessage("summon");
 			StorySystem.SendGameMessage("summon free");
+
+			m_nNumSummon = 1;
 
 			CallService.Use(this).Summon(CBSummon, "free", 2);
 		}
@@ -438,6 +442,7 @@ public class SceneSummon : MonoBehaviour
 	private void Update ()
 	{
 		if( !ABLoader.IsReady() ) return;
+		if( m_SummonStoneBtn == null ) Start();
 		if( !SceneManage.IsReady() ) return;
 		
 		
