@@ -584,7 +584,7 @@ public partial class SceneTitle : SceneManage
 				{
 					break;
 				}
-				m_nSubState = 6;
+				m_nSubState = 100;
 				numAssetPrepare = 0;
 				StartCoroutine(ABLoader.PrepareAssetBundleFromFileCompress("skill_effect", LoadAssetBundleDone));
 				StartCoroutine(ABLoader.PrepareAssetBundleFromFileCompress("characterlist", LoadAssetBundleDone));
@@ -597,6 +597,7 @@ public partial class SceneTitle : SceneManage
 			}
 			else if (m_nSubState == 6)
 			{
+				m_nSubState = 100;
 				numAssetPrepare = 0;
 				StartCoroutine(GuildEmblem.PreloadGuildIconPic(PreLoadSpirtImageDone));
 			}
@@ -727,6 +728,13 @@ public partial class SceneTitle : SceneManage
 			{
 				JsonData jsonData2 = jsonData["data"];
 				m_nSubState = 1;
+			}
+			else
+			{
+				GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("alert_access_server_fail"), delegate
+				{
+					m_nSubState = 0;
+				});
 			}
 		}
 		else
@@ -1320,7 +1328,10 @@ public partial class SceneTitle : SceneManage
 		}
 		else
 		{
-			GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("alert_access_server_fail"));
+			GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("alert_access_server_fail"), delegate
+			{
+				m_nSubState = 0;
+			});
 		}
 	}
 
@@ -1479,6 +1490,10 @@ public partial class SceneTitle : SceneManage
 					pToken = m_strTokenTest;
 				}
 				CallService.Use(this).UserLoginToken(CBLoginToken, pToken);
+			}
+			else
+			{
+				GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("alert_access_server_fail"), CBGameDialogDone);
 			}
 		}
 		else
