@@ -744,7 +744,7 @@ public class SceneTitle : SceneManage
             {
                 if(Purchase.m_arrProduct != null)
                 {
-                    m_nSubState = 6;
+                    m_nSubState = 100;
                     numAssetPrepare = 0;
                     StartCoroutine(ABLoader.PrepareAssetBundleFromFileCompress("skill_effect", LoadAssetBundleDone));
                     StartCoroutine(ABLoader.PrepareAssetBundleFromFileCompress("characterlist", LoadAssetBundleDone));
@@ -758,6 +758,7 @@ public class SceneTitle : SceneManage
             }
             else if (m_nSubState == 6)
             {
+                m_nSubState = 100;
                 numAssetPrepare = 0;
                 StartCoroutine(GuildEmblem.PreloadGuildIconPic(PreLoadSpirtImageDone));
             }
@@ -819,7 +820,7 @@ public class SceneTitle : SceneManage
             }
         }
 
-        if (Input.GetKeyUp(KeyCode.A))
+        if (m_nState == GAME_STATE.STATE_LOGIN && m_nSubState == 0 && Input.GetKeyUp(KeyCode.A))
         {
             PlayerPrefs.DeleteAll();
         }
@@ -896,6 +897,11 @@ public class SceneTitle : SceneManage
                 JsonData Data = jsonData["data"];
 
                 m_nSubState = 1;
+            }
+            else
+            {
+                GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("alert_access_server_fail"), () =>
+                { m_nSubState = 0; }, "UI_12");
             }
         }
         else
@@ -1502,7 +1508,8 @@ public class SceneTitle : SceneManage
         }
         else
         {
-            GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("alert_access_server_fail"), null, "UI_12");
+            GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("alert_access_server_fail"), () =>
+            { m_nSubState = 0; }, "UI_12");
         }
     }
 
@@ -1682,6 +1689,10 @@ public class SceneTitle : SceneManage
                     strTokenFB = m_strTokenTest;
 
                 CallService.Use(this).UserLoginToken(CBLoginToken, strTokenFB);
+            }
+            else
+            {
+                GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("alert_access_server_fail"), CBGameDialogDone, "UI_12");
             }
         }
         else
