@@ -134,13 +134,12 @@ public class SceneZodiac : SceneManage
         if (SceneManage.m_bLoadResource) return;
 
         // The countdown runs only after at least one area has a running expiry; areas not in time
-        // keep their fixed "1 / 1" or "0 / 1" text, which this loop then overwrites with the
-        // countdown from a default expiry.
+        // keep their fixed "1 / 1" or "0 / 1" text, which this loop leaves alone.
         if (m_bInitTime)
         {
             for (int i = 0; i < this.m_TextBtZodiac.Length; i++)
             {
-                if (this.m_TextBtZodiac[i].gameObject.activeSelf == true)
+                if (this.m_TextBtZodiac[i].gameObject.activeSelf == true && this.m_DateExpire[i] != default(DateTime))
                 {
                     CountZodiacTime(this.m_TextBtZodiac[i], i);
                 }
@@ -221,6 +220,7 @@ public class SceneZodiac : SceneManage
                 {
                     // An area outside its time window shows "1 / 1" when it can be opened and "0 /
                     // 1" when it cannot.
+                    this.m_DateExpire[i] = default(DateTime);
                     bCanOpen = bool.Parse(js["can_open"].ToString());
                     if (bCanOpen)
                     {
