@@ -52,9 +52,9 @@ public class SendAnalytic
 				mapId = string.Empty + (GamePlay.data.CurrentMapId + 1);
 			
 			if (GamePlay.data.CurrentStageId + 1 < 10)
-				mapId = "_" + (GamePlay.data.CurrentStageId + 1);
+				mapId += "_" + (GamePlay.data.CurrentStageId + 1);
 			else
-				mapId = "_" + (GamePlay.data.CurrentStageId + 1);
+				mapId += "_" + (GamePlay.data.CurrentStageId + 1);
 				
 			waveId = string.Empty + GamePlay.data.CurrentWaveId;
 			
