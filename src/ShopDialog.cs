@@ -53,6 +53,7 @@ public class ShopDialog : MonoBehaviour {
 	void Update()
 	{
 		if (!ABLoader.IsReady()) return;
+		if (m_btBack == null) Start();
 
 		// Input is handled only when no dialog is open. Buttons are cleared every frame so that no
 		// release is kept for later.
