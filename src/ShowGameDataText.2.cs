@@ -454,22 +454,23 @@ public partial class ShowGameDataText : MonoBehaviour
 	
 	void UpdateOnlineRewardCountDown(bool bForce = false)
 	{
-		// This looks up the event before checking that it still exists, so the index must stay
-		// valid while the event is listed.
-		string strTimeText = GameUtil.CountTimeS(GamePlay.data.Player.EVENTVIEW_LIST[PrepareEventView.GetIndexForKey("online_reward")].TIMECOUNTDOWN);
-		m_text.Text = strTimeText;
-		// A countdown of all zeros is replaced by the localized collect prompt.
-		if (strTimeText.Equals("00:00:00"))
-		{
-			m_text.Text = GameUtil.TEXT("collect_online_reward_now");
-		}
-		
+		// This checks that the event still exists before looking it up, so the index is only
+		// used while the event is listed.
 		if (!PrepareEventView.ContainEvent("online_reward"))
 		{
 			if (m_root != null)
 			{
 				m_root.gameObject.SetActive(false);
 			}
+			return;
+		}
+		
+		string strTimeText = GameUtil.CountTimeS(GamePlay.data.Player.EVENTVIEW_LIST[PrepareEventView.GetIndexForKey("online_reward")].TIMECOUNTDOWN);
+		m_text.Text = strTimeText;
+		// A countdown of all zeros is replaced by the localized collect prompt.
+		if (strTimeText.Equals("00:00:00"))
+		{
+			m_text.Text = GameUtil.TEXT("collect_online_reward_now");
 		}
 	}
 	
