@@ -96,51 +96,50 @@ public class SortAble : IComparable<SortAble> {
 		}
 		else if(sortByValue.Equals("hp") == true)
 		{
-			// Only this instance's stat is null-checked. Returning 0 treats the pair as equal, and
-			// the other item's stat is not checked.
-			if(m_itmCmpr.ITEM.GetStat(0) == null)
+			// If either item's stat is null, returning 0 treats the pair as equal.
+			if(m_itmCmpr.ITEM.GetStat(0) == null || other.m_itmCmpr.ITEM.GetStat(0) == null)
 				return 0;
 			
 			return other.m_itmCmpr.ITEM.GetStat(0).HP - m_itmCmpr.ITEM.GetStat(0).HP;
 		}
 		else if(sortByValue.Equals("atk") == true)
 		{
-			if(m_itmCmpr.ITEM.GetStat(0) == null)
+			if(m_itmCmpr.ITEM.GetStat(0) == null || other.m_itmCmpr.ITEM.GetStat(0) == null)
 				return 0;
 			
 			return other.m_itmCmpr.ITEM.GetStat(0).ATK - m_itmCmpr.ITEM.GetStat(0).ATK;
 		}
 		else if(sortByValue.Equals("def") == true)
 		{
-			if(m_itmCmpr.ITEM.GetStat(0) == null)
+			if(m_itmCmpr.ITEM.GetStat(0) == null || other.m_itmCmpr.ITEM.GetStat(0) == null)
 				return 0;
 			
 			return other.m_itmCmpr.ITEM.GetStat(0).DEF - m_itmCmpr.ITEM.GetStat(0).DEF;
 		}
 		else if(sortByValue.Equals("spd") == true)
 		{
-			if(m_itmCmpr.ITEM.GetStat(0) == null)
+			if(m_itmCmpr.ITEM.GetStat(0) == null || other.m_itmCmpr.ITEM.GetStat(0) == null)
 				return 0;
 			
 			return other.m_itmCmpr.ITEM.GetStat(0).SPEED - m_itmCmpr.ITEM.GetStat(0).SPEED;
 		}
 		else if(sortByValue.Equals("acc") == true)
 		{
-			if(m_itmCmpr.ITEM.GetStat(0) == null)
+			if(m_itmCmpr.ITEM.GetStat(0) == null || other.m_itmCmpr.ITEM.GetStat(0) == null)
 				return 0;
 			
 			return other.m_itmCmpr.ITEM.GetStat(0).ACC - m_itmCmpr.ITEM.GetStat(0).ACC;
 		}
 		else if(sortByValue.Equals("evd") == true)
 		{
-			if(m_itmCmpr.ITEM.GetStat(0) == null)
+			if(m_itmCmpr.ITEM.GetStat(0) == null || other.m_itmCmpr.ITEM.GetStat(0) == null)
 				return 0;
 			
 			return other.m_itmCmpr.ITEM.GetStat(0).EVD - m_itmCmpr.ITEM.GetStat(0).EVD;
 		}
 		else if(sortByValue.Equals("spirit") == true)
 		{
-			if(m_itmCmpr.ITEM.GetStat(0) == null)
+			if(m_itmCmpr.ITEM.GetStat(0) == null || other.m_itmCmpr.ITEM.GetStat(0) == null)
 				return 0;
 			
 			return other.m_itmCmpr.ITEM.GetStat(0).SPIRIT - m_itmCmpr.ITEM.GetStat(0).SPIRIT;
@@ -513,12 +512,12 @@ public class SortAbleArrayListQueue : System.Collections.IComparer {
         if (nCmprInt == nCmprMetInt)
         {
             // A queue entry with id 100 loses every tie on turn value because it is pushed one
-            // turn later. When both entries have id 100, the first entry is the one bumped.
-            if (QueueDataa.m_nId == 100)
+            // turn later. When both entries have id 100, neither is bumped and the pair ties.
+            if (QueueDataa.m_nId == 100 && QueueDatab.m_nId != 100)
                 nCmprInt++;
-            else if (QueueDatab.m_nId == 100)
+            else if (QueueDatab.m_nId == 100 && QueueDataa.m_nId != 100)
                 nCmprMetInt++;
-            else if (QueueDataa.CHAR.chStat.GetAllSpeed() == QueueDatab.CHAR.chStat.GetAllSpeed())
+            else if (QueueDataa.m_nId == 100 || QueueDataa.CHAR.chStat.GetAllSpeed() == QueueDatab.CHAR.chStat.GetAllSpeed())
             {
                 // With equal turn value and equal speed, the smaller id runs first, so the order
                 // stays deterministic.
