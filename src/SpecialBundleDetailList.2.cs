@@ -105,12 +105,12 @@ public partial class SpecialBundleDetailList : GameListView
 		Texture2D textureOriginal = sprClickedSprite.texture;
 		Vector4 paddingv4 = UnityEngine.Sprites.DataUtility.GetPadding(sprClickedSprite);
 		
-		// Shifts the rect by the left and bottom padding and widens it by the right and top
-		// padding.
+		// Shifts the rect by the left and bottom padding and shrinks it by the padding on
+		// every side.
 		Rect textureRect = new Rect(sprClickedSprite.rect.x + paddingv4.x, 
 									sprClickedSprite.rect.y + paddingv4.y, 
-									sprClickedSprite.rect.width - paddingv4.x + paddingv4.z, 
-									sprClickedSprite.rect.height - paddingv4.y + paddingv4.w);
+									sprClickedSprite.rect.width - paddingv4.x - paddingv4.z, 
+									sprClickedSprite.rect.height - paddingv4.y - paddingv4.w);
 		
 		// Pivot at the centre and 100 pixels per unit.
 		goTitleImg.GetComponent<SpriteRenderer>().sprite = Sprite.Create(textureOriginal, textureRect, new Vector2(0.5f,0.5f), 100.0f);
