@@ -103,7 +103,7 @@ public class SpecialBundleDetailList : GameListView
         // at 100 pixels per unit, so the title is not shared with the source object.
         var padding = DataUtility.GetPadding(originSprite);
         var r = new Rect(originSprite.rect.x + padding.x, originSprite.rect.y + padding.y,
-                         originSprite.rect.width - padding.x + padding.z, originSprite.rect.height - padding.y + padding.w);
+                         originSprite.rect.width - padding.x - padding.z, originSprite.rect.height - padding.y - padding.w);
 
         cloneTitle.GetComponent<SpriteRenderer>().sprite = Sprite.Create(tex, r, new Vector2(0.5f, 0.5f), 100);
         cloneTitle.transform.parent = transform.Find("DLG/title");
