@@ -472,6 +472,7 @@ public class StoryRuntime
 			// When a chapter runs out of steps, it is released and the next frame picks whichever
 			// chapter is enabled now.
 			m_GameCurrentStory = null;
+			m_CurrentSubStory = null;
 			m_nProcessState = 0;
 		}
 	}
@@ -491,7 +492,8 @@ public class StoryRuntime
 				m_nProcessState = 0;
 			}
 		} else {
-			GameDialog dlg = GameUtil.ShowMessageBox (GameUtil.TEXT ("ERROR"), GameUtil.TEXT ("alert_access_server_fail"), null, "UI_12");
+			// Closing the message sends the save again; the state stays 1 until a save succeeds.
+			GameDialog dlg = GameUtil.ShowMessageBox (GameUtil.TEXT ("ERROR"), GameUtil.TEXT ("alert_access_server_fail"), () => CallService.Use(SceneManage.curScene).StorySave (GamePlay.data.Player.SaveGameSwitch (), CBSaveGameSwitch), "UI_12");
 		}
 	}
 	
