@@ -60,7 +60,11 @@ public class StorySprite : MonoBehaviour
 			mImage.sprite 				= spr;
 			// The image is sized to the sprite's texture rectangle, so portraits appear at native
 			// pixel size.
-			mImage.rectTransform.sizeDelta 	= spr.textureRect.size;
+			if (spr != null) {
+				mImage.rectTransform.sizeDelta 	= spr.textureRect.size;
+			} else {
+				this.Hide();
+			}
 		} else {
 			this.Hide();
 		}
