@@ -127,8 +127,11 @@ public class StorySystem
 			return false;
 		
 		// The cursor is increased even when it passes the end, so after the last step it stays at
-		// Count and later calls keep returning false.
-		m_nCurrentStoryId ++;
+		// Count and later calls keep returning false. A step of an unknown command is stored as
+		// null, so that step ids keep their place, and is passed over.
+		do
+			m_nCurrentStoryId ++;
+		while(m_nCurrentStoryId < m_arrStory.Count && m_arrStory[m_nCurrentStoryId] == null);
 		
 		if(m_nCurrentStoryId >= m_arrStory.Count)
 			return false;
@@ -147,7 +150,7 @@ public class StorySystem
 			return false;
 		
 		BaseStory storyArr = (BaseStory)(m_arrStory[nextStoryId]);
-		return storyArr.GetStoryType().Equals(strStory);
+		return storyArr != null && storyArr.GetStoryType().Equals(strStory);
 	}
 
 	public bool SetSubStoryToMark()
@@ -240,7 +243,7 @@ public class StoryEnableCondition
 				}
 			}else if(gameOperator[i] == "<" )
 			{
-				if(gameSwitchVal[i] > GamePlay.data.Player.GAMESWITCH[nSwitchId])
+				if(gameSwitchVal[i] >= GamePlay.data.Player.GAMESWITCH[nSwitchId])
 				{
 					bIsPass = false;
 					break;
