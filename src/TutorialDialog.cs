@@ -45,7 +45,7 @@ public class TutorialDialog : MonoBehaviour
 
         if (bUseCloseBtn)
         {
-            btClose = GetComponentInChildren<Button>();
+            btClose = GetComponentInChildren<Button>(true);
         }
     }
 
