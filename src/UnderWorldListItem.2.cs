@@ -93,11 +93,12 @@ public partial class UnderWorldListItem : GameListItem
 		}
 
 		GameStage gameStage = HeroDataBase.Stage(strMapId );
-		// A missing stage is only logged; GetLastBoss on the next step still needs it to be
-		// non-null.
+		// A missing stage is logged and the rest of the row is left as is; GetLastBoss on the
+		// next step needs it to be non-null.
 		if(gameStage == null)
 		{
 			Debug.Log("strMapId:"+strMapId);
+			return;
 		}
 
 		GameCharacterData cData = gameStage.GetLastBoss();
