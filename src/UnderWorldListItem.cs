@@ -86,8 +86,9 @@ public class UnderWorldListItem : GameListItem
 		if (gameStage == null)
 		{
 			UnityEngine.Debug.Log("strMapId:" + strMapId);
+			return;
 		}
-		// gameStage is used even when the lookup above logged it as missing.
+		// gameStage is used only when the lookup above found it.
 		GameCharacterData lastBoss = gameStage.GetLastBoss();
 		if (lastBoss != null)
 		{
