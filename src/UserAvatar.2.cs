@@ -289,8 +289,8 @@ public partial class UserAvatar : GameListItem
         
         if(www.error != null)
         {
-			// On error the coroutine restarts with no limit or delay.
-			StartCoroutine(LoadPic() );
+			// On error the default sprite is shown and no further attempt is made.
+			Reset();
         } 
         else 
         {
