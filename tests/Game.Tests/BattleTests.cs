@@ -267,6 +267,8 @@ public class BattleTests
 		hurt.SetHP(50);
 		GameRun.Tap("Skill_Interface/skill3D_item");
 		GameRun.Until("Item_Interface/item_1");
+		// the belt's slot shows the belt's three, not the inventory's stack
+		Assert.Contains("\"x3\"", EngineLoop.Dump("Item_Interface/item_1/text"));
 		GameRun.Tap("Item_Interface/item_1");
 		EngineLoop.Wait(0.3f);
 		GameRun.Tap(hurt.name);
