@@ -107,11 +107,12 @@ public class ChatBox : MonoBehaviour{
 			m_gchars=FindObjectsOfType<GameCharacter>() as GameCharacter[];
 		}
 
-        // A finished, non-cancelled keyboard keeps done set, so OnChangeChannel runs again on each
-        // frame; JoinRoom skips the room already joined.
+        // A finished, non-cancelled keyboard is cleared once its text is applied, so the channel
+        // change runs only once.
         if (m_tKey != null && m_tKey.done && !m_tKey.wasCanceled)
         {
             OnChangeChannel(m_tKey.text);
+            m_tKey = null;
         }
         // The guild red dot shows only while viewing public chat; viewing guild chat clears the
         // flag.
