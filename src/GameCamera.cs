@@ -437,9 +437,12 @@ public class GameCamera : MonoBehaviour {
         if (!m_bCinematicMode)
         {
             
-            // Preset values are reread from the prefab children every frame, so moving those
-            // objects in the scene changes the views live.
-            ProcessEditCam();
+            // In edit mode, preset values are reread from the prefab children every frame, so
+            // moving those objects in the scene changes the views live.
+            if (SceneEditScript.bEditMode)
+            {
+                ProcessEditCam();
+            }
             ProcessNormalCamera2();
             
 
