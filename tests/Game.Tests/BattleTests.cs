@@ -47,8 +47,9 @@ public class BattleTests
 		ToPrepare();
 		Assert.Contains("\"GREEN FIELD [1]\"", EngineLoop.Dump("PrepareMenu/TextHeader"));
 		Assert.Contains("\"3\"", EngineLoop.Dump("EnergyUse/TextNumEnergy"));
-		// one kind of monster, one item dropped
+		// one kind of monster, its name shown, one item dropped
 		Assert.NotNull(EngineLoop.Find("EnemyList_1/IconEnemy"));
+		Assert.Contains("\"SLIME\"", EngineLoop.Dump("EnemyList_1/TextNameMon"));
 		Assert.Null(EngineLoop.Find("EnemyList_2/IconEnemy"));
 		Assert.NotNull(EngineLoop.Find("ItemList/ItemList_1"));
 		Assert.Null(EngineLoop.Find("ItemList/ItemList_2"));
