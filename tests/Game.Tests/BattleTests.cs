@@ -84,6 +84,42 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void ASwordWornAddsItsAttackInBattle()
+	{
+		// the new player's Lyra (in the team) wears the bronze sword (attack 15) from her hero page
+		GameRun.Home();
+		GameRun.Until(() =>
+		{
+			if (!SceneManage.m_bShowFadeIn) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_hero");
+			return EngineLoop.Find("CharacterListPage(Clone)/HeroList/m_listDrag/bt_hero_3") != null;
+		});
+		GameRun.Tap("CharacterListPage(Clone)/HeroList/m_listDrag/bt_hero_3");
+		GameRun.Until("CharacterManage(Clone)/EquipmentSlot/itemSlot_1");
+		GameRun.Tap("CharacterManage(Clone)/EquipmentSlot/itemSlot_1");
+		const string E = "CharacterManage(Clone)/CharacterEquipment/";
+		GameRun.Until(E + "EquipmentBox_Inventory/m_listDrag/item_0/Icon");
+		GameRun.Tap(E + "EquipmentBox_Inventory/m_listDrag/item_0/Icon");
+		GameRun.Until(E + "EquipmentBox_Equip/OKButton");
+		GameRun.Tap(E + "EquipmentBox_Equip/OKButton");
+		EngineLoop.Wait(0.5f);
+		GameRun.Tap(E + "EquipmentBox_Inventory/closeButton");
+		GameRun.Until(() => !CallService.Use(null).IsLoading());
+		GameRun.Tap("CharacterManage(Clone)/backButton");
+		GameRun.Until("CharacterListPage(Clone)/backButton");
+		GameRun.Tap("CharacterListPage(Clone)/backButton");
+		GameRun.Until("ScenePrepareS/main_obj");
+		GameRun.Adventure();
+		ToPrepare(false);
+		ToBattle();
+
+		// in battle her equipment adds the sword's attack, no more
+		GameCharacter lyra = Battle.AllPlayer.Single(c => c.GetStaticCharData().Name == "he2");
+		object equipAtk = typeof(CharacterStat).GetMethod("AllEquipStat", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(lyra.chStat, new object[] { "ATK" });
+		Assert.Equal(15, (int)(CodeStage.AntiCheat.ObscuredTypes.ObscuredInt)equipAtk);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
 	public void BattleRunsToVictoryAndTheChestGivesTheDrops()
 	{
 		ToPrepare();
