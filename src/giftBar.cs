@@ -218,6 +218,7 @@ public class GiftBar :  GameListItem
         Double time = Double.Parse(js["expire_on"].ToString());
         m_refreshDate = startDate.AddSeconds(time);
         m_nStatus = int.Parse(js["status"].ToString());
+        m_btAccept.gameObject.SetActive(true);
         // Status 5 hides the countdown, and Update then skips it.
         if (m_nStatus == 5)
         {
