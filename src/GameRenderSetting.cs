@@ -26,7 +26,7 @@ public class GameRenderSetting : MonoBehaviour
         RenderSettings.fogColor = this.m_fogColor;
         RenderSettings.fogDensity = this.m_fogDen;
         RenderSettings.fogMode = this.m_fogMode;
-        RenderSettings.ambientEquatorColor = this.m_clAmbient;
+        RenderSettings.ambientLight = this.m_clAmbient;
     }
 
     /// <summary>
