@@ -469,7 +469,7 @@ public class InventoryMainList : GameListView {
 			nItemId = m_listItemBuffer[i].GetComponent<GameListItem>().ItemId;
 			item = m_listItemBuffer[i].GetComponent<ItemIcon>();
 			item.SetSelectedColor(Color.white);
-			if (nItemId < m_arrItemShownId.Count && m_nItemIdSeleted[m_nTypeItm] == m_arrItemShownId[nItemId].id) {
+			if (nItemId >= 0 && nItemId < m_arrItemShownId.Count && m_nItemIdSeleted[m_nTypeItm] == m_arrItemShownId[nItemId].id) {
 				item.m_bSelected = true;
 			}
 		}
