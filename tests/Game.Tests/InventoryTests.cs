@@ -117,6 +117,8 @@ public class InventoryTests
 		GameRun.Until("list/crafting_0/text_crafting");
 		Assert.Equal("BRONZE ARMOR", Text("crafting_0/item_name_text"));
 		Assert.Equal("X50", Text("crafting_1/bg_lock/text_num"));
+		// the locked slot offers no claim
+		Assert.Null(EngineLoop.Find("crafting_1/bt_claimquick"));
 
 		// claimed before it is done: the server asks its price in diamonds, then hands the item over
 		GameRun.Tap("crafting_0/bt_claimquick");
