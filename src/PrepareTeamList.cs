@@ -33,9 +33,8 @@ public class PrepareTeamList : MonoBehaviour {
     // Use this for initialization
     void Start () {	
 
-        // Start does nothing until asset bundles are ready, and it runs only once. If it returns
-        // here, m_gPlate stays null, and Update also waits for the same readiness before touching
-        // the plates.
+        // Start does nothing until asset bundles are ready. If it returns here, m_gPlate stays
+        // null, and Update calls Start again once they are, before touching the plates.
         if (!ABLoader.IsReady())
         {
             return;
@@ -410,9 +409,8 @@ public class PrepareTeamList : MonoBehaviour {
             m_textAdven = transform.Find("teamAdvt").GetComponent<TypogenicText>();
             m_uiCam = GameObject.Find("UI_Camera").GetComponent<Camera>();
         }
-        // tSlot is dereferenced here, before the null check further down, so that check only
-        // guards the plate loop.
-        string strTeamName = tSlot.strName;
+        // A null team shows an empty name here, and the null check further down shows 0.
+        string strTeamName = tSlot != null ? tSlot.strName : string.Empty;
 
         // A team named "X" is shown with the localised arena team name.
         if (strTeamName == "X")
@@ -424,7 +422,8 @@ public class PrepareTeamList : MonoBehaviour {
 
         m_textAdven.Text = string.Empty;
 
-        LoadTeamArcane(bArcaneCheck);
+        if (tSlot != null)
+            LoadTeamArcane(bArcaneCheck);
 
         // Character data is refreshed before reading each slot so stars, class and sprites are
         // current.
@@ -523,6 +522,9 @@ public class PrepareTeamList : MonoBehaviour {
         {
             return;
         }
+
+        if (m_gPlate == null)
+            Start();
 
         if (m_nMode == 0)
         {
