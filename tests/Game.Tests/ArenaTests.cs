@@ -74,8 +74,16 @@ public class ArenaTests
 		GameRun.Until("RankShowDLG_rankUP(Clone)/DLG/text_rank_num");
 		Assert.Equal("SceneArena", EngineLoop.SceneName);
 		Assert.Null(GamePlay.m_jsRival);
-		// the defeat brings the offer pop-up; a buy takes the tap and stops at the account's purchase
-		// lock; its close button takes the tap and ends it
+		// the defeat brings the offer pop-up once the rank pop-up is closed, not over it; a buy takes
+		// the tap and stops at the account's purchase lock; its close button takes the tap and ends it
+		GameRun.Until(() => !SceneManage.m_bShowFadeIn && !CallService.Use().IsLoading());
+		EngineLoop.Wait(0.5f);
+		Assert.Null(EngineLoop.Find("offerPopup(Clone)"));
+		GameRun.Until(() =>
+		{
+			EngineLoop.Tap("RankShowDLG_rankUP(Clone)");
+			return EngineLoop.Find("RankShowDLG_rankUP(Clone)") == null;
+		}, 5);
 		GameRun.Until(() => EngineLoop.Find("offerPopup(Clone)/popup/popUp_offerDialog/bt_close/bt_close") != null && !SceneManage.m_bShowFadeIn);
 		GameRun.Tap("offerPopup(Clone)/popup/popUp_offerDialog/offerImages_1/bt_buy");
 		GameRun.Until("GameDialog(Clone)/DLG/dialog/header", 2);
