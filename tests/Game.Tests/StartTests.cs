@@ -60,6 +60,9 @@ public class StartTests
 		Assert.Equal("he1", HeroDataBase.CharData("he1").Name);
 		// the first chapter is open, the other nine are locked
 		Assert.Equal(9, EngineLoop.Dump().Split('\n').Count(l => l == "LockButton(Clone)"));
+		// the day's news, which the home opened at 10 frames a second, closed by its own control,
+		// gave the game its 60 back
+		Assert.Equal(60, Application.targetFrameRate);
 
 		// the next launch logs the saved player in and goes home
 		EngineLoop.LoadScene("SceneSplash");
