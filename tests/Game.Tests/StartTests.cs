@@ -18,6 +18,11 @@ public class StartTests
 		Assert.True(EngineLoop.Send("SceneSplash", "OnGo"));
 		GameRun.Until(() => EngineLoop.SceneName == "SceneTitle");
 		Assert.Equal(1, PlayerPrefs.GetInt("notfirst"));
+		// the A key let go while the title loads (as a name typed on a keyboard lets it go) wipes
+		// nothing saved
+		GameRun.Until(() => SceneManage.IsReady());
+		Assert.True(EngineLoop.Key("A"));
+		Assert.Equal(1, PlayerPrefs.GetInt("notfirst"));
 
 		// the second launch goes on to the title by itself, in the chosen language
 		EngineLoop.LoadScene("SceneSplash");
