@@ -245,8 +245,8 @@ public class UserAvatar : GameListItem
 		}
 		if (imageURLWWW.error != null)
 		{
-			// Any load error starts the same load again, with no limit on retries.
-			base.StartCoroutine(this.LoadPic());
+			// On error the default sprite is shown and no further attempt is made.
+			this.Reset();
 		}
 		else if (imageURLWWW.texture != null)
 		{
