@@ -513,21 +513,22 @@ public class ShowGameDataText : MonoBehaviour {
 
     void UpdateOnlineRewardCountDown(bool bForce = false)
     {
-        // Looks up the event before checking it still exists, so the index must still be valid on
-        // the frame the event is removed.
-        string strTimeCount = GameUtil.CountTimeS(GamePlay.data.Player.EVENTVIEW_LIST[PrepareEventView.GetIndexForKey("online_reward")].TIMECOUNTDOWN, true);
-        m_text.Text = strTimeCount;
-        if (strTimeCount.Equals("00:00:00"))
-        {
-            // When the timer reaches zero the label switches to a localized "collect now" message.
-            m_text.Text = GameUtil.TEXT("collect_online_reward_now");
-        }
+        // Checks that the event still exists before looking it up, so the index is only used
+        // while the event is listed.
         if (!PrepareEventView.ContainEvent("online_reward"))
         {
             if (m_root != null)
             {
                 m_root.gameObject.SetActive(false);
             }
+            return;
+        }
+        string strTimeCount = GameUtil.CountTimeS(GamePlay.data.Player.EVENTVIEW_LIST[PrepareEventView.GetIndexForKey("online_reward")].TIMECOUNTDOWN, true);
+        m_text.Text = strTimeCount;
+        if (strTimeCount.Equals("00:00:00"))
+        {
+            // When the timer reaches zero the label switches to a localized "collect now" message.
+            m_text.Text = GameUtil.TEXT("collect_online_reward_now");
         }
     }
 
