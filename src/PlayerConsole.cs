@@ -21,9 +21,9 @@ public class PlayerConsole : MonoBehaviour {
 
 		int currentLevel = GamePlay.data.Player.CurrentLevel();
 		int minExp = 0;
-		// Levels 1 and 2 start counting from 0 exp; higher levels use ExpTable[level - 2] as the
+		// Level 1 starts counting from 0 exp; higher levels use ExpTable[level - 2] as the
 		// floor.
-		if (currentLevel - 2 <= 0) {
+		if (currentLevel - 2 < 0) {
 			minExp = 0;
 		} else {
 			minExp = GamePlay.data.Player.ExpTable[currentLevel - 2];
