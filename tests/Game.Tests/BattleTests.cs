@@ -47,8 +47,9 @@ public class BattleTests
 		ToPrepare();
 		Assert.Contains("\"GREEN FIELD [1]\"", EngineLoop.Dump("PrepareMenu/TextHeader"));
 		Assert.Contains("\"3\"", EngineLoop.Dump("EnergyUse/TextNumEnergy"));
-		// one kind of monster, one item dropped
+		// one kind of monster, its name shown, one item dropped
 		Assert.NotNull(EngineLoop.Find("EnemyList_1/IconEnemy"));
+		Assert.Contains("\"SLIME\"", EngineLoop.Dump("EnemyList_1/TextNameMon"));
 		Assert.Null(EngineLoop.Find("EnemyList_2/IconEnemy"));
 		Assert.NotNull(EngineLoop.Find("ItemList/ItemList_1"));
 		Assert.Null(EngineLoop.Find("ItemList/ItemList_2"));
@@ -79,6 +80,42 @@ public class BattleTests
 		// the team's three heroes and the friend's
 		Assert.Equal(4, Battle.AllPlayer.Length);
 		Assert.Equal("he2", Battle.AllPlayer[3].GetStaticCharData().Name);
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
+	public void ASwordWornAddsItsAttackInBattle()
+	{
+		// the new player's Lyra (in the team) wears the bronze sword (attack 15) from her hero page
+		GameRun.Home();
+		GameRun.Until(() =>
+		{
+			if (!SceneManage.m_bShowFadeIn) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_hero");
+			return EngineLoop.Find("CharacterListPage(Clone)/HeroList/m_listDrag/bt_hero_3") != null;
+		});
+		GameRun.Tap("CharacterListPage(Clone)/HeroList/m_listDrag/bt_hero_3");
+		GameRun.Until("CharacterManage(Clone)/EquipmentSlot/itemSlot_1");
+		GameRun.Tap("CharacterManage(Clone)/EquipmentSlot/itemSlot_1");
+		const string E = "CharacterManage(Clone)/CharacterEquipment/";
+		GameRun.Until(E + "EquipmentBox_Inventory/m_listDrag/item_0/Icon");
+		GameRun.Tap(E + "EquipmentBox_Inventory/m_listDrag/item_0/Icon");
+		GameRun.Until(E + "EquipmentBox_Equip/OKButton");
+		GameRun.Tap(E + "EquipmentBox_Equip/OKButton");
+		EngineLoop.Wait(0.5f);
+		GameRun.Tap(E + "EquipmentBox_Inventory/closeButton");
+		GameRun.Until(() => !CallService.Use(null).IsLoading());
+		GameRun.Tap("CharacterManage(Clone)/backButton");
+		GameRun.Until("CharacterListPage(Clone)/backButton");
+		GameRun.Tap("CharacterListPage(Clone)/backButton");
+		GameRun.Until("ScenePrepareS/main_obj");
+		GameRun.Adventure();
+		ToPrepare(false);
+		ToBattle();
+
+		// in battle her equipment adds the sword's attack, no more
+		GameCharacter lyra = Battle.AllPlayer.Single(c => c.GetStaticCharData().Name == "he2");
+		object equipAtk = typeof(CharacterStat).GetMethod("AllEquipStat", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(lyra.chStat, new object[] { "ATK" });
+		Assert.Equal(15, (int)(CodeStage.AntiCheat.ObscuredTypes.ObscuredInt)equipAtk);
 		Assert.Empty(EngineLoop.Errors);
 	}
 
@@ -267,6 +304,8 @@ public class BattleTests
 		hurt.SetHP(50);
 		GameRun.Tap("Skill_Interface/skill3D_item");
 		GameRun.Until("Item_Interface/item_1");
+		// the belt's slot shows the belt's three, not the inventory's stack
+		Assert.Contains("\"x3\"", EngineLoop.Dump("Item_Interface/item_1/text"));
 		GameRun.Tap("Item_Interface/item_1");
 		EngineLoop.Wait(0.3f);
 		GameRun.Tap(hurt.name);

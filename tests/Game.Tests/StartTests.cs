@@ -18,6 +18,11 @@ public class StartTests
 		Assert.True(EngineLoop.Send("SceneSplash", "OnGo"));
 		GameRun.Until(() => EngineLoop.SceneName == "SceneTitle");
 		Assert.Equal(1, PlayerPrefs.GetInt("notfirst"));
+		// the A key let go while the title loads (as a name typed on a keyboard lets it go) wipes
+		// nothing saved
+		GameRun.Until(() => SceneManage.IsReady());
+		Assert.True(EngineLoop.Key("A"));
+		Assert.Equal(1, PlayerPrefs.GetInt("notfirst"));
 
 		// the second launch goes on to the title by itself, in the chosen language
 		EngineLoop.LoadScene("SceneSplash");
@@ -60,6 +65,9 @@ public class StartTests
 		Assert.Equal("he1", HeroDataBase.CharData("he1").Name);
 		// the first chapter is open, the other nine are locked
 		Assert.Equal(9, EngineLoop.Dump().Split('\n').Count(l => l == "LockButton(Clone)"));
+		// the day's news, which the home opened at 10 frames a second, closed by its own control,
+		// gave the game its 60 back
+		Assert.Equal(60, Application.targetFrameRate);
 
 		// the next launch logs the saved player in and goes home
 		EngineLoop.LoadScene("SceneSplash");
