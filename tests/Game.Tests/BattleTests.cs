@@ -87,14 +87,7 @@ public class BattleTests
 	public void ASwordWornAddsItsAttackInBattle()
 	{
 		// the new player's Lyra (in the team) wears the bronze sword (attack 15) from her hero page
-		GameRun.Home();
-		GameRun.Until(() =>
-		{
-			if (!SceneManage.m_bShowFadeIn) EngineLoop.Send("ScenePrepareS", "OnButtonClick", "bt_hero");
-			return EngineLoop.Find("CharacterListPage(Clone)/HeroList/m_listDrag/bt_hero_3") != null;
-		});
-		GameRun.Tap("CharacterListPage(Clone)/HeroList/m_listDrag/bt_hero_3");
-		GameRun.Until("CharacterManage(Clone)/EquipmentSlot/itemSlot_1");
+		HeroTests.OpenHero(3);
 		GameRun.Tap("CharacterManage(Clone)/EquipmentSlot/itemSlot_1");
 		const string E = "CharacterManage(Clone)/CharacterEquipment/";
 		GameRun.Until(E + "EquipmentBox_Inventory/m_listDrag/item_0/Icon");

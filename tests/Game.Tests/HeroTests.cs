@@ -15,7 +15,7 @@ public class HeroTests
 	static string Text(string strPath) => EngineLoop.Find(strPath)?.GetComponent<TypogenicText>().Text;
 
 	// the new (or the saved) player's home, its pop-ups closed, then the hero button and a hero of the list
-	static void OpenHero(int nListId, bool bSavedPlayer = false)
+	internal static void OpenHero(int nListId, bool bSavedPlayer = false)
 	{
 		if (bSavedPlayer) GameRun.HomeAsSavedPlayer();
 		else GameRun.Home();
