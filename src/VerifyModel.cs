@@ -39,7 +39,7 @@ public partial class VerifyModel : MonoBehaviour
             m_CurrentText.text = gChar.Prefab + " : " + gChar.Name;
 
             // Load the model only
-            StartCoroutine(ABLoader.InstFromAssetBundleAsync(gChar.Prefab,
+            yield return StartCoroutine(ABLoader.InstFromAssetBundleAsync(gChar.Prefab,
                                gChar.Prefab,
 			                   OnGetModelGameObjectDone,
                                0,
