@@ -42,6 +42,8 @@ public class VipListBox : GameListView {
 			// Rebuilt before Height is read below, where it positions the bonus block.
 			m_textDailyOfferName.RebuildMesh();
 
+			strNameTemp = string.Empty;
+			strNumTemp = string.Empty;
 			for (int i = 0; i < vDat.NumVipBonus; ++i) {
 				strNameTemp += vDat.VipBonusName(i) + "\n";
 				strNumTemp += "X " + vDat.VipBonusNum(i) + "\n";
