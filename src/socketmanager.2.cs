@@ -31,6 +31,8 @@ public partial class socketmanager : MonoBehaviour
 		return this.state == 10;
 	}
 
+	private bool handlersRegistered;
+
 	public void sendmessage_()
 	{
 		bool flag = this.say(this.message_, "0xffffff");
@@ -42,8 +44,8 @@ public partial class socketmanager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Registers every socket handler and then connects. Calling it twice registers the handlers
-	/// again on the same socket, so each event could then fire its handler more than once.
+	/// Registers every socket handler and then connects. A later call on the same socket only
+	/// updates the profile and connects again, so each event fires its handler once.
 	/// </summary>
 	public void connect(string username, string user_id, int face_id, string img, int user_level)
 	{
@@ -54,6 +56,12 @@ public partial class socketmanager : MonoBehaviour
 		this.sp.face_id = face_id;
 		this.sp.img = img;
 		this.sp.user_level = user_level;
+		if (this.handlersRegistered)
+		{
+			this.socket.Connect();
+			return;
+		}
+		this.handlersRegistered = true;
 		this.socket.On("connect", delegate(SocketIOEvent e)
 		{
 		});
