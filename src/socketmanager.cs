@@ -63,6 +63,8 @@ public class socketmanager : MonoBehaviour
 	private int state;
 	//向服务器发送的数据
 	private JSONObject tobeemit;
+	//handlers are added to the socket component only once
+	private bool handlersadded = false;
 	
 	/// <summary>
 	/// 处理服务器发送的消息
@@ -130,8 +132,8 @@ public class socketmanager : MonoBehaviour
 	public void connect(string username,string user_id,int face_id,string img,int user_level)
 	{
 
-		// The handlers below are registered on every connect call. A second call adds another set
-		// to the same socket component.
+		// The handlers below are registered on the first connect call only. A later call reuses
+		// them on the same socket component.
 		state = 0;
 		//设置连接server之后要发送的用户信息!
 		sp = new Splayer();
@@ -141,6 +143,9 @@ public class socketmanager : MonoBehaviour
 		sp.img = img;
 		sp.user_level = user_level;
 		//连接的事件处理
+		if (!handlersadded)
+		{
+		handlersadded = true;
 		socket.On("connect", (e) =>
 		{
 		});
@@ -414,6 +419,7 @@ public class socketmanager : MonoBehaviour
 		
 		socket.On("error", (e) => {  });
 		socket.On("disconnect", e => {  });
+		}
 		socket.Connect();
 	}
 
