@@ -243,27 +243,35 @@ public class UserAvatar : GameListItem
 		{
 			yield return null;
 		}
+		Texture2D texture = (imageURLWWW.error == null) ? imageURLWWW.texture : null;
 		if (imageURLWWW.error != null)
 		{
-			// On error the default sprite is shown and no further attempt is made.
+			// On error the default sprite is shown; a cached file that fails to load is removed
+			// and the picture is loaded once from the network.
 			this.Reset();
+			if (!bCachFile)
+			{
+				File.Delete(Path.Combine(Application.persistentDataPath, "avatar_cached/avatar_" + this.strUrl + ".png"));
+				base.StartCoroutine(this.LoadPic());
+			}
 		}
-		else if (imageURLWWW.texture != null)
+		else if (texture != null)
 		{
 			Sprite sprite = new Sprite();
-			int width = imageURLWWW.texture.width;
+			int width = texture.width;
 			// Crops a centred band at the frame ratio, e.g. 200 high keeps 147 rows starting at
 			// row 26.
-			int height = (int)((float)imageURLWWW.texture.height * this.fRatio);
-			int num = (imageURLWWW.texture.height - height) / 2;
+			int height = (int)((float)texture.height * this.fRatio);
+			int num = (texture.height - height) / 2;
 			float pixelsToUnits = 100f * ((float)width / (float)UserAvatar.w);
-			sprite = Sprite.Create(imageURLWWW.texture, new Rect(0f, (float)num, (float)width, (float)height), new Vector2(0f, 1f), pixelsToUnits);
+			sprite = Sprite.Create(texture, new Rect(0f, (float)num, (float)width, (float)height), new Vector2(0f, 1f), pixelsToUnits);
 			base.GetComponent<SpriteRenderer>().sprite = sprite;
 			if (bCachFile)
 			{
 				GameUtil.SaveToFile(imageURLWWW.bytes, "avatar_cached/avatar_" + this.strUrl + ".png", true);
 			}
 		}
+		imageURLWWW.Dispose();
 		yield break;
 	}
 
