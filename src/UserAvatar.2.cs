@@ -289,21 +289,28 @@ public partial class UserAvatar : GameListItem
         
         if(www.error != null)
         {
-			// On error the default sprite is shown and no further attempt is made.
+			// On error the default sprite is shown; a cached file that fails to load is removed
+			// and the picture is loaded once from the network.
 			Reset();
+			if(bSave == false)
+			{
+				System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath,"avatar_cached/avatar_" + strUrl+".png"));
+				StartCoroutine(LoadPic());
+			}
         } 
         else 
         {
-			if(www.texture != null)
+			Texture2D tex = www.texture;
+			if(tex != null)
 			{
 				Sprite spr = new Sprite();
-				int w =www.texture.width;
+				int w =tex.width;
 				// Crops the vertical centre to the frame ratio, e.g. a 200x200 picture keeps a
 				// 200x147 band starting at row 26.
-				int h = (int)(www.texture.height * fRatio);
-				int startH = (www.texture.height - h)/2;				
+				int h = (int)(tex.height * fRatio);
+				int startH = (tex.height - h)/2;				
 				float fmulti = 100.0f * ((float)w/(float)UserAvatar.w);
-				spr =  Sprite.Create(www.texture, new Rect(0, startH, w,h),new Vector2(0, 1.0f),fmulti);
+				spr =  Sprite.Create(tex, new Rect(0, startH, w,h),new Vector2(0, 1.0f),fmulti);
 				GetComponent<SpriteRenderer>().sprite = spr;
 
 				if(bSave == true)
@@ -312,6 +319,7 @@ public partial class UserAvatar : GameListItem
 				}
 			}
         }
+		www.Dispose();
     }
 
 
