@@ -106,6 +106,8 @@ public class ShopTests
 		GameRun.Tap("vip_dialog_list(Clone)/list/list_1");
 		GameRun.Until(() => Text("vip_dialog_list(Clone)/vip_info/text_name") == "VIP 1");
 		Assert.Equal("Stamina refill\n", Text("vip_dialog_list(Clone)/vip_info/text_daily_offer_name"));
+		// the bonus column holds the tier's bonuses alone, not its daily offers too
+		Assert.Equal("Raid ticket\n", Text("vip_dialog_list(Clone)/vip_info/text_vip/text_vip_bonus_name"));
 		GameRun.Tap("vip_dialog_list(Clone)/vip_back");
 		GameRun.Tap("option_setting(Clone)/DLG/button_header/bt_option_close");
 
