@@ -269,12 +269,11 @@ public partial class UserAvatar : GameListItem
 		string strEscapeURL = Uri.EscapeUriString(strGraphURL);
 
 		bool bSave = false;
+		string filePath = System.IO.Path.Combine (Application.persistentDataPath,"avatar_cached/avatar_" + strUrl+".png");
 		// A cached copy is read from persistent data by file URL; only a fresh network download is
 		// saved.
 		if(GameUtil.IsHaveFile("avatar_cached/avatar_" + strUrl+".png",true)  == true)
 		{
-			string filePath = System.IO.Path.Combine (Application.persistentDataPath,"avatar_cached/avatar_" + strUrl+".png");
-
 			strEscapeURL = "file:///"+filePath;
 		}
 		else
@@ -294,7 +293,7 @@ public partial class UserAvatar : GameListItem
 			Reset();
 			if(bSave == false)
 			{
-				System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath,"avatar_cached/avatar_" + strUrl+".png"));
+				System.IO.File.Delete(filePath);
 				StartCoroutine(LoadPic());
 			}
         } 

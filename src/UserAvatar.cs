@@ -228,10 +228,10 @@ public class UserAvatar : GameListItem
 		string m_strPicPath = "https://graph.facebook.com/" + this.strUrl + "/picture?type=large";
 		string strLink = Uri.EscapeUriString(m_strPicPath);
 		bool bCachFile = false;
+		string path = Path.Combine(Application.persistentDataPath, "avatar_cached/avatar_" + this.strUrl + ".png");
 		// A cached file is read instead of the network, and only a network download is saved.
 		if (GameUtil.IsHaveFile("avatar_cached/avatar_" + this.strUrl + ".png", true))
 		{
-			string path = Path.Combine(Application.persistentDataPath, "avatar_cached/avatar_" + this.strUrl + ".png");
 			strLink = "file:///" + path;
 		}
 		else
@@ -251,7 +251,7 @@ public class UserAvatar : GameListItem
 			this.Reset();
 			if (!bCachFile)
 			{
-				File.Delete(Path.Combine(Application.persistentDataPath, "avatar_cached/avatar_" + this.strUrl + ".png"));
+				File.Delete(path);
 				base.StartCoroutine(this.LoadPic());
 			}
 		}
