@@ -595,93 +595,93 @@ public class CharacterStat
 	/// </summary>
 	public int GetHitRate(CharacterStat cs, GameSkill gs)
 	{
-		float num = (gs != null) ? (float)(cs.GetAllACC() + gs.ACC) : (float)cs.GetAllACC();
-		float num2 = GetAllEVD();
-		float num3 = 0.45f;
+		float fAcc = (gs != null) ? (float)(cs.GetAllACC() + gs.ACC) : (float)cs.GetAllACC();
+		float fEvd = GetAllEVD();
+		float fAccFactor = 0.45f;
 		if (gs != null && gs.AtkTpe == 1)
 		{
 			// AtkTpe 1 (magic) uses a larger ACC factor, so magic hits more easily for the same
 			// stats.
-			num3 = 0.6f;
+			fAccFactor = 0.6f;
 		}
-		float num4 = num * num3 - num2;
-		float num5 = num4 / num2 * 100f;
-		float num6 = (0f - num5);
-		float num7 = 55f;
-		if (num5 > 10f)
+		float fMargin = fAcc * fAccFactor - fEvd;
+		float fMarginPercent = fMargin / fEvd * 100f;
+		float fShortfall = (0f - fMarginPercent);
+		float fHitRate = 55f;
+		if (fMarginPercent > 10f)
 		{
-			num7 = 100f + num5;
+			fHitRate = 100f + fMarginPercent;
 		}
-		else if (num5 >= 5f)
+		else if (fMarginPercent >= 5f)
 		{
-			num7 = 100f;
+			fHitRate = 100f;
 		}
-		else if (num4 >= 0f)
+		else if (fMargin >= 0f)
 		{
-			num7 = 95f;
+			fHitRate = 95f;
 		}
-		else if (num6 < 5f)
+		else if (fShortfall < 5f)
 		{
-			num7 = 92f;
+			fHitRate = 92f;
 		}
-		else if (num6 < 10f)
+		else if (fShortfall < 10f)
 		{
-			num7 = 90f;
+			fHitRate = 90f;
 		}
-		else if (num6 < 15f)
+		else if (fShortfall < 15f)
 		{
-			num7 = 88f;
+			fHitRate = 88f;
 		}
-		else if (num6 < 20f)
+		else if (fShortfall < 20f)
 		{
-			num7 = 86f;
+			fHitRate = 86f;
 		}
-		else if (num6 < 25f)
+		else if (fShortfall < 25f)
 		{
-			num7 = 84f;
+			fHitRate = 84f;
 		}
-		else if (num6 < 30f)
+		else if (fShortfall < 30f)
 		{
-			num7 = 82f;
+			fHitRate = 82f;
 		}
-		else if (num6 < 40f)
+		else if (fShortfall < 40f)
 		{
-			num7 = 80f;
+			fHitRate = 80f;
 		}
-		else if (num6 < 50f)
+		else if (fShortfall < 50f)
 		{
-			num7 = 78f;
+			fHitRate = 78f;
 		}
-		else if (num6 < 60f)
+		else if (fShortfall < 60f)
 		{
-			num7 = 76f;
+			fHitRate = 76f;
 		}
-		else if (num6 < 70f)
+		else if (fShortfall < 70f)
 		{
-			num7 = 74f;
+			fHitRate = 74f;
 		}
 		else
 		{
-			num7 = 65f;
+			fHitRate = 65f;
 		}
 		// Arcane card and item set EVD rates add together as offsets from 1. Example: a card at
 		// 1.1 and a set at 1.05 give 1.15.
-		ObscuredFloat obscuredFloat = 1f;
+		ObscuredFloat fEvdRate = 1f;
 		if (m_owner.m_arcaneCardUse != null)
 		{
-			obscuredFloat = obscuredFloat + (m_owner.m_arcaneCardUse.EVDRate - 1f);
+			fEvdRate = fEvdRate + (m_owner.m_arcaneCardUse.EVDRate - 1f);
 		}
 		if (m_owner.m_itemSetUse != null)
 		{
 			for (int i = 0; i < m_owner.m_itemSetUse.Count; i++)
 			{
-				obscuredFloat = obscuredFloat + (m_owner.m_itemSetUse[i].EVDRate - 1f);
+				fEvdRate = fEvdRate + (m_owner.m_itemSetUse[i].EVDRate - 1f);
 			}
 		}
 		// A defender rate above 1 lowers the hit chance by the same share. Example: 112.5 with a
 		// rate of 1.1 gives 112.5 - 11.25 = 101.25, which becomes 101.
-		num7 += num7 * (1f - obscuredFloat);
-		return (int)num7;
+		fHitRate += fHitRate * (1f - fEvdRate);
+		return (int)fHitRate;
 	}
 
 	/// <summary>
@@ -690,17 +690,17 @@ public class CharacterStat
 	/// </summary>
 	public float GetAccAtkRate(float fHitRate)
 	{
-		float num = 0f;
+		float fAccAtkRate = 0f;
 		if (fHitRate <= 0f)
 		{
 			fHitRate = 1f;
 		}
 		if (fHitRate > 0f)
 		{
-			num = fHitRate / (1000f + fHitRate * 0.4f * 9f);
+			fAccAtkRate = fHitRate / (1000f + fHitRate * 0.4f * 9f);
 		}
-		Debug.Log("fAccAtkRate : " + num);
-		return num;
+		Debug.Log("fAccAtkRate : " + fAccAtkRate);
+		return fAccAtkRate;
 	}
 
 	/// <summary>
@@ -710,52 +710,52 @@ public class CharacterStat
 	/// </summary>
 	public int GetCrirateCal(CharacterStat cs, GameSkill gs)
 	{
-		float num = cs.GetAllACC() + gs.ACC;
-		float num2 = GetAllEVD();
-		float num3 = num * 0.5f - num2;
-		float num4 = num3 / num2 * 100f;
-		int num5 = cs.GetAllCriRate();
-		if (num4 >= 100f)
+		float fAcc = cs.GetAllACC() + gs.ACC;
+		float fEvd = GetAllEVD();
+		float fMargin = fAcc * 0.5f - fEvd;
+		float fMarginPercent = fMargin / fEvd * 100f;
+		int nCriRate = cs.GetAllCriRate();
+		if (fMarginPercent >= 100f)
 		{
-			num5 += 15;
+			nCriRate += 15;
 		}
-		else if (num4 >= 90f)
+		else if (fMarginPercent >= 90f)
 		{
-			num5 += 12;
+			nCriRate += 12;
 		}
-		else if (num4 >= 80f)
+		else if (fMarginPercent >= 80f)
 		{
-			num5 += 10;
+			nCriRate += 10;
 		}
-		else if (num4 >= 70f)
+		else if (fMarginPercent >= 70f)
 		{
-			num5 += 7;
+			nCriRate += 7;
 		}
-		else if (num4 >= 60f)
+		else if (fMarginPercent >= 60f)
 		{
-			num5 += 6;
+			nCriRate += 6;
 		}
-		else if (num4 >= 50f)
+		else if (fMarginPercent >= 50f)
 		{
-			num5 += 5;
+			nCriRate += 5;
 		}
-		else if (num4 >= 40f)
+		else if (fMarginPercent >= 40f)
 		{
-			num5 += 4;
+			nCriRate += 4;
 		}
-		else if (num4 >= 30f)
+		else if (fMarginPercent >= 30f)
 		{
-			num5 += 3;
+			nCriRate += 3;
 		}
-		else if (num4 >= 20f)
+		else if (fMarginPercent >= 20f)
 		{
-			num5 += 2;
+			nCriRate += 2;
 		}
-		else if (num4 >= 10f)
+		else if (fMarginPercent >= 10f)
 		{
-			num5++;
+			nCriRate++;
 		}
-		return num5;
+		return nCriRate;
 	}
 
 	/// <summary>
@@ -765,62 +765,62 @@ public class CharacterStat
 	/// </summary>
 	public int GetHitRateO(CharacterStat cs, GameSkill gs)
 	{
-		float num = cs.GetAllACC() + gs.ACC;
-		float num2 = GetAllEVD();
+		float fAcc = cs.GetAllACC() + gs.ACC;
+		float fEvd = GetAllEVD();
 		if (gs.AtkTpe == 1)
 		{
-			num2 = 0f;
+			fEvd = 0f;
 		}
-		int num3 = (int)(num * 0.68f - num2) + 9;
-		if (num3 > 0)
+		int nMargin = (int)(fAcc * 0.68f - fEvd) + 9;
+		if (nMargin > 0)
 		{
-			num3 = (int)((float)num3 * 1.3f);
+			nMargin = (int)((float)nMargin * 1.3f);
 		}
-		int num4 = 0;
-		int num5 = 0;
-		if (num3 <= 0)
+		int nBaseRate = 0;
+		int nHitRate = 0;
+		if (nMargin <= 0)
 		{
-			num4 = 30;
+			nBaseRate = 30;
 		}
-		else if (num3 == 1 || num3 == 2)
+		else if (nMargin == 1 || nMargin == 2)
 		{
-			num4 = 40;
+			nBaseRate = 40;
 		}
-		else if (num3 == 3 || num3 == 4)
+		else if (nMargin == 3 || nMargin == 4)
 		{
-			num4 = 50;
+			nBaseRate = 50;
 		}
-		else if (num3 == 5)
+		else if (nMargin == 5)
 		{
-			num4 = 60;
+			nBaseRate = 60;
 		}
-		else if (num3 == 6)
+		else if (nMargin == 6)
 		{
-			num4 = 70;
+			nBaseRate = 70;
 		}
-		else if (num3 == 7)
+		else if (nMargin == 7)
 		{
-			num4 = 80;
+			nBaseRate = 80;
 		}
-		else if (num3 > 7)
+		else if (nMargin > 7)
 		{
-			num4 = 100;
+			nBaseRate = 100;
 		}
-		num5 = num4;
-		ObscuredFloat obscuredFloat = 1f;
+		nHitRate = nBaseRate;
+		ObscuredFloat fEvdRate = 1f;
 		if (m_owner.m_arcaneCardUse != null)
 		{
-			obscuredFloat = obscuredFloat + (m_owner.m_arcaneCardUse.EVDRate - 1f);
+			fEvdRate = fEvdRate + (m_owner.m_arcaneCardUse.EVDRate - 1f);
 		}
 		if (m_owner.m_itemSetUse != null)
 		{
 			for (int i = 0; i < m_owner.m_itemSetUse.Count; i++)
 			{
-				obscuredFloat = obscuredFloat + (m_owner.m_itemSetUse[i].EVDRate - 1f);
+				fEvdRate = fEvdRate + (m_owner.m_itemSetUse[i].EVDRate - 1f);
 			}
 		}
-		num5 += (int)((float)num5 * (1f - obscuredFloat));
-		return num5;
+		nHitRate += (int)((float)nHitRate * (1f - fEvdRate));
+		return nHitRate;
 	}
 
 	/// <summary>
