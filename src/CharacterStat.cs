@@ -287,19 +287,19 @@ public class CharacterStat
 	/// </summary>
 	public int NumGoodSkillEffect()
 	{
-		int num = 0;
-		int num2 = m_arrSkillEffect.Count - 1;
-		while (num2 >= 0)
+		int nCount = 0;
+		int i = m_arrSkillEffect.Count - 1;
+		while (i >= 0)
 		{
-			SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[num2];
+			SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
 			bool flag = skillEffect.IsBuff() || skillEffect.IsStatus("hiding");
 			if (flag && skillEffect.TURNEFFECT < 999 && !skillEffect.m_bPassive)
 			{
-				num++;
+				nCount++;
 			}
-			num2--;
+			i--;
 		}
-		return num;
+		return nCount;
 	}
 
 	/// <summary>
@@ -311,7 +311,7 @@ public class CharacterStat
 	{
 		if (m_arrSkillEffect != null)
 		{
-			int num = 1;
+			int nChancePenalty = 1;
 			// These checks come before the loop, so a frozen or sleeping fighter never counters,
 			// whatever the chance.
 			if (IsStatus("freeze") || IsSleep())
@@ -320,13 +320,13 @@ public class CharacterStat
 			}
 			if (IsStatus("shock"))
 			{
-				num = 30;
+				nChancePenalty = 30;
 			}
 			// Each counter effect gets its own roll. The first success wins.
 			for (int i = 0; i < m_arrSkillEffect.Count; i++)
 			{
 				SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
-				if (skillEffect.IsSP_1Value("counter") && UnityEngine.Random.Range(0, 100) <= skillEffect.CHANCE - num)
+				if (skillEffect.IsSP_1Value("counter") && UnityEngine.Random.Range(0, 100) <= skillEffect.CHANCE - nChancePenalty)
 				{
 					return true;
 				}
@@ -336,18 +336,18 @@ public class CharacterStat
 	}
 
 	/// <summary>
-	/// Unlike ReflectHurt, this uses &lt;= with num fixed at 0, so CHANCE 0 still succeeds when the
-	/// roll is 0.
+	/// Unlike ReflectHurt, this uses &lt;= with nChancePenalty fixed at 0, so CHANCE 0 still
+	/// succeeds when the roll is 0.
 	/// </summary>
 	public bool IsCanReflect()
 	{
-		int num = 0;
+		int nChancePenalty = 0;
 		if (m_arrSkillEffect != null)
 		{
 			for (int i = 0; i < m_arrSkillEffect.Count; i++)
 			{
 				SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
-				if (skillEffect.IsSP_1Value("reflect") && UnityEngine.Random.Range(0, 100) <= skillEffect.CHANCE - num)
+				if (skillEffect.IsSP_1Value("reflect") && UnityEngine.Random.Range(0, 100) <= skillEffect.CHANCE - nChancePenalty)
 				{
 					return true;
 				}
@@ -382,20 +382,20 @@ public class CharacterStat
 	/// </summary>
 	public int GetReviveSkillHP()
 	{
-		float num = 0f;
+		float fBestPercent = 0f;
 		for (int i = 0; i < m_arrSkillEffect.Count; i++)
 		{
 			SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
 			if (skillEffect.IsSP_1Value("auto_reincarnation"))
 			{
-				float num2 = skillEffect.SP2I;
-				if (num2 > num)
+				float fPercent = skillEffect.SP2I;
+				if (fPercent > fBestPercent)
 				{
-					num = num2;
+					fBestPercent = fPercent;
 				}
 			}
 		}
-		return (int)((float)((int)GetAllHPMAX() * num) / 100f);
+		return (int)((float)((int)GetAllHPMAX() * fBestPercent) / 100f);
 	}
 
 	/// <summary>
@@ -830,19 +830,19 @@ public class CharacterStat
 	/// </summary>
 	public int GetTurnEffect(string strChk, bool bIncludeAtk = false)
 	{
-		int num = 0;
+		int nMaxTurn = 0;
 		for (int i = 0; i < m_arrSkillEffect.Count; i++)
 		{
 			SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
 			if (skillEffect.IsSP_1Value(strChk))
 			{
-				if (skillEffect.TURNEFFECT > num)
+				if (skillEffect.TURNEFFECT > nMaxTurn)
 				{
-					num = skillEffect.TURNEFFECT;
+					nMaxTurn = skillEffect.TURNEFFECT;
 				}
 				if (skillEffect.m_bPassive)
 				{
-					num += 9999;
+					nMaxTurn += 9999;
 				}
 			}
 		}
@@ -853,18 +853,18 @@ public class CharacterStat
 				SkillEffect skillEffect2 = (SkillEffect)m_arrSkillEffectForAttack[j];
 				if (skillEffect2.IsSP_1Value(strChk))
 				{
-					if (skillEffect2.TURNEFFECT > num)
+					if (skillEffect2.TURNEFFECT > nMaxTurn)
 					{
-						num = skillEffect2.TURNEFFECT;
+						nMaxTurn = skillEffect2.TURNEFFECT;
 					}
 					if (skillEffect2.m_bPassive || skillEffect2.TURNEFFECT >= 999)
 					{
-						num += 9999;
+						nMaxTurn += 9999;
 					}
 				}
 			}
 		}
-		return num;
+		return nMaxTurn;
 	}
 
 	/// <summary>
@@ -1966,12 +1966,12 @@ public class CharacterStat
 			return;
 		}
 		// Walks backwards so RemoveAt never skips an entry.
-		for (int num = m_arrSkillEffect.Count - 1; num > -1; num--)
+		for (int i = m_arrSkillEffect.Count - 1; i > -1; i--)
 		{
-			SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[num];
+			SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
 			if (skillEffect.IsSP_1Value("sleep"))
 			{
-				m_arrSkillEffect.RemoveAt(num);
+				m_arrSkillEffect.RemoveAt(i);
 			}
 		}
 	}
@@ -1983,19 +1983,19 @@ public class CharacterStat
 	/// </summary>
 	public void DecreaseSkillEffect(string StrTye)
 	{
-		int num = 0;
+		int nTurnType = 0;
 		if (StrTye.Equals("everyturn"))
 		{
-			num = 0;
+			nTurnType = 0;
 		}
 		if (StrTye.Equals("ownturn"))
 		{
-			num = 1;
+			nTurnType = 1;
 		}
 		for (int i = 0; i < m_arrSkillEffect.Count; i++)
 		{
 			SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
-			if (num == 0)
+			if (nTurnType == 0)
 			{
 				if (skillEffect.IsDecreaseEveryTurn() && !skillEffect.DecreaseTurnEffect())
 				{
@@ -2004,7 +2004,7 @@ public class CharacterStat
 					i--;
 				}
 			}
-			else if (num == 1 && skillEffect.IsDecreaseOwnTurn() && !skillEffect.DecreaseTurnEffect())
+			else if (nTurnType == 1 && skillEffect.IsDecreaseOwnTurn() && !skillEffect.DecreaseTurnEffect())
 			{
 				m_arrSkillEffect.RemoveAt(i);
 				i--;
@@ -2057,19 +2057,19 @@ public class CharacterStat
 	/// </summary>
 	private bool CanGuard()
 	{
-		int num = 0;
+		int nChancePenalty = 0;
 		if (IsStatus("freeze", false))
 		{
-			num = 50;
+			nChancePenalty = 50;
 		}
 		if (IsStatus("shock", false))
 		{
-			num = 30;
+			nChancePenalty = 30;
 		}
 		for (int i = 0; i < m_arrSkillEffect.Count; i++)
 		{
 			SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
-			if (skillEffect.IsSP_1Value("guard") && UnityEngine.Random.Range(0, 100) < skillEffect.CHANCE - num)
+			if (skillEffect.IsSP_1Value("guard") && UnityEngine.Random.Range(0, 100) < skillEffect.CHANCE - nChancePenalty)
 			{
 				return true;
 			}
@@ -2288,137 +2288,137 @@ public class CharacterStat
 
 	public SkillEffect GetBestDrainSkillEffect()
 	{
-		int num = 0;
-		int num2 = -1;
+		int nBestHP = 0;
+		int nBestIndex = -1;
 		if (m_arrSkillEffectForAttack != null)
 		{
 			for (int i = 0; i < m_arrSkillEffectForAttack.Count; i++)
 			{
 				SkillEffect skillEffect = (SkillEffect)m_arrSkillEffectForAttack[i];
-				if (skillEffect.IsStatus("drain") && skillEffect.HP > num)
+				if (skillEffect.IsStatus("drain") && skillEffect.HP > nBestHP)
 				{
-					num2 = i;
-					num = skillEffect.HP;
+					nBestIndex = i;
+					nBestHP = skillEffect.HP;
 				}
 			}
 		}
-		if (num2 > -1)
+		if (nBestIndex > -1)
 		{
-			return (SkillEffect)m_arrSkillEffectForAttack[num2];
+			return (SkillEffect)m_arrSkillEffectForAttack[nBestIndex];
 		}
 		return null;
 	}
 
 	public SkillEffect GetBestAllDrainSkillEffect()
 	{
-		int num = 0;
-		int num2 = -1;
+		int nBestHP = 0;
+		int nBestIndex = -1;
 		if (m_arrSkillEffectForAttack != null)
 		{
 			for (int i = 0; i < m_arrSkillEffectForAttack.Count; i++)
 			{
 				SkillEffect skillEffect = (SkillEffect)m_arrSkillEffectForAttack[i];
-				if (skillEffect.IsStatus("all_drain") && skillEffect.HP > num)
+				if (skillEffect.IsStatus("all_drain") && skillEffect.HP > nBestHP)
 				{
-					num2 = i;
-					num = skillEffect.HP;
+					nBestIndex = i;
+					nBestHP = skillEffect.HP;
 				}
 			}
 		}
-		if (num2 > -1)
+		if (nBestIndex > -1)
 		{
-			return (SkillEffect)m_arrSkillEffectForAttack[num2];
+			return (SkillEffect)m_arrSkillEffectForAttack[nBestIndex];
 		}
 		return null;
 	}
 
 	public int GetBestMagToAtkSkillPercent()
 	{
-		int num = 0;
+		int nBestPercent = 0;
 		if (m_arrSkillEffectForAttack != null)
 		{
 			for (int i = 0; i < m_arrSkillEffectForAttack.Count; i++)
 			{
 				SkillEffect skillEffect = (SkillEffect)m_arrSkillEffectForAttack[i];
-				if (skillEffect.IsStatus("magic to atk") && skillEffect.SP2I > num)
+				if (skillEffect.IsStatus("magic to atk") && skillEffect.SP2I > nBestPercent)
 				{
-					num = skillEffect.SP2I;
+					nBestPercent = skillEffect.SP2I;
 				}
 			}
 		}
-		return num;
+		return nBestPercent;
 	}
 
 	public int GetBestDefToAtkSkillPercent()
 	{
-		int num = 0;
+		int nBestPercent = 0;
 		if (m_arrSkillEffectForAttack != null)
 		{
 			for (int i = 0; i < m_arrSkillEffectForAttack.Count; i++)
 			{
 				SkillEffect skillEffect = (SkillEffect)m_arrSkillEffectForAttack[i];
-				if (skillEffect.IsStatus("def to atk") && skillEffect.SP2I > num)
+				if (skillEffect.IsStatus("def to atk") && skillEffect.SP2I > nBestPercent)
 				{
-					num = skillEffect.SP2I;
+					nBestPercent = skillEffect.SP2I;
 				}
 			}
 		}
-		return num;
+		return nBestPercent;
 	}
 
 	public int GetBestAtkToMagSkillPercent()
 	{
-		int num = 0;
+		int nBestPercent = 0;
 		if (m_arrSkillEffectForAttack != null)
 		{
 			for (int i = 0; i < m_arrSkillEffectForAttack.Count; i++)
 			{
 				SkillEffect skillEffect = (SkillEffect)m_arrSkillEffectForAttack[i];
-				if (skillEffect.IsStatus("atk to magic") && skillEffect.SP2I > num)
+				if (skillEffect.IsStatus("atk to magic") && skillEffect.SP2I > nBestPercent)
 				{
-					num = skillEffect.SP2I;
+					nBestPercent = skillEffect.SP2I;
 				}
 			}
 		}
-		return num;
+		return nBestPercent;
 	}
 
 	public int GetBestDefToMagSkillPercent()
 	{
-		int num = 0;
+		int nBestPercent = 0;
 		if (m_arrSkillEffectForAttack != null)
 		{
 			for (int i = 0; i < m_arrSkillEffectForAttack.Count; i++)
 			{
 				SkillEffect skillEffect = (SkillEffect)m_arrSkillEffectForAttack[i];
-				if (skillEffect.IsStatus("def to magic") && skillEffect.SP2I > num)
+				if (skillEffect.IsStatus("def to magic") && skillEffect.SP2I > nBestPercent)
 				{
-					num = skillEffect.SP2I;
+					nBestPercent = skillEffect.SP2I;
 				}
 			}
 		}
-		return num;
+		return nBestPercent;
 	}
 
 	public SkillEffect GetBestSkillChanceEffect(string effectName)
 	{
-		int num = 0;
-		int num2 = -1;
+		int nBestChance = 0;
+		int nBestIndex = -1;
 		if (m_arrSkillEffectForAttack != null)
 		{
 			for (int i = 0; i < m_arrSkillEffectForAttack.Count; i++)
 			{
 				SkillEffect skillEffect = (SkillEffect)m_arrSkillEffectForAttack[i];
-				if (skillEffect.IsStatus(effectName) && skillEffect.CHANCE > num)
+				if (skillEffect.IsStatus(effectName) && skillEffect.CHANCE > nBestChance)
 				{
-					num2 = i;
-					num = skillEffect.CHANCE;
+					nBestIndex = i;
+					nBestChance = skillEffect.CHANCE;
 				}
 			}
 		}
-		if (num2 > -1)
+		if (nBestIndex > -1)
 		{
-			return (SkillEffect)m_arrSkillEffectForAttack[num2];
+			return (SkillEffect)m_arrSkillEffectForAttack[nBestIndex];
 		}
 		return null;
 	}
@@ -2504,16 +2504,16 @@ public class CharacterStat
 	{
 		if (m_arrSkillEffect != null)
 		{
-			for (int num = m_arrSkillEffect.Count - 1; num > -1; num--)
+			for (int i = m_arrSkillEffect.Count - 1; i > -1; i--)
 			{
-				SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[num];
+				SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
 				if (skillEffect.IsSP_1Value("poison") || skillEffect.IsSP_1Value("burn") || skillEffect.IsSP_1Value("freeze") || skillEffect.IsSP_1Value("shock") || skillEffect.IsSP_1Value("silent"))
 				{
-					m_arrSkillEffect.RemoveAt(num);
+					m_arrSkillEffect.RemoveAt(i);
 				}
 				else if (skillEffect.SKILLTYPE.Equals("debuff"))
 				{
-					m_arrSkillEffect.RemoveAt(num);
+					m_arrSkillEffect.RemoveAt(i);
 				}
 			}
 		}
@@ -3038,22 +3038,22 @@ public class CharacterStat
 	/// </summary>
 	public void RemoveGoodBuffSkill()
 	{
-		for (int num = m_arrSkillEffect.Count - 1; num >= 0; num--)
+		for (int i = m_arrSkillEffect.Count - 1; i >= 0; i--)
 		{
-			SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[num];
+			SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
 			bool flag = skillEffect.IsBuff() || skillEffect.IsStatus("hiding");
 			if (flag && skillEffect.TURNEFFECT < 999 && !skillEffect.m_bPassive)
 			{
-				m_arrSkillEffect.RemoveAt(num);
+				m_arrSkillEffect.RemoveAt(i);
 			}
 		}
-		for (int num2 = m_arrSkillEffectForAttack.Count - 1; num2 >= 0; num2--)
+		for (int j = m_arrSkillEffectForAttack.Count - 1; j >= 0; j--)
 		{
-			SkillEffect skillEffect2 = (SkillEffect)m_arrSkillEffectForAttack[num2];
+			SkillEffect skillEffect2 = (SkillEffect)m_arrSkillEffectForAttack[j];
 			bool flag2 = skillEffect2.IsBuff() || skillEffect2.IsStatus("hiding");
 			if (flag2 && skillEffect2.TURNEFFECT < 999 && !skillEffect2.m_bPassive)
 			{
-				m_arrSkillEffectForAttack.RemoveAt(num2);
+				m_arrSkillEffectForAttack.RemoveAt(j);
 			}
 		}
 	}
