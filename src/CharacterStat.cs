@@ -875,278 +875,278 @@ public class CharacterStat
 	/// </summary>
 	public int[] AllBuffTurnCount(int[] nArrBuffUse)
 	{
-		int[] array = new int[10];
+		int[] nArrTurnCount = new int[10];
 		if (m_arrSkillEffect != null)
 		{
-			int num = 0;
+			int nSlot = 0;
 			for (int i = 0; i < m_arrSkillEffect.Count; i++)
 			{
 				SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
-				num = 0;
-				if (nArrBuffUse[num] > 0)
+				nSlot = 0;
+				if (nArrBuffUse[nSlot] > 0)
 				{
 					if (skillEffect.SKILLTYPE.Equals("buff") && skillEffect.ATK > 0)
 					{
-						if (skillEffect.TURNEFFECT > array[num])
+						if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 						{
-							array[num] = skillEffect.TURNEFFECT;
+							nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 						}
 						if (skillEffect.m_bPassive)
 						{
-							array[num] += 9999;
+							nArrTurnCount[nSlot] += 9999;
 						}
 					}
 				}
-				else if (nArrBuffUse[num] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.ATK > 0)
+				else if (nArrBuffUse[nSlot] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.ATK > 0)
 				{
-					if (skillEffect.TURNEFFECT > array[num])
+					if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 					{
-						array[num] = skillEffect.TURNEFFECT;
+						nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 					}
 					if (skillEffect.m_bPassive)
 					{
-						array[num] += 9999;
+						nArrTurnCount[nSlot] += 9999;
 					}
 				}
-				num = 1;
-				if (nArrBuffUse[num] > 0)
+				nSlot = 1;
+				if (nArrBuffUse[nSlot] > 0)
 				{
 					if (skillEffect.SKILLTYPE.Equals("buff") && skillEffect.DEF > 0)
 					{
-						if (skillEffect.TURNEFFECT > array[num])
+						if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 						{
-							array[num] = skillEffect.TURNEFFECT;
+							nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 						}
 						if (skillEffect.m_bPassive)
 						{
-							array[num] += 9999;
+							nArrTurnCount[nSlot] += 9999;
 						}
 					}
 				}
-				else if (nArrBuffUse[num] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.DEF > 0)
+				else if (nArrBuffUse[nSlot] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.DEF > 0)
 				{
-					if (skillEffect.TURNEFFECT > array[num])
+					if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 					{
-						array[num] = skillEffect.TURNEFFECT;
+						nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 					}
 					if (skillEffect.m_bPassive)
 					{
-						array[num] += 9999;
+						nArrTurnCount[nSlot] += 9999;
 					}
 				}
-				num = 2;
-				if (nArrBuffUse[num] > 0)
+				nSlot = 2;
+				if (nArrBuffUse[nSlot] > 0)
 				{
 					if (skillEffect.SKILLTYPE.Equals("buff") && skillEffect.SPEED > 0)
 					{
-						if (skillEffect.TURNEFFECT > array[num])
+						if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 						{
-							array[num] = skillEffect.TURNEFFECT;
+							nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 						}
 						if (skillEffect.m_bPassive)
 						{
-							array[num] += 9999;
+							nArrTurnCount[nSlot] += 9999;
 						}
 					}
 				}
-				else if (nArrBuffUse[num] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.SPEED > 0)
+				else if (nArrBuffUse[nSlot] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.SPEED > 0)
 				{
-					if (skillEffect.TURNEFFECT > array[num])
+					if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 					{
-						array[num] = skillEffect.TURNEFFECT;
+						nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 					}
 					if (skillEffect.m_bPassive)
 					{
-						array[num] += 9999;
+						nArrTurnCount[nSlot] += 9999;
 					}
 				}
-				num = 3;
-				if (nArrBuffUse[num] > 0)
+				nSlot = 3;
+				if (nArrBuffUse[nSlot] > 0)
 				{
 					if (skillEffect.SKILLTYPE.Equals("buff") && skillEffect.ACC > 0)
 					{
-						if (skillEffect.TURNEFFECT > array[num])
+						if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 						{
-							array[num] = skillEffect.TURNEFFECT;
+							nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 						}
 						if (skillEffect.m_bPassive)
 						{
-							array[num] += 9999;
+							nArrTurnCount[nSlot] += 9999;
 						}
 					}
 				}
-				else if (nArrBuffUse[num] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.ACC > 0)
+				else if (nArrBuffUse[nSlot] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.ACC > 0)
 				{
-					if (skillEffect.TURNEFFECT > array[num])
+					if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 					{
-						array[num] = skillEffect.TURNEFFECT;
+						nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 					}
 					if (skillEffect.m_bPassive)
 					{
-						array[num] += 9999;
+						nArrTurnCount[nSlot] += 9999;
 					}
 				}
-				num = 4;
-				if (nArrBuffUse[num] > 0)
+				nSlot = 4;
+				if (nArrBuffUse[nSlot] > 0)
 				{
 					if (skillEffect.SKILLTYPE.Equals("buff") && skillEffect.EVD > 0)
 					{
-						if (skillEffect.TURNEFFECT > array[num])
+						if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 						{
-							array[num] = skillEffect.TURNEFFECT;
+							nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 						}
 						if (skillEffect.m_bPassive)
 						{
-							array[num] += 9999;
+							nArrTurnCount[nSlot] += 9999;
 						}
 					}
 				}
-				else if (nArrBuffUse[num] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.EVD > 0)
+				else if (nArrBuffUse[nSlot] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.EVD > 0)
 				{
-					if (skillEffect.TURNEFFECT > array[num])
+					if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 					{
-						array[num] = skillEffect.TURNEFFECT;
+						nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 					}
 					if (skillEffect.m_bPassive)
 					{
-						array[num] += 9999;
+						nArrTurnCount[nSlot] += 9999;
 					}
 				}
-				num = 5;
-				if (nArrBuffUse[num] > 0)
+				nSlot = 5;
+				if (nArrBuffUse[nSlot] > 0)
 				{
 					if (skillEffect.SKILLTYPE.Equals("buff") && skillEffect.SPIRIT > 0)
 					{
-						if (skillEffect.TURNEFFECT > array[num])
+						if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 						{
-							array[num] = skillEffect.TURNEFFECT;
+							nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 						}
 						if (skillEffect.m_bPassive)
 						{
-							array[num] += 9999;
+							nArrTurnCount[nSlot] += 9999;
 						}
 					}
 				}
-				else if (nArrBuffUse[num] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.SPIRIT > 0)
+				else if (nArrBuffUse[nSlot] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.SPIRIT > 0)
 				{
-					if (skillEffect.TURNEFFECT > array[num])
+					if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 					{
-						array[num] = skillEffect.TURNEFFECT;
+						nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 					}
 					if (skillEffect.m_bPassive)
 					{
-						array[num] += 9999;
+						nArrTurnCount[nSlot] += 9999;
 					}
 				}
-				num = 6;
-				if (nArrBuffUse[num] > 0)
+				nSlot = 6;
+				if (nArrBuffUse[nSlot] > 0)
 				{
 					if (skillEffect.SKILLTYPE.Equals("buff") && skillEffect.HPMAX > 0)
 					{
-						if (skillEffect.TURNEFFECT > array[num])
+						if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 						{
-							array[num] = skillEffect.TURNEFFECT;
+							nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 						}
 						if (skillEffect.m_bPassive)
 						{
-							array[num] += 9999;
+							nArrTurnCount[nSlot] += 9999;
 						}
 					}
 				}
-				else if (nArrBuffUse[num] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.HPMAX > 0)
+				else if (nArrBuffUse[nSlot] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.HPMAX > 0)
 				{
-					if (skillEffect.TURNEFFECT > array[num])
+					if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 					{
-						array[num] = skillEffect.TURNEFFECT;
+						nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 					}
 					if (skillEffect.m_bPassive)
 					{
-						array[num] += 9999;
+						nArrTurnCount[nSlot] += 9999;
 					}
 				}
-				num = 7;
-				if (nArrBuffUse[num] > 0)
+				nSlot = 7;
+				if (nArrBuffUse[nSlot] > 0)
 				{
 					if (skillEffect.SKILLTYPE.Equals("buff") && skillEffect.CRIRATE > 0)
 					{
-						if (skillEffect.TURNEFFECT > array[num])
+						if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 						{
-							array[num] = skillEffect.TURNEFFECT;
+							nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 						}
 						if (skillEffect.m_bPassive)
 						{
-							array[num] += 9999;
+							nArrTurnCount[nSlot] += 9999;
 						}
 					}
 				}
-				else if (nArrBuffUse[num] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.CRIRATE > 0)
+				else if (nArrBuffUse[nSlot] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.CRIRATE > 0)
 				{
-					if (skillEffect.TURNEFFECT > array[num])
+					if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 					{
-						array[num] = skillEffect.TURNEFFECT;
+						nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 					}
 					if (skillEffect.m_bPassive)
 					{
-						array[num] += 9999;
+						nArrTurnCount[nSlot] += 9999;
 					}
 				}
-				num = 8;
-				if (nArrBuffUse[num] > 0)
+				nSlot = 8;
+				if (nArrBuffUse[nSlot] > 0)
 				{
 					if (skillEffect.SKILLTYPE.Equals("buff") && skillEffect.LUCK > 0)
 					{
-						if (skillEffect.TURNEFFECT > array[num])
+						if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 						{
-							array[num] = skillEffect.TURNEFFECT;
+							nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 						}
 						if (skillEffect.m_bPassive)
 						{
-							array[num] += 9999;
+							nArrTurnCount[nSlot] += 9999;
 						}
 					}
 				}
-				else if (nArrBuffUse[num] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.LUCK > 0)
+				else if (nArrBuffUse[nSlot] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.LUCK > 0)
 				{
-					if (skillEffect.TURNEFFECT > array[num])
+					if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 					{
-						array[num] = skillEffect.TURNEFFECT;
+						nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 					}
 					if (skillEffect.m_bPassive)
 					{
-						array[num] += 9999;
+						nArrTurnCount[nSlot] += 9999;
 					}
 				}
-				num = 9;
-				if (nArrBuffUse[num] > 0)
+				nSlot = 9;
+				if (nArrBuffUse[nSlot] > 0)
 				{
 					// MAG is the last slot, so continue here only moves on to the next effect.
 					if (!skillEffect.SKILLTYPE.Equals("buff") || skillEffect.MAG <= 0)
 					{
 						continue;
 					}
-					if (skillEffect.TURNEFFECT > array[num])
+					if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 					{
-						array[num] = skillEffect.TURNEFFECT;
+						nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 					}
 					if (skillEffect.m_bPassive)
 					{
-						array[num] += 9999;
+						nArrTurnCount[nSlot] += 9999;
 					}
 				}
-				else if (nArrBuffUse[num] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.MAG > 0)
+				else if (nArrBuffUse[nSlot] < 0 && skillEffect.SKILLTYPE.Equals("debuff") && skillEffect.MAG > 0)
 				{
-					if (skillEffect.TURNEFFECT > array[num])
+					if (skillEffect.TURNEFFECT > nArrTurnCount[nSlot])
 					{
-						array[num] = skillEffect.TURNEFFECT;
+						nArrTurnCount[nSlot] = skillEffect.TURNEFFECT;
 					}
 					if (skillEffect.m_bPassive)
 					{
-						array[num] += 9999;
+						nArrTurnCount[nSlot] += 9999;
 					}
 				}
 			}
 		}
-		return array;
+		return nArrTurnCount;
 	}
 
 	/// <summary>
@@ -1156,12 +1156,12 @@ public class CharacterStat
 	/// </summary>
 	public int[] AllBuff()
 	{
-		int num = 10;
-		int[] array = new int[num];
+		int nStatCount = 10;
+		int[] nArrBuff = new int[nStatCount];
 		if (m_arrSkillEffect != null)
 		{
-			int[] array2 = new int[num];
-			int[] array3 = new int[num];
+			int[] nArrPercent = new int[nStatCount];
+			int[] nArrFlat = new int[nStatCount];
 			for (int i = 0; i < m_arrSkillEffect.Count; i++)
 			{
 				SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
@@ -1175,77 +1175,77 @@ public class CharacterStat
 				{
 					if (skillEffect.UNIT.Equals("%"))
 					{
-						array2[0] += skillEffect.ATK;
-						array2[1] += skillEffect.DEF;
-						array2[2] += skillEffect.SPEED;
-						array2[3] += skillEffect.ACC;
-						array2[4] += skillEffect.EVD;
-						array2[5] += skillEffect.SPIRIT;
-						array2[6] += skillEffect.HPMAX;
-						array2[7] += skillEffect.CRIRATE;
-						array2[8] += skillEffect.LUCK;
-						array2[9] += skillEffect.MAG;
+						nArrPercent[0] += skillEffect.ATK;
+						nArrPercent[1] += skillEffect.DEF;
+						nArrPercent[2] += skillEffect.SPEED;
+						nArrPercent[3] += skillEffect.ACC;
+						nArrPercent[4] += skillEffect.EVD;
+						nArrPercent[5] += skillEffect.SPIRIT;
+						nArrPercent[6] += skillEffect.HPMAX;
+						nArrPercent[7] += skillEffect.CRIRATE;
+						nArrPercent[8] += skillEffect.LUCK;
+						nArrPercent[9] += skillEffect.MAG;
 					}
 					else
 					{
-						array3[0] += skillEffect.ATK;
-						array3[1] += skillEffect.DEF;
-						array3[2] += skillEffect.SPEED;
-						array3[3] += skillEffect.ACC;
-						array3[4] += skillEffect.EVD;
-						array3[5] += skillEffect.SPIRIT;
-						array3[6] += skillEffect.HPMAX;
-						array3[7] += skillEffect.CRIRATE;
-						array3[8] += skillEffect.LUCK;
-						array3[9] += skillEffect.MAG;
+						nArrFlat[0] += skillEffect.ATK;
+						nArrFlat[1] += skillEffect.DEF;
+						nArrFlat[2] += skillEffect.SPEED;
+						nArrFlat[3] += skillEffect.ACC;
+						nArrFlat[4] += skillEffect.EVD;
+						nArrFlat[5] += skillEffect.SPIRIT;
+						nArrFlat[6] += skillEffect.HPMAX;
+						nArrFlat[7] += skillEffect.CRIRATE;
+						nArrFlat[8] += skillEffect.LUCK;
+						nArrFlat[9] += skillEffect.MAG;
 					}
 				}
 				else if (skillEffect.SKILLTYPE.Equals("debuff"))
 				{
 					if (skillEffect.UNIT.Equals("%"))
 					{
-						array2[0] -= skillEffect.ATK;
-						array2[1] -= skillEffect.DEF;
-						array2[2] -= skillEffect.SPEED;
-						array2[3] -= skillEffect.ACC;
-						array2[4] -= skillEffect.EVD;
-						array2[5] -= skillEffect.SPIRIT;
-						array2[6] -= skillEffect.HPMAX;
-						array2[7] -= skillEffect.CRIRATE;
-						array2[8] -= skillEffect.LUCK;
-						array2[9] -= skillEffect.MAG;
+						nArrPercent[0] -= skillEffect.ATK;
+						nArrPercent[1] -= skillEffect.DEF;
+						nArrPercent[2] -= skillEffect.SPEED;
+						nArrPercent[3] -= skillEffect.ACC;
+						nArrPercent[4] -= skillEffect.EVD;
+						nArrPercent[5] -= skillEffect.SPIRIT;
+						nArrPercent[6] -= skillEffect.HPMAX;
+						nArrPercent[7] -= skillEffect.CRIRATE;
+						nArrPercent[8] -= skillEffect.LUCK;
+						nArrPercent[9] -= skillEffect.MAG;
 					}
 					else
 					{
-						array3[0] -= skillEffect.ATK;
-						array3[1] -= skillEffect.DEF;
-						array3[2] -= skillEffect.SPEED;
-						array3[3] -= skillEffect.ACC;
-						array3[4] -= skillEffect.EVD;
-						array3[5] -= skillEffect.SPIRIT;
-						array3[6] -= skillEffect.HPMAX;
-						array3[7] -= skillEffect.CRIRATE;
-						array3[8] -= skillEffect.LUCK;
-						array3[9] -= skillEffect.MAG;
+						nArrFlat[0] -= skillEffect.ATK;
+						nArrFlat[1] -= skillEffect.DEF;
+						nArrFlat[2] -= skillEffect.SPEED;
+						nArrFlat[3] -= skillEffect.ACC;
+						nArrFlat[4] -= skillEffect.EVD;
+						nArrFlat[5] -= skillEffect.SPIRIT;
+						nArrFlat[6] -= skillEffect.HPMAX;
+						nArrFlat[7] -= skillEffect.CRIRATE;
+						nArrFlat[8] -= skillEffect.LUCK;
+						nArrFlat[9] -= skillEffect.MAG;
 					}
 				}
 			}
-			array[0] += Mathf.CeilToInt((int)ATK * ((float)array2[0] / 100f));
-			array[1] += Mathf.CeilToInt((int)DEF * ((float)array2[1] / 100f));
-			array[2] += Mathf.CeilToInt((int)SPEED * ((float)array2[2] / 100f));
-			array[3] += Mathf.CeilToInt((int)ACC * ((float)array2[3] / 100f));
-			array[4] += Mathf.CeilToInt((int)EVD * ((float)array2[4] / 100f));
-			array[5] += Mathf.CeilToInt((int)SPIRIT * ((float)array2[5] / 100f));
-			array[6] += Mathf.CeilToInt((int)HPMAX * ((float)array2[6] / 100f));
-			array[7] += Mathf.CeilToInt((int)CRIRATE * ((float)array2[7] / 100f));
-			array[8] += Mathf.CeilToInt((int)LUCK * ((float)array2[8] / 100f));
-			array[9] += Mathf.CeilToInt((int)MAG * ((float)array2[9] / 100f));
-			for (int j = 0; j < array.Length; j++)
+			nArrBuff[0] += Mathf.CeilToInt((int)ATK * ((float)nArrPercent[0] / 100f));
+			nArrBuff[1] += Mathf.CeilToInt((int)DEF * ((float)nArrPercent[1] / 100f));
+			nArrBuff[2] += Mathf.CeilToInt((int)SPEED * ((float)nArrPercent[2] / 100f));
+			nArrBuff[3] += Mathf.CeilToInt((int)ACC * ((float)nArrPercent[3] / 100f));
+			nArrBuff[4] += Mathf.CeilToInt((int)EVD * ((float)nArrPercent[4] / 100f));
+			nArrBuff[5] += Mathf.CeilToInt((int)SPIRIT * ((float)nArrPercent[5] / 100f));
+			nArrBuff[6] += Mathf.CeilToInt((int)HPMAX * ((float)nArrPercent[6] / 100f));
+			nArrBuff[7] += Mathf.CeilToInt((int)CRIRATE * ((float)nArrPercent[7] / 100f));
+			nArrBuff[8] += Mathf.CeilToInt((int)LUCK * ((float)nArrPercent[8] / 100f));
+			nArrBuff[9] += Mathf.CeilToInt((int)MAG * ((float)nArrPercent[9] / 100f));
+			for (int j = 0; j < nArrBuff.Length; j++)
 			{
-				array[j] += array3[j];
+				nArrBuff[j] += nArrFlat[j];
 			}
 		}
-		return array;
+		return nArrBuff;
 	}
 
 	/// <summary>
@@ -1255,11 +1255,11 @@ public class CharacterStat
 	/// </summary>
 	public int AllBuff(string strType)
 	{
-		int num = 0;
+		int nBuff = 0;
 		if (m_arrSkillEffect != null)
 		{
-			int num2 = 0;
-			int num3 = 0;
+			int nPercent = 0;
+			int nFlat = 0;
 			for (int i = 0; i < m_arrSkillEffect.Count; i++)
 			{
 				SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
@@ -1273,78 +1273,78 @@ public class CharacterStat
 					{
 						if (strType.Equals("ATK"))
 						{
-							num2 += skillEffect.ATK;
+							nPercent += skillEffect.ATK;
 						}
 						if (strType.Equals("DEF"))
 						{
-							num2 += skillEffect.DEF;
+							nPercent += skillEffect.DEF;
 						}
 						if (strType.Equals("SPEED"))
 						{
-							num2 += skillEffect.SPEED;
+							nPercent += skillEffect.SPEED;
 						}
 						if (strType.Equals("ACC"))
 						{
-							num2 += skillEffect.ACC;
+							nPercent += skillEffect.ACC;
 						}
 						if (strType.Equals("EVD"))
 						{
-							num2 += skillEffect.EVD;
+							nPercent += skillEffect.EVD;
 						}
 						if (strType.Equals("SPIRIT"))
 						{
-							num2 += skillEffect.SPIRIT;
+							nPercent += skillEffect.SPIRIT;
 						}
 						if (strType.Equals("HPMAX"))
 						{
-							num2 += skillEffect.HPMAX;
+							nPercent += skillEffect.HPMAX;
 						}
 						if (strType.Equals("CRIRATE"))
 						{
-							num2 += skillEffect.CRIRATE;
+							nPercent += skillEffect.CRIRATE;
 						}
 						if (strType.Equals("MAG"))
 						{
-							num2 += skillEffect.MAG;
+							nPercent += skillEffect.MAG;
 						}
 					}
 					else
 					{
 						if (strType.Equals("ATK"))
 						{
-							num3 += skillEffect.ATK;
+							nFlat += skillEffect.ATK;
 						}
 						if (strType.Equals("DEF"))
 						{
-							num3 += skillEffect.DEF;
+							nFlat += skillEffect.DEF;
 						}
 						if (strType.Equals("SPEED"))
 						{
-							num3 += skillEffect.SPEED;
+							nFlat += skillEffect.SPEED;
 						}
 						if (strType.Equals("ACC"))
 						{
-							num3 += skillEffect.ACC;
+							nFlat += skillEffect.ACC;
 						}
 						if (strType.Equals("EVD"))
 						{
-							num3 += skillEffect.EVD;
+							nFlat += skillEffect.EVD;
 						}
 						if (strType.Equals("SPIRIT"))
 						{
-							num3 += skillEffect.SPIRIT;
+							nFlat += skillEffect.SPIRIT;
 						}
 						if (strType.Equals("HPMAX"))
 						{
-							num3 += skillEffect.HPMAX;
+							nFlat += skillEffect.HPMAX;
 						}
 						if (strType.Equals("CRIRATE"))
 						{
-							num3 += skillEffect.CRIRATE;
+							nFlat += skillEffect.CRIRATE;
 						}
 						if (strType.Equals("MAG"))
 						{
-							num3 += skillEffect.MAG;
+							nFlat += skillEffect.MAG;
 						}
 					}
 				}
@@ -1354,121 +1354,121 @@ public class CharacterStat
 					{
 						if (strType.Equals("ATK"))
 						{
-							num2 -= skillEffect.ATK;
+							nPercent -= skillEffect.ATK;
 						}
 						if (strType.Equals("DEF"))
 						{
-							num2 -= skillEffect.DEF;
+							nPercent -= skillEffect.DEF;
 						}
 						if (strType.Equals("SPEED"))
 						{
-							num2 -= skillEffect.SPEED;
+							nPercent -= skillEffect.SPEED;
 						}
 						if (strType.Equals("ACC"))
 						{
-							num2 -= skillEffect.ACC;
+							nPercent -= skillEffect.ACC;
 						}
 						if (strType.Equals("EVD"))
 						{
-							num2 -= skillEffect.EVD;
+							nPercent -= skillEffect.EVD;
 						}
 						if (strType.Equals("SPIRIT"))
 						{
-							num2 -= skillEffect.SPIRIT;
+							nPercent -= skillEffect.SPIRIT;
 						}
 						if (strType.Equals("HPMAX"))
 						{
-							num2 -= skillEffect.HPMAX;
+							nPercent -= skillEffect.HPMAX;
 						}
 						if (strType.Equals("CRIRATE"))
 						{
-							num2 -= skillEffect.CRIRATE;
+							nPercent -= skillEffect.CRIRATE;
 						}
 						if (strType.Equals("MAG"))
 						{
-							num2 -= skillEffect.MAG;
+							nPercent -= skillEffect.MAG;
 						}
 					}
 					else
 					{
 						if (strType.Equals("ATK"))
 						{
-							num3 -= skillEffect.ATK;
+							nFlat -= skillEffect.ATK;
 						}
 						if (strType.Equals("DEF"))
 						{
-							num3 -= skillEffect.DEF;
+							nFlat -= skillEffect.DEF;
 						}
 						if (strType.Equals("SPEED"))
 						{
-							num3 -= skillEffect.SPEED;
+							nFlat -= skillEffect.SPEED;
 						}
 						if (strType.Equals("ACC"))
 						{
-							num3 -= skillEffect.ACC;
+							nFlat -= skillEffect.ACC;
 						}
 						if (strType.Equals("EVD"))
 						{
-							num3 -= skillEffect.EVD;
+							nFlat -= skillEffect.EVD;
 						}
 						if (strType.Equals("SPIRIT"))
 						{
-							num3 -= skillEffect.SPIRIT;
+							nFlat -= skillEffect.SPIRIT;
 						}
 						if (strType.Equals("HPMAX"))
 						{
-							num3 -= skillEffect.HPMAX;
+							nFlat -= skillEffect.HPMAX;
 						}
 						if (strType.Equals("CRIRATE"))
 						{
-							num3 -= skillEffect.CRIRATE;
+							nFlat -= skillEffect.CRIRATE;
 						}
 						if (strType.Equals("MAG"))
 						{
-							num3 -= skillEffect.MAG;
+							nFlat -= skillEffect.MAG;
 						}
 					}
 				}
 			}
 			if (strType.Equals("ATK"))
 			{
-				num += (int)((float)(int)ATK * ((float)num2 / 100f));
+				nBuff += (int)((float)(int)ATK * ((float)nPercent / 100f));
 			}
 			if (strType.Equals("DEF"))
 			{
-				num += (int)((float)(int)DEF * ((float)num2 / 100f));
+				nBuff += (int)((float)(int)DEF * ((float)nPercent / 100f));
 			}
 			if (strType.Equals("SPEED"))
 			{
-				num += (int)((float)(int)SPEED * ((float)num2 / 100f));
+				nBuff += (int)((float)(int)SPEED * ((float)nPercent / 100f));
 			}
 			if (strType.Equals("ACC"))
 			{
-				num += (int)((float)(int)ACC * ((float)num2 / 100f));
+				nBuff += (int)((float)(int)ACC * ((float)nPercent / 100f));
 			}
 			if (strType.Equals("EVD"))
 			{
-				num += (int)((float)(int)EVD * ((float)num2 / 100f));
+				nBuff += (int)((float)(int)EVD * ((float)nPercent / 100f));
 			}
 			if (strType.Equals("SPIRIT"))
 			{
-				num += (int)((float)(int)SPIRIT * ((float)num2 / 100f));
+				nBuff += (int)((float)(int)SPIRIT * ((float)nPercent / 100f));
 			}
 			if (strType.Equals("HPMAX"))
 			{
-				num += (int)((float)(int)HPMAX * ((float)num2 / 100f));
+				nBuff += (int)((float)(int)HPMAX * ((float)nPercent / 100f));
 			}
 			if (strType.Equals("CRIRATE"))
 			{
-				num += (int)((float)(int)CRIRATE * ((float)num2 / 100f));
+				nBuff += (int)((float)(int)CRIRATE * ((float)nPercent / 100f));
 			}
 			if (strType.Equals("MAG"))
 			{
-				num += (int)((float)(int)MAG * ((float)num2 / 100f));
+				nBuff += (int)((float)(int)MAG * ((float)nPercent / 100f));
 			}
-			num += num3;
+			nBuff += nFlat;
 		}
-		return num;
+		return nBuff;
 	}
 
 	/// <summary>
