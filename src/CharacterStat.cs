@@ -1674,35 +1674,35 @@ public class CharacterStat
 	/// </summary>
 	public ObscuredInt SpeedToTick()
 	{
-		ObscuredInt obscuredInt = 0;
-		ObscuredInt obscuredInt2 = GetAllSpeed();
-		ObscuredInt obscuredInt3 = 650;
-		ObscuredFloat obscuredFloat = (float)((int)obscuredInt3 - (int)obscuredInt2);
-		if ((float)obscuredFloat < 0f)
+		ObscuredInt nTick = 0;
+		ObscuredInt nSpeed = GetAllSpeed();
+		ObscuredInt nMaxSpeed = 650;
+		ObscuredFloat fSpeedShortfall = (float)((int)nMaxSpeed - (int)nSpeed);
+		if ((float)fSpeedShortfall < 0f)
 		{
-			obscuredFloat = 0f;
+			fSpeedShortfall = 0f;
 		}
-		obscuredInt = (int)((float)obscuredFloat / 650f * 30f);
-		obscuredInt = obscuredInt + 10;
+		nTick = (int)((float)fSpeedShortfall / 650f * 30f);
+		nTick = nTick + 10;
 		if (m_owner != null)
 		{
-			ObscuredFloat obscuredFloat2 = 1f;
+			ObscuredFloat fSpdRate = 1f;
 			if (m_owner.m_arcaneCardUse != null)
 			{
-				obscuredFloat2 = obscuredFloat2 + (m_owner.m_arcaneCardUse.SPDRate - 1f);
+				fSpdRate = fSpdRate + (m_owner.m_arcaneCardUse.SPDRate - 1f);
 			}
 			if (m_owner.m_itemSetUse != null)
 			{
 				for (int i = 0; i < m_owner.m_itemSetUse.Count; i++)
 				{
-					obscuredFloat2 = obscuredFloat2 + (m_owner.m_itemSetUse[i].SPDRate - 1f);
+					fSpdRate = fSpdRate + (m_owner.m_itemSetUse[i].SPDRate - 1f);
 				}
 			}
 			// A total rate over 2 would make the result negative. A negative or zero count makes
 			// ProcessTurn fire on the very next tick.
-			obscuredInt -= (int)(ObscuredInt)(int)((float)(int)obscuredInt * ((float)obscuredFloat2 - 1f));
+			nTick -= (int)(ObscuredInt)(int)((float)(int)nTick * ((float)fSpdRate - 1f));
 		}
-		return obscuredInt;
+		return nTick;
 	}
 
 	public ObscuredInt GetBaseDamage(CharacterStat csAttacker, GameSkill AttackerSkill)
@@ -1718,10 +1718,10 @@ public class CharacterStat
 	/// </summary>
 	public ObscuredInt Regen()
 	{
-		ObscuredInt obscuredInt = -1;
+		ObscuredInt nHeal = -1;
 		if (IsStatus("poison") || IsStatus("shock") || IsStatus("freeze"))
 		{
-			return obscuredInt;
+			return nHeal;
 		}
 		for (int i = 0; i < m_arrSkillEffect.Count; i++)
 		{
@@ -1730,15 +1730,15 @@ public class CharacterStat
 			{
 				if (skillEffect.UNIT.Equals("%"))
 				{
-					float num = (float)(int)skillEffect.HP / 100f;
-					num *= 1f + (float)(int)GetAllSpirit() / 1000f;
-					obscuredInt = (int)(num * (int)GetAllHPMAX());
+					float fHealRate = (float)(int)skillEffect.HP / 100f;
+					fHealRate *= 1f + (float)(int)GetAllSpirit() / 1000f;
+					nHeal = (int)(fHealRate * (int)GetAllHPMAX());
 				}
 				else
 				{
-					obscuredInt = skillEffect.HP;
+					nHeal = skillEffect.HP;
 				}
-				m_nHp += obscuredInt;
+				m_nHp += nHeal;
 				if (m_nHp > GetAllHPMAX())
 				{
 					m_nHp = GetAllHPMAX();
@@ -1746,7 +1746,7 @@ public class CharacterStat
 				break;
 			}
 		}
-		return obscuredInt;
+		return nHeal;
 	}
 
 	/// <summary>
@@ -1755,25 +1755,25 @@ public class CharacterStat
 	/// </summary>
 	public ObscuredInt PoisonHurt()
 	{
-		ObscuredInt obscuredInt = -1;
+		ObscuredInt nDamage = -1;
 		for (int i = 0; i < m_arrSkillEffect.Count; i++)
 		{
 			SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
 			if (skillEffect.IsPoison())
 			{
-				ObscuredFloat obscuredFloat = (100f - IsDmgOverTimeResistant("poison")) / 100f;
-				bool flag = false;
+				ObscuredFloat fDmgFactor = (100f - IsDmgOverTimeResistant("poison")) / 100f;
+				bool bRemoveSleep = false;
 				if (IsSleep())
 				{
-					obscuredFloat += 0.25f;
-					flag = true;
+					fDmgFactor += 0.25f;
+					bRemoveSleep = true;
 				}
-				obscuredInt = (int)((int)GetAllHPMAX() * UnityEngine.Random.Range(0.04f, 0.06f) * (float)obscuredFloat);
-				HpDamage(obscuredInt, flag);
+				nDamage = (int)((int)GetAllHPMAX() * UnityEngine.Random.Range(0.04f, 0.06f) * (float)fDmgFactor);
+				HpDamage(nDamage, bRemoveSleep);
 				break;
 			}
 		}
-		return obscuredInt;
+		return nDamage;
 	}
 
 	/// <summary>
@@ -1788,9 +1788,9 @@ public class CharacterStat
 			SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
 			if (skillEffect.IsSP_1Value("curse"))
 			{
-				ObscuredFloat obscuredFloat = (100f - IsDmgOverTimeResistant("curse")) / 100f;
-				ObscuredInt obscuredInt = (int)((float)(int)GetAllHPMAX() * (float)(int)skillEffect.HP / 100f * (float)obscuredFloat);
-				if (m_nHp <= obscuredInt)
+				ObscuredFloat fDmgFactor = (100f - IsDmgOverTimeResistant("curse")) / 100f;
+				ObscuredInt nThreshold = (int)((float)(int)GetAllHPMAX() * (float)(int)skillEffect.HP / 100f * (float)fDmgFactor);
+				if (m_nHp <= nThreshold)
 				{
 					if (m_Immortal <= 0)
 					{
@@ -1811,90 +1811,90 @@ public class CharacterStat
 	/// </summary>
 	public ObscuredInt BurningFreezeShockHurt(string strElm, out int nType)
 	{
-		ObscuredInt obscuredInt = -1;
+		ObscuredInt nDamage = -1;
 		nType = -1;
-		ObscuredFloat obscuredFloat = 1f;
-		bool flag = false;
+		ObscuredFloat fDmgFactor = 1f;
+		bool bRemoveSleep = false;
 		for (int i = 0; i < m_arrSkillEffect.Count; i++)
 		{
 			SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
 			if (skillEffect.IsSP_1Value("burn"))
 			{
 				nType = 0;
-				obscuredFloat = (100f - IsDmgOverTimeResistant("burn")) / 100f;
+				fDmgFactor = (100f - IsDmgOverTimeResistant("burn")) / 100f;
 				if (IsSleep())
 				{
-					obscuredFloat += 0.25f;
-					flag = true;
+					fDmgFactor += 0.25f;
+					bRemoveSleep = true;
 				}
-				obscuredInt = (int)((int)GetAllHPMAX() * UnityEngine.Random.Range(0.04f, 0.08f) * (float)obscuredFloat);
+				nDamage = (int)((int)GetAllHPMAX() * UnityEngine.Random.Range(0.04f, 0.08f) * (float)fDmgFactor);
 				if (strElm.Equals("Thunder"))
 				{
-					obscuredInt = (int)((float)(int)obscuredInt * 1.4f);
+					nDamage = (int)((float)(int)nDamage * 1.4f);
 				}
 				else if (strElm.Equals("Water"))
 				{
-					obscuredInt = (int)((float)(int)obscuredInt * 0.5f);
+					nDamage = (int)((float)(int)nDamage * 0.5f);
 				}
 				else if (strElm.Equals("Fire"))
 				{
-					obscuredInt = (int)((float)(int)obscuredInt * 0.7f);
+					nDamage = (int)((float)(int)nDamage * 0.7f);
 				}
-				HpDamage(obscuredInt, flag);
+				HpDamage(nDamage, bRemoveSleep);
 				break;
 			}
 			if (skillEffect.IsSP_1Value("freeze"))
 			{
 				nType = 1;
-				obscuredFloat = (100f - IsDmgOverTimeResistant("freeze")) / 100f;
+				fDmgFactor = (100f - IsDmgOverTimeResistant("freeze")) / 100f;
 				if (IsSleep())
 				{
-					obscuredFloat += 0.25f;
-					flag = true;
+					fDmgFactor += 0.25f;
+					bRemoveSleep = true;
 				}
-				obscuredInt = (int)((int)GetAllHPMAX() * UnityEngine.Random.Range(0.02f, 0.04f) * (float)obscuredFloat);
+				nDamage = (int)((int)GetAllHPMAX() * UnityEngine.Random.Range(0.02f, 0.04f) * (float)fDmgFactor);
 				if (strElm.Equals("Thunder"))
 				{
-					obscuredInt = (int)((float)(int)obscuredInt * 0.5f);
+					nDamage = (int)((float)(int)nDamage * 0.5f);
 				}
 				else if (strElm.Equals("Water"))
 				{
-					obscuredInt = (int)((float)(int)obscuredInt * 0.7f);
+					nDamage = (int)((float)(int)nDamage * 0.7f);
 				}
 				else if (strElm.Equals("Fire"))
 				{
-					obscuredInt = (int)((float)(int)obscuredInt * 1.4f);
+					nDamage = (int)((float)(int)nDamage * 1.4f);
 				}
-				HpDamage(obscuredInt, flag);
+				HpDamage(nDamage, bRemoveSleep);
 				break;
 			}
 			if (skillEffect.IsSP_1Value("shock"))
 			{
 				nType = 2;
-				obscuredFloat = (100f - IsDmgOverTimeResistant("shock")) / 100f;
+				fDmgFactor = (100f - IsDmgOverTimeResistant("shock")) / 100f;
 				if (IsSleep())
 				{
-					obscuredFloat += 0.25f;
-					flag = true;
+					fDmgFactor += 0.25f;
+					bRemoveSleep = true;
 				}
-				obscuredInt = (int)((int)GetAllHPMAX() * UnityEngine.Random.Range(0.02f, 0.04f) * (float)obscuredFloat);
+				nDamage = (int)((int)GetAllHPMAX() * UnityEngine.Random.Range(0.02f, 0.04f) * (float)fDmgFactor);
 				if (strElm.Equals("Thunder"))
 				{
-					obscuredInt = (int)((float)(int)obscuredInt * 0.7f);
+					nDamage = (int)((float)(int)nDamage * 0.7f);
 				}
 				else if (strElm.Equals("Water"))
 				{
-					obscuredInt = (int)((float)(int)obscuredInt * 1.4f);
+					nDamage = (int)((float)(int)nDamage * 1.4f);
 				}
 				else if (strElm.Equals("Fire"))
 				{
-					obscuredInt = (int)((float)(int)obscuredInt * 0.5f);
+					nDamage = (int)((float)(int)nDamage * 0.5f);
 				}
-				HpDamage(obscuredInt, flag);
+				HpDamage(nDamage, bRemoveSleep);
 				break;
 			}
 		}
-		return obscuredInt;
+		return nDamage;
 	}
 
 	/// <summary>
@@ -1904,45 +1904,45 @@ public class CharacterStat
 	/// </summary>
 	public ObscuredInt ReflectHurt(ObscuredInt nDmg, CharacterStat chStatReflectUser)
 	{
-		ObscuredInt obscuredInt = 0;
-		ObscuredFloat obscuredFloat = 0f;
+		ObscuredInt nReflectDmg = 0;
+		ObscuredFloat fReflectPercent = 0f;
 		for (int i = 0; i < chStatReflectUser.m_arrSkillEffect.Count; i++)
 		{
 			SkillEffect skillEffect = (SkillEffect)chStatReflectUser.m_arrSkillEffect[i];
 			if (skillEffect.IsSP_1Value("reflect") && skillEffect.SP2 != string.Empty && UnityEngine.Random.Range(0, 100) < skillEffect.CHANCE)
 			{
-				ObscuredFloat obscuredFloat2 = (float)(int)skillEffect.SP2I;
-				if ((float)obscuredFloat2 >= 100f)
+				ObscuredFloat fPercent = (float)(int)skillEffect.SP2I;
+				if ((float)fPercent >= 100f)
 				{
-					obscuredFloat2 = 100f;
-					obscuredFloat += obscuredFloat2;
+					fPercent = 100f;
+					fReflectPercent += fPercent;
 				}
-				else if ((float)obscuredFloat2 < 0f)
+				else if ((float)fPercent < 0f)
 				{
-					obscuredFloat2 = 0f;
-					obscuredFloat += obscuredFloat2;
+					fPercent = 0f;
+					fReflectPercent += fPercent;
 				}
 				else
 				{
-					obscuredFloat += obscuredFloat2;
+					fReflectPercent += fPercent;
 				}
 			}
 		}
-		if ((float)obscuredFloat >= 100f)
+		if ((float)fReflectPercent >= 100f)
 		{
-			obscuredFloat = 100f;
+			fReflectPercent = 100f;
 		}
-		else if ((float)obscuredFloat < 0f)
+		else if ((float)fReflectPercent < 0f)
 		{
-			obscuredFloat = 0f;
+			fReflectPercent = 0f;
 		}
-		obscuredInt = (int)((float)(int)nDmg * ((float)obscuredFloat / 100f));
-		if (obscuredInt >= m_nHp)
+		nReflectDmg = (int)((float)(int)nDmg * ((float)fReflectPercent / 100f));
+		if (nReflectDmg >= m_nHp)
 		{
-			obscuredInt = m_nHp - 1;
+			nReflectDmg = m_nHp - 1;
 		}
-		HpDamage(obscuredInt);
-		return obscuredInt;
+		HpDamage(nReflectDmg);
+		return nReflectDmg;
 	}
 
 	/// <summary>
@@ -1954,10 +1954,10 @@ public class CharacterStat
 		m_nHp -= nDamage;
 		if (m_Immortal > 0)
 		{
-			ObscuredFloat obscuredFloat = (ObscuredFloat)(float)GetAllHPMAX() * ((float)(int)m_Immortal / (float)100);
-			if (m_nHp < (int)(float)obscuredFloat)
+			ObscuredFloat fHpFloor = (ObscuredFloat)(float)GetAllHPMAX() * ((float)(int)m_Immortal / (float)100);
+			if (m_nHp < (int)(float)fHpFloor)
 			{
-				m_nHp = (int)(float)obscuredFloat;
+				m_nHp = (int)(float)fHpFloor;
 			}
 		}
 		m_nSp = m_nHp;
@@ -2122,7 +2122,7 @@ public class CharacterStat
 	/// </summary>
 	public float IsDmgOverTimeResistant(string strDmgType)
 	{
-		ObscuredFloat obscuredFloat = 0f;
+		ObscuredFloat fResist = 0f;
 		if (m_arrSkillEffect != null)
 		{
 			for (int i = 0; i < m_arrSkillEffect.Count; i++)
@@ -2132,52 +2132,52 @@ public class CharacterStat
 				{
 					if (skillEffect.SP2 != string.Empty)
 					{
-						ObscuredFloat obscuredFloat2 = (float)(int)skillEffect.SP2I;
-						if ((float)obscuredFloat2 >= 100f)
+						ObscuredFloat fTypeResist = (float)(int)skillEffect.SP2I;
+						if ((float)fTypeResist >= 100f)
 						{
-							obscuredFloat2 = 100f;
-							obscuredFloat += obscuredFloat2;
+							fTypeResist = 100f;
+							fResist += fTypeResist;
 						}
-						else if ((float)obscuredFloat2 < 0f)
+						else if ((float)fTypeResist < 0f)
 						{
-							obscuredFloat2 = 0f;
-							obscuredFloat += obscuredFloat2;
+							fTypeResist = 0f;
+							fResist += fTypeResist;
 						}
 						else
 						{
-							obscuredFloat += obscuredFloat2 * UnityEngine.Random.Range(0.999f, 1f);
+							fResist += fTypeResist * UnityEngine.Random.Range(0.999f, 1f);
 						}
 					}
 				}
 				else if (skillEffect.IsStatus("dot_resistant") && skillEffect.SP2 != string.Empty)
 				{
-					ObscuredFloat obscuredFloat3 = (float)(int)skillEffect.SP2I;
-					if ((float)obscuredFloat3 >= 100f)
+					ObscuredFloat fDotResist = (float)(int)skillEffect.SP2I;
+					if ((float)fDotResist >= 100f)
 					{
-						obscuredFloat3 = 100f;
-						obscuredFloat += obscuredFloat3;
+						fDotResist = 100f;
+						fResist += fDotResist;
 					}
-					else if ((float)obscuredFloat3 < 0f)
+					else if ((float)fDotResist < 0f)
 					{
-						obscuredFloat3 = 0f;
-						obscuredFloat += obscuredFloat3;
+						fDotResist = 0f;
+						fResist += fDotResist;
 					}
 					else
 					{
-						obscuredFloat += obscuredFloat3 * UnityEngine.Random.Range(0.999f, 1f);
+						fResist += fDotResist * UnityEngine.Random.Range(0.999f, 1f);
 					}
 				}
 			}
 		}
-		if ((float)obscuredFloat >= 100f)
+		if ((float)fResist >= 100f)
 		{
-			obscuredFloat = 100f;
+			fResist = 100f;
 		}
-		else if ((float)obscuredFloat < 0f)
+		else if ((float)fResist < 0f)
 		{
-			obscuredFloat = 0f;
+			fResist = 0f;
 		}
-		return obscuredFloat;
+		return fResist;
 	}
 
 	/// <summary>
@@ -2233,7 +2233,7 @@ public class CharacterStat
 	/// </summary>
 	public ObscuredFloat GetKillerAdditionPercentage(CharacterStat csTarget)
 	{
-		ObscuredFloat obscuredFloat = 0f;
+		ObscuredFloat fBestAddition = 0f;
 		if (csTarget.m_arrSkillEffect != null)
 		{
 			for (int i = 0; i < csTarget.m_arrSkillEffect.Count; i++)
@@ -2241,10 +2241,10 @@ public class CharacterStat
 				SkillEffect skillEffect = (SkillEffect)csTarget.m_arrSkillEffect[i];
 				if (skillEffect.IsSP_1Value("killer") && skillEffect.SP2.Equals(m_owner.GetStaticCharData().Race))
 				{
-					ObscuredFloat obscuredFloat2 = (float)(int)skillEffect.SP3I / 100f;
-					if ((float)obscuredFloat2 > (float)obscuredFloat)
+					ObscuredFloat fAddition = (float)(int)skillEffect.SP3I / 100f;
+					if ((float)fAddition > (float)fBestAddition)
 					{
-						obscuredFloat = obscuredFloat2;
+						fBestAddition = fAddition;
 					}
 				}
 			}
@@ -2256,15 +2256,15 @@ public class CharacterStat
 				SkillEffect skillEffect2 = (SkillEffect)csTarget.m_arrSkillEffectForAttack[j];
 				if (skillEffect2.IsImmediate() && skillEffect2.IsSP_1Value("killer") && skillEffect2.SP2.Equals(m_owner.GetStaticCharData().Race))
 				{
-					ObscuredFloat obscuredFloat3 = (float)(int)skillEffect2.SP3I / 100f;
-					if ((float)obscuredFloat3 > (float)obscuredFloat)
+					ObscuredFloat fAtkAddition = (float)(int)skillEffect2.SP3I / 100f;
+					if ((float)fAtkAddition > (float)fBestAddition)
 					{
-						obscuredFloat = obscuredFloat3;
+						fBestAddition = fAtkAddition;
 					}
 				}
 			}
 		}
-		return obscuredFloat;
+		return fBestAddition;
 	}
 
 	/// <summary>
@@ -2430,32 +2430,32 @@ public class CharacterStat
 	/// </summary>
 	public int Heal(CharacterStat csHealer, float fRankHeal, float fGroupFactor, float fUltiFactor, float fSkillLV)
 	{
-		float num = csHealer.GetAllSpirit();
-		float num2 = GetAllSpirit();
-		float num3 = (float)(int)csHealer.m_owner.getCurrentSkill().HEAL;
-		float num4 = num + num3 + num2;
-		float num5 = num4 / 3f * (num4 / 3f) / 3f;
-		ObscuredFloat obscuredFloat = 1f;
+		float fHealerSpirit = csHealer.GetAllSpirit();
+		float fTargetSpirit = GetAllSpirit();
+		float fSkillHeal = (float)(int)csHealer.m_owner.getCurrentSkill().HEAL;
+		float fSpiritSum = fHealerSpirit + fSkillHeal + fTargetSpirit;
+		float fHeal = fSpiritSum / 3f * (fSpiritSum / 3f) / 3f;
+		ObscuredFloat fSprRate = 1f;
 		if (csHealer.m_owner.m_arcaneCardUse != null)
 		{
-			obscuredFloat = obscuredFloat + (csHealer.m_owner.m_arcaneCardUse.SPRRate - 1f);
+			fSprRate = fSprRate + (csHealer.m_owner.m_arcaneCardUse.SPRRate - 1f);
 		}
 		if (csHealer.m_owner.m_itemSetUse != null)
 		{
 			for (int i = 0; i < csHealer.m_owner.m_itemSetUse.Count; i++)
 			{
-				obscuredFloat = obscuredFloat + (csHealer.m_owner.m_itemSetUse[i].SPRRate - 1f);
+				fSprRate = fSprRate + (csHealer.m_owner.m_itemSetUse[i].SPRRate - 1f);
 			}
 		}
-		num5 = (int)(num5 * (float)obscuredFloat);
-		num5 *= UnityEngine.Random.Range(0.95f, 1.1f);
-		m_nHp += (int)num5;
+		fHeal = (int)(fHeal * (float)fSprRate);
+		fHeal *= UnityEngine.Random.Range(0.95f, 1.1f);
+		m_nHp += (int)fHeal;
 		if (m_nHp > GetAllHPMAX())
 		{
 			m_nHp = GetAllHPMAX();
 		}
 		SceneManage.PlaySound("healEffect", true);
-		return (int)num5;
+		return (int)fHeal;
 	}
 
 	/// <summary>
@@ -2465,35 +2465,35 @@ public class CharacterStat
 	/// </summary>
 	public int Heal_A(CharacterStat csHealer, float fRankHeal, float fGroupFactor, float fUltiFactor, float fSkillLV)
 	{
-		float num = csHealer.GetAllSpirit();
-		float num2 = num * num / 4f * (fRankHeal / 6f) / fGroupFactor * fUltiFactor;
-		num2 *= 50f + fSkillLV * 5f;
-		num2 /= 50f;
-		ObscuredFloat obscuredFloat = 1f;
+		float fHealerSpirit = csHealer.GetAllSpirit();
+		float fHeal = fHealerSpirit * fHealerSpirit / 4f * (fRankHeal / 6f) / fGroupFactor * fUltiFactor;
+		fHeal *= 50f + fSkillLV * 5f;
+		fHeal /= 50f;
+		ObscuredFloat fSprRate = 1f;
 		if (csHealer.m_owner.m_arcaneCardUse != null)
 		{
-			obscuredFloat = obscuredFloat + (csHealer.m_owner.m_arcaneCardUse.SPRRate - 1f);
+			fSprRate = fSprRate + (csHealer.m_owner.m_arcaneCardUse.SPRRate - 1f);
 		}
 		if (csHealer.m_owner.m_itemSetUse != null)
 		{
 			for (int i = 0; i < csHealer.m_owner.m_itemSetUse.Count; i++)
 			{
-				obscuredFloat = obscuredFloat + (csHealer.m_owner.m_itemSetUse[i].SPRRate - 1f);
+				fSprRate = fSprRate + (csHealer.m_owner.m_itemSetUse[i].SPRRate - 1f);
 			}
 		}
-		num2 = (int)(num2 * (float)obscuredFloat);
-		float num3 = 1f + (float)(int)GetAllSpirit() / 1000f;
-		if (num3 > 2f)
+		fHeal = (int)(fHeal * (float)fSprRate);
+		float fSpiritFactor = 1f + (float)(int)GetAllSpirit() / 1000f;
+		if (fSpiritFactor > 2f)
 		{
-			num3 = 2f;
+			fSpiritFactor = 2f;
 		}
-		m_nHp += (int)(num2 * num3);
+		m_nHp += (int)(fHeal * fSpiritFactor);
 		if (m_nHp > GetAllHPMAX())
 		{
 			m_nHp = GetAllHPMAX();
 		}
 		SceneManage.PlaySound("healEffect", true);
-		return (int)num2;
+		return (int)fHeal;
 	}
 
 	/// <summary>
@@ -2998,12 +2998,12 @@ public class CharacterStat
 	/// </summary>
 	public float HpScale()
 	{
-		float num = (float)(int)m_nHp / (float)(int)GetAllHPMAX();
-		if (num < 0f)
+		float fScale = (float)(int)m_nHp / (float)(int)GetAllHPMAX();
+		if (fScale < 0f)
 		{
-			num = 0f;
+			fScale = 0f;
 		}
-		return num;
+		return fScale;
 	}
 
 	public void SetHP(int nHp)
