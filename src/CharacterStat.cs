@@ -2528,220 +2528,220 @@ public class CharacterStat
 	/// </summary>
 	public int Damage(CharacterStat csAttacker, GameSkill skAttacker, ref int nElmMode, out bool bCritical, int nHit, float fHitRate, Action<string> acSkilltEffectAdd)
 	{
-		ObscuredFloat obscuredFloat = 0f;
-		ObscuredInt obscuredInt = 0;
-		ObscuredInt obscuredInt2 = 0;
-		ObscuredFloat obscuredFloat2 = 0f;
-		ObscuredFloat obscuredFloat3 = fHitRate;
+		ObscuredFloat fAtkMargin = 0f;
+		ObscuredInt nDamage = 0;
+		ObscuredInt nDamageMirror = 0;
+		ObscuredFloat fRawDamage = 0f;
+		ObscuredFloat fHitRateObscured = fHitRate;
 		bCritical = false;
 		if (skAttacker.AtkTpe == 0)
 		{
-			ObscuredInt obscuredInt3 = GetBaseDamage(csAttacker, skAttacker);
-			ObscuredFloat obscuredFloat4 = (float)(ObscuredFloat)(float)(skAttacker.GetMagToAtkPercentage() + csAttacker.GetBestMagToAtkSkillPercent()) / 100f;
-			obscuredInt3 += (int)(ObscuredInt)(int)((float)csAttacker.GetAllMAG() * (float)obscuredFloat4);
-			ObscuredFloat obscuredFloat5 = (float)(ObscuredFloat)(float)(skAttacker.GetDefToAtkPercentage() + csAttacker.GetBestDefToAtkSkillPercent()) / 100f;
-			obscuredInt3 += (int)(ObscuredInt)(int)((float)csAttacker.GetAllDef() * (float)obscuredFloat5);
-			ObscuredInt obscuredInt4 = GetAllDef();
-			ObscuredFloat obscuredFloat6 = (float)(ObscuredFloat)(float)skAttacker.GetPiercingValue(0) / 100f;
-			ObscuredFloat obscuredFloat7 = (float)(ObscuredFloat)(float)skAttacker.GetPiercingValue(2) / 100f;
-			if ((float)obscuredFloat7 > (float)obscuredFloat6)
+			ObscuredInt nAtk = GetBaseDamage(csAttacker, skAttacker);
+			ObscuredFloat fMagToAtk = (float)(ObscuredFloat)(float)(skAttacker.GetMagToAtkPercentage() + csAttacker.GetBestMagToAtkSkillPercent()) / 100f;
+			nAtk += (int)(ObscuredInt)(int)((float)csAttacker.GetAllMAG() * (float)fMagToAtk);
+			ObscuredFloat fDefToAtk = (float)(ObscuredFloat)(float)(skAttacker.GetDefToAtkPercentage() + csAttacker.GetBestDefToAtkSkillPercent()) / 100f;
+			nAtk += (int)(ObscuredInt)(int)((float)csAttacker.GetAllDef() * (float)fDefToAtk);
+			ObscuredInt nDef = GetAllDef();
+			ObscuredFloat fPierce = (float)(ObscuredFloat)(float)skAttacker.GetPiercingValue(0) / 100f;
+			ObscuredFloat fPierceBoth = (float)(ObscuredFloat)(float)skAttacker.GetPiercingValue(2) / 100f;
+			if ((float)fPierceBoth > (float)fPierce)
 			{
-				obscuredFloat6 = obscuredFloat7;
+				fPierce = fPierceBoth;
 			}
 			// Piercing takes the larger of the type-specific value and the value for both, as a
 			// fraction of DEF ignored.
-			obscuredInt4 = (int)((float)(int)obscuredInt4 * (1f - (float)obscuredFloat6));
-			ObscuredBool obscuredBool = false;
+			nDef = (int)((float)(int)nDef * (1f - (float)fPierce));
+			ObscuredBool bAllDefApplied = false;
 			// Only one ALLDef_Percent applies. The attacker's card wins over the defender's.
-			if (csAttacker.m_owner.m_arcaneCardUse != null && !obscuredBool && csAttacker.m_owner.m_arcaneCardUse.ALLDef_Percent > 0)
+			if (csAttacker.m_owner.m_arcaneCardUse != null && !bAllDefApplied && csAttacker.m_owner.m_arcaneCardUse.ALLDef_Percent > 0)
 			{
-				ObscuredFloat obscuredFloat8 = (float)(int)csAttacker.m_owner.m_arcaneCardUse.ALLDef_Percent / 100f;
-				obscuredInt4 = (int)((float)(int)obscuredInt4 * (float)obscuredFloat8);
-				obscuredBool = true;
+				ObscuredFloat fAllDefRate = (float)(int)csAttacker.m_owner.m_arcaneCardUse.ALLDef_Percent / 100f;
+				nDef = (int)((float)(int)nDef * (float)fAllDefRate);
+				bAllDefApplied = true;
 			}
-			if (m_owner.m_arcaneCardUse != null && !obscuredBool && m_owner.m_arcaneCardUse.ALLDef_Percent > 0)
+			if (m_owner.m_arcaneCardUse != null && !bAllDefApplied && m_owner.m_arcaneCardUse.ALLDef_Percent > 0)
 			{
-				ObscuredFloat obscuredFloat9 = (float)(int)m_owner.m_arcaneCardUse.ALLDef_Percent / 100f;
-				obscuredInt4 = (int)((float)(int)obscuredInt4 * (float)obscuredFloat9);
-				obscuredBool = true;
+				ObscuredFloat fAllDefRate = (float)(int)m_owner.m_arcaneCardUse.ALLDef_Percent / 100f;
+				nDef = (int)((float)(int)nDef * (float)fAllDefRate);
+				bAllDefApplied = true;
 			}
 			// Example: attack total 300 against DEF 200 gives 300 - 100 = 200. If base ATK minus
 			// skill ATK is 180, the divisor is 3 + (180-50)/130 = 4, so raw damage is 200*200/4 =
 			// 10000.
-			obscuredFloat = (float)((int)obscuredInt3 - (int)obscuredInt4 / 2);
-			ObscuredFloat obscuredFloat10 = (float)((int)csAttacker.ATK - (int)skAttacker.ATK);
-			if ((float)obscuredFloat < 1f)
+			fAtkMargin = (float)((int)nAtk - (int)nDef / 2);
+			ObscuredFloat fRawAtk = (float)((int)csAttacker.ATK - (int)skAttacker.ATK);
+			if ((float)fAtkMargin < 1f)
 			{
-				obscuredFloat = 1f;
+				fAtkMargin = 1f;
 			}
-			ObscuredFloat obscuredFloat11 = ((float)obscuredFloat10 - 50f) / 130f;
-			if ((float)obscuredFloat11 < 0f)
+			ObscuredFloat fDivisorExtra = ((float)fRawAtk - 50f) / 130f;
+			if ((float)fDivisorExtra < 0f)
 			{
-				obscuredFloat11 = 0f;
+				fDivisorExtra = 0f;
 			}
-			if ((float)obscuredFloat11 > 6f)
+			if ((float)fDivisorExtra > 6f)
 			{
 				// Above 6 the divisor keeps growing slowly with raw ATK instead of jumping back.
-				obscuredFloat11 = 6f + (float)obscuredFloat10 / 1000f;
+				fDivisorExtra = 6f + (float)fRawAtk / 1000f;
 			}
-			obscuredFloat2 = (float)obscuredFloat * (float)obscuredFloat / (3f + (float)obscuredFloat11);
+			fRawDamage = (float)fAtkMargin * (float)fAtkMargin / (3f + (float)fDivisorExtra);
 		}
 		else if (skAttacker.AtkTpe == 1)
 		{
-			ObscuredInt obscuredInt5 = csAttacker.GetAllMAG() + skAttacker.ATK;
-			ObscuredFloat obscuredFloat12 = (float)(ObscuredFloat)(float)(skAttacker.GetAtkToMagPercentage() + csAttacker.GetBestAtkToMagSkillPercent()) / 100f;
-			obscuredInt5 += (int)(ObscuredInt)(int)((float)csAttacker.GetAllAtk() * (float)obscuredFloat12);
-			ObscuredFloat obscuredFloat13 = (float)(ObscuredFloat)(float)(skAttacker.GetDefToMagPercentage() + csAttacker.GetBestDefToMagSkillPercent()) / 100f;
-			obscuredInt5 += (int)(ObscuredInt)(int)((float)csAttacker.GetAllDef() * (float)obscuredFloat13);
-			ObscuredFloat obscuredFloat14 = (float)(int)GetAllSpirit();
-			ObscuredFloat obscuredFloat15 = (float)(ObscuredFloat)(float)skAttacker.GetPiercingValue(1) / 100f;
-			ObscuredFloat obscuredFloat16 = (float)(ObscuredFloat)(float)skAttacker.GetPiercingValue(2) / 100f;
-			if ((float)obscuredFloat16 > (float)obscuredFloat15)
+			ObscuredInt nMag = csAttacker.GetAllMAG() + skAttacker.ATK;
+			ObscuredFloat fAtkToMag = (float)(ObscuredFloat)(float)(skAttacker.GetAtkToMagPercentage() + csAttacker.GetBestAtkToMagSkillPercent()) / 100f;
+			nMag += (int)(ObscuredInt)(int)((float)csAttacker.GetAllAtk() * (float)fAtkToMag);
+			ObscuredFloat fDefToMag = (float)(ObscuredFloat)(float)(skAttacker.GetDefToMagPercentage() + csAttacker.GetBestDefToMagSkillPercent()) / 100f;
+			nMag += (int)(ObscuredInt)(int)((float)csAttacker.GetAllDef() * (float)fDefToMag);
+			ObscuredFloat fSpirit = (float)(int)GetAllSpirit();
+			ObscuredFloat fPierce = (float)(ObscuredFloat)(float)skAttacker.GetPiercingValue(1) / 100f;
+			ObscuredFloat fPierceBoth = (float)(ObscuredFloat)(float)skAttacker.GetPiercingValue(2) / 100f;
+			if ((float)fPierceBoth > (float)fPierce)
 			{
-				obscuredFloat15 = obscuredFloat16;
+				fPierce = fPierceBoth;
 			}
-			obscuredFloat14 = (float)(ObscuredFloat)(int)((float)obscuredFloat14 * (1f - (float)obscuredFloat15));
-			ObscuredFloat obscuredFloat17 = 1f;
+			fSpirit = (float)(ObscuredFloat)(int)((float)fSpirit * (1f - (float)fPierce));
+			ObscuredFloat fSprRate = 1f;
 			if (m_owner.m_arcaneCardUse != null)
 			{
-				obscuredFloat17 = obscuredFloat17 + (m_owner.m_arcaneCardUse.SPRRate - 1f);
+				fSprRate = fSprRate + (m_owner.m_arcaneCardUse.SPRRate - 1f);
 			}
 			if (m_owner.m_itemSetUse != null)
 			{
 				for (int i = 0; i < m_owner.m_itemSetUse.Count; i++)
 				{
-					obscuredFloat17 = obscuredFloat17 + (m_owner.m_itemSetUse[i].SPRRate - 1f);
+					fSprRate = fSprRate + (m_owner.m_itemSetUse[i].SPRRate - 1f);
 				}
 			}
-			obscuredFloat14 = (float)obscuredFloat14 * (float)obscuredFloat17;
+			fSpirit = (float)fSpirit * (float)fSprRate;
 			// Magic uses spirit divided by 1.5 instead of half DEF, and a base divisor of 2.7.
 			// Spirit here is already scaled by this fighter's SPR rates.
-			obscuredFloat = (float)(int)obscuredInt5 - (float)obscuredFloat14 / 1.5f;
-			ObscuredFloat obscuredFloat18 = (float)((int)csAttacker.MAG - (int)skAttacker.ATK);
-			if ((float)obscuredFloat < 1f)
+			fAtkMargin = (float)(int)nMag - (float)fSpirit / 1.5f;
+			ObscuredFloat fRawMag = (float)((int)csAttacker.MAG - (int)skAttacker.ATK);
+			if ((float)fAtkMargin < 1f)
 			{
-				obscuredFloat = 1f;
+				fAtkMargin = 1f;
 			}
-			ObscuredFloat obscuredFloat19 = ((float)obscuredFloat18 - 50f) / 150f;
-			if ((float)obscuredFloat19 < 0f)
+			ObscuredFloat fDivisorExtra = ((float)fRawMag - 50f) / 150f;
+			if ((float)fDivisorExtra < 0f)
 			{
-				obscuredFloat19 = 0f;
+				fDivisorExtra = 0f;
 			}
-			if ((float)obscuredFloat19 > 5.5f)
+			if ((float)fDivisorExtra > 5.5f)
 			{
-				obscuredFloat19 = 5.5f + (float)obscuredFloat18 / 1000f;
+				fDivisorExtra = 5.5f + (float)fRawMag / 1000f;
 			}
-			obscuredFloat2 = (float)obscuredFloat * (float)obscuredFloat / (2.7f + (float)obscuredFloat19);
+			fRawDamage = (float)fAtkMargin * (float)fAtkMargin / (2.7f + (float)fDivisorExtra);
 		}
-		ObscuredFloat obscuredFloat20 = 1f;
+		ObscuredFloat fDefRate = 1f;
 		if (m_owner.m_arcaneCardUse != null)
 		{
 			// Each DEF rate below 1 cuts incoming damage, and the factor is floored at 0, so a
 			// total reduction of 100% or more deals only the minimum.
-			obscuredFloat20 = (float)obscuredFloat20 - (1f - m_owner.m_arcaneCardUse.DEFRate);
+			fDefRate = (float)fDefRate - (1f - m_owner.m_arcaneCardUse.DEFRate);
 		}
 		if (m_owner.m_itemSetUse != null)
 		{
 			for (int j = 0; j < m_owner.m_itemSetUse.Count; j++)
 			{
-				obscuredFloat20 = (float)obscuredFloat20 - (1f - m_owner.m_itemSetUse[j].DEFRate);
+				fDefRate = (float)fDefRate - (1f - m_owner.m_itemSetUse[j].DEFRate);
 			}
 		}
-		if ((float)obscuredFloat20 < 0f)
+		if ((float)fDefRate < 0f)
 		{
-			obscuredFloat20 = 0f;
+			fDefRate = 0f;
 		}
-		obscuredFloat2 = (float)obscuredFloat2 * (float)obscuredFloat20;
-		ObscuredFloat obscuredFloat21 = 1f;
+		fRawDamage = (float)fRawDamage * (float)fDefRate;
+		ObscuredFloat fDmgRate = 1f;
 		if (csAttacker.m_owner.m_arcaneCardUse != null)
 		{
-			obscuredFloat21 = obscuredFloat21 + (csAttacker.m_owner.m_arcaneCardUse.DMGRate - 1f);
+			fDmgRate = fDmgRate + (csAttacker.m_owner.m_arcaneCardUse.DMGRate - 1f);
 		}
 		if (csAttacker.m_owner.m_itemSetUse != null)
 		{
 			for (int k = 0; k < csAttacker.m_owner.m_itemSetUse.Count; k++)
 			{
-				obscuredFloat21 = obscuredFloat21 + (csAttacker.m_owner.m_itemSetUse[k].DMGRate - 1f);
+				fDmgRate = fDmgRate + (csAttacker.m_owner.m_itemSetUse[k].DMGRate - 1f);
 			}
 		}
-		obscuredFloat2 = (float)obscuredFloat2 * (float)obscuredFloat21;
-		bool flag = false;
+		fRawDamage = (float)fRawDamage * (float)fDmgRate;
+		bool bRemoveSleep = false;
 		// A sleeping target takes x1.25..1.5. Sleep then ends after the hit unless this attack
 		// itself applies sleep, so a sleep attack does not wake its own target.
 		if (IsSleep())
 		{
-			obscuredFloat2 = (float)obscuredFloat2 * UnityEngine.Random.Range(1.25f, 1.5f);
-			bool flag2 = false;
+			fRawDamage = (float)fRawDamage * UnityEngine.Random.Range(1.25f, 1.5f);
+			bool bSleepAttack = false;
 			if (skAttacker.SKILLEFFECT != null)
 			{
 				for (int l = 0; l < skAttacker.SKILLEFFECT.Length; l++)
 				{
 					if (skAttacker.SKILLEFFECT[l].IsSP_1Value("sleep"))
 					{
-						flag2 = true;
+						bSleepAttack = true;
 						break;
 					}
 				}
 			}
-			if (!flag2 && csAttacker.m_owner.COMMANDUSEID == 0 && csAttacker.m_arrSkillEffectForAttack != null)
+			if (!bSleepAttack && csAttacker.m_owner.COMMANDUSEID == 0 && csAttacker.m_arrSkillEffectForAttack != null)
 			{
 				for (int m = 0; m < csAttacker.m_arrSkillEffectForAttack.Count; m++)
 				{
 					if (((SkillEffect)csAttacker.m_arrSkillEffectForAttack[m]).IsSP_1Value("sleep"))
 					{
-						flag2 = true;
+						bSleepAttack = true;
 						break;
 					}
 				}
 			}
-			flag = !flag2;
+			bRemoveSleep = !bSleepAttack;
 		}
 		// A raw value of 1 or less gives 1 damage, or 2 on a crit. Later multipliers are skipped
 		// for it.
-		if ((float)obscuredFloat2 <= 1f)
+		if ((float)fRawDamage <= 1f)
 		{
-			obscuredInt = 1;
-			obscuredInt2 = -1;
+			nDamage = 1;
+			nDamageMirror = -1;
 			if (UnityEngine.Random.Range(0, 100) < GetCrirateCal(csAttacker, skAttacker))
 			{
 				bCritical = true;
-				obscuredInt = 2;
-				obscuredInt2 = -2;
+				nDamage = 2;
+				nDamageMirror = -2;
 			}
 		}
 		else
 		{
-			int num = 1;
+			int nGroupDivisor = 1;
 			if (skAttacker.IsTargetType(GameSkill.TARGET._GROUP_FOE))
 			{
-				num = 2;
+				nGroupDivisor = 2;
 			}
-			ObscuredFloat obscuredFloat22 = UnityEngine.Random.Range(0.77f, 0.88f) + GetAccAtkRate((float)obscuredFloat3);
-			ObscuredFloat obscuredFloat23 = UnityEngine.Random.Range(1.2f, 1.5f);
-			ObscuredFloat obscuredFloat24 = 1f + (float)GetKillerAdditionPercentage(csAttacker);
+			ObscuredFloat fDamageRoll = UnityEngine.Random.Range(0.77f, 0.88f) + GetAccAtkRate((float)fHitRateObscured);
+			ObscuredFloat fCritFactor = UnityEngine.Random.Range(1.2f, 1.5f);
+			ObscuredFloat fKillerFactor = 1f + (float)GetKillerAdditionPercentage(csAttacker);
 			// Damage is split across nHit hits and halved for group skills. Example: raw 10000, 2
 			// hits, burst 1, single target gives 5000 before the 0.77..0.88 + accuracy roll.
-			obscuredInt = (int)((int)((float)obscuredFloat2 / (float)(ObscuredFloat)(float)nHit * csAttacker.m_fBurst) / num);
-			obscuredInt = (int)((float)(int)obscuredInt * (float)obscuredFloat22);
+			nDamage = (int)((int)((float)fRawDamage / (float)(ObscuredFloat)(float)nHit * csAttacker.m_fBurst) / nGroupDivisor);
+			nDamage = (int)((float)(int)nDamage * (float)fDamageRoll);
 			if (m_owner.HIDING)
 			{
-				obscuredInt = (int)((float)(int)obscuredInt * 1.2f);
+				nDamage = (int)((float)(int)nDamage * 1.2f);
 			}
-			obscuredInt = (int)((float)(int)obscuredInt * (float)obscuredFloat24);
+			nDamage = (int)((float)(int)nDamage * (float)fKillerFactor);
 			// Negative mirror of the same value, computed separately. Its sum with the positive
 			// value is checked further down.
-			obscuredInt2 = (int)(0 - (int)((float)obscuredFloat2 / (float)(ObscuredFloat)(float)nHit * csAttacker.m_fBurst) / num);
-			obscuredInt2 = (int)((float)(int)obscuredInt2 * (float)obscuredFloat22);
+			nDamageMirror = (int)(0 - (int)((float)fRawDamage / (float)(ObscuredFloat)(float)nHit * csAttacker.m_fBurst) / nGroupDivisor);
+			nDamageMirror = (int)((float)(int)nDamageMirror * (float)fDamageRoll);
 			if (m_owner.HIDING)
 			{
-				obscuredInt2 = (int)((float)(int)obscuredInt2 * 1.2f);
+				nDamageMirror = (int)((float)(int)nDamageMirror * 1.2f);
 			}
-			obscuredInt2 = (int)((float)(int)obscuredInt2 * (float)obscuredFloat24);
+			nDamageMirror = (int)((float)(int)nDamageMirror * (float)fKillerFactor);
 			if (UnityEngine.Random.Range(0, 100) < GetCrirateCal(csAttacker, skAttacker))
 			{
 				bCritical = true;
-				obscuredInt = (int)((float)(int)obscuredInt * (float)obscuredFloat23);
-				obscuredInt2 = (int)((float)(int)obscuredInt2 * (float)obscuredFloat23);
+				nDamage = (int)((float)(int)nDamage * (float)fCritFactor);
+				nDamageMirror = (int)((float)(int)nDamageMirror * (float)fCritFactor);
 			}
 		}
 		// Attacker effects are applied before guard and element scaling, so statuses land even on
@@ -2750,118 +2750,118 @@ public class CharacterStat
 		ProcessAttackerSkillEffect(csAttacker, skAttacker, acSkilltEffectAdd);
 		if (CanGuard())
 		{
-			obscuredInt = (int)((float)(int)obscuredInt * 0.5f);
-			obscuredInt2 = (int)((float)(int)obscuredInt2 * 0.5f);
+			nDamage = (int)((float)(int)nDamage * 0.5f);
+			nDamageMirror = (int)((float)(int)nDamageMirror * 0.5f);
 			m_bGuard = true;
 		}
-		ObscuredFloat obscuredFloat25 = 1f;
-		ObscuredFloat obscuredFloat26 = 0f;
+		ObscuredFloat fElmFactor = 1f;
+		ObscuredFloat fElmBonus = 0f;
 		// Mode 1 is +40% (advantage) and mode 2 is -40%. Example: a 0.5 attacker element rate on
 		// mode 1 gives (1.4)*1.5 = 2.1 extra, which is a 3.1x multiplier.
 		if (nElmMode == 1)
 		{
-			obscuredFloat26 = 0.4f;
+			fElmBonus = 0.4f;
 		}
 		if (nElmMode == 2)
 		{
-			obscuredFloat26 = -0.4f;
+			fElmBonus = -0.4f;
 		}
-		ObscuredFloat obscuredFloat27 = 0f;
+		ObscuredFloat fElmAtkRate = 0f;
 		if (csAttacker.m_owner.m_arcaneCardUse != null)
 		{
-			obscuredFloat27 += csAttacker.m_owner.m_arcaneCardUse.ELMATKRate;
+			fElmAtkRate += csAttacker.m_owner.m_arcaneCardUse.ELMATKRate;
 		}
 		if (csAttacker.m_owner.m_itemSetUse != null)
 		{
 			for (int n = 0; n < csAttacker.m_owner.m_itemSetUse.Count; n++)
 			{
-				obscuredFloat27 += csAttacker.m_owner.m_itemSetUse[n].ELMATKRate;
+				fElmAtkRate += csAttacker.m_owner.m_itemSetUse[n].ELMATKRate;
 			}
 		}
-		if ((float)obscuredFloat27 < 0f)
+		if ((float)fElmAtkRate < 0f)
 		{
-			obscuredFloat26 = 0f;
+			fElmBonus = 0f;
 			nElmMode = 0;
 		}
-		else if ((float)obscuredFloat27 > 0f && nElmMode == 1)
+		else if ((float)fElmAtkRate > 0f && nElmMode == 1)
 		{
-			obscuredFloat26 = ((float)obscuredFloat25 + (float)obscuredFloat26) * (1f + (float)obscuredFloat27);
+			fElmBonus = ((float)fElmFactor + (float)fElmBonus) * (1f + (float)fElmAtkRate);
 		}
-		ObscuredFloat obscuredFloat28 = 0f;
+		ObscuredFloat fElmResistRate = 0f;
 		if (m_owner.m_arcaneCardUse != null)
 		{
-			obscuredFloat28 += m_owner.m_arcaneCardUse.ELMResistRate;
+			fElmResistRate += m_owner.m_arcaneCardUse.ELMResistRate;
 		}
 		if (m_owner.m_itemSetUse != null)
 		{
-			for (int num2 = 0; num2 < m_owner.m_itemSetUse.Count; num2++)
+			for (int i = 0; i < m_owner.m_itemSetUse.Count; i++)
 			{
-				obscuredFloat28 += m_owner.m_itemSetUse[num2].ELMResistRate;
+				fElmResistRate += m_owner.m_itemSetUse[i].ELMResistRate;
 			}
 		}
 		// A negative resist total cancels the element effect. A positive total shrinks an
 		// advantage. Example: 0.4 with resist 0.25 gives 0.3. A penalty grows instead.
-		if ((float)obscuredFloat28 < 0f)
+		if ((float)fElmResistRate < 0f)
 		{
-			obscuredFloat26 = 0f;
+			fElmBonus = 0f;
 			nElmMode = 0;
 		}
-		else if ((float)obscuredFloat28 > 0f)
+		else if ((float)fElmResistRate > 0f)
 		{
 			if (nElmMode == 1)
 			{
-				obscuredFloat26 = (float)obscuredFloat26 - (float)obscuredFloat26 * (float)obscuredFloat28;
-				if ((float)obscuredFloat26 <= 0f)
+				fElmBonus = (float)fElmBonus - (float)fElmBonus * (float)fElmResistRate;
+				if ((float)fElmBonus <= 0f)
 				{
 					nElmMode = 0;
 				}
 			}
 			if (nElmMode == 2)
 			{
-				obscuredFloat26 = (float)obscuredFloat26 * (1f + (float)obscuredFloat28);
+				fElmBonus = (float)fElmBonus * (1f + (float)fElmResistRate);
 			}
 		}
-		obscuredFloat25 = (float)obscuredFloat25 + (float)obscuredFloat26;
-		if ((float)obscuredFloat2 > 1f)
+		fElmFactor = (float)fElmFactor + (float)fElmBonus;
+		if ((float)fRawDamage > 1f)
 		{
-			obscuredInt = (int)((float)(int)obscuredInt * (float)obscuredFloat25);
-			obscuredInt2 = (int)((float)(int)obscuredInt2 * (float)obscuredFloat25);
+			nDamage = (int)((float)(int)nDamage * (float)fElmFactor);
+			nDamageMirror = (int)((float)(int)nDamageMirror * (float)fElmFactor);
 		}
 		// Command guard only helps when the random guard did not trigger. It keeps 40..70% of the
 		// damage.
 		if (!m_bGuard && m_bCommandGuard)
 		{
-			float num3 = UnityEngine.Random.Range(0.4f, 0.7f);
-			obscuredInt = (int)((float)(int)obscuredInt * num3);
-			obscuredInt2 = (int)((float)(int)obscuredInt2 * num3);
+			float fCmdGuardFactor = UnityEngine.Random.Range(0.4f, 0.7f);
+			nDamage = (int)((float)(int)nDamage * fCmdGuardFactor);
+			nDamageMirror = (int)((float)(int)nDamageMirror * fCmdGuardFactor);
 		}
-		obscuredInt.RandomizeCryptoKey();
-		if (Mathf.Abs(obscuredInt + obscuredInt2) > 100)
+		nDamage.RandomizeCryptoKey();
+		if (Mathf.Abs(nDamage + nDamageMirror) > 100)
 		{
 			GamePlay.data.m_i = 1;
 		}
-		obscuredFloat2 = UnityEngine.Random.Range(0f, 999999f);
-		if (obscuredInt <= 1)
+		fRawDamage = UnityEngine.Random.Range(0f, 999999f);
+		if (nDamage <= 1)
 		{
-			obscuredInt = 1;
+			nDamage = 1;
 		}
 		// Over 99999 is allowed only for a single hit with hit rate 300 or more, or a crit.
 		// Otherwise the value is capped at 99999.
-		if (obscuredInt > 99999)
+		if (nDamage > 99999)
 		{
-			if (((float)obscuredFloat3 >= 300f || bCritical) && nHit <= 1)
+			if (((float)fHitRateObscured >= 300f || bCritical) && nHit <= 1)
 			{
 				SceneManage.curScene.Flash(0.3f);
 			}
 			else
 			{
-				obscuredInt = 99999;
+				nDamage = 99999;
 			}
 		}
 		// The value is read into result before the variable is overwritten with a random number.
-		HpDamage(obscuredInt, flag);
-		int result = obscuredInt;
-		obscuredInt = UnityEngine.Random.Range(0, 999999);
+		HpDamage(nDamage, bRemoveSleep);
+		int result = nDamage;
+		nDamage = UnityEngine.Random.Range(0, 999999);
 		return result;
 	}
 
