@@ -774,7 +774,7 @@ public class CharacterStat
 		int nMargin = (int)(fAcc * 0.68f - fEvd) + 9;
 		if (nMargin > 0)
 		{
-			nMargin = (int)((float)nMargin * 1.3f);
+			nMargin = (int)(nMargin * 1.3f);
 		}
 		int nBaseRate = 0;
 		int nHitRate = 0;
@@ -819,7 +819,7 @@ public class CharacterStat
 				fEvdRate = fEvdRate + (m_owner.m_itemSetUse[i].EVDRate - 1f);
 			}
 		}
-		nHitRate += (int)((float)nHitRate * (1f - fEvdRate));
+		nHitRate += (int)(nHitRate * (1f - fEvdRate));
 		return nHitRate;
 	}
 
@@ -1230,16 +1230,16 @@ public class CharacterStat
 					}
 				}
 			}
-			nArrBuff[0] += Mathf.CeilToInt((int)ATK * ((float)nArrPercent[0] / 100f));
-			nArrBuff[1] += Mathf.CeilToInt((int)DEF * ((float)nArrPercent[1] / 100f));
-			nArrBuff[2] += Mathf.CeilToInt((int)SPEED * ((float)nArrPercent[2] / 100f));
-			nArrBuff[3] += Mathf.CeilToInt((int)ACC * ((float)nArrPercent[3] / 100f));
-			nArrBuff[4] += Mathf.CeilToInt((int)EVD * ((float)nArrPercent[4] / 100f));
-			nArrBuff[5] += Mathf.CeilToInt((int)SPIRIT * ((float)nArrPercent[5] / 100f));
-			nArrBuff[6] += Mathf.CeilToInt((int)HPMAX * ((float)nArrPercent[6] / 100f));
-			nArrBuff[7] += Mathf.CeilToInt((int)CRIRATE * ((float)nArrPercent[7] / 100f));
-			nArrBuff[8] += Mathf.CeilToInt((int)LUCK * ((float)nArrPercent[8] / 100f));
-			nArrBuff[9] += Mathf.CeilToInt((int)MAG * ((float)nArrPercent[9] / 100f));
+			nArrBuff[0] += Mathf.CeilToInt((int)ATK * (nArrPercent[0] / 100f));
+			nArrBuff[1] += Mathf.CeilToInt((int)DEF * (nArrPercent[1] / 100f));
+			nArrBuff[2] += Mathf.CeilToInt((int)SPEED * (nArrPercent[2] / 100f));
+			nArrBuff[3] += Mathf.CeilToInt((int)ACC * (nArrPercent[3] / 100f));
+			nArrBuff[4] += Mathf.CeilToInt((int)EVD * (nArrPercent[4] / 100f));
+			nArrBuff[5] += Mathf.CeilToInt((int)SPIRIT * (nArrPercent[5] / 100f));
+			nArrBuff[6] += Mathf.CeilToInt((int)HPMAX * (nArrPercent[6] / 100f));
+			nArrBuff[7] += Mathf.CeilToInt((int)CRIRATE * (nArrPercent[7] / 100f));
+			nArrBuff[8] += Mathf.CeilToInt((int)LUCK * (nArrPercent[8] / 100f));
+			nArrBuff[9] += Mathf.CeilToInt((int)MAG * (nArrPercent[9] / 100f));
 			for (int j = 0; j < nArrBuff.Length; j++)
 			{
 				nArrBuff[j] += nArrFlat[j];
@@ -1432,39 +1432,39 @@ public class CharacterStat
 			}
 			if (strType.Equals("ATK"))
 			{
-				nBuff += (int)((float)(int)ATK * ((float)nPercent / 100f));
+				nBuff += (int)((int)ATK * (nPercent / 100f));
 			}
 			if (strType.Equals("DEF"))
 			{
-				nBuff += (int)((float)(int)DEF * ((float)nPercent / 100f));
+				nBuff += (int)((int)DEF * (nPercent / 100f));
 			}
 			if (strType.Equals("SPEED"))
 			{
-				nBuff += (int)((float)(int)SPEED * ((float)nPercent / 100f));
+				nBuff += (int)((int)SPEED * (nPercent / 100f));
 			}
 			if (strType.Equals("ACC"))
 			{
-				nBuff += (int)((float)(int)ACC * ((float)nPercent / 100f));
+				nBuff += (int)((int)ACC * (nPercent / 100f));
 			}
 			if (strType.Equals("EVD"))
 			{
-				nBuff += (int)((float)(int)EVD * ((float)nPercent / 100f));
+				nBuff += (int)((int)EVD * (nPercent / 100f));
 			}
 			if (strType.Equals("SPIRIT"))
 			{
-				nBuff += (int)((float)(int)SPIRIT * ((float)nPercent / 100f));
+				nBuff += (int)((int)SPIRIT * (nPercent / 100f));
 			}
 			if (strType.Equals("HPMAX"))
 			{
-				nBuff += (int)((float)(int)HPMAX * ((float)nPercent / 100f));
+				nBuff += (int)((int)HPMAX * (nPercent / 100f));
 			}
 			if (strType.Equals("CRIRATE"))
 			{
-				nBuff += (int)((float)(int)CRIRATE * ((float)nPercent / 100f));
+				nBuff += (int)((int)CRIRATE * (nPercent / 100f));
 			}
 			if (strType.Equals("MAG"))
 			{
-				nBuff += (int)((float)(int)MAG * ((float)nPercent / 100f));
+				nBuff += (int)((int)MAG * (nPercent / 100f));
 			}
 			nBuff += nFlat;
 		}
@@ -1700,7 +1700,7 @@ public class CharacterStat
 			}
 			// A total rate over 2 would make the result negative. A negative or zero count makes
 			// ProcessTurn fire on the very next tick.
-			nTick -= (int)(ObscuredInt)(int)((float)(int)nTick * ((float)fSpdRate - 1f));
+			nTick -= (int)(ObscuredInt)(int)((int)nTick * ((float)fSpdRate - 1f));
 		}
 		return nTick;
 	}
@@ -1730,8 +1730,8 @@ public class CharacterStat
 			{
 				if (skillEffect.UNIT.Equals("%"))
 				{
-					float fHealRate = (float)(int)skillEffect.HP / 100f;
-					fHealRate *= 1f + (float)(int)GetAllSpirit() / 1000f;
+					float fHealRate = (int)skillEffect.HP / 100f;
+					fHealRate *= 1f + (int)GetAllSpirit() / 1000f;
 					nHeal = (int)(fHealRate * (int)GetAllHPMAX());
 				}
 				else
@@ -1789,7 +1789,7 @@ public class CharacterStat
 			if (skillEffect.IsSP_1Value("curse"))
 			{
 				ObscuredFloat fDmgFactor = (100f - IsDmgOverTimeResistant("curse")) / 100f;
-				ObscuredInt nThreshold = (int)((float)(int)GetAllHPMAX() * (float)(int)skillEffect.HP / 100f * (float)fDmgFactor);
+				ObscuredInt nThreshold = (int)((int)GetAllHPMAX() * (float)(int)skillEffect.HP / 100f * (float)fDmgFactor);
 				if (m_nHp <= nThreshold)
 				{
 					if (m_Immortal <= 0)
@@ -1830,15 +1830,15 @@ public class CharacterStat
 				nDamage = (int)((int)GetAllHPMAX() * UnityEngine.Random.Range(0.04f, 0.08f) * (float)fDmgFactor);
 				if (strElm.Equals("Thunder"))
 				{
-					nDamage = (int)((float)(int)nDamage * 1.4f);
+					nDamage = (int)((int)nDamage * 1.4f);
 				}
 				else if (strElm.Equals("Water"))
 				{
-					nDamage = (int)((float)(int)nDamage * 0.5f);
+					nDamage = (int)((int)nDamage * 0.5f);
 				}
 				else if (strElm.Equals("Fire"))
 				{
-					nDamage = (int)((float)(int)nDamage * 0.7f);
+					nDamage = (int)((int)nDamage * 0.7f);
 				}
 				HpDamage(nDamage, bRemoveSleep);
 				break;
@@ -1855,15 +1855,15 @@ public class CharacterStat
 				nDamage = (int)((int)GetAllHPMAX() * UnityEngine.Random.Range(0.02f, 0.04f) * (float)fDmgFactor);
 				if (strElm.Equals("Thunder"))
 				{
-					nDamage = (int)((float)(int)nDamage * 0.5f);
+					nDamage = (int)((int)nDamage * 0.5f);
 				}
 				else if (strElm.Equals("Water"))
 				{
-					nDamage = (int)((float)(int)nDamage * 0.7f);
+					nDamage = (int)((int)nDamage * 0.7f);
 				}
 				else if (strElm.Equals("Fire"))
 				{
-					nDamage = (int)((float)(int)nDamage * 1.4f);
+					nDamage = (int)((int)nDamage * 1.4f);
 				}
 				HpDamage(nDamage, bRemoveSleep);
 				break;
@@ -1880,15 +1880,15 @@ public class CharacterStat
 				nDamage = (int)((int)GetAllHPMAX() * UnityEngine.Random.Range(0.02f, 0.04f) * (float)fDmgFactor);
 				if (strElm.Equals("Thunder"))
 				{
-					nDamage = (int)((float)(int)nDamage * 0.7f);
+					nDamage = (int)((int)nDamage * 0.7f);
 				}
 				else if (strElm.Equals("Water"))
 				{
-					nDamage = (int)((float)(int)nDamage * 1.4f);
+					nDamage = (int)((int)nDamage * 1.4f);
 				}
 				else if (strElm.Equals("Fire"))
 				{
-					nDamage = (int)((float)(int)nDamage * 0.5f);
+					nDamage = (int)((int)nDamage * 0.5f);
 				}
 				HpDamage(nDamage, bRemoveSleep);
 				break;
@@ -1911,7 +1911,7 @@ public class CharacterStat
 			SkillEffect skillEffect = (SkillEffect)chStatReflectUser.m_arrSkillEffect[i];
 			if (skillEffect.IsSP_1Value("reflect") && skillEffect.SP2 != string.Empty && UnityEngine.Random.Range(0, 100) < skillEffect.CHANCE)
 			{
-				ObscuredFloat fPercent = (float)(int)skillEffect.SP2I;
+				ObscuredFloat fPercent = (int)skillEffect.SP2I;
 				if ((float)fPercent >= 100f)
 				{
 					fPercent = 100f;
@@ -1936,7 +1936,7 @@ public class CharacterStat
 		{
 			fReflectPercent = 0f;
 		}
-		nReflectDmg = (int)((float)(int)nDmg * ((float)fReflectPercent / 100f));
+		nReflectDmg = (int)((int)nDmg * ((float)fReflectPercent / 100f));
 		if (nReflectDmg >= m_nHp)
 		{
 			nReflectDmg = m_nHp - 1;
@@ -1954,7 +1954,7 @@ public class CharacterStat
 		m_nHp -= nDamage;
 		if (m_Immortal > 0)
 		{
-			ObscuredFloat fHpFloor = (ObscuredFloat)(float)GetAllHPMAX() * ((float)(int)m_Immortal / (float)100);
+			ObscuredFloat fHpFloor = (ObscuredFloat)(float)GetAllHPMAX() * ((int)m_Immortal / 100f);
 			if (m_nHp < (int)(float)fHpFloor)
 			{
 				m_nHp = (int)(float)fHpFloor;
@@ -2132,7 +2132,7 @@ public class CharacterStat
 				{
 					if (skillEffect.SP2 != string.Empty)
 					{
-						ObscuredFloat fTypeResist = (float)(int)skillEffect.SP2I;
+						ObscuredFloat fTypeResist = (int)skillEffect.SP2I;
 						if ((float)fTypeResist >= 100f)
 						{
 							fTypeResist = 100f;
@@ -2151,7 +2151,7 @@ public class CharacterStat
 				}
 				else if (skillEffect.IsStatus("dot_resistant") && skillEffect.SP2 != string.Empty)
 				{
-					ObscuredFloat fDotResist = (float)(int)skillEffect.SP2I;
+					ObscuredFloat fDotResist = (int)skillEffect.SP2I;
 					if ((float)fDotResist >= 100f)
 					{
 						fDotResist = 100f;
@@ -2241,7 +2241,7 @@ public class CharacterStat
 				SkillEffect skillEffect = (SkillEffect)csTarget.m_arrSkillEffect[i];
 				if (skillEffect.IsSP_1Value("killer") && skillEffect.SP2.Equals(m_owner.GetStaticCharData().Race))
 				{
-					ObscuredFloat fAddition = (float)(int)skillEffect.SP3I / 100f;
+					ObscuredFloat fAddition = (int)skillEffect.SP3I / 100f;
 					if ((float)fAddition > (float)fBestAddition)
 					{
 						fBestAddition = fAddition;
@@ -2256,7 +2256,7 @@ public class CharacterStat
 				SkillEffect skillEffect2 = (SkillEffect)csTarget.m_arrSkillEffectForAttack[j];
 				if (skillEffect2.IsImmediate() && skillEffect2.IsSP_1Value("killer") && skillEffect2.SP2.Equals(m_owner.GetStaticCharData().Race))
 				{
-					ObscuredFloat fAtkAddition = (float)(int)skillEffect2.SP3I / 100f;
+					ObscuredFloat fAtkAddition = (int)skillEffect2.SP3I / 100f;
 					if ((float)fAtkAddition > (float)fBestAddition)
 					{
 						fBestAddition = fAtkAddition;
@@ -2432,7 +2432,7 @@ public class CharacterStat
 	{
 		float fHealerSpirit = csHealer.GetAllSpirit();
 		float fTargetSpirit = GetAllSpirit();
-		float fSkillHeal = (float)(int)csHealer.m_owner.getCurrentSkill().HEAL;
+		float fSkillHeal = (int)csHealer.m_owner.getCurrentSkill().HEAL;
 		float fSpiritSum = fHealerSpirit + fSkillHeal + fTargetSpirit;
 		float fHeal = fSpiritSum / 3f * (fSpiritSum / 3f) / 3f;
 		ObscuredFloat fSprRate = 1f;
@@ -2482,7 +2482,7 @@ public class CharacterStat
 			}
 		}
 		fHeal = (int)(fHeal * (float)fSprRate);
-		float fSpiritFactor = 1f + (float)(int)GetAllSpirit() / 1000f;
+		float fSpiritFactor = 1f + (int)GetAllSpirit() / 1000f;
 		if (fSpiritFactor > 2f)
 		{
 			fSpiritFactor = 2f;
@@ -2542,27 +2542,27 @@ public class CharacterStat
 			ObscuredFloat fDefToAtk = (float)(ObscuredFloat)(float)(skAttacker.GetDefToAtkPercentage() + csAttacker.GetBestDefToAtkSkillPercent()) / 100f;
 			nAtk += (int)(ObscuredInt)(int)((float)csAttacker.GetAllDef() * (float)fDefToAtk);
 			ObscuredInt nDef = GetAllDef();
-			ObscuredFloat fPierce = (float)(ObscuredFloat)(float)skAttacker.GetPiercingValue(0) / 100f;
-			ObscuredFloat fPierceBoth = (float)(ObscuredFloat)(float)skAttacker.GetPiercingValue(2) / 100f;
+			ObscuredFloat fPierce = (float)(ObscuredFloat)skAttacker.GetPiercingValue(0) / 100f;
+			ObscuredFloat fPierceBoth = (float)(ObscuredFloat)skAttacker.GetPiercingValue(2) / 100f;
 			if ((float)fPierceBoth > (float)fPierce)
 			{
 				fPierce = fPierceBoth;
 			}
 			// Piercing takes the larger of the type-specific value and the value for both, as a
 			// fraction of DEF ignored.
-			nDef = (int)((float)(int)nDef * (1f - (float)fPierce));
+			nDef = (int)((int)nDef * (1f - (float)fPierce));
 			ObscuredBool bAllDefApplied = false;
 			// Only one ALLDef_Percent applies. The attacker's card wins over the defender's.
 			if (csAttacker.m_owner.m_arcaneCardUse != null && !bAllDefApplied && csAttacker.m_owner.m_arcaneCardUse.ALLDef_Percent > 0)
 			{
-				ObscuredFloat fAllDefRate = (float)(int)csAttacker.m_owner.m_arcaneCardUse.ALLDef_Percent / 100f;
-				nDef = (int)((float)(int)nDef * (float)fAllDefRate);
+				ObscuredFloat fAllDefRate = (int)csAttacker.m_owner.m_arcaneCardUse.ALLDef_Percent / 100f;
+				nDef = (int)((int)nDef * (float)fAllDefRate);
 				bAllDefApplied = true;
 			}
 			if (m_owner.m_arcaneCardUse != null && !bAllDefApplied && m_owner.m_arcaneCardUse.ALLDef_Percent > 0)
 			{
-				ObscuredFloat fAllDefRate = (float)(int)m_owner.m_arcaneCardUse.ALLDef_Percent / 100f;
-				nDef = (int)((float)(int)nDef * (float)fAllDefRate);
+				ObscuredFloat fAllDefRate = (int)m_owner.m_arcaneCardUse.ALLDef_Percent / 100f;
+				nDef = (int)((int)nDef * (float)fAllDefRate);
 				bAllDefApplied = true;
 			}
 			// Example: attack total 300 against DEF 200 gives 300 - 100 = 200. If base ATK minus
@@ -2593,9 +2593,9 @@ public class CharacterStat
 			nMag += (int)(ObscuredInt)(int)((float)csAttacker.GetAllAtk() * (float)fAtkToMag);
 			ObscuredFloat fDefToMag = (float)(ObscuredFloat)(float)(skAttacker.GetDefToMagPercentage() + csAttacker.GetBestDefToMagSkillPercent()) / 100f;
 			nMag += (int)(ObscuredInt)(int)((float)csAttacker.GetAllDef() * (float)fDefToMag);
-			ObscuredFloat fSpirit = (float)(int)GetAllSpirit();
-			ObscuredFloat fPierce = (float)(ObscuredFloat)(float)skAttacker.GetPiercingValue(1) / 100f;
-			ObscuredFloat fPierceBoth = (float)(ObscuredFloat)(float)skAttacker.GetPiercingValue(2) / 100f;
+			ObscuredFloat fSpirit = (int)GetAllSpirit();
+			ObscuredFloat fPierce = (float)(ObscuredFloat)skAttacker.GetPiercingValue(1) / 100f;
+			ObscuredFloat fPierceBoth = (float)(ObscuredFloat)skAttacker.GetPiercingValue(2) / 100f;
 			if ((float)fPierceBoth > (float)fPierce)
 			{
 				fPierce = fPierceBoth;
@@ -2616,7 +2616,7 @@ public class CharacterStat
 			fSpirit = (float)fSpirit * (float)fSprRate;
 			// Magic uses spirit divided by 1.5 instead of half DEF, and a base divisor of 2.7.
 			// Spirit here is already scaled by this fighter's SPR rates.
-			fAtkMargin = (float)(int)nMag - (float)fSpirit / 1.5f;
+			fAtkMargin = (int)nMag - (float)fSpirit / 1.5f;
 			ObscuredFloat fRawMag = (float)((int)csAttacker.MAG - (int)skAttacker.ATK);
 			if ((float)fAtkMargin < 1f)
 			{
@@ -2721,27 +2721,27 @@ public class CharacterStat
 			ObscuredFloat fKillerFactor = 1f + (float)GetKillerAdditionPercentage(csAttacker);
 			// Damage is split across nHit hits and halved for group skills. Example: raw 10000, 2
 			// hits, burst 1, single target gives 5000 before the 0.77..0.88 + accuracy roll.
-			nDamage = (int)((int)((float)fRawDamage / (float)(ObscuredFloat)(float)nHit * csAttacker.m_fBurst) / nGroupDivisor);
-			nDamage = (int)((float)(int)nDamage * (float)fDamageRoll);
+			nDamage = (int)((float)fRawDamage / (float)(ObscuredFloat)(float)nHit * csAttacker.m_fBurst) / nGroupDivisor;
+			nDamage = (int)((int)nDamage * (float)fDamageRoll);
 			if (m_owner.HIDING)
 			{
-				nDamage = (int)((float)(int)nDamage * 1.2f);
+				nDamage = (int)((int)nDamage * 1.2f);
 			}
-			nDamage = (int)((float)(int)nDamage * (float)fKillerFactor);
+			nDamage = (int)((int)nDamage * (float)fKillerFactor);
 			// Negative mirror of the same value, computed separately. Its sum with the positive
 			// value is checked further down.
-			nDamageMirror = (int)(0 - (int)((float)fRawDamage / (float)(ObscuredFloat)(float)nHit * csAttacker.m_fBurst) / nGroupDivisor);
-			nDamageMirror = (int)((float)(int)nDamageMirror * (float)fDamageRoll);
+			nDamageMirror = 0 - (int)((float)fRawDamage / (float)(ObscuredFloat)(float)nHit * csAttacker.m_fBurst) / nGroupDivisor;
+			nDamageMirror = (int)((int)nDamageMirror * (float)fDamageRoll);
 			if (m_owner.HIDING)
 			{
-				nDamageMirror = (int)((float)(int)nDamageMirror * 1.2f);
+				nDamageMirror = (int)((int)nDamageMirror * 1.2f);
 			}
-			nDamageMirror = (int)((float)(int)nDamageMirror * (float)fKillerFactor);
+			nDamageMirror = (int)((int)nDamageMirror * (float)fKillerFactor);
 			if (UnityEngine.Random.Range(0, 100) < GetCrirateCal(csAttacker, skAttacker))
 			{
 				bCritical = true;
-				nDamage = (int)((float)(int)nDamage * (float)fCritFactor);
-				nDamageMirror = (int)((float)(int)nDamageMirror * (float)fCritFactor);
+				nDamage = (int)((int)nDamage * (float)fCritFactor);
+				nDamageMirror = (int)((int)nDamageMirror * (float)fCritFactor);
 			}
 		}
 		// Attacker effects are applied before guard and element scaling, so statuses land even on
@@ -2750,8 +2750,8 @@ public class CharacterStat
 		ProcessAttackerSkillEffect(csAttacker, skAttacker, acSkilltEffectAdd);
 		if (CanGuard())
 		{
-			nDamage = (int)((float)(int)nDamage * 0.5f);
-			nDamageMirror = (int)((float)(int)nDamageMirror * 0.5f);
+			nDamage = (int)((int)nDamage * 0.5f);
+			nDamageMirror = (int)((int)nDamageMirror * 0.5f);
 			m_bGuard = true;
 		}
 		ObscuredFloat fElmFactor = 1f;
@@ -2824,16 +2824,16 @@ public class CharacterStat
 		fElmFactor = (float)fElmFactor + (float)fElmBonus;
 		if ((float)fRawDamage > 1f)
 		{
-			nDamage = (int)((float)(int)nDamage * (float)fElmFactor);
-			nDamageMirror = (int)((float)(int)nDamageMirror * (float)fElmFactor);
+			nDamage = (int)((int)nDamage * (float)fElmFactor);
+			nDamageMirror = (int)((int)nDamageMirror * (float)fElmFactor);
 		}
 		// Command guard only helps when the random guard did not trigger. It keeps 40..70% of the
 		// damage.
 		if (!m_bGuard && m_bCommandGuard)
 		{
 			float fCmdGuardFactor = UnityEngine.Random.Range(0.4f, 0.7f);
-			nDamage = (int)((float)(int)nDamage * fCmdGuardFactor);
-			nDamageMirror = (int)((float)(int)nDamageMirror * fCmdGuardFactor);
+			nDamage = (int)((int)nDamage * fCmdGuardFactor);
+			nDamageMirror = (int)((int)nDamageMirror * fCmdGuardFactor);
 		}
 		nDamage.RandomizeCryptoKey();
 		if (Mathf.Abs(nDamage + nDamageMirror) > 100)
@@ -2998,7 +2998,7 @@ public class CharacterStat
 	/// </summary>
 	public float HpScale()
 	{
-		float fScale = (float)(int)m_nHp / (float)(int)GetAllHPMAX();
+		float fScale = (int)m_nHp / (float)(int)GetAllHPMAX();
 		if (fScale < 0f)
 		{
 			fScale = 0f;
