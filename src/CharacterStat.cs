@@ -454,11 +454,11 @@ public class CharacterStat
 		// not apply here.
 		if (GameUtil.JsonDataContainsKey(js, "skilleffect"))
 		{
-			JsonData js2 = js["skilleffect"];
-			for (int i = 0; i < js2.Count; i++)
+			JsonData jsSkillEffect = js["skilleffect"];
+			for (int i = 0; i < jsSkillEffect.Count; i++)
 			{
 				SkillEffect skillEffect = new SkillEffect();
-				skillEffect.Load(js2[i]);
+				skillEffect.Load(jsSkillEffect[i]);
 				m_arrSkillEffect.Add(skillEffect);
 			}
 		}
@@ -531,9 +531,9 @@ public class CharacterStat
 	/// </summary>
 	public void AddSkillForAttack(SkillEffect additionBuff, int nMultipleTurnEff = 1)
 	{
-		SkillEffect value = new SkillEffect(additionBuff);
-		value.TURNEFFECT *= nMultipleTurnEff;
-		m_arrSkillEffectForAttack.Add(value);
+		SkillEffect skillEffect = new SkillEffect(additionBuff);
+		skillEffect.TURNEFFECT *= nMultipleTurnEff;
+		m_arrSkillEffectForAttack.Add(skillEffect);
 	}
 
 	/// <summary>
@@ -1477,7 +1477,7 @@ public class CharacterStat
 	/// </summary>
 	private ObscuredInt AllEquipStat(string strStat)
 	{
-		ObscuredInt obscuredInt = 0;
+		ObscuredInt nTotal = 0;
 		if (m_arrEquipment != null)
 		{
 			for (int i = 0; i < m_arrEquipment.Count; i++)
@@ -1485,39 +1485,39 @@ public class CharacterStat
 				ItemSlot itemSlot = (ItemSlot)m_arrEquipment[i];
 				if (strStat.Equals("CRIRATE"))
 				{
-					obscuredInt += itemSlot.CRIRATE;
+					nTotal += itemSlot.CRIRATE;
 				}
 				if (strStat.Equals("HPMAX"))
 				{
-					obscuredInt += itemSlot.HPMAX;
+					nTotal += itemSlot.HPMAX;
 				}
 				if (strStat.Equals("SPIRIT"))
 				{
-					obscuredInt += itemSlot.SPIRIT;
+					nTotal += itemSlot.SPIRIT;
 				}
 				if (strStat.Equals("ATK"))
 				{
-					obscuredInt += itemSlot.ATK;
+					nTotal += itemSlot.ATK;
 				}
 				if (strStat.Equals("DEF"))
 				{
-					obscuredInt += itemSlot.DEF;
+					nTotal += itemSlot.DEF;
 				}
 				if (strStat.Equals("ACC"))
 				{
-					obscuredInt += itemSlot.ACC;
+					nTotal += itemSlot.ACC;
 				}
 				if (strStat.Equals("SPEED"))
 				{
-					obscuredInt += itemSlot.SPEED;
+					nTotal += itemSlot.SPEED;
 				}
 				if (strStat.Equals("MAG"))
 				{
-					obscuredInt += itemSlot.MAG;
+					nTotal += itemSlot.MAG;
 				}
 			}
 		}
-		return obscuredInt;
+		return nTotal;
 	}
 
 	public void printBuff()
@@ -1598,51 +1598,51 @@ public class CharacterStat
 
 	private ObscuredInt GetAllAtk()
 	{
-		ObscuredInt obscuredInt = ATK;
-		obscuredInt += AllEquipStat("ATK");
-		return obscuredInt + AllBuff("ATK");
+		ObscuredInt nTotal = ATK;
+		nTotal += AllEquipStat("ATK");
+		return nTotal + AllBuff("ATK");
 	}
 
 	private ObscuredInt GetAllACC()
 	{
-		ObscuredInt obscuredInt = ACC;
-		obscuredInt += AllEquipStat("ACC");
-		return obscuredInt + AllBuff("ACC");
+		ObscuredInt nTotal = ACC;
+		nTotal += AllEquipStat("ACC");
+		return nTotal + AllBuff("ACC");
 	}
 
 	private ObscuredInt GetAllEVD()
 	{
-		ObscuredInt obscuredInt = EVD;
-		obscuredInt += AllEquipStat("EVD");
-		return obscuredInt + AllBuff("EVD");
+		ObscuredInt nTotal = EVD;
+		nTotal += AllEquipStat("EVD");
+		return nTotal + AllBuff("EVD");
 	}
 
 	private ObscuredInt GetAllDef()
 	{
-		ObscuredInt obscuredInt = DEF;
-		obscuredInt += AllEquipStat("DEF");
-		return obscuredInt + AllBuff("DEF");
+		ObscuredInt nTotal = DEF;
+		nTotal += AllEquipStat("DEF");
+		return nTotal + AllBuff("DEF");
 	}
 
 	internal ObscuredInt GetAllSpeed()
 	{
-		ObscuredInt obscuredInt = SPEED;
-		obscuredInt += AllEquipStat("SPEED");
-		return obscuredInt + AllBuff("SPEED");
+		ObscuredInt nTotal = SPEED;
+		nTotal += AllEquipStat("SPEED");
+		return nTotal + AllBuff("SPEED");
 	}
 
 	private ObscuredInt GetAllSpirit()
 	{
-		ObscuredInt obscuredInt = SPIRIT;
-		obscuredInt += AllEquipStat("SPIRIT");
-		return obscuredInt + AllBuff("SPIRIT");
+		ObscuredInt nTotal = SPIRIT;
+		nTotal += AllEquipStat("SPIRIT");
+		return nTotal + AllBuff("SPIRIT");
 	}
 
 	private ObscuredInt GetAllMAG()
 	{
-		ObscuredInt obscuredInt = MAG;
-		obscuredInt += AllEquipStat("MAG");
-		return obscuredInt + AllBuff("MAG");
+		ObscuredInt nTotal = MAG;
+		nTotal += AllEquipStat("MAG");
+		return nTotal + AllBuff("MAG");
 	}
 
 	/// <summary>
@@ -1651,10 +1651,10 @@ public class CharacterStat
 	/// </summary>
 	public ObscuredInt GetAllHPMAX()
 	{
-		ObscuredInt obscuredInt = m_nHpMax;
-		obscuredInt += AllEquipStat("HPMAX");
-		obscuredInt += AllBuff("HPMAX");
-		return (int)((int)obscuredInt * m_fHpMaxMultiply);
+		ObscuredInt nTotal = m_nHpMax;
+		nTotal += AllEquipStat("HPMAX");
+		nTotal += AllBuff("HPMAX");
+		return (int)((int)nTotal * m_fHpMaxMultiply);
 	}
 
 	/// <summary>
@@ -1662,8 +1662,8 @@ public class CharacterStat
 	/// </summary>
 	private ObscuredInt GetAllCriRate()
 	{
-		ObscuredInt obscuredInt = m_nCriticalRate;
-		return obscuredInt + AllBuff("CRIRATE");
+		ObscuredInt nTotal = m_nCriticalRate;
+		return nTotal + AllBuff("CRIRATE");
 	}
 
 	/// <summary>
@@ -2908,19 +2908,19 @@ public class CharacterStat
 					}
 					else
 					{
-						bool flag = true;
+						bool bAddNew = true;
 						for (int l = 0; l < m_arrSkillEffect.Count; l++)
 						{
 							SkillEffect skillEffect2 = (SkillEffect)m_arrSkillEffect[l];
 							if (skillEffect2.IsSameSP_1Value(skillEffect))
 							{
-								flag = false;
+								bAddNew = false;
 								// The refresh overwrites the remaining turns rather than adding to
 								// them, and it skips the ulti/group factors and the callback.
 								skillEffect2.TURNEFFECT = skillEffect.TURNEFFECT * multipleBuffTurnEffFormArcane;
 							}
 						}
-						if (flag)
+						if (bAddNew)
 						{
 							AddBuffDebuffStat(skillEffect, currentLevel, bUlti, bGroup, multipleBuffTurnEffFormArcane);
 							if (acSkilltEffectAdd != null)
