@@ -292,8 +292,7 @@ public class CharacterStat
 		while (i >= 0)
 		{
 			SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
-			bool flag = skillEffect.IsBuff() || skillEffect.IsStatus("hiding");
-			if (flag && skillEffect.TURNEFFECT < 999 && !skillEffect.m_bPassive)
+			if ((skillEffect.IsBuff() || skillEffect.IsStatus("hiding")) && skillEffect.TURNEFFECT < 999 && !skillEffect.m_bPassive)
 			{
 				nCount++;
 			}
@@ -1662,8 +1661,7 @@ public class CharacterStat
 	/// </summary>
 	private ObscuredInt GetAllCriRate()
 	{
-		ObscuredInt nTotal = m_nCriticalRate;
-		return nTotal + AllBuff("CRIRATE");
+		return m_nCriticalRate + AllBuff("CRIRATE");
 	}
 
 	/// <summary>
@@ -1707,8 +1705,7 @@ public class CharacterStat
 
 	public ObscuredInt GetBaseDamage(CharacterStat csAttacker, GameSkill AttackerSkill)
 	{
-		ObscuredInt obscuredInt = 0;
-		return obscuredInt + (csAttacker.GetAllAtk() + AttackerSkill.ATK);
+		return csAttacker.GetAllAtk() + AttackerSkill.ATK;
 	}
 
 	/// <summary>
@@ -2970,8 +2967,7 @@ public class CharacterStat
 
 	public int GetTurnPoint()
 	{
-		int nTurnPoint = m_nTurnPoint;
-		return nTurnPoint;
+		return m_nTurnPoint;
 	}
 
 	/// <summary>
@@ -3041,8 +3037,7 @@ public class CharacterStat
 		for (int i = m_arrSkillEffect.Count - 1; i >= 0; i--)
 		{
 			SkillEffect skillEffect = (SkillEffect)m_arrSkillEffect[i];
-			bool flag = skillEffect.IsBuff() || skillEffect.IsStatus("hiding");
-			if (flag && skillEffect.TURNEFFECT < 999 && !skillEffect.m_bPassive)
+			if ((skillEffect.IsBuff() || skillEffect.IsStatus("hiding")) && skillEffect.TURNEFFECT < 999 && !skillEffect.m_bPassive)
 			{
 				m_arrSkillEffect.RemoveAt(i);
 			}
@@ -3050,8 +3045,7 @@ public class CharacterStat
 		for (int j = m_arrSkillEffectForAttack.Count - 1; j >= 0; j--)
 		{
 			SkillEffect skillEffect2 = (SkillEffect)m_arrSkillEffectForAttack[j];
-			bool flag2 = skillEffect2.IsBuff() || skillEffect2.IsStatus("hiding");
-			if (flag2 && skillEffect2.TURNEFFECT < 999 && !skillEffect2.m_bPassive)
+			if ((skillEffect2.IsBuff() || skillEffect2.IsStatus("hiding")) && skillEffect2.TURNEFFECT < 999 && !skillEffect2.m_bPassive)
 			{
 				m_arrSkillEffectForAttack.RemoveAt(j);
 			}
