@@ -1978,14 +1978,14 @@ public class CharacterStat
 	/// on this fighter's own turn. Any other string acts as "everyturn". Effects whose
 	/// DecreaseTurnEffect returns false are removed.
 	/// </summary>
-	public void DecreaseSkillEffect(string StrTye)
+	public void DecreaseSkillEffect(string strType)
 	{
 		int nTurnType = 0;
-		if (StrTye.Equals("everyturn"))
+		if (strType.Equals("everyturn"))
 		{
 			nTurnType = 0;
 		}
-		if (StrTye.Equals("ownturn"))
+		if (strType.Equals("ownturn"))
 		{
 			nTurnType = 1;
 		}
@@ -2523,7 +2523,7 @@ public class CharacterStat
 	/// sleep bonus, split per hit with the random roll, killer, hiding and crit, attacker effects,
 	/// guard, elements, command guard, and finally the cap. nElmMode may be reset to 0.
 	/// </summary>
-	public int Damage(CharacterStat csAttacker, GameSkill skAttacker, ref int nElmMode, out bool bCritical, int nHit, float fHitRate, Action<string> acSkilltEffectAdd)
+	public int Damage(CharacterStat csAttacker, GameSkill skAttacker, ref int nElmMode, out bool bCritical, int nHit, float fHitRate, Action<string> acSkillEffectAdd)
 	{
 		ObscuredFloat fAtkMargin = 0f;
 		ObscuredInt nDamage = 0;
@@ -2744,7 +2744,7 @@ public class CharacterStat
 		// Attacker effects are applied before guard and element scaling, so statuses land even on
 		// a guarded hit. m_bImmuteActive reports immunity for this hit only.
 		m_bImmuteActive = false;
-		ProcessAttackerSkillEffect(csAttacker, skAttacker, acSkilltEffectAdd);
+		ProcessAttackerSkillEffect(csAttacker, skAttacker, acSkillEffectAdd);
 		if (CanGuard())
 		{
 			nDamage = (int)((int)nDamage * 0.5f);
@@ -2867,7 +2867,7 @@ public class CharacterStat
 	/// is 0, and applies them to this fighter. A status already present only has its turns
 	/// refreshed. Immunity blocks cast effects but not debuff effects.
 	/// </summary>
-	public void ProcessAttackerSkillEffect(CharacterStat csAttacker, GameSkill skAttacker, Action<string> acSkilltEffectAdd)
+	public void ProcessAttackerSkillEffect(CharacterStat csAttacker, GameSkill skAttacker, Action<string> acSkillEffectAdd)
 	{
 		arrListSkillAttacker.Clear();
 		if (skAttacker.SKILLEFFECT != null)
@@ -2898,9 +2898,9 @@ public class CharacterStat
 					if (m_arrSkillEffect.Count == 0)
 					{
 						AddBuffDebuffStat(skillEffect, currentLevel, bUlti, bGroup, multipleBuffTurnEffFormArcane);
-						if (acSkilltEffectAdd != null)
+						if (acSkillEffectAdd != null)
 						{
-							acSkilltEffectAdd(skillEffect.SP1);
+							acSkillEffectAdd(skillEffect.SP1);
 						}
 					}
 					else
@@ -2920,9 +2920,9 @@ public class CharacterStat
 						if (bAddNew)
 						{
 							AddBuffDebuffStat(skillEffect, currentLevel, bUlti, bGroup, multipleBuffTurnEffFormArcane);
-							if (acSkilltEffectAdd != null)
+							if (acSkillEffectAdd != null)
 							{
-								acSkilltEffectAdd(skillEffect.SP1);
+								acSkillEffectAdd(skillEffect.SP1);
 							}
 						}
 					}
@@ -2935,9 +2935,9 @@ public class CharacterStat
 			if (skillEffect.UseDebuffEffect())
 			{
 				AddBuffDebuffStat(skillEffect, currentLevel, bUlti, bGroup, multipleBuffTurnEffFormArcane);
-				if (acSkilltEffectAdd != null)
+				if (acSkillEffectAdd != null)
 				{
-					acSkilltEffectAdd(skillEffect.GetBuffText());
+					acSkillEffectAdd(skillEffect.GetBuffText());
 				}
 			}
 		}
