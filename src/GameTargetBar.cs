@@ -66,10 +66,10 @@ public class GameTargetBar : MonoBehaviour
             this.m_HpShow = base.transform.Find("TargetHP").gameObject.GetComponent<GUIText>();
             this.m_HpShow.text = string.Empty;
         }
-        GUITexture component = base.transform.Find("HPBarBG").gameObject.GetComponent<GUITexture>();
+        GUITexture texHpBarBG = base.transform.Find("HPBarBG").gameObject.GetComponent<GUITexture>();
         // The background width sets where the slide-in stops, so the whole frame stays 20 pixels
         // clear of the right edge.
-        this.HpBorderSize = (int)component.pixelInset.width;
+        this.HpBorderSize = (int)texHpBarBG.pixelInset.width;
         this.bInit = true;
     }
 
@@ -105,10 +105,10 @@ public class GameTargetBar : MonoBehaviour
                 base.transform.Translate(-Time.deltaTime * 2f, 0f, 0f);
                 // Converts pixels to a 0..1 viewport x. For example, a 1000 px screen with a 300
                 // px border gives (1000-320)/1000 = 0.68.
-                float num = (float)(Screen.width - (this.HpBorderSize + 20)) / (float)Screen.width;
-                if (base.transform.position.x < num)
+                float fStopX = (float)(Screen.width - (this.HpBorderSize + 20)) / (float)Screen.width;
+                if (base.transform.position.x < fStopX)
                 {
-                    base.transform.position = new Vector3(num, base.transform.position.y, base.transform.position.z);
+                    base.transform.position = new Vector3(fStopX, base.transform.position.y, base.transform.position.z);
                     this.m_nState = 2;
                 }
             }
@@ -150,22 +150,22 @@ public class GameTargetBar : MonoBehaviour
             this.m_fScaleTarget = (float)(int)this.m_gcOwner.chStat.HP / (float)(int)this.m_gcOwner.chStat.HPMAX;
             GameUtil.MoveToLimit(ref this.m_fScale, this.m_fScaleTarget, 3f);
             Rect pixelInset = this.m_HpBarDamage.pixelInset;
-            int num2 = (int)((float)this.HpSize * this.m_fScale);
+            int nDamageWidth = (int)((float)this.HpSize * this.m_fScale);
             // Negative HP would give a negative width, so it is clamped to zero.
-            if (num2 < 0)
+            if (nDamageWidth < 0)
             {
-                num2 = 0;
+                nDamageWidth = 0;
             }
-            pixelInset.Set(pixelInset.x, pixelInset.y, (float)num2, pixelInset.height);
+            pixelInset.Set(pixelInset.x, pixelInset.y, (float)nDamageWidth, pixelInset.height);
             this.m_HpBarDamage.pixelInset = pixelInset;
         }
         Rect pixelInset2 = this.m_HpBar.pixelInset;
-        int num3 = (int)((float)this.HpSize * this.m_fScaleTarget);
-        if (num3 < 0)
+        int nHpWidth = (int)((float)this.HpSize * this.m_fScaleTarget);
+        if (nHpWidth < 0)
         {
-            num3 = 0;
+            nHpWidth = 0;
         }
-        pixelInset2.Set(pixelInset2.x, pixelInset2.y, (float)num3, pixelInset2.height);
+        pixelInset2.Set(pixelInset2.x, pixelInset2.y, (float)nHpWidth, pixelInset2.height);
         this.m_HpBar.pixelInset = pixelInset2;
         if (this.m_foldTarget != this.m_fScaleTarget && this.m_fDelay > 0f)
         {

@@ -100,11 +100,10 @@ public class GameTargetBar3D : MonoBehaviour
             this.EnableBossAngry(false);
             if (!this.m_gcOwner.ELM.Equals(string.Empty))
             {
-                UnityEngine.Object[] array = Resources.LoadAll("Battle_UI/hp/hero/overHeadGage", typeof(Sprite));
-                UnityEngine.Object[] array2 = array;
-                for (int i = 0; i < array2.Length; i++)
+                UnityEngine.Object[] arrGageSprite = Resources.LoadAll("Battle_UI/hp/hero/overHeadGage", typeof(Sprite));
+                for (int i = 0; i < arrGageSprite.Length; i++)
                 {
-                    UnityEngine.Object @object = array2[i];
+                    UnityEngine.Object @object = arrGageSprite[i];
                     if (@object.name == "lv" + this.m_gcOwner.ELM)
                     {
                         this.m_LevelBorder.sprite = (Sprite)@object;
@@ -114,7 +113,7 @@ public class GameTargetBar3D : MonoBehaviour
             }
             this.m_level = base.transform.Find("OBJ/Level").gameObject.GetComponent<TypogenicText>();
             this.m_level.Text = string.Empty + this.m_gcOwner.CurrentLevel;
-            TypogenicText component = base.transform.Find("OBJ/target").gameObject.GetComponent<TypogenicText>();
+            TypogenicText txtTarget = base.transform.Find("OBJ/target").gameObject.GetComponent<TypogenicText>();
             this.m_name.Text = this.m_gcOwner.NAME.ToUpper();
             this.bInit = true;
             this.bShow = true;
@@ -139,8 +138,8 @@ public class GameTargetBar3D : MonoBehaviour
             this.m_bShowAngry = bTrue;
             this.m_hpbossEffect.SetActive(bTrue);
         }
-        Animator component = this.m_HpBar.GetComponent<Animator>();
-        if (component != null)
+        Animator animHpBar = this.m_HpBar.GetComponent<Animator>();
+        if (animHpBar != null)
         {
             this.m_HpBar.GetComponent<Animator>().enabled = bTrue;
             this.m_HpBar.GetComponent<Animator>().Play(0);
@@ -155,10 +154,10 @@ public class GameTargetBar3D : MonoBehaviour
     {
         this.m_fShowTotalDamage = 0f;
         this.m_nTotalDamage += nDamage;
-        TypogenicText component = base.transform.Find("OBJ/total_damage").gameObject.GetComponent<TypogenicText>();
+        TypogenicText txtTotalDamageLabel = base.transform.Find("OBJ/total_damage").gameObject.GetComponent<TypogenicText>();
         Vector3 position = this.m_textTotalDamage.transform.position;
         // Places the number just right of the label by adding the label's text width to its x.
-        position.x = component.transform.position.x + component.Width;
+        position.x = txtTotalDamageLabel.transform.position.x + txtTotalDamageLabel.Width;
         this.m_textTotalDamage.transform.position = position;
         this.m_textTotalDamage.gameObject.transform.parent.gameObject.SetActive(true);
         this.m_textTotalDamage.Text = " " + this.m_nTotalDamage;

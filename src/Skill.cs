@@ -39,13 +39,13 @@ internal class GameItemSkill
 		this.m_nAtk = int.Parse(js["atk"].ToString());
 		this.m_nAcc = int.Parse(js["acc"].ToString());
 		this.m_nHeal = int.Parse(js["heal"].ToString());
-		JsonData jsonData = js["skilleffect"];
-		if (jsonData.Count > 0)
+		JsonData jsSkillEffect = js["skilleffect"];
+		if (jsSkillEffect.Count > 0)
 		{
-			this.m_SkillEffect = new SkillEffect[jsonData.Count];
-			for (int i = 0; i < jsonData.Count; i++)
+			this.m_SkillEffect = new SkillEffect[jsSkillEffect.Count];
+			for (int i = 0; i < jsSkillEffect.Count; i++)
 			{
-				this.m_SkillEffect[i] = HeroDataBase.SkillEffectUse(jsonData[i].ToString());
+				this.m_SkillEffect[i] = HeroDataBase.SkillEffectUse(jsSkillEffect[i].ToString());
 			}
 		}
 	}
@@ -555,16 +555,16 @@ public class GameSkill
 		this.m_strIconName = js["icon"].ToString();
 		if (GameUtil.JsonDataContainsKey(js, "skilleffects"))
 		{
-			JsonData jsonData = js["skilleffects"];
-			if (jsonData.Count > 0)
+			JsonData jsSkillEffects = js["skilleffects"];
+			if (jsSkillEffects.Count > 0)
 			{
-				this.m_SpecialAttack = new SkillEffect[jsonData.Count];
-				int num = 0;
-				for (int i = 0; i < jsonData.Count; i++)
+				this.m_SpecialAttack = new SkillEffect[jsSkillEffects.Count];
+				int nEffect = 0;
+				for (int i = 0; i < jsSkillEffects.Count; i++)
 				{
-					string text2 = jsonData[i].ToString();
-					this.m_SpecialAttack[num] = HeroDataBase.SkillEffectUse(text2);
-					num++;
+					string strEffectId = jsSkillEffects[i].ToString();
+					this.m_SpecialAttack[nEffect] = HeroDataBase.SkillEffectUse(strEffectId);
+					nEffect++;
 				}
 			}
 		}
@@ -572,8 +572,8 @@ public class GameSkill
 
 	internal UnityEngine.Sprite GetSprite(int n = 0)
 	{
-		string text = this.m_strIconName + "_" + (n + 1);
-		return (UnityEngine.Sprite)ABLoader.Load("skill_icon", text, typeof(UnityEngine.Sprite));
+		string strSpriteName = this.m_strIconName + "_" + (n + 1);
+		return (UnityEngine.Sprite)ABLoader.Load("skill_icon", strSpriteName, typeof(UnityEngine.Sprite));
 	}
 
 	public SkillEffect[] SpATK
@@ -586,7 +586,7 @@ public class GameSkill
 
 	public int GetPiercingValue(int nType = 0)
 	{
-		string[] array = new string[]
+		string[] arrPiercingType = new string[]
 		{
 			"piercing def",
 			"piercing spr",
@@ -596,7 +596,7 @@ public class GameSkill
 		{
 			for (int i = 0; i < this.SpATK.Length; i++)
 			{
-				if (this.SpATK[i].UseImidiateEffect(array[nType]))
+				if (this.SpATK[i].UseImidiateEffect(arrPiercingType[nType]))
 				{
 					return this.SpATK[i].SP2I;
 				}
@@ -684,12 +684,12 @@ public class GameSkill
 
 	public void RestoreTurn()
 	{
-		int num = 1;
+		int nRestore = 1;
 		if (!GamePlay.m_bUseCoolDown)
 		{
-			num = 10000;
+			nRestore = 10000;
 		}
-		this.m_nTurn += num;
+		this.m_nTurn += nRestore;
 	}
 
 	public void ResetTurn()
@@ -757,75 +757,75 @@ public class GameSkill
 
 	public string SkillDetailText()
 	{
-		string text = string.Empty;
+		string strDetail = string.Empty;
 		if (this.m_atkType == 0 && this.m_nHeal == 0 && this.m_nAttack > 0)
 		{
-			text += GameUtil.TEXT("skill_info_type_physical");
+			strDetail += GameUtil.TEXT("skill_info_type_physical");
 		}
 		else if (this.m_atkType == 1 && this.m_nHeal == 0 && this.m_nAttack > 0)
 		{
-			text += GameUtil.TEXT("skill_info_type_magic");
+			strDetail += GameUtil.TEXT("skill_info_type_magic");
 		}
 		if (this.m_nTargetType == GameSkill.TARGET._ALLY)
 		{
-			text = text + GameUtil.TEXT("skill_info_target_ally") + "\n";
+			strDetail = strDetail + GameUtil.TEXT("skill_info_target_ally") + "\n";
 		}
 		if (this.m_nTargetType == GameSkill.TARGET._FOE)
 		{
-			text = text + GameUtil.TEXT("skill_info_target_1_enemy") + "\n";
+			strDetail = strDetail + GameUtil.TEXT("skill_info_target_1_enemy") + "\n";
 		}
 		if (this.m_nTargetType == GameSkill.TARGET._GROUP_FOE)
 		{
-			text = text + GameUtil.TEXT("skill_info_target_group_enemy") + "\n";
+			strDetail = strDetail + GameUtil.TEXT("skill_info_target_group_enemy") + "\n";
 		}
 		if (this.m_nTargetType == GameSkill.TARGET._SELF)
 		{
-			text = text + GameUtil.TEXT("skill_info_target_self") + "\n";
+			strDetail = strDetail + GameUtil.TEXT("skill_info_target_self") + "\n";
 		}
 		if (this.m_nTargetType == GameSkill.TARGET._GROUP_ALLY)
 		{
-			text = text + GameUtil.TEXT("skill_info_target_ally_group") + "\n";
+			strDetail = strDetail + GameUtil.TEXT("skill_info_target_ally_group") + "\n";
 		}
-		bool flag = false;
+		bool bHasStat = false;
 		if (this.m_nAttack > 0)
 		{
-			flag = true;
+			bHasStat = true;
 			if (this.skillType == 0)
 			{
-				text += GameUtil.TEXT("skill_info_attack", (int)this.m_nAttack);
+				strDetail += GameUtil.TEXT("skill_info_attack", (int)this.m_nAttack);
 			}
 			else if (this.skillType == 1)
 			{
-				text += GameUtil.TEXT("skill_info_magic", (int)this.m_nAttack);
+				strDetail += GameUtil.TEXT("skill_info_magic", (int)this.m_nAttack);
 			}
 		}
 		if (this.m_nAcc > 0)
 		{
-			flag = true;
-			text += GameUtil.TEXT("skill_info_accuracy", (int)this.m_nAcc);
+			bHasStat = true;
+			strDetail += GameUtil.TEXT("skill_info_accuracy", (int)this.m_nAcc);
 		}
 		if (this.m_nHeal > 0)
 		{
-			flag = true;
-			text += GameUtil.TEXT("skill_info_heal", (int)this.m_nHeal);
+			bHasStat = true;
+			strDetail += GameUtil.TEXT("skill_info_heal", (int)this.m_nHeal);
 		}
 		if (this.SKILLEFFECT != null)
 		{
-			if (flag)
+			if (bHasStat)
 			{
-				text += "\n";
+				strDetail += "\n";
 			}
 			for (int i = 0; i < this.SKILLEFFECT.Length; i++)
 			{
 				SkillEffect skillEffect = this.SKILLEFFECT[i];
-				text += skillEffect.SkillEffectDetailText(this.m_nSkillType == 0);
+				strDetail += skillEffect.SkillEffectDetailText(this.m_nSkillType == 0);
 				if (i < this.SKILLEFFECT.Length - 1)
 				{
-					text += "\n";
+					strDetail += "\n";
 				}
 			}
 		}
-		return text;
+		return strDetail;
 	}
 
 	public List<byte> Muskcehc()
