@@ -11,30 +11,28 @@ public class SceneCharacterM : SceneManage
 		base.Start();
 		// Defaults are 3.2 and 44; on a 4:3 screen both widen to 3.8 and 50 so the view still
 		// fits.
-		float num = 3.2f;
-		float num2 = 44f;
+		float fOrthographicSize = 3.2f;
+		float fFieldOfView = 44f;
 		if (GameUtil.IsRatio4_3())
 		{
-			num = 3.8f;
-			num2 = 50f;
+			fOrthographicSize = 3.8f;
+			fFieldOfView = 50f;
 		}
 		// Every camera tagged ui_cam is resized; tagged objects without a Camera are skipped.
-		GameObject[] array = GameObject.FindGameObjectsWithTag("ui_cam");
-		foreach (GameObject gameObject in array)
+		foreach (GameObject goUiCam in GameObject.FindGameObjectsWithTag("ui_cam"))
 		{
-			Camera component = gameObject.GetComponent<Camera>();
-			if (component != null)
+			Camera camUi = goUiCam.GetComponent<Camera>();
+			if (camUi != null)
 			{
-				component.orthographicSize = num;
+				camUi.orthographicSize = fOrthographicSize;
 			}
 		}
-		GameObject[] array2 = GameObject.FindGameObjectsWithTag("3d_cam");
-		foreach (GameObject gameObject2 in array2)
+		foreach (GameObject go3dCam in GameObject.FindGameObjectsWithTag("3d_cam"))
 		{
-			Camera component2 = gameObject2.GetComponent<Camera>();
-			if (component2 != null)
+			Camera cam3d = go3dCam.GetComponent<Camera>();
+			if (cam3d != null)
 			{
-				component2.fieldOfView = num2;
+				cam3d.fieldOfView = fFieldOfView;
 			}
 		}
 		StoryRuntime.Get().RunStory();

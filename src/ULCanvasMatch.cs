@@ -14,20 +14,20 @@ public class ULCanvasMatch : MonoBehaviour
 
 	private void CheckCanvasMatchWidthOrHeight()
 	{
-		float num = float.Parse(GameUtil.GetAspect());
-		float num2 = 0f;
+		float fAspect = float.Parse(GameUtil.GetAspect());
+		float fMatch = 0f;
 		// Maps the aspect linearly between the bounds, clamped to 0..1: 1.88 with 1.76..2 gives
 		// 0.5.
-		num2 = (num - this.m_fMinAspect) / (this.m_fMaxAspect - this.m_fMinAspect);
-		if (num2 > 1f)
+		fMatch = (fAspect - this.m_fMinAspect) / (this.m_fMaxAspect - this.m_fMinAspect);
+		if (fMatch > 1f)
 		{
-			num2 = 1f;
+			fMatch = 1f;
 		}
-		else if (num2 < 0f)
+		else if (fMatch < 0f)
 		{
-			num2 = 0f;
+			fMatch = 0f;
 		}
-		base.transform.GetComponent<CanvasScaler>().matchWidthOrHeight = num2;
+		base.transform.GetComponent<CanvasScaler>().matchWidthOrHeight = fMatch;
 	}
 
 	public float m_fMinAspect = 1.76f;
