@@ -130,17 +130,17 @@ public class SceneEditScript : MonoBehaviour
 	{
 		TextAsset textAsset = Resources.Load("data/" + this.strNameChar) as TextAsset;
 		JsonReader reader = new JsonReader(textAsset.ToString());
-		JsonData jsonData = JsonMapper.ToObject(reader);
-		JsonData jsonData2 = jsonData["data"];
-		string json = jsonData2["prefabs"].ToString();
-		JsonData jsonData3 = jsonData2["skill"];
-		for (int i = 0; i < jsonData3.Count; i++)
+		JsonData jsRoot = JsonMapper.ToObject(reader);
+		JsonData jsData = jsRoot["data"];
+		string strPrefab = jsData["prefabs"].ToString();
+		JsonData jsSkills = jsData["skill"];
+		for (int i = 0; i < jsSkills.Count; i++)
 		{
-			JsonData jsSkill = jsonData3[i];
+			JsonData jsSkill = jsSkills[i];
 			SceneEditScript.skillEdit[i] = new SceneEditScript.SkillEdit(jsSkill);
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Character/" + json)) as GameObject;
-		this.gCharacter = gameObject.GetComponent<GameCharacter>();
+		GameObject goCharacter = UnityEngine.Object.Instantiate(Resources.Load("Character/" + strPrefab)) as GameObject;
+		this.gCharacter = goCharacter.GetComponent<GameCharacter>();
 		this.gCharacter.m_bModelOnly = true;
 	}
 
@@ -216,10 +216,10 @@ public class SceneEditScript : MonoBehaviour
 		else if (this.nState == 3)
 		{
 			this.gCharacter.Move();
-			Vector3 v2 = this.vStart - this.gCharacter.transform.position;
-			v2.y = 0f;
+			Vector3 vToStart = this.vStart - this.gCharacter.transform.position;
+			vToStart.y = 0f;
 			// Arrival tolerance is 0.1 units on the ground plane.
-			if (v2.magnitude < 0.1f)
+			if (vToStart.magnitude < 0.1f)
 			{
 
 				this.gCharacter.CrossFadeAnimate("Idle");

@@ -57,10 +57,10 @@ public class SceneShadowCheck : MonoBehaviour
 	/// </summary>
 	private void ChangeShadow(string ip)
 	{
-		int num = 1;
-		if (int.TryParse(ip, out num) && num > 0 && this.gameC != null)
+		int nPercent = 1;
+		if (int.TryParse(ip, out nPercent) && nPercent > 0 && this.gameC != null)
 		{
-			this.gameC.ChangeShadowSize(num / 100f);
+			this.gameC.ChangeShadowSize(nPercent / 100f);
 		}
 	}
 
@@ -100,11 +100,10 @@ public class SceneShadowCheck : MonoBehaviour
 			{
 				if (Input.GetMouseButton(0))
 				{
-					Vector3 vector = this.vOldMouse - Input.mousePosition;
-					float num = vector.x * 1.3f;
-					if (Mathf.Abs(vector.x) > 5f)
+					Vector3 vDrag = this.vOldMouse - Input.mousePosition;
+					if (Mathf.Abs(vDrag.x) > 5f)
 					{
-						this.gameC.transform.Rotate(0f, 1.3f * vector.x, 0f);
+						this.gameC.transform.Rotate(0f, 1.3f * vDrag.x, 0f);
 					}
 					this.vOldMouse = Input.mousePosition;
 				}
@@ -192,10 +191,10 @@ public class SceneShadowCheck : MonoBehaviour
 	public void OnSearch()
 	{
 		// -1 means no hero has that name, and nothing changes.
-		int num = HeroDataBase.CharDataId(this.ipHeroName.text);
-		if (num > -1)
+		int nHeroId = HeroDataBase.CharDataId(this.ipHeroName.text);
+		if (nHeroId > -1)
 		{
-			this.m_nHeroId = num;
+			this.m_nHeroId = nHeroId;
 			this.ChangeHero();
 		}
 	}
@@ -226,8 +225,8 @@ public class SceneShadowCheck : MonoBehaviour
 			this.gameC.m_bModelOnly = true;
 			this.gameC.m_bShadow = true;
 			// Shown as a truncated percentage to match ChangeShadow's input, so 0.755 becomes 75.
-			int num = (int)((float)this.gameC.SHADOW * 100f);
-			this.ipShadow.text = string.Empty + num;
+			int nShadowPercent = (int)(this.gameC.SHADOW * 100f);
+			this.ipShadow.text = string.Empty + nShadowPercent;
 			this.TextData.text = string.Concat(new object[]
 			{
 				"Shadow : ",

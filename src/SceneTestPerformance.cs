@@ -38,21 +38,21 @@ public class SceneTestPerformance : MonoBehaviour
 			Touch touch = Input.GetTouch(0);
 			Vector2 position = touch.position;
 			Vector2 position2 = Input.GetTouch(1).position;
-			float num = Vector2.Distance(position, position2);
+			float fPinchDistance = Vector2.Distance(position, position2);
 			if (!this.bFirstTouch)
 			{
-				this.fDistance = num;
+				this.fDistance = fPinchDistance;
 				this.bFirstTouch = true;
 			}
-			if (num < this.fDistance)
+			if (fPinchDistance < this.fDistance)
 			{
 				Camera.main.transform.Translate(0f, 0f, 0.5f);
 			}
-			if (num > this.fDistance)
+			if (fPinchDistance > this.fDistance)
 			{
 				Camera.main.transform.Translate(0f, 0f, -0.5f);
 			}
-			this.fDistance = num;
+			this.fDistance = fPinchDistance;
 		}
 		else
 		{
