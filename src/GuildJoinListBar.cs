@@ -104,10 +104,10 @@ public class GuildJoinListBar : GameListItem
 	}
 	void OnInfoButtonClick(GameObject go)
 	{
-		GameObject obj = (GameObject) Instantiate(Resources.Load("UI/guild/guild_member_info_box"));
+		GameObject goInfoBox = (GameObject) Instantiate(Resources.Load("UI/guild/guild_member_info_box"));
 		// The info box is parented to the root, so it is not tied to this bar's lifetime.
-		obj.transform.parent = this.transform.root;
-		obj.GetComponent<GuildMemberInfoBox>().SetGuildId(m_nGuildId);
+		goInfoBox.transform.parent = this.transform.root;
+		goInfoBox.GetComponent<GuildMemberInfoBox>().SetGuildId(m_nGuildId);
 	}
 
 

@@ -154,16 +154,16 @@ public class GuildQuestBar : GameListItem
 		}
 		// Defaults of 0 of 1 and status 0 stand if check_mission is missing or malformed; the
 		// exception is swallowed, so the row shows as in progress.
-		JsonData jsonData = jsDat["check_mission"];
-		int num = 0;
-		int num2 = 1;
-		int num3 = 0;
+		JsonData jsCheckMission = jsDat["check_mission"];
+		int nCurrentMission = 0;
+		int nMaxMission = 1;
+		int nStatus = 0;
 		try
 		{
-			num = int.Parse(jsonData["current_mision"].ToString());
-			num2 = int.Parse(jsonData["max_mission"].ToString());
-			num3 = int.Parse(jsonData["status"].ToString());
-			isReceived = bool.Parse(jsonData["is_recieved"].ToString());
+			nCurrentMission = int.Parse(jsCheckMission["current_mision"].ToString());
+			nMaxMission = int.Parse(jsCheckMission["max_mission"].ToString());
+			nStatus = int.Parse(jsCheckMission["status"].ToString());
+			isReceived = bool.Parse(jsCheckMission["is_recieved"].ToString());
 		}
 		catch (Exception)
 		{
@@ -171,7 +171,7 @@ public class GuildQuestBar : GameListItem
 		m_goRecieved.SetActive(false);
 		// Status 0 means in progress: gauge and shortcut. Otherwise a received quest shows the
 		// received mark, and an unreceived one shows the claim button.
-		if (num3 == 0)
+		if (nStatus == 0)
 		{
 			m_btAccept.Hide();
 			m_guage.gameObject.SetActive(true);
@@ -217,7 +217,7 @@ public class GuildQuestBar : GameListItem
 		}
 		// The gauge is set in every state, even when hidden, so it is current if the row is
 		// reused.
-		m_guage.SetValue(num, num2, 0);
+		m_guage.SetValue(nCurrentMission, nMaxMission, 0);
 		m_guage.ShowImidiate();
 		// Stored last, so a claim during this call would still use the previous row's callback.
 		m_actRefreashListCB = RefreashListCB;
@@ -315,17 +315,17 @@ public class GuildQuestBar : GameListItem
 				// The popup is shared through a static field so every bar's Update sees it and
 				// blocks further claims.
 				GuildQuestBox.m_ItmShow = UnityEngine.Object.Instantiate(original, new Vector3(0f, 0f, -12f), Quaternion.identity);
-				CraftItemDisplay component = GuildQuestBox.m_ItmShow.GetComponent<CraftItemDisplay>();
-				component.SetItemData(m_strRewardType1, m_strItemId1, m_nNumItm1);
+				CraftItemDisplay craftItemDisplay = GuildQuestBox.m_ItmShow.GetComponent<CraftItemDisplay>();
+				craftItemDisplay.SetItemData(m_strRewardType1, m_strItemId1, m_nNumItm1);
 				if (IsHaveTwoReward())
 				{
 					// With two rewards, closing the first popup builds the second; the list
 					// refresh runs only after the last one.
-					component.m_cbOK = ShowSecond;
+					craftItemDisplay.m_cbOK = ShowSecond;
 				}
 				else
 				{
-					component.m_cbOK = m_actRefreashListCB;
+					craftItemDisplay.m_cbOK = m_actRefreashListCB;
 				}
 				// Kept inactive so it appears only after loading finishes in WaitLoadReallyDone.
 				GuildQuestBox.m_ItmShow.SetActive(false);
@@ -355,9 +355,9 @@ public class GuildQuestBar : GameListItem
 	{
 		GameObject original = (GameObject)Resources.Load("UI/itemPlay/itemDisplayEffect");
 		GuildQuestBox.m_ItmShow = UnityEngine.Object.Instantiate(original, new Vector3(0f, 0f, -12f), Quaternion.identity);
-		CraftItemDisplay component = GuildQuestBox.m_ItmShow.GetComponent<CraftItemDisplay>();
-		component.SetItemData(m_strRewardType2, m_strItemId2, m_nNumItm2);
-		component.m_cbOK = m_actRefreashListCB;
+		CraftItemDisplay craftItemDisplay = GuildQuestBox.m_ItmShow.GetComponent<CraftItemDisplay>();
+		craftItemDisplay.SetItemData(m_strRewardType2, m_strItemId2, m_nNumItm2);
+		craftItemDisplay.m_cbOK = m_actRefreashListCB;
 		GuildQuestBox.m_ItmShow.SetActive(false);
 	}
 }

@@ -51,7 +51,7 @@ public class GuildRequestBar : GameListItem
 		m_nGuildId = nGuildId;
 		BtInit();
 		// hff is the applicant's lead hero; when it is null, the hero panel is hidden.
-		JsonData jsonData = m_jsData["hff"];
+		JsonData jsLeadHero = m_jsData["hff"];
 		if (textName == null)
 		{
 			textName = base.transform.Find("player_info/text_name").GetComponent<TextMesh>();
@@ -67,19 +67,19 @@ public class GuildRequestBar : GameListItem
 		textName.text = m_jsData["dn"].ToString();
 		textLevel.Text = GameUtil.TEXT("heroes_detail_level") + " " + m_jsData["lv"].ToString();
 		textLoginTime.Text = GameUtil.TEXT("last_login", m_jsData["last_connect"].ToString());
-		string text = "0";
-		int num = 0;
-		if (jsonData != null)
+		string strHeroId = "0";
+		int nHeroExp = 0;
+		if (jsLeadHero != null)
 		{
 			base.transform.Find("hero_info").gameObject.SetActive(true);
-			text = jsonData["hid"].ToString();
-			num = int.Parse(jsonData["exp"].ToString());
-			JsonData skl = jsonData["sk"];
-			JsonData eqpList = jsonData["eq"];
-			GameCharacterData gameCharacterData = HeroDataBase.CharData("he" + text);
+			strHeroId = jsLeadHero["hid"].ToString();
+			nHeroExp = int.Parse(jsLeadHero["exp"].ToString());
+			JsonData skl = jsLeadHero["sk"];
+			JsonData eqpList = jsLeadHero["eq"];
+			GameCharacterData gameCharacterData = HeroDataBase.CharData("he" + strHeroId);
 			textHeroLevel = base.transform.Find("hero_info/text_level").GetComponent<TypogenicText>();
 			// The displayed level is GetLevel's result plus one.
-			textHeroLevel.Text = GameUtil.TEXT("heroes_detail_level") + " " + (gameCharacterData.GetLevel(num) + 1);
+			textHeroLevel.Text = GameUtil.TEXT("heroes_detail_level") + " " + (gameCharacterData.GetLevel(nHeroExp) + 1);
 			base.transform.Find("hero_info/icon").GetComponent<SpriteRenderer>().sprite = gameCharacterData.GetCharIcon();
 			base.transform.Find("hero_info/element").GetComponent<SpriteRenderer>().sprite = gameCharacterData.GetElementIcon();
 			// Rank names map to 1 through 7 stars; an unknown rank shows 1.
@@ -169,8 +169,7 @@ public class GuildRequestBar : GameListItem
 				{
 					// req_accept false means the applicant has already joined a guild; the list is
 					// refreshed anyway.
-					bool flag = bool.Parse(jsData["req_accept"].ToString());
-					if (!flag)
+					if (!bool.Parse(jsData["req_accept"].ToString()))
 					{
 						GameUtil.ShowMessageBox(GameUtil.TEXT("ERROR"), GameUtil.TEXT("request_already_have_guild"), null, "UI_12");
 					}

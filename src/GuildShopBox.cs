@@ -127,9 +127,9 @@ public class GuildShopBox : GameListView
 	private void OnBuyClick(GameItemData itmUse)
 	{
 		GameUtil.ShowBuyDialog();
-		DialogBuy component = GameUtil.gd.GetComponent<DialogBuy>();
-		component.InitItem(itmUse, "guild");
-		component.SetBuyCallback(CBBuy);
+		DialogBuy dlgBuy = GameUtil.gd.GetComponent<DialogBuy>();
+		dlgBuy.InitItem(itmUse, "guild");
+		dlgBuy.SetBuyCallback(CBBuy);
 		// Puts the buy dialog on the UI_2 layer and in front of the list at z = -5.
 		GameUtil.gd.ChangeLayers(LayerMask.NameToLayer("UI_2"));
 		GameUtil.gd.transform.position = new Vector3(0f, 0f, -5f);

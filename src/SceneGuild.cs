@@ -94,12 +94,12 @@ public class SceneGuild : SceneManage
 		if (access)
 		{
 			JsonReader reader = new JsonReader(result);
-			JsonData jsonData = JsonMapper.ToObject(reader);
+			JsonData jsResult = JsonMapper.ToObject(reader);
 			// Anything other than status "1" is ignored with no message; only a failed request
 			// shows an error.
-			if (jsonData["status"].ToString() == "1")
+			if (jsResult["status"].ToString() == "1")
 			{
-				JsonData data = jsonData["data"];
+				JsonData data = jsResult["data"];
 				GamePlay.data.UpdateGameSave(data, true);
 				bool haveGuild = SceneGuild.m_bHaveGuild;
 				SceneGuild.m_bHaveGuild = bool.Parse(data["have_guild"].ToString());
