@@ -28,17 +28,17 @@ public class ResultArenaDialog : MonoBehaviour
 
     public void ShowVictoryScore()
     {
-        GameObject obj = transform.Find("DLG/victory_score").gameObject;
-        obj.SetActive(true);
+        GameObject goVictoryScore = transform.Find("DLG/victory_score").gameObject;
+        goVictoryScore.SetActive(true);
 
-        GameObject  obj2    = transform.Find("DLG/victory_rank").gameObject;
-        obj2.SetActive(false);
+        GameObject  goVictoryRank    = transform.Find("DLG/victory_rank").gameObject;
+        goVictoryRank.SetActive(false);
 
-        GameObject obj3 = transform.Find("DLG/defeat_score").gameObject;
-        obj3.SetActive(false);
+        GameObject goDefeatScore = transform.Find("DLG/defeat_score").gameObject;
+        goDefeatScore.SetActive(false);
 
-        GameObject obj4 = transform.Find("DLG/defeat_rank").gameObject;
-        obj4.SetActive(false);
+        GameObject goDefeatRank = transform.Find("DLG/defeat_rank").gameObject;
+        goDefeatRank.SetActive(false);
 
         TypogenicText       textScore = transform.Find("DLG/victory_score/text_score_num").GetComponent<TypogenicText>();
         TypogenicText       textPoint = transform.Find("DLG/victory_score/text_point_num").GetComponent<TypogenicText>();
@@ -49,32 +49,32 @@ public class ResultArenaDialog : MonoBehaviour
 
     public void ShowVictoryRank()
     {
-        GameObject obj = transform.Find("DLG/victory_score").gameObject;
-        obj.SetActive(false);
+        GameObject goVictoryScore = transform.Find("DLG/victory_score").gameObject;
+        goVictoryScore.SetActive(false);
 
-        GameObject obj2 = transform.Find("DLG/victory_rank").gameObject;
-        obj2.SetActive(true);
+        GameObject goVictoryRank = transform.Find("DLG/victory_rank").gameObject;
+        goVictoryRank.SetActive(true);
 
-        GameObject obj3 = transform.Find("DLG/defeat_score").gameObject;
-        obj3.SetActive(false);
+        GameObject goDefeatScore = transform.Find("DLG/defeat_score").gameObject;
+        goDefeatScore.SetActive(false);
 
-        GameObject obj4 = transform.Find("DLG/defeat_rank").gameObject;
-        obj4.SetActive(false);
+        GameObject goDefeatRank = transform.Find("DLG/defeat_rank").gameObject;
+        goDefeatRank.SetActive(false);
     }
 
     public void ShowDefeatScore()
     {
-        GameObject obj = transform.Find("DLG/victory_score").gameObject;
-        obj.SetActive(false);
+        GameObject goVictoryScore = transform.Find("DLG/victory_score").gameObject;
+        goVictoryScore.SetActive(false);
 
-        GameObject obj2 = transform.Find("DLG/victory_rank").gameObject;
-        obj2.SetActive(false);
+        GameObject goVictoryRank = transform.Find("DLG/victory_rank").gameObject;
+        goVictoryRank.SetActive(false);
 
-        GameObject obj3 = transform.Find("DLG/defeat_score").gameObject;
-        obj3.SetActive(true);
+        GameObject goDefeatScore = transform.Find("DLG/defeat_score").gameObject;
+        goDefeatScore.SetActive(true);
 
-        GameObject obj4 = transform.Find("DLG/defeat_rank").gameObject;
-        obj4.SetActive(false);
+        GameObject goDefeatRank = transform.Find("DLG/defeat_rank").gameObject;
+        goDefeatRank.SetActive(false);
 
         TypogenicText       textScore = transform.Find("DLG/defeat_score/text_score_num").GetComponent<TypogenicText>();
         textScore.Text = GamePlay.ArenaResultScore(0);
@@ -82,17 +82,17 @@ public class ResultArenaDialog : MonoBehaviour
 
     public void ShowDefeatRank()
     {
-        GameObject obj = transform.Find("DLG/victory_score").gameObject;
-        obj.SetActive(false);
+        GameObject goVictoryScore = transform.Find("DLG/victory_score").gameObject;
+        goVictoryScore.SetActive(false);
 
-        GameObject obj2 = transform.Find("DLG/victory_rank").gameObject;
-        obj2.SetActive(false);
+        GameObject goVictoryRank = transform.Find("DLG/victory_rank").gameObject;
+        goVictoryRank.SetActive(false);
 
-        GameObject obj3 = transform.Find("DLG/defeat_score").gameObject;
-        obj3.SetActive(false);
+        GameObject goDefeatScore = transform.Find("DLG/defeat_score").gameObject;
+        goDefeatScore.SetActive(false);
 
-        GameObject obj4 = transform.Find("DLG/defeat_rank").gameObject;
-        obj4.SetActive(true);
+        GameObject goDefeatRank = transform.Find("DLG/defeat_rank").gameObject;
+        goDefeatRank.SetActive(true);
     }
 
     public void dlgReady()
