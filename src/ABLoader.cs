@@ -501,39 +501,39 @@ public class ABLoader
     /// Returns null until a download pass has finished. The indexer throws if the bundle is not
     /// loaded.
     /// </summary>
-    public static Object[] LoadAll(string str)
+    public static Object[] LoadAll(string strBundleName)
     {
         if (!IsReady())
         {
             return null;
         }
 
-        AssetBundle obj = m_lstBundle[str];
+        AssetBundle bundle = m_lstBundle[strBundleName];
 
-        return obj.LoadAllAssets();
+        return bundle.LoadAllAssets();
     }
 
     /// <summary>
     /// Does nothing until ready. Entries whose value is null are left in the table.
     /// </summary>
-    public static void Unload(string str, bool bForceDeleteObj = true)
+    public static void Unload(string strBundleName, bool bForceDeleteObj = true)
     {
         if (!IsReady())
         {
             return;
         }
 
-        if (m_lstBundle.ContainsKey(str))
+        if (m_lstBundle.ContainsKey(strBundleName))
         {
-            AssetBundle obj = m_lstBundle[str];
+            AssetBundle bundle = m_lstBundle[strBundleName];
      
-            if (obj != null)
+            if (bundle != null)
             {
-                m_lstBundle[str] = null;
+                m_lstBundle[strBundleName] = null;
 
-                obj.Unload(bForceDeleteObj);
+                bundle.Unload(bForceDeleteObj);
 
-                m_lstBundle.Remove(str);
+                m_lstBundle.Remove(strBundleName);
             }
         }
     }
@@ -589,10 +589,10 @@ public class ABLoader
 
             strList.Add(kvp.Key.ToString());
 
-            AssetBundle obj = (AssetBundle)kvp.Value;
-            if (obj != null)
+            AssetBundle bundle = (AssetBundle)kvp.Value;
+            if (bundle != null)
             {
-                obj.Unload(true);
+                bundle.Unload(true);
             }
         }
         for (int i = 0; i < strList.Count; i++)
@@ -851,15 +851,15 @@ public class ABLoader
                 return null;
             }
 
-            AssetBundle obj = AssetBundle.LoadFromFile(strFilePathLoad);
+            AssetBundle bundle = AssetBundle.LoadFromFile(strFilePathLoad);
 
-            if (obj == null)
+            if (bundle == null)
             {
                 SceneManage.m_bShowLoaing = false;
                 return null;
             }
 
-            SetAsset(strBundleName, obj);
+            SetAsset(strBundleName, bundle);
 
             SceneManage.m_bShowLoaing = false;
         }
@@ -889,8 +889,7 @@ public class ABLoader
             return null;
         }
 
-        AssetBundleRequest obj = m_lstBundle[strBundleName].LoadAssetAsync(strUse[strUse.Length - 1], type);
-        return obj;
+        return m_lstBundle[strBundleName].LoadAssetAsync(strUse[strUse.Length - 1], type);
     }
 
     /// <summary>
@@ -1048,13 +1047,13 @@ public class ABLoader
 
         string[] strUse = dir.Split('/');
 
-        foreach (AssetBundle obj in m_lstBundle.Values)
+        foreach (AssetBundle bundle in m_lstBundle.Values)
         {
-            if (obj == null)
+            if (bundle == null)
                 continue;
 
-            string[] strAssets = obj.GetAllAssetNames();
-            objRet = obj.LoadAsset(strUse[strUse.Length - 1], type);
+            string[] strAssets = bundle.GetAllAssetNames();
+            objRet = bundle.LoadAsset(strUse[strUse.Length - 1], type);
 
             if (objRet != null && type.IsInstanceOfType(objRet))
             {
@@ -1077,14 +1076,14 @@ public class ABLoader
     /// </summary>
     public static void CloseAllAsset()
     {
-        foreach (AssetBundle obj in m_lstBundle.Values)
+        foreach (AssetBundle bundle in m_lstBundle.Values)
         {
-            if (obj == null)
+            if (bundle == null)
             {
                 continue;
             }
 
-            obj.Unload(false);
+            bundle.Unload(false);
         }
     }
 
@@ -1097,7 +1096,7 @@ public class ABLoader
     /// The request is disposed after its bytes are read, so the caller must not use it again. The
     /// path is relative to the current working directory.
     /// </summary>
-    public void SaveDownloadedAsset(WWW obj, string fileName)
+    public void SaveDownloadedAsset(WWW www, string fileName)
     {
         string assetLocation = "Assets";
         string dataLocation = "UnityData";
@@ -1113,9 +1112,9 @@ public class ABLoader
             //generates the file path
             string filePath = System.IO.Path.Combine (System.IO.Path.Combine(assetLocation,dataLocation),fileName);
             //converts the www in to a byte file and saves it on our program
-            byte[] pFileBytes = obj.bytes;
-            obj.Dispose ();
-            obj = null;
+            byte[] pFileBytes = www.bytes;
+            www.Dispose ();
+            www = null;
 
             //writes a file in the provided path with the recieved bytes
             System.IO.File.WriteAllBytes (filePath, pFileBytes);
