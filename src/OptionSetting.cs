@@ -301,13 +301,13 @@ public class OptionSetting : MonoBehaviour {
 
             // Volume maps directly to bar width. For example, a volume of 0.7 gives localScale.x =
             // 0.7, and 1 fills the bar.
-            Vector3 v3 = m_gMusicBar.transform.localScale;
-            v3.x = GameOption.MUSIC_VOLUME;
-            m_gMusicBar.transform.localScale = v3;
+            Vector3 vBarScale = m_gMusicBar.transform.localScale;
+            vBarScale.x = GameOption.MUSIC_VOLUME;
+            m_gMusicBar.transform.localScale = vBarScale;
 
-            v3 = m_gSoundBar.transform.localScale;
-            v3.x = GameOption.SOUND_VOLUME;
-            m_gSoundBar.transform.localScale = v3;
+            vBarScale = m_gSoundBar.transform.localScale;
+            vBarScale.x = GameOption.SOUND_VOLUME;
+            m_gSoundBar.transform.localScale = vBarScale;
 
             // Graphics quality is offered only on Android. Other platforms hide it and recentre
             // the tab at the local origin.
@@ -345,9 +345,9 @@ public class OptionSetting : MonoBehaviour {
                 if (GameOption.MUSIC_VOLUME > 1) {
                     GameOption.MUSIC_VOLUME = 1;
                 }
-                Vector3 v3 = m_gMusicBar.transform.localScale;
-                v3.x = GameOption.MUSIC_VOLUME;
-                m_gMusicBar.transform.localScale = v3;
+                Vector3 vBarScale = m_gMusicBar.transform.localScale;
+                vBarScale.x = GameOption.MUSIC_VOLUME;
+                m_gMusicBar.transform.localScale = vBarScale;
 
                 // Background music is already playing, so it must be told about the new volume.
                 SceneManage.UpdateVolumeBGMusic();
@@ -356,9 +356,9 @@ public class OptionSetting : MonoBehaviour {
                 if (GameOption.MUSIC_VOLUME < 0) {
                     GameOption.MUSIC_VOLUME = 0;
                 }
-                Vector3 v3 = m_gMusicBar.transform.localScale;
-                v3.x = GameOption.MUSIC_VOLUME;
-                m_gMusicBar.transform.localScale = v3;
+                Vector3 vBarScale = m_gMusicBar.transform.localScale;
+                vBarScale.x = GameOption.MUSIC_VOLUME;
+                m_gMusicBar.transform.localScale = vBarScale;
 
                 SceneManage.UpdateVolumeBGMusic();
             }
@@ -368,17 +368,17 @@ public class OptionSetting : MonoBehaviour {
                 if (GameOption.SOUND_VOLUME > 1) {
                     GameOption.SOUND_VOLUME = 1;
                 }
-                Vector3 v3 = m_gSoundBar.transform.localScale;
-                v3.x = GameOption.SOUND_VOLUME;
-                m_gSoundBar.transform.localScale = v3;
+                Vector3 vBarScale = m_gSoundBar.transform.localScale;
+                vBarScale.x = GameOption.SOUND_VOLUME;
+                m_gSoundBar.transform.localScale = vBarScale;
             } if (go.name.Equals("bt_sound_minus")) {
                 GameOption.SOUND_VOLUME -= 0.1f;
                 if (GameOption.SOUND_VOLUME < 0) {
                     GameOption.SOUND_VOLUME = 0;
                 }
-                Vector3 v3 = m_gSoundBar.transform.localScale;
-                v3.x = GameOption.SOUND_VOLUME;
-                m_gSoundBar.transform.localScale = v3;
+                Vector3 vBarScale = m_gSoundBar.transform.localScale;
+                vBarScale.x = GameOption.SOUND_VOLUME;
+                m_gSoundBar.transform.localScale = vBarScale;
             }
         }
 

@@ -38,58 +38,58 @@ public class TextMeshWrap : MonoBehaviour
 		{
 			this._textMesh.text = string.Empty;
 			this.tmR = this._textMesh.GetComponent<Renderer>();
-			string text = string.Empty;
-			string[] array = null;
+			string strFitted = string.Empty;
+			string[] arrWord = null;
 			int curLanguage = OptionSetting.GetCurLanguage();
 			// Language 1 splits by dictionary words, language 2 by single characters, others by
 			// spaces.
 			if (curLanguage == 1)
 			{
 				TypogenicText.InitDict();
-				array = TypogenicText.GetWordArr(this._text);
-				for (int i = 0; i < array.Length; i++)
+				arrWord = TypogenicText.GetWordArr(this._text);
+				for (int i = 0; i < arrWord.Length; i++)
 				{
-					this._textMesh.text += array[i];
+					this._textMesh.text += arrWord[i];
 					// Bounds are measured after each append; on overflow the token moves to a new
 					// line after the last text that fit.
 					if (this.tmR.bounds.extents.x > this.rowLimit)
 					{
-						this._textMesh.text = text.TrimEnd(new char[0]) + Environment.NewLine + array[i];
+						this._textMesh.text = strFitted.TrimEnd(new char[0]) + Environment.NewLine + arrWord[i];
 					}
-					text = this._textMesh.text;
+					strFitted = this._textMesh.text;
 				}
-				this._textMesh.text = (this._text = text);
+				this._textMesh.text = (this._text = strFitted);
 			}
 			else if (curLanguage == 2)
 			{
-				char[] array2 = this._text.ToCharArray();
-				for (int j = 0; j < array2.Length; j++)
+				char[] arrChar = this._text.ToCharArray();
+				for (int j = 0; j < arrChar.Length; j++)
 				{
-					this._textMesh.text += array2[j];
+					this._textMesh.text += arrChar[j];
 					if (this.tmR.bounds.extents.x > this.rowLimit)
 					{
-						this._textMesh.text = text.TrimEnd(new char[0]) + Environment.NewLine + array2[j];
+						this._textMesh.text = strFitted.TrimEnd(new char[0]) + Environment.NewLine + arrChar[j];
 					}
-					text = this._textMesh.text;
+					strFitted = this._textMesh.text;
 				}
-				this._textMesh.text = (this._text = text);
+				this._textMesh.text = (this._text = strFitted);
 			}
 			else
 			{
-				array = this._text.Split(new char[]
+				arrWord = this._text.Split(new char[]
 				{
 					' '
 				});
-				for (int k = 0; k < array.Length; k++)
+				for (int k = 0; k < arrWord.Length; k++)
 				{
-					this._textMesh.text = this._textMesh.text + array[k] + " ";
+					this._textMesh.text = this._textMesh.text + arrWord[k] + " ";
 					if (this.tmR.bounds.extents.x > this.rowLimit)
 					{
-						this._textMesh.text = text.TrimEnd(new char[0]) + Environment.NewLine + array[k] + " ";
+						this._textMesh.text = strFitted.TrimEnd(new char[0]) + Environment.NewLine + arrWord[k] + " ";
 					}
-					text = this._textMesh.text;
+					strFitted = this._textMesh.text;
 				}
-				this._textMesh.text = (this._text = text);
+				this._textMesh.text = (this._text = strFitted);
 			}
 		}
 	}

@@ -112,8 +112,8 @@ public class UnderWorldListBox : GameListView
 		else
 		{
 			goList.gameObject.SetActive(true);
-			JsonData jsonData = this.m_jsData[goList.ItemId];
-			((UnderWorldListItem)goList).SetData(jsonData["map_id"].ToString(), this.m_nMode, bool.Parse(jsonData["enable"].ToString()));
+			JsonData jsStage = this.m_jsData[goList.ItemId];
+			((UnderWorldListItem)goList).SetData(jsStage["map_id"].ToString(), this.m_nMode, bool.Parse(jsStage["enable"].ToString()));
 			((UnderWorldListItem)goList).SetSelectionCallBack(new Action<int>(this.OnSelectStage));
 			HudInput[] componentsInChildren = goList.GetComponentsInChildren<HudInput>();
 			if (componentsInChildren != null)
@@ -129,10 +129,10 @@ public class UnderWorldListBox : GameListView
 
 	private void OnSelectStage(int nIdx)
 	{
-		JsonData jsonData = this.m_jsData[nIdx];
-		string text = jsonData["map_id"].ToString();
+		JsonData jsStage = this.m_jsData[nIdx];
+		string strMapId = jsStage["map_id"].ToString();
 		// Sets the current zone, map and stage from the map id before the select callback runs.
-		HeroDataBase.CalZoneIDMapIDStageIDFromMapID(int.Parse(text));
+		HeroDataBase.CalZoneIDMapIDStageIDFromMapID(int.Parse(strMapId));
 		if (this.m_acCBOnStageSelect != null)
 		{
 			this.m_acCBOnStageSelect();
