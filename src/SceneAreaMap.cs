@@ -140,17 +140,17 @@ public class SceneAreaMap : SceneManage
 
         // Replaces the scene's chat box with a new prefab instance under the same name and camera,
         // so later Find("ChatBox") calls reach the new one.
-        GameObject objChatBox1 = transform.Find("ChatBox").gameObject;
+        GameObject goOldChatBox = transform.Find("ChatBox").gameObject;
         Camera camChatBox = transform.Find("ChatBox").GetComponent<Canvas>().worldCamera;            
 
-        GameObject go1 = (GameObject)Instantiate(Resources.Load("UI/chat/ChatBox"));
+        GameObject goNewChatBox = (GameObject)Instantiate(Resources.Load("UI/chat/ChatBox"));
 
-        go1.GetComponent<Canvas>().worldCamera = camChatBox;            
-        go1.transform.parent = transform;            
-        go1.name = "ChatBox";
-        go1.SetActive(false);
+        goNewChatBox.GetComponent<Canvas>().worldCamera = camChatBox;            
+        goNewChatBox.transform.parent = transform;            
+        goNewChatBox.name = "ChatBox";
+        goNewChatBox.SetActive(false);
 
-        Destroy(objChatBox1);
+        Destroy(goOldChatBox);
       
 
         HudInput hud2 = transform.Find("PlayerConsole/bt_chat").GetComponent<HudInput>();

@@ -26,10 +26,10 @@ public class SceneCharacter : SceneManage
 		{
 			return;
 		}
-		GameObject gameObject = base.transform.Find("CharacterManage").gameObject;
-		GameObject gameObject2 = base.transform.Find("CharacterListPage").gameObject;
-		this.m_CharPage = gameObject2.GetComponent<CharacterListPage>();
-		this.m_CharManage = gameObject.GetComponent<CharacterManage>();
+		GameObject goCharManage = base.transform.Find("CharacterManage").gameObject;
+		GameObject goCharPage = base.transform.Find("CharacterListPage").gameObject;
+		this.m_CharPage = goCharPage.GetComponent<CharacterListPage>();
+		this.m_CharManage = goCharManage.GetComponent<CharacterManage>();
 		this.m_CharManage.m_cbHide = new Action(this.CBCharmanageHide);
 		this.m_CharPage.SetCharSelectCallBabk(new Action<int>(this.CBCharSelectID));
 		// -1 means no character was requested; any other value is an index handed over by another

@@ -169,10 +169,10 @@ public class SceneEvolution : SceneManage
 
 	private void ShowEvoSuccess()
 	{
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/popUp/popUp_evo"));
-		GameObject gameObject2 = GameObject.Find("cam_UI6");
-		this.m_goEvo = gameObject.GetComponent<LimitbreakDialog>();
-		this.m_goEvo.SetData(gameObject2.GetComponent<Camera>());
+		GameObject goPopUp = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/popUp/popUp_evo"));
+		GameObject goCamera = GameObject.Find("cam_UI6");
+		this.m_goEvo = goPopUp.GetComponent<LimitbreakDialog>();
+		this.m_goEvo.SetData(goCamera.GetComponent<Camera>());
 		this.m_btBack.Show();
 		// Only results above four stars are sent to the socket server; the star count goes as a
 		// string.

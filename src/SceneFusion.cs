@@ -27,13 +27,13 @@ public class SceneFusion : SceneManage
 
 	private Animator animStage;
 
-	private GameObject go1;
+	private GameObject goBeam1;
 
-	private GameObject go2;
+	private GameObject goBeam2;
 
-	private GameObject go3;
+	private GameObject goBeam3;
 
-	private GameObject go4;
+	private GameObject goBeam4;
 
 	private GameObject goTouchScreenToSkip;
 
@@ -88,14 +88,14 @@ public class SceneFusion : SceneManage
 		this.amin = base.GetComponent<Animator>();
 		this.animStage = GameObject.Find("fusionStage").GetComponent<Animator>();
 		this.goTouchScreenToSkip = GameObject.Find("Touch to skip");
-		this.go1 = GameObject.Find("fusionStage/fusionStage_Effect/beam01");
-		this.go2 = GameObject.Find("fusionStage/fusionStage_Effect/beam02");
-		this.go3 = GameObject.Find("fusionStage/fusionStage_Effect/beam03");
-		this.go4 = GameObject.Find("fusionStage/fusionStage_Effect/beam04");
-		this.go1.SetActive(false);
-		this.go2.SetActive(false);
-		this.go3.SetActive(false);
-		this.go4.SetActive(false);
+		this.goBeam1 = GameObject.Find("fusionStage/fusionStage_Effect/beam01");
+		this.goBeam2 = GameObject.Find("fusionStage/fusionStage_Effect/beam02");
+		this.goBeam3 = GameObject.Find("fusionStage/fusionStage_Effect/beam03");
+		this.goBeam4 = GameObject.Find("fusionStage/fusionStage_Effect/beam04");
+		this.goBeam1.SetActive(false);
+		this.goBeam2.SetActive(false);
+		this.goBeam3.SetActive(false);
+		this.goBeam4.SetActive(false);
 		this.m_attModel = new ArrayList();
 		this.nCount = 0;
 		// nCount counts pending loads; LoadDone lowers it and state 1 begins at zero, so null
@@ -186,19 +186,19 @@ public class SceneFusion : SceneManage
 		gameCharacter.FadeIn();
 		if (nId == 1)
 		{
-			this.go1.SetActive(true);
+			this.goBeam1.SetActive(true);
 		}
 		if (nId == 2)
 		{
-			this.go2.SetActive(true);
+			this.goBeam2.SetActive(true);
 		}
 		if (nId == 3)
 		{
-			this.go3.SetActive(true);
+			this.goBeam3.SetActive(true);
 		}
 		if (nId == 4)
 		{
-			this.go4.SetActive(true);
+			this.goBeam4.SetActive(true);
 		}
 		this.nCount--;
 	}
@@ -216,14 +216,14 @@ public class SceneFusion : SceneManage
 	{
 		this.nState = 2;
 		this.goTouchScreenToSkip.SetActive(false);
-		Animator component = GameObject.Find("Canvas/img_bg").GetComponent<Animator>();
+		Animator animBg = GameObject.Find("Canvas/img_bg").GetComponent<Animator>();
 		this.m_fusionDetail = GameObject.Find("Canvas/img_bg").GetComponent<FusionDetailDialog>();
 		// Before and after stats come from the start exp and the received exp on the same
 		// character data.
-		CharacterStat chStatFromExp = SceneFusion.m_baseCharFusion.CharData.GetChStatFromExp(SceneFusion.m_nStartFusionExp);
-		CharacterStat chStatFromExp2 = SceneFusion.m_baseCharFusion.CharData.GetChStatFromExp(SceneFusion.m_nReceiveExp);
-		this.m_fusionDetail.SetData(SceneFusion.m_baseCharFusion, chStatFromExp, chStatFromExp2, SceneFusion.m_nStartFusionExp, SceneFusion.m_arrSkillUp);
-		component.Play("in");
+		CharacterStat chStatBefore = SceneFusion.m_baseCharFusion.CharData.GetChStatFromExp(SceneFusion.m_nStartFusionExp);
+		CharacterStat chStatAfter = SceneFusion.m_baseCharFusion.CharData.GetChStatFromExp(SceneFusion.m_nReceiveExp);
+		this.m_fusionDetail.SetData(SceneFusion.m_baseCharFusion, chStatBefore, chStatAfter, SceneFusion.m_nStartFusionExp, SceneFusion.m_arrSkillUp);
+		animBg.Play("in");
 		// A limit break shows its popup 2.5 seconds later, and only then the back button.
 		if (SceneFusion.m_bLimitBreak)
 		{
@@ -237,10 +237,10 @@ public class SceneFusion : SceneManage
 
 	private void ShowLimitBreak()
 	{
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/popUp/popUp_limitBreak"));
-		GameObject gameObject2 = GameObject.Find("UI_Camera_6");
-		this.m_goLimitBreak = gameObject.GetComponent<LimitbreakDialog>();
-		this.m_goLimitBreak.SetData(gameObject2.GetComponent<Camera>());
+		GameObject goPopUp = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/popUp/popUp_limitBreak"));
+		GameObject goCamera = GameObject.Find("UI_Camera_6");
+		this.m_goLimitBreak = goPopUp.GetComponent<LimitbreakDialog>();
+		this.m_goLimitBreak.SetData(goCamera.GetComponent<Camera>());
 		this.m_btBack.Show();
 	}
 
@@ -267,19 +267,19 @@ public class SceneFusion : SceneManage
 		SceneFusion.m_baseCharFusion.UpdateData(false);
 		// exp is taken as the new total, not the amount gained.
 		SceneFusion.m_nReceiveExp = int.Parse(jsFuseInfo["exp"].ToString());
-		JsonData jsonData = jsFuseInfo["class_lv_up"];
-		JsonData jsonData2 = jsFuseInfo["skill_lv_up"];
+		JsonData jsClassLvUp = jsFuseInfo["class_lv_up"];
+		JsonData jsSkillLvUp = jsFuseInfo["skill_lv_up"];
 		SceneFusion.m_bLimitBreak = false;
 		// class_lv_up counts as a limit break only when its text is exactly "1".
-		if (jsonData.ToString().Equals("1"))
+		if (jsClassLvUp.ToString().Equals("1"))
 		{
 			SceneFusion.m_bLimitBreak = true;
 		}
 		// skill_lv_up must be a JSON array; each entry must parse as an int.
-		SceneFusion.m_arrSkillUp = new int[jsonData2.Count];
-		for (int i = 0; i < jsonData2.Count; i++)
+		SceneFusion.m_arrSkillUp = new int[jsSkillLvUp.Count];
+		for (int i = 0; i < jsSkillLvUp.Count; i++)
 		{
-			SceneFusion.m_arrSkillUp[i] = int.Parse(jsonData2[i].ToString());
+			SceneFusion.m_arrSkillUp[i] = int.Parse(jsSkillLvUp[i].ToString());
 		}
 	}
 
