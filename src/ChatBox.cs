@@ -127,9 +127,9 @@ public class ChatBox : MonoBehaviour{
         }
 	}
 
-	void OnChangeChannel(string str){
+	void OnChangeChannel(string strChannel){
 		int n = -1;
-		if (int.TryParse(str, out n))
+		if (int.TryParse(strChannel, out n))
 		{
 			// Input is a 1-based channel number; for example, with 5 rooms, "1" to "5" map to
 			// indices 0 to 4. Anything else, including text that is not a number, is ignored.
@@ -139,8 +139,8 @@ public class ChatBox : MonoBehaviour{
 			}
 		}
 	}
-	void OnSay(string str){
-		if (str != string.Empty)
+	void OnSay(string strMessage){
+		if (strMessage != string.Empty)
 		{
 			// On mobile, onEndEdit means submit. On desktop it also fires when focus is lost, so
 			// the message is sent only if Enter was pressed.
@@ -148,11 +148,11 @@ public class ChatBox : MonoBehaviour{
 			{
                 if(s_nRoomTypeMode == 0)
                 {
-				    socketmanager.Obj.say(str, "0xffffff");
+				    socketmanager.Obj.say(strMessage, "0xffffff");
                 }
                 else if(s_nRoomTypeMode == 1)
                 {
-                    socketmanager.Obj.sayGuild(str, "0xffffff");
+                    socketmanager.Obj.sayGuild(strMessage, "0xffffff");
                 }
 				m_inputText.text = string.Empty;
 				UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(null);
@@ -161,11 +161,11 @@ public class ChatBox : MonoBehaviour{
 			{
                 if (s_nRoomTypeMode == 0)
                 {
-                    socketmanager.Obj.say(str, "0xffffff");
+                    socketmanager.Obj.say(strMessage, "0xffffff");
                 }
                 else if (s_nRoomTypeMode == 1)
                 {
-                    socketmanager.Obj.sayGuild(str, "0xffffff");
+                    socketmanager.Obj.sayGuild(strMessage, "0xffffff");
                 }
 				m_inputText.text = string.Empty;
 				UnityEngine.EventSystems.EventSystem.current.SetSelectedGameObject(null);
@@ -200,7 +200,6 @@ public class ChatBox : MonoBehaviour{
 	public static List<Sroom> m_listRoom;
 	void OnRoomLoad(List<Sroom> lRoom){
 		m_listRoom = lRoom;
-		string str=string.Empty;
         Debug.Log("rooms loaded chat box: socketmanager.lastid =" + socketmanager.lastid);
         // A lastid of -999 means no room has been joined yet, so the first loaded room is joined
         // and public mode is forced.
@@ -315,11 +314,11 @@ public class ChatBox : MonoBehaviour{
         if (bAccess)
         {
             JsonReader reader = new JsonReader(result);
-            JsonData jsonData = JsonMapper.ToObject(reader);
+            JsonData jsResult = JsonMapper.ToObject(reader);
             // Any status other than "1" leaves the mode and tab unchanged, with no message shown.
-            if (jsonData["status"].ToString() == "1")
+            if (jsResult["status"].ToString() == "1")
             {
-                JsonData info = jsonData["data"];
+                JsonData info = jsResult["data"];
 
                 if(GameUtil.JsonDataContainsKey(info, "myinfo"))
                 {
