@@ -58,18 +58,18 @@ public class ArenaRankBox : GameListView
 
         // Players and guilds both read "weekly_rank"; which one it holds depends on the request
         // CBGetRankDone last handled.
-        JsonData list = m_jsRank["weekly_rank"];
+        JsonData jsWeeklyRank = m_jsRank["weekly_rank"];
 
-        item.Init(list[item.ItemId], item.ItemId);
+        item.Init(jsWeeklyRank[item.ItemId], item.ItemId);
         item.SetAcceptCallBack (CBAcceptItem);
       }
       else
       {
         ArenaRankGuildBar item = goList.GetComponent<ArenaRankGuildBar>();
 
-        JsonData list = m_jsRank["weekly_rank"];
+        JsonData jsWeeklyRank = m_jsRank["weekly_rank"];
 
-        item.Init(list[item.ItemId], item.ItemId);
+        item.Init(jsWeeklyRank[item.ItemId], item.ItemId);
         item.SetAcceptCallBack (CBAcceptItem);
 
       }
@@ -79,18 +79,18 @@ public class ArenaRankBox : GameListView
       if (m_nGroupType == 0)
       {
         ArenaRankBar item = goList.GetComponent<ArenaRankBar>();
-        JsonData list = m_jsRank["legen_rank"];
+        JsonData jsLegendRank = m_jsRank["legen_rank"];
         
-        item.Init(list[item.ItemId], item.ItemId);
+        item.Init(jsLegendRank[item.ItemId], item.ItemId);
         item.SetAcceptCallBack (CBAcceptItem);
       }
       else
       {
         ArenaRankGuildBar item = goList.GetComponent<ArenaRankGuildBar>();
-        JsonData list = m_jsRank["legen_rank"];
+        JsonData jsLegendRank = m_jsRank["legen_rank"];
         
         // The last argument makes guild rows show season score instead of weekly score.
-        item.Init(list[item.ItemId], item.ItemId, true);
+        item.Init(jsLegendRank[item.ItemId], item.ItemId, true);
         item.SetAcceptCallBack (CBAcceptItem);
 
       }
@@ -343,8 +343,8 @@ public class ArenaRankBox : GameListView
 
   public void UpdateItemSlot_Weekly()
   {
-    JsonData list = m_jsRank["weekly_rank"];
-    m_nDataCount = list.Count;
+    JsonData jsWeeklyRank = m_jsRank["weekly_rank"];
+    m_nDataCount = jsWeeklyRank.Count;
     m_nNumColInRow = 1;
     m_fOffsetY = 0.1f;
 
@@ -356,8 +356,8 @@ public class ArenaRankBox : GameListView
 
   public void UpdateItemSlot_Legend()
   {
-    JsonData list = m_jsRank["legen_rank"];
-    m_nDataCount = list.Count;
+    JsonData jsLegendRank = m_jsRank["legen_rank"];
+    m_nDataCount = jsLegendRank.Count;
     m_nNumColInRow = 1;
     m_fOffsetY = 0.1f;
 

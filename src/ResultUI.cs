@@ -52,10 +52,10 @@ public class ResultUI : MonoBehaviour
             m_anim.Play("defeat");
         }
 
-        Vector3 v3  = transform.position;
+        Vector3 vPos  = transform.position;
         // Pulled to z = -7 so the result screen draws above the battle.
-        v3.z        = -7.0f;
-        transform.position = v3;
+        vPos.z        = -7.0f;
+        transform.position = vPos;
 
         m_bReadyForClick = false;
 
@@ -427,13 +427,13 @@ public class ResultUI : MonoBehaviour
 
     public void ShowFirework()
     {
-        GameObject obj = transform.Find("fireworks").gameObject;
-        obj.SetActive(true);
+        GameObject goFireworks = transform.Find("fireworks").gameObject;
+        goFireworks.SetActive(true);
     }
 
     public void PlaySound(string strSound)
     {
-        bool flag = true;
+        bool bPlay = true;
         if (transform.Find("star") != null) // victory
         {
             if (strSound.Equals("stars1"))
@@ -444,14 +444,14 @@ public class ResultUI : MonoBehaviour
             {
                 // A star sound plays only if that star is showing; screens without stars play no
                 // star sounds.
-                flag = transform.Find("star/star02").gameObject.activeSelf;
+                bPlay = transform.Find("star/star02").gameObject.activeSelf;
             }
             else if (strSound.Equals("stars3"))
             {
-                flag = transform.Find("star/star03").gameObject.activeSelf;
+                bPlay = transform.Find("star/star03").gameObject.activeSelf;
             }
 
-            if(flag)
+            if(bPlay)
             {
                 SceneManage.PlaySound(strSound, false);
             }
