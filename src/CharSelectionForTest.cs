@@ -65,16 +65,16 @@ public class CharSelectionForTest : MonoBehaviour
 		for (int i = 0; i < this.m_btHero.Length; i++)
 		{
 			// This maps a slot to a list index by page. For example, page 2, slot 3 gives 53.
-			int num = i + this.m_nPage * 25;
-			if (num < this.m_arHeroesData.Count)
+			int nHeroIndex = i + this.m_nPage * 25;
+			if (nHeroIndex < this.m_arHeroesData.Count)
 			{
 				this.m_btHero[i].gameObject.SetActive(true);
-				this.m_btHero[i].GetComponent<Image>().sprite = this.m_arHeroesData[num].GetCharIcon();
+				this.m_btHero[i].GetComponent<Image>().sprite = this.m_arHeroesData[nHeroIndex].GetCharIcon();
 				this.m_btHero[i].GetComponentInChildren<Text>().text = string.Concat(new object[]
 				{
-					this.m_arHeroesData[num].HeroID,
+					this.m_arHeroesData[nHeroIndex].HeroID,
 					"\n",
-					this.m_arHeroesData[num].Prefab
+					this.m_arHeroesData[nHeroIndex].Prefab
 				});
 			}
 			else
@@ -88,8 +88,8 @@ public class CharSelectionForTest : MonoBehaviour
 	private void FilterHero(string strPrefix)
 	{
 		this.m_arHeroesData = new List<GameCharacterData>();
-		int num = HeroDataBase.NumCharacter();
-		for (int i = 0; i < num; i++)
+		int nNumCharacter = HeroDataBase.NumCharacter();
+		for (int i = 0; i < nNumCharacter; i++)
 		{
 			GameCharacterData gameCharacterData = HeroDataBase.CharData(i);
 			if (gameCharacterData.Prefab.Contains(strPrefix))

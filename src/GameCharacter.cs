@@ -197,8 +197,8 @@ public class GameCharacter : MonoBehaviour {
 				m_bShadow = false;
 			
 			if( m_bShadow ){
-				var obj = Resources.Load( "shdwGround" );
-				m_goShadow = GameObject.Instantiate( obj ) as GameObject;
+				var objShadow = Resources.Load( "shdwGround" );
+				m_goShadow = GameObject.Instantiate( objShadow ) as GameObject;
 				m_goShadow.transform.parent = transform;
 				m_fShadowPosY = transform.position.y;
 				m_goShadow.transform.position = transform.position;
@@ -242,8 +242,8 @@ public class GameCharacter : MonoBehaviour {
 	/// Scales from the prefab's size, not the current one, so repeated calls don't compound.
 	/// </summary>
 	public void ChangeShadowSize( float fSize ){
-		var obj = Resources.Load( "shdwGround" );
-		Vector3 vOldSize = ((GameObject)obj).transform.localScale;
+		var objShadow = Resources.Load( "shdwGround" );
+		Vector3 vOldSize = ((GameObject)objShadow).transform.localScale;
 		m_goShadow.transform.localScale = vOldSize * fSize;
 	}
 	public void SetAttackPerTurn( int nMaxAtkPerTurn ){
@@ -1318,10 +1318,10 @@ public class GameCharacter : MonoBehaviour {
 				yield return new WaitForEndOfFrame();
 			
 			if(resourceRequest.asset != null){
-				GameObject obj = GameObject.Instantiate( resourceRequest.asset, vPos, transform.rotation ) as GameObject;
+				GameObject goEffect = GameObject.Instantiate( resourceRequest.asset, vPos, transform.rotation ) as GameObject;
 
-				if(obj.GetComponent<GameParticle>() == null && obj.GetComponent<GameModelEffect>() == null) {
-					obj.AddComponent<ShaderControl>();
+				if(goEffect.GetComponent<GameParticle>() == null && goEffect.GetComponent<GameModelEffect>() == null) {
+					goEffect.AddComponent<ShaderControl>();
 				}
 			}
 		}
@@ -3369,9 +3369,9 @@ public class GameCharacter : MonoBehaviour {
 			strDBG = strDBG + " PASSED\n";
 		return bGoodFile;
 	}
-	private bool IsHaveEventKey( AnimationEvent[] arrEV, string str ){
+	private bool IsHaveEventKey( AnimationEvent[] arrEV, string strFunctionName ){
 		for( int i = 0; i < arrEV.Length; i++ ){
-			if( arrEV[i].functionName.Equals(str) ){
+			if( arrEV[i].functionName.Equals(strFunctionName) ){
 				return true;
 			}
 		}

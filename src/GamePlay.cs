@@ -421,9 +421,8 @@ public class GamePlay
 	
 	public static ArcaneCardData GetArcaneInRivalTeam()
 	{
-		string str = m_jsRival["ac"].ToString();
-		ArcaneCardData a = HeroDataBase.get().Arcane(str);
-		return a;
+		string strArcaneId = m_jsRival["ac"].ToString();
+		return HeroDataBase.get().Arcane(strArcaneId);
 	}
 	
 	public static bool HaveGuildBuffInRivalTeam()
@@ -538,8 +537,8 @@ public class GamePlay
     /// </summary>
     public void UpdateCharacerInTeam()
     {
-        int num = data.CharList.NumHero;
-        for (int i = 0; i < num; ++i)
+        int nNumHero = data.CharList.NumHero;
+        for (int i = 0; i < nNumHero; ++i)
         {
             CharacterSlot chuse = data.CharList.CharFromSlot(i);
 
