@@ -125,16 +125,16 @@ public class NationalitySelectorBox : GameListView
 	{
 		if (bAccess)
 		{
-			LitJson.JsonData jsonData = LitJson.JsonMapper.ToObject(new LitJson.JsonReader(strResult));
+			LitJson.JsonData jsResult = LitJson.JsonMapper.ToObject(new LitJson.JsonReader(strResult));
 			// Only status "1" counts as success; any other value shows the server's English
 			// message and leaves the dialog open for another try.
-			if (jsonData["status"].ToString() == "1")
+			if (jsResult["status"].ToString() == "1")
 			{
-				LitJson.JsonData jsonData2 = jsonData["data"];
+				LitJson.JsonData jsData = jsResult["data"];
 				// The token from the response replaces the stored one before the save data is
 				// updated.
-				GamePlay.data.Player.StrToken = jsonData2["token"].ToString();
-				GamePlay.data.UpdateGameSave(jsonData2, true);
+				GamePlay.data.Player.StrToken = jsData["token"].ToString();
+				GamePlay.data.UpdateGameSave(jsData, true);
 				if (this.m_acOnClose != null)
 				{
 					this.m_acOnClose();
@@ -143,7 +143,7 @@ public class NationalitySelectorBox : GameListView
 			}
 			else
 			{
-				GameUtil.ShowMessageBox("ERROR", jsonData["friendly_msg_en"].ToString(), null, "UI_12");
+				GameUtil.ShowMessageBox("ERROR", jsResult["friendly_msg_en"].ToString(), null, "UI_12");
 			}
 		}
 		else

@@ -110,14 +110,14 @@ public class TaunBoxMessageSelector : GameListView
 		if (bAccess)
 		{
 			JsonReader jsonReader = new JsonReader(strResult);
-			JsonData jsonData = JsonMapper.ToObject(jsonReader);
+			JsonData jsResult = JsonMapper.ToObject(jsonReader);
 			// On a failed status the dialog stays open and the server's message is shown.
-			if (jsonData["status"].ToString() == "1")
+			if (jsResult["status"].ToString() == "1")
 			{
-				JsonData jsonData2 = jsonData["data"];
+				JsonData jsData = jsResult["data"];
 				// The new token is stored before the save data is updated from the same reply.
-				GamePlay.data.Player.StrToken = jsonData2["token"].ToString();
-				GamePlay.data.UpdateGameSave(jsonData2, true);
+				GamePlay.data.Player.StrToken = jsData["token"].ToString();
+				GamePlay.data.UpdateGameSave(jsData, true);
 				if (this.m_acOnClose != null)
 				{
 					this.m_acOnClose(this.m_nCurrentSelect);
@@ -126,7 +126,7 @@ public class TaunBoxMessageSelector : GameListView
 			}
 			else
 			{
-				GameUtil.ShowMessageBox("ERROR", jsonData["friendly_msg_en"].ToString(), null, "UI_12");
+				GameUtil.ShowMessageBox("ERROR", jsResult["friendly_msg_en"].ToString(), null, "UI_12");
 			}
 		}
 		else

@@ -13,11 +13,11 @@ public class TauntShow : MonoBehaviour
 	private void Start()
 	{
 		this.m_rivalAvatar = base.transform.Find("pic_rival").GetComponent<UserAvatar>();
-		TypogenicText component = base.transform.Find("text_player").GetComponent<TypogenicText>();
-		TypogenicText component2 = base.transform.Find("text_rival").GetComponent<TypogenicText>();
+		TypogenicText txtPlayerName = base.transform.Find("text_player").GetComponent<TypogenicText>();
+		TypogenicText txtRivalName = base.transform.Find("text_rival").GetComponent<TypogenicText>();
 		this.m_textTaunt = base.transform.Find("bubble/text_taunt").GetComponent<TypogenicText>();
-		component.Text = UserDetails.get().display_name;
-		component2.Text = GamePlay.m_jsRival["dn"].ToString();
+		txtPlayerName.Text = UserDetails.get().display_name;
+		txtRivalName.Text = GamePlay.m_jsRival["dn"].ToString();
 		this.m_rivalAvatar.strUrl = GamePlay.RivalFBID();
 		this.m_vStartTextPos = this.m_textTaunt.transform.localPosition;
 		this.UpdateTauntText();
@@ -35,17 +35,17 @@ public class TauntShow : MonoBehaviour
 
 	public void UpdateTauntText()
 	{
-		string text = string.Empty;
+		string strTaunt = string.Empty;
 		// Mode 0 shows the player's own taunt; any other value shows the rival's.
 		if (this.m_nMode == 0)
 		{
-			text = GamePlay.data.Player.OffenceTaunt;
+			strTaunt = GamePlay.data.Player.OffenceTaunt;
 		}
 		else
 		{
-			text = Taunt.GetTaunt(GamePlay.RivalTauntID());
+			strTaunt = Taunt.GetTaunt(GamePlay.RivalTauntID());
 		}
-		this.m_textTaunt.Text = text.ToUpper();
+		this.m_textTaunt.Text = strTaunt.ToUpper();
 	}
 
 	private UserAvatar m_rivalAvatar;
