@@ -76,15 +76,15 @@ public class PackageOffer
     {
         if (GameUtil.JsonDataContainsKey(js, "shop_id"))
         {
-            LitJson.JsonData data = js["shop_id"];
-            LitJson.JsonData data2 = js["img"];
-            int num = data.Count;
-            this.shop_id = new string[num];
-            this.shop_img = new string[num];
-            for (int i = 0; i < num; i++)
+            LitJson.JsonData jsShopId = js["shop_id"];
+            LitJson.JsonData jsImg = js["img"];
+            int nCount = jsShopId.Count;
+            this.shop_id = new string[nCount];
+            this.shop_img = new string[nCount];
+            for (int i = 0; i < nCount; i++)
             {
-                this.shop_id[i] = data[i].ToString();
-                this.shop_img[i] = data2[i].ToString();
+                this.shop_id[i] = jsShopId[i].ToString();
+                this.shop_img[i] = jsImg[i].ToString();
             }
         }
     }

@@ -12,7 +12,7 @@ public class TipToBeStronger : MonoBehaviour
 	/// </summary>
 	internal static void ShowTip()
 	{
-		string[] array = new string[]
+		string[] arrTip = new string[]
 		{
 			"tips_arena",
 			"tips_carftitem",
@@ -27,8 +27,8 @@ public class TipToBeStronger : MonoBehaviour
 			"tips_summon"
 		};
 		// The int Range excludes the upper bound, so every index in the array can be picked.
-		int num = UnityEngine.Random.Range(0, array.Length);
-		TipToBeStronger.m_goTip = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("tips/" + array[num]), Vector3.zero, Quaternion.identity);
+		int nTip = UnityEngine.Random.Range(0, arrTip.Length);
+		TipToBeStronger.m_goTip = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("tips/" + arrTip[nTip]), Vector3.zero, Quaternion.identity);
 		// The tip canvas renders through the camera named "UI_Camera_3", which must exist.
 		TipToBeStronger.m_goTip.GetComponent<Canvas>().worldCamera = GameObject.Find("UI_Camera_3").GetComponent<Camera>();
 	}

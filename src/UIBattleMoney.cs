@@ -20,11 +20,11 @@ public class UIBattleMoney : MonoBehaviour
 
 	private void Update()
 	{
-		int num = (int)this.m_nGoldRun;
+		int nGoldBefore = (int)this.m_nGoldRun;
 		// The step is half the target per time unit with a 1 second limit, e.g. 100 gold climbs at
 		// 50 per second.
 		GameUtil.MoveToLimitTime(ref this.m_nGoldRun, UIBattleMoney.m_nGoldGet, UIBattleMoney.m_nGoldGet / 2f, 1f);
-		if (num != UIBattleMoney.m_nGoldGet)
+		if (nGoldBefore != UIBattleMoney.m_nGoldGet)
 		{
 			// The shown value is capped at the amount set by SetGoldMax.
 			if (this.m_nGoldRun > UIBattleMoney.m_nGoldMax)
