@@ -34,18 +34,18 @@ public class DebugOption : MonoBehaviour {
     /// <summary>
     /// The string has to match the button's argument exactly, including case.
     /// </summary>
-    public void OnCLick(string str)
+    public void OnCLick(string strCommand)
     {
-        if(str.Equals("Close"))
+        if(strCommand.Equals("Close"))
         {
             Destroy(gameObject);
         }
-        if (str.Equals("EndBattle"))
+        if (strCommand.Equals("EndBattle"))
         {
             if (m_acCBEndBattle != null)
                 m_acCBEndBattle();            
         }
-        if (str.Equals("MainMenu"))
+        if (strCommand.Equals("MainMenu"))
         {
             if (m_acCBMainMenu != null)
                 m_acCBMainMenu();

@@ -3021,8 +3021,8 @@ public class SceneBattle : MonoBehaviour
                     for (int i = 0; i < hit.Length; i++)
                     {
                         Vector3 v = hit[i].collider.bounds.center;
-                        Vector2 v2 = (Vector2)Camera.main.WorldToScreenPoint(v);
-                        Vector2 ptDiff = touch - v2;
+                        Vector2 ptScreen = (Vector2)Camera.main.WorldToScreenPoint(v);
+                        Vector2 ptDiff = touch - ptScreen;
                         float fm = ptDiff.magnitude;
                         if (fm < fLength)
                         {
@@ -3088,8 +3088,8 @@ public class SceneBattle : MonoBehaviour
                     for (int i = 0; i < hit.Length; i++)
                     {
                         Vector3 v = hit[i].collider.bounds.center;
-                        Vector2 v2 = (Vector2)Camera.main.WorldToScreenPoint(v);
-                        Vector2 ptDiff = touch - v2;
+                        Vector2 ptScreen = (Vector2)Camera.main.WorldToScreenPoint(v);
+                        Vector2 ptDiff = touch - ptScreen;
                         float fm = ptDiff.magnitude;
                         if (fm < fLength)
                         {

@@ -345,16 +345,16 @@ public class SceneManage : MonoBehaviour {
                     // so repeated pauses never stack duplicate reminders.
                     LocalNotification.Instance.CancelNotification(Noti_With_Id);
                     string title = GameUtil.TEXT("noti_full_en_header");
-                    string text = GameUtil.TEXT("noti_full_en_desc");
-                    LocalNotification.Instance.ScheduleNotification(time, title, text, Noti_With_Id);
+                    string desc = GameUtil.TEXT("noti_full_en_desc");
+                    LocalNotification.Instance.ScheduleNotification(time, title, desc, Noti_With_Id);
                 }
                 if (GamePlay.data.Player.ArenaStamina < GamePlay.data.Player.MaxArenaStamina) {
                     int Noti_With_Id = 6;
                     int time = ((GamePlay.data.Player.MaxArenaStamina - GamePlay.data.Player.ArenaStamina) * (int)GamePlay.s_fArEnRegenTime);
                     LocalNotification.Instance.CancelNotification(Noti_With_Id);
                     string title = GameUtil.TEXT("noti_full_aren_header");
-                    string text = GameUtil.TEXT("noti_full_aren_desc");
-                    LocalNotification.Instance.ScheduleNotification(time, title, text, Noti_With_Id);
+                    string desc = GameUtil.TEXT("noti_full_aren_desc");
+                    LocalNotification.Instance.ScheduleNotification(time, title, desc, Noti_With_Id);
                 }
             }
         } else {
