@@ -1511,7 +1511,7 @@ public class CallService
 		return bOK;
 	}
 
-	public bool Raid(string strMapId, int num , int nDifficulty, string [] strCharId, Action<bool, string> cbAction)
+	public bool Raid(string strMapId, int nNumRaid , int nDifficulty, string [] strCharId, Action<bool, string> cbAction)
 	{
 		this.m_isLoading = true;
 		m_fTime = 0.0f;
@@ -1532,7 +1532,7 @@ public class CallService
 		json["difficulty"] = string.Empty + nDifficulty;
 		json["char_id"] = jsChar;
 
-		json["con"] = num;
+		json["con"] = nNumRaid;
 		
 		string jsonStr = json.ToJson();
 		jsonStr = GameEncryption.Encrypt( jsonStr );

@@ -323,9 +323,9 @@ public class SortStringMapInt {
 	internal string m_strKey;
 	internal int m_nVal;
 	
-	public SortStringMapInt(string str, int val)
+	public SortStringMapInt(string strKey, int val)
 	{
-		m_strKey = str;
+		m_strKey = strKey;
 		m_nVal = val;
 	}
 }
