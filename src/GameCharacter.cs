@@ -1616,7 +1616,7 @@ public class GameCharacter : MonoBehaviour {
 					if( getCurrentSkill().IsTargetType(GameSkill.TARGET._GROUP_FOE) ){
 						for( int j = 0; j < m_gTargets.Length; j++ ){
 							if( m_gTargets[j].IsAlive() ){
-								objFS = GameObject.Instantiate( objShoot, vPosDoShoot, transform.rotation ) as GameObject;
+								objFS = GameObject.Instantiate( objShoot, vPosDoShoot, transform.rotation );
 								objFS.GetComponent<FlyingWeapon>().Owner = this;
 								objFS.GetComponent<FlyingWeapon>().SetTarget( m_gTargets[j] );
 								objFS.tag = "flyingweapon";
@@ -1624,7 +1624,7 @@ public class GameCharacter : MonoBehaviour {
 							}
 						}
 					}else{
-						objFS = GameObject.Instantiate( objShoot, vPosDoShoot, transform.rotation ) as GameObject;
+						objFS = GameObject.Instantiate( objShoot, vPosDoShoot, transform.rotation );
 						objFS.GetComponent<FlyingWeapon>().Owner = this;
 						objFS.tag = "flyingweapon";
 						objFS.GetComponent<Collider>().isTrigger = true;
@@ -1928,7 +1928,7 @@ public class GameCharacter : MonoBehaviour {
 		if( goDamageText == null )
 			goDamageText = (GameObject)Resources.Load("damagetext/damagetext_num");
 		
-		var objText = Instantiate(goDamageText, vPos, Quaternion.identity) as GameObject;
+		var objText = Instantiate(goDamageText, vPos, Quaternion.identity);
 		DamageText dt = objText.GetComponent<DamageText>();
 		dt.SetStartColor( Color.white );
 		dt.AppendText( strText );
@@ -1939,7 +1939,7 @@ public class GameCharacter : MonoBehaviour {
 		if( goDamageText == null )
 			goDamageText = (GameObject)Resources.Load("damagetext/damagetext_num");
 		
-		var objText = Instantiate(goDamageText, vPos, Quaternion.identity) as GameObject;
+		var objText = Instantiate(goDamageText, vPos, Quaternion.identity);
 		DamageText dt = objText.GetComponent<DamageText>();
 		dt.SetStartColor( Color.green );
 		dt.AppendText( strText );
@@ -1951,7 +1951,7 @@ public class GameCharacter : MonoBehaviour {
 		if( goDamageText == null )
 			goDamageText = (GameObject)Resources.Load("damagetext/damagetext_num");
 		
-		var objText = Instantiate(goDamageText, vPos, Quaternion.identity) as GameObject;
+		var objText = Instantiate(goDamageText, vPos, Quaternion.identity);
 		DamageText dt = objText.GetComponent<DamageText>();
 		dt.m_bCri = bCritical;
 
@@ -2000,7 +2000,7 @@ public class GameCharacter : MonoBehaviour {
 
 		Vector3 vPos = gchar.transform.position;
 		vPos = OffsetPos(vPos);
-		var objText = Instantiate(goDamageText, vPos, Quaternion.identity) as GameObject;
+		var objText = Instantiate(goDamageText, vPos, Quaternion.identity);
 		DamageText dt = objText.GetComponent<DamageText>();
 		dt.SetStartColor( cl );
 		dt.AppendText( strText );
@@ -2011,7 +2011,7 @@ public class GameCharacter : MonoBehaviour {
 			goDamageText = (GameObject)Resources.Load("damagetext/damagetext_num");
 		vPosTextUse =OffsetPos(vPosTextUse);
 
-		var objText = Instantiate(goDamageText, vPosTextUse, Quaternion.identity) as GameObject;
+		var objText = Instantiate(goDamageText, vPosTextUse, Quaternion.identity);
 		DamageText dt = objText.GetComponent<DamageText>();
 		dt.SetStartColor( cl );
 		dt.AppendText( strText );
@@ -2512,7 +2512,7 @@ public class GameCharacter : MonoBehaviour {
 			}
 		}
 		
-		GameObject objParticle = Instantiate( gobjLoaded, vPos, Quaternion.identity ) as GameObject;
+		GameObject objParticle = Instantiate( gobjLoaded, vPos, Quaternion.identity );
 		GameParticle gp = objParticle.GetComponent<GameParticle>();
 		if( gp == null )
 			gp = objParticle.GetComponentInChildren<GameParticle>();
@@ -2566,7 +2566,7 @@ public class GameCharacter : MonoBehaviour {
 			}
 			
 			if( loadedObj != null && transEffect != null ){
-				GameObject objEffect = Instantiate( (GameObject)loadedObj, transEffect.position, transEffect.rotation ) as GameObject;
+				GameObject objEffect = Instantiate( (GameObject)loadedObj, transEffect.position, transEffect.rotation );
 				if( objEffect.GetComponent<GameParticle>() == null && objEffect.GetComponent<GameModelEffect>() == null ){
 					objEffect.AddComponent<ShaderControl>();
 				}
@@ -2626,7 +2626,7 @@ public class GameCharacter : MonoBehaviour {
 			Vector3 vPosUse = vPos;
 			if( !bPos )
 				vPosUse = transform.position;
-			GameObject objEffect = Instantiate( (GameObject)loadedObj, vPosUse, Quaternion.identity ) as GameObject;
+			GameObject objEffect = Instantiate( (GameObject)loadedObj, vPosUse, Quaternion.identity );
 			if( objEffect.GetComponent<GameParticle>() == null && objEffect.GetComponent<GameModelEffect>() == null ){
 				objEffect.AddComponent<GameParticle>();
 			}

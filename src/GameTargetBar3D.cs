@@ -203,14 +203,14 @@ public class GameTargetBar3D : MonoBehaviour
             this.EnableBossAngry(true);
         }
         this.m_fDelay -= Time.deltaTime;
-        if (((TypogenicText)this.m_textTotalDamage).gameObject.transform.parent.gameObject.activeSelf)
+        if (this.m_textTotalDamage.gameObject.transform.parent.gameObject.activeSelf)
         {
             this.m_fShowTotalDamage += Time.deltaTime;
             if (this.m_fShowTotalDamage > 3f)
             {
                 this.m_fShowTotalDamage = 0f;
                 this.m_nTotalDamage = 0;
-                ((TypogenicText)this.m_textTotalDamage).gameObject.transform.parent.gameObject.SetActive(false);
+                this.m_textTotalDamage.gameObject.transform.parent.gameObject.SetActive(false);
             }
         }
         // Raw HP over cached max; it can go above 1 if current HP exceeds the cached max before

@@ -646,7 +646,7 @@ public class QueList : MonoBehaviour
 			m_gPlayer[nId].chStat.m_nTurnPoint = (m_gPlayer[nId].chStat.m_nTurnPoint/2);
 			for (; nRun < nEnd; ++nRun)
 			{
-				m_gPlayer[nId].chStat.m_nTurnPoint -= (int)1;
+				m_gPlayer[nId].chStat.m_nTurnPoint -= 1;
 
 				if (m_gPlayer[nId].m_nTurnPoint <= 0)
 				{
@@ -661,7 +661,7 @@ public class QueList : MonoBehaviour
 			m_gEnemy[nId].chStat.m_nTurnPoint = (m_gEnemy[nId].chStat.m_nTurnPoint/2);
 			for (; nRun < nEnd; ++nRun)
 			{
-				m_gEnemy[nId].chStat.m_nTurnPoint -= (int)1;
+				m_gEnemy[nId].chStat.m_nTurnPoint -= 1;
 
 				if (m_gEnemy[nId].m_nTurnPoint <= 0)
 				{

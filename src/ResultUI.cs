@@ -127,7 +127,7 @@ public class ResultUI : MonoBehaviour
                     // As in PlayVictory, the new level starts at table entry level-2, so the bar
                     // refills from there up to table entry level-1.
                     m_nPlayerOldExp = m_arrPlayerExpTable[m_nCurrentPlayerLevel - 2];
-                    g.SetValue((int)m_nPlayerExp - (int)m_nPlayerOldExp, m_arrPlayerExpTable[m_nCurrentPlayerLevel - 1] - (int)m_nPlayerOldExp, 2);
+                    g.SetValue(m_nPlayerExp - m_nPlayerOldExp, m_arrPlayerExpTable[m_nCurrentPlayerLevel - 1] - m_nPlayerOldExp, 2);
                 }
             }
         }  
@@ -161,7 +161,7 @@ public class ResultUI : MonoBehaviour
                         txt3.Text = GameUtil.TEXT("battlescene_result_levelup").ToUpper();
                         int nNextLVStartExp = m_CharUse[i].m_CharacterSlotUse.StartLVExp();
                         int nCurrentNextLevelExp = (int)m_CharUse[i].m_CharacterSlotUse.m_nExp - nNextLVStartExp;
-                        g2.SetValue(nCurrentNextLevelExp, (int)m_CharUse[i].m_CharacterSlotUse.NextExp() - nNextLVStartExp, 2);
+                        g2.SetValue(nCurrentNextLevelExp, m_CharUse[i].m_CharacterSlotUse.NextExp() - nNextLVStartExp, 2);
                         txt2.Text = string.Empty + m_CharUse[i].m_CharacterSlotUse.m_nLevel;
                     }
                     else
@@ -293,7 +293,7 @@ public class ResultUI : MonoBehaviour
             int nCharNextLVStartExp                 = m_CharUse[i].m_CharacterSlotUse.StartLVExp();
             int nCurrentCharNextLevelExp            = (int)m_CharUse[i].m_CharacterSlotUse.m_nExp - nCharNextLVStartExp;
             // Bar first shows exp before the reward so the gain can be animated.
-            g2.SetValue(nCurrentCharNextLevelExp,   (int)m_CharUse[i].m_CharacterSlotUse.NextExp() - nCharNextLVStartExp, 1);                        
+            g2.SetValue(nCurrentCharNextLevelExp,   m_CharUse[i].m_CharacterSlotUse.NextExp() - nCharNextLVStartExp, 1);                        
 
             txt3.gameObject.SetActive(true);
             txt2.gameObject.SetActive(true);

@@ -600,7 +600,7 @@ public class SceneBattle : MonoBehaviour
             m_arrHpBar = new ArrayList();
         }
 
-        GameObject hp = (GameObject)Instantiate(m_goMiniHPBar);
+        GameObject hp = Instantiate(m_goMiniHPBar);
         GameHpBar curHPBar = hp.GetComponent<GameHpBar>();
 
         m_arrHpBar.Add(curHPBar);
@@ -700,7 +700,7 @@ public class SceneBattle : MonoBehaviour
             m_arrHpBarEnemy = new ArrayList();
         }
 
-        GameObject hp = (GameObject)Instantiate(m_goMiniHPBar);
+        GameObject hp = Instantiate(m_goMiniHPBar);
         GameHpBar curHPBar = hp.GetComponent<GameHpBar>();
         m_arrHpBarEnemy.Add(curHPBar);
         curHPBar.m_gcOwner = m_gEnemy[nTag];
@@ -784,7 +784,7 @@ public class SceneBattle : MonoBehaviour
             m_arrHpBarEnemy = new ArrayList();
         }
 
-        GameObject hp = (GameObject)Instantiate(m_goMiniHPBar);
+        GameObject hp = Instantiate(m_goMiniHPBar);
         GameHpBar curHPBar = hp.GetComponent<GameHpBar>();
         m_arrHpBarEnemy.Add(curHPBar);
         curHPBar.m_gcOwner = m_gEnemy[nTag];
@@ -4248,7 +4248,7 @@ public class SceneBattle : MonoBehaviour
                  }
             }
         }
-        m_fEnemyBurst += (((int)Random.Range(10, 40)) * m_fEnemyBurstSpeed);
+        m_fEnemyBurst += (Random.Range(10, 40) * m_fEnemyBurstSpeed);
         if (m_fEnemyBurst > m_fEnemyMaxBurst)
         {
             m_fEnemyBurst = m_fEnemyMaxBurst;
@@ -4521,7 +4521,7 @@ public class SceneBattle : MonoBehaviour
     {
         Vector3 vPos = gCTarget.transform.position;
         vPos.y += 0.7f; // text height
-        GameObject goDmg = (GameObject)Instantiate(m_DMGText, vPos, Quaternion.identity);
+        GameObject goDmg = Instantiate(m_DMGText, vPos, Quaternion.identity);
         goDmg.GetComponent<DamageText>().SetText(strText);
     }
 
