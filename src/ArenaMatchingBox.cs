@@ -115,11 +115,11 @@ public class ArenaMatchingBox : GameListView
     GameObject obBar;
     if (m_nType == 0) //matching
     {
-      obBar = (GameObject)Instantiate(Resources.Load("UI/arena/ArenaMatchingBar") as GameObject);
+      obBar = Instantiate(Resources.Load("UI/arena/ArenaMatchingBar") as GameObject);
     }
     else	//history
     {
-      obBar = (GameObject)Instantiate(Resources.Load("UI/arena/ArenaHistoryBar") as GameObject);
+      obBar = Instantiate(Resources.Load("UI/arena/ArenaHistoryBar") as GameObject);
     }
 
     return obBar;
@@ -323,7 +323,7 @@ public class ArenaMatchingBox : GameListView
     // OnTauntSelectorClose.
     m_Drag.bProcess = false;
 
-    GameObject goPrefab = (GameObject)Instantiate(Resources.Load("UI/arena/TauntMessageSelectorBox") as GameObject);
+    GameObject goPrefab = Instantiate(Resources.Load("UI/arena/TauntMessageSelectorBox") as GameObject);
     m_tauntBox = goPrefab.GetComponent <TaunBoxMessageSelector>();
     m_tauntBox.m_acOnClose = OnTauntSelectorClose;
   }

@@ -105,12 +105,12 @@ public class ArenaRankBox : GameListView
       if (m_nGroupType == 0)
       {
         Debug.Log("show ArenaRankBarWeek individual");
-        obBar = (GameObject)Instantiate(Resources.Load("UI/arena/ArenaRankBarWeek") as GameObject);
+        obBar = Instantiate(Resources.Load("UI/arena/ArenaRankBarWeek") as GameObject);
       }
       else
       {
         Debug.Log("show ArenaRankBarWeek guild");
-        obBar = (GameObject)Instantiate(Resources.Load("UI/arena/ArenaRankGuildBarWeek") as GameObject);
+        obBar = Instantiate(Resources.Load("UI/arena/ArenaRankGuildBarWeek") as GameObject);
       }
     }
     else	//legend
@@ -118,12 +118,12 @@ public class ArenaRankBox : GameListView
       if (m_nGroupType == 0)
       {
         Debug.Log("show ArenaRankBarLegend individual");
-        obBar = (GameObject)Instantiate(Resources.Load("UI/arena/ArenaRankBarLegend") as GameObject);
+        obBar = Instantiate(Resources.Load("UI/arena/ArenaRankBarLegend") as GameObject);
       }
       else
       {
         Debug.Log("show ArenaRankBarLegend guild");
-        obBar = (GameObject)Instantiate(Resources.Load("UI/arena/ArenaRankGuildBarLegend") as GameObject);
+        obBar = Instantiate(Resources.Load("UI/arena/ArenaRankGuildBarLegend") as GameObject);
 
       }
     }

@@ -104,7 +104,7 @@ public class ChatBox : MonoBehaviour{
 			// m_gchars is filled on the first frame and then locks every character each frame
 			// until the close button unlocks them. ResetCharacters forces a new search after the
 			// scene's characters change.
-			m_gchars=FindObjectsOfType<GameCharacter>() as GameCharacter[];
+			m_gchars=FindObjectsOfType<GameCharacter>();
 		}
 
         // A finished, non-cancelled keyboard is cleared once its text is applied, so the channel

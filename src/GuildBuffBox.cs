@@ -104,7 +104,7 @@ public class GuildBuffBox : GameListView
     /// </summary>
     public IEnumerator CheckGetGuildInfoList()
     {
-        WWW w3 = ABLoader.PrepareAssetBundleFromFileCompressSync("icon_status") as WWW;
+        WWW w3 = ABLoader.PrepareAssetBundleFromFileCompressSync("icon_status");
         if (w3 != null)
         {
             while ((!w3.isDone || !m_bSubStartDone))

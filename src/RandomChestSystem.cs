@@ -84,7 +84,7 @@ public class RandomChestSystem : MonoBehaviour {
     void showChest()
     {        
         // z = -12 puts the chest effect in front of the other UI layers.
-        GameObject objChest = GameObject.Instantiate(ChestDisplayEffect, new Vector3(0.0f, 0.0f, -12.0f), Quaternion.identity) as GameObject;
+        GameObject objChest = GameObject.Instantiate(ChestDisplayEffect, new Vector3(0.0f, 0.0f, -12.0f), Quaternion.identity);
 
         ChestItemDisplay cItem = objChest.GetComponent<ChestItemDisplay>();
         cItem.SetOkCB(CBDestoryChestInstantiate);

@@ -54,14 +54,14 @@ public class SummonResultUI : MonoBehaviour
             m_DetailHeader = transform.Find("Detail/text_header").GetComponent<TypogenicText>();
             m_DetailValue = transform.Find("Detail/text_value").GetComponent<TypogenicText>();
 
-            m_RankSpr[0] = transform.Find("RankName/sprite_common").GetComponent<SpriteRenderer>() as SpriteRenderer;
-            m_RankSpr[1] = transform.Find("RankName/sprite_basic").GetComponent<SpriteRenderer>() as SpriteRenderer;
-            m_RankSpr[2] = transform.Find("RankName/sprite_special").GetComponent<SpriteRenderer>() as SpriteRenderer;
-            m_RankSpr[3] = transform.Find("RankName/sprite_rare").GetComponent<SpriteRenderer>() as SpriteRenderer;
-            m_RankSpr[4] = transform.Find("RankName/sprite_legendrary").GetComponent<SpriteRenderer>() as SpriteRenderer;
-            m_RankSpr[5] = transform.Find("RankName/sprite_mega").GetComponent<SpriteRenderer>() as SpriteRenderer;
+            m_RankSpr[0] = transform.Find("RankName/sprite_common").GetComponent<SpriteRenderer>();
+            m_RankSpr[1] = transform.Find("RankName/sprite_basic").GetComponent<SpriteRenderer>();
+            m_RankSpr[2] = transform.Find("RankName/sprite_special").GetComponent<SpriteRenderer>();
+            m_RankSpr[3] = transform.Find("RankName/sprite_rare").GetComponent<SpriteRenderer>();
+            m_RankSpr[4] = transform.Find("RankName/sprite_legendrary").GetComponent<SpriteRenderer>();
+            m_RankSpr[5] = transform.Find("RankName/sprite_mega").GetComponent<SpriteRenderer>();
 
-            m_StarSpr = transform.Find("RankName/star_sprite").GetComponent<SpriteRenderer>() as SpriteRenderer;
+            m_StarSpr = transform.Find("RankName/star_sprite").GetComponent<SpriteRenderer>();
             
             m_sprElm = transform.Find("Name/elm").GetComponent<SpriteRenderer>();
 

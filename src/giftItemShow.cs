@@ -44,7 +44,7 @@ public class GiftAllItemShow : GameDialog
         m_btNext = transform.Find("DLG/bt_next").GetComponent<HudInput>();
         m_btNext.SetMouseUpCallback(OnButtonClick);
         //parametri
-        System.Collections.IDictionary dictGrp = (System.Collections.IDictionary)JsDat;
+        System.Collections.IDictionary dictGrp = JsDat;
         // Page count rounds up: 9 items give 9 / 4 = 2, and the remainder of 1 adds a third page.
         m_nNumAllPage = dictGrp.Count / 4;
         if (dictGrp.Count % 4 != 0)
@@ -73,7 +73,7 @@ public class GiftAllItemShow : GameDialog
         m_btNext = transform.Find("DLG/bt_next").GetComponent<HudInput>();
         m_btNext.SetMouseUpCallback(OnButtonClick);
         //parametri
-        System.Collections.IDictionary dictGrp = (System.Collections.IDictionary)JsDat;
+        System.Collections.IDictionary dictGrp = JsDat;
         m_nNumAllPage = dictGrp.Count / 4;
         if (dictGrp.Count % 4 != 0)
             m_nNumAllPage++;
