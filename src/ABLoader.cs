@@ -315,7 +315,7 @@ public class ABLoader
             {
                 if (hRes != null)
                 {
-                    progress = (float)(hRes.PercentageComplete / 100.0f);
+                    progress = hRes.PercentageComplete / 100.0f;
                 }
                 else
                 {

@@ -387,19 +387,19 @@ public class ArcaneCardData
             strTmp = string.Empty;
             foreach (KeyValuePair<string, int> item in dicConInOneArc)
             {
-                string strKey = (string)item.Key;
+                string strKey = item.Key;
                 for (int i = 0; i < m_conditionSlot.Length; i++)
                 {
                     if (m_conditionSlot[i].TextCondition().Equals(strKey))
                     {
-                        int iValue = (int)dicConInOneArc[strKey];
+                        int iValue = dicConInOneArc[strKey];
                         if (iValue == 4)
                         {
                             // The "same" text gets no newline after it, unlike the other lines.
                             strTmp += m_conditionSlot[i].TextConditionSameAll();
                         }
                         else
-                            strTmp += m_conditionSlot[i].TextConditionSameNum((int)item.Value) + "\n";
+                            strTmp += m_conditionSlot[i].TextConditionSameNum(item.Value) + "\n";
                         // Only the first slot whose text matches is used to render each distinct
                         // condition.
                         break;
@@ -762,7 +762,7 @@ public class ArcaneCardData
                 return strTmp.Replace("%d", strHeroName);
 
             }
-            return strTmp.Replace("%d", GameUtil.TEXT((string)m_strCondition));
+            return strTmp.Replace("%d", GameUtil.TEXT(m_strCondition));
         }
 
         public string TextConditionSameAll()
@@ -809,7 +809,7 @@ public class ArcaneCardData
                 return strTmp.Replace("%d", strHeroName);
             }
 
-            return strTmp.Replace("%d", GameUtil.TEXT((string)m_strCondition));
+            return strTmp.Replace("%d", GameUtil.TEXT(m_strCondition));
         }
 
         /// <summary>
@@ -862,7 +862,7 @@ public class ArcaneCardData
             }
             else
                 strTmp = strTmp.Replace("%n", string.Empty + nNum);
-            return strTmp.Replace("%d", GameUtil.TEXT((string)m_strCondition));
+            return strTmp.Replace("%d", GameUtil.TEXT(m_strCondition));
         }
     }
 

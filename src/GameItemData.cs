@@ -582,8 +582,8 @@ public class GameItemData {
         lisStat.Add(new SortStringMapInt("EVD", statUse.EVD));
         lisStat.Add(new SortStringMapInt("SPD", statUse.SPEED));
         lisStat.Sort(delegate(SortStringMapInt x, SortStringMapInt y) {
-            SortStringMapInt m1 = (SortStringMapInt)x;
-            SortStringMapInt m2 = (SortStringMapInt)y;
+            SortStringMapInt m1 = x;
+            SortStringMapInt m2 = y;
             return m2.m_nVal - m1.m_nVal;
         });
         return lisStat;
@@ -606,8 +606,8 @@ public class GameItemData {
         lisStat.Add(new SortStringMapInt("EVD", statUse.EVD + itmAttr.EVD));
         lisStat.Add(new SortStringMapInt("SPD", statUse.SPEED + itmAttr.SPEED));
         lisStat.Sort(delegate(SortStringMapInt x, SortStringMapInt y) {
-            SortStringMapInt m1 = (SortStringMapInt)x;
-            SortStringMapInt m2 = (SortStringMapInt)y;
+            SortStringMapInt m1 = x;
+            SortStringMapInt m2 = y;
             return m2.m_nVal - m1.m_nVal;
         });
         return lisStat;
@@ -698,7 +698,7 @@ public class GameItemData {
 			arrList.Add(GameUtil.TEXT("hp" ));
         }
         if (arrList.Count == 0) return null;
-        return (string [])(arrList.ToArray(typeof(string)) as string[]);
+        return arrList.ToArray(typeof(string)) as string[];
     }
 
     internal string[] GetAttributeValueList() {
@@ -725,7 +725,7 @@ public class GameItemData {
         }
 
         if (arrList.Count == 0) return null;
-        return (string[])(arrList.ToArray(typeof(string)) as string[]);
+        return arrList.ToArray(typeof(string)) as string[];
     }
 
     internal string GetAttributeValue(string strType) {

@@ -913,7 +913,7 @@ public class PlayerData
 			m_adventureTreasureClaimed.Add((int)jsTreasureClaimed[nClaimedTimes]);
 		}
 		
-		JsonData jsArcane = (JsonData) js["ac"];
+		JsonData jsArcane = js["ac"];
 		m_arrArcaneUnlocked = new List<string>();
 		for(int nArcaneIndex=0; nArcaneIndex<jsArcane.Count; nArcaneIndex++)
 		{

@@ -137,7 +137,7 @@ public class SceneManage : MonoBehaviour {
         }
         s_strCurrentMusic = strMusic;
         AudioSource asp = m_Music.GetComponent<AudioSource>();
-        asp.clip = (AudioClip)Resources.Load<AudioClip>("sound/Music/" + strMusic);
+        asp.clip = Resources.Load<AudioClip>("sound/Music/" + strMusic);
         asp.Play();
         // loop is set after Play(); AudioSource reads the flag while playing, so it still takes
         // effect.

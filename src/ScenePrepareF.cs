@@ -386,7 +386,7 @@ public class ScenePrepareF : SceneManage
 			}
 		}
 		m_CameraCharList.SetActive( true );
-		GameObject goCL = (GameObject)Instantiate( goCharList );
+		GameObject goCL = Instantiate( goCharList );
 		goCL.GetComponent<CharacterListPage>().PrepareData();
 		goCL.GetComponent<CharacterListPage>().m_acOnClose = OnCloseCharacterList;
 	}

@@ -924,7 +924,7 @@ public class ScenePrepareS : SceneManage
 		
 		m_CameraCharList.SetActive(true);
 		
-		m_goCraftUse = (GameObject)Instantiate (goCraft);
+		m_goCraftUse = Instantiate (goCraft);
 		m_goCraftUse.GetComponentInChildren<InventoryCraftDialog>().Show(0);
 		m_goCraftUse.GetComponentInChildren<InventoryCraftDialog>().SetOnCloseCallBack(OnCloseCraft);
 	}
@@ -978,7 +978,7 @@ public class ScenePrepareS : SceneManage
 		
 		m_CameraCharList.SetActive(true);
 		
-		GameObject go = (GameObject)Instantiate (goCharList);
+		GameObject go = Instantiate (goCharList);
 		go.GetComponent<CharacterListPage>().PrepareData();
 		go.GetComponent<CharacterListPage>().m_acOnClose = OnCloseCharacterList;
 
@@ -1369,7 +1369,7 @@ public class ScenePrepareS : SceneManage
     void ShowBlackMarket()
     {
         GameObject go = (GameObject)Resources.Load("UI/black_market/blackmarket_dlg");
-        go = (GameObject)Instantiate(go);
+        go = Instantiate(go);
         
         BlackMarketDialog bmi = go.GetComponent<BlackMarketDialog>();
         bmi.OnClose = () => {
@@ -1381,7 +1381,7 @@ public class ScenePrepareS : SceneManage
         m_bShowSpecialBundle = false;
 
         GameObject go = (GameObject)Resources.Load("UI/bundle/bundlePopup3D");
-        go = (GameObject)Instantiate(go);
+        go = Instantiate(go);
         go.transform.parent = transform;
         
         SpecialBundleListView bundleView = go.GetComponent<SpecialBundleListView>();

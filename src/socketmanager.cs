@@ -989,7 +989,7 @@ public class socketmanager : MonoBehaviour
 
 
 
-		var pc = (GameObject) Instantiate(prefab);
+		var pc = Instantiate(prefab);
 	
 		pc.transform.SetParent(transform);
 		socket = pc.GetComponent<SocketIOComponent>();
