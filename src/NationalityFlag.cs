@@ -141,7 +141,7 @@ public class NationalityFlag : MonoBehaviour
         Sprite image = (Sprite)(ABLoader.Load("flag_icon", strName, typeof(Sprite)));
         // Pixels-per-unit is 100 × height/259, so any source height displays as 1 unit tall. For
         // example, a rect 518 pixels high gives 200.
-        float fScaleY = 100.0f * ((float)image.textureRect.height / (float)(h));
+        float fScaleY = 100.0f * (image.textureRect.height / (float)(h));
         // "NP" gets a different pivot from the top-left anchor that all the other flags use.
         if (strPrefabName == "NP")
         {

@@ -155,7 +155,7 @@ public class UserAvatar : GameListItem
 		Sprite sprite = (Sprite)ABLoader.Load("avatar", name, typeof(Sprite));
 		// Scales pixels-per-unit so any source width draws at the 352-pixel frame size; the pivot
 		// is the top-left corner.
-		float pixelsToUnits = 100f * ((float)sprite.textureRect.width / (float)UserAvatar.w);
+		float pixelsToUnits = 100f * (sprite.textureRect.width / (float)UserAvatar.w);
 		return Sprite.Create(sprite.texture, sprite.textureRect, new Vector2(0f, 1f), pixelsToUnits);
 	}
 
@@ -262,9 +262,9 @@ public class UserAvatar : GameListItem
 			// Crops a centred band at the frame ratio, e.g. 200 high keeps 147 rows starting at
 			// row 26.
 			int height = (int)((float)texture.height * this.fRatio);
-			int num = (texture.height - height) / 2;
+			int nStartRow = (texture.height - height) / 2;
 			float pixelsToUnits = 100f * ((float)width / (float)UserAvatar.w);
-			sprite = Sprite.Create(texture, new Rect(0f, (float)num, (float)width, (float)height), new Vector2(0f, 1f), pixelsToUnits);
+			sprite = Sprite.Create(texture, new Rect(0f, (float)nStartRow, (float)width, (float)height), new Vector2(0f, 1f), pixelsToUnits);
 			base.GetComponent<SpriteRenderer>().sprite = sprite;
 			if (bCachFile)
 			{
