@@ -22,13 +22,13 @@ public class ChatButtonBar : MonoBehaviour
 		{
 			// The url is set on the loaded prefab before Instantiate so the created copy carries
 			// it. This is done only when no manager exists yet.
-			GameObject original = (GameObject)Resources.Load("UI/chat/socketmanager");
-			original.GetComponent<socketmanager>().url = GameVersion.version.chat_host;
+			GameObject goSocketManagerPrefab = (GameObject)Resources.Load("UI/chat/socketmanager");
+			goSocketManagerPrefab.GetComponent<socketmanager>().url = GameVersion.version.chat_host;
 			if (CallService.m_strServer.Equals("thaidev"))
 			{
-				original.GetComponent<socketmanager>().url = "http://chat-dev.example:1299/";
+				goSocketManagerPrefab.GetComponent<socketmanager>().url = "http://chat-dev.example:1299/";
 			}
-			UnityEngine.Object.Instantiate<GameObject>(original);
+			UnityEngine.Object.Instantiate<GameObject>(goSocketManagerPrefab);
 		}
 		socketmanager.StartConnect();
 		socketmanager.Obj.myonroomload += new socketmanager.OnRoomloaded(this.OnRoomLoad);

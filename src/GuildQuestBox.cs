@@ -311,10 +311,10 @@ public class GuildQuestBar : GameListItem
 			{
 				JsonData dataSave = js["data"];
 				GamePlay.data.UpdateGameSave(dataSave, true);
-				GameObject original = (GameObject)Resources.Load("UI/itemPlay/itemDisplayEffect");
+				GameObject goItemDisplayPrefab = (GameObject)Resources.Load("UI/itemPlay/itemDisplayEffect");
 				// The popup is shared through a static field so every bar's Update sees it and
 				// blocks further claims.
-				GuildQuestBox.m_ItmShow = UnityEngine.Object.Instantiate(original, new Vector3(0f, 0f, -12f), Quaternion.identity);
+				GuildQuestBox.m_ItmShow = UnityEngine.Object.Instantiate(goItemDisplayPrefab, new Vector3(0f, 0f, -12f), Quaternion.identity);
 				CraftItemDisplay craftItemDisplay = GuildQuestBox.m_ItmShow.GetComponent<CraftItemDisplay>();
 				craftItemDisplay.SetItemData(m_strRewardType1, m_strItemId1, m_nNumItm1);
 				if (IsHaveTwoReward())
@@ -353,8 +353,8 @@ public class GuildQuestBar : GameListItem
 
 	private void ShowSecond()
 	{
-		GameObject original = (GameObject)Resources.Load("UI/itemPlay/itemDisplayEffect");
-		GuildQuestBox.m_ItmShow = UnityEngine.Object.Instantiate(original, new Vector3(0f, 0f, -12f), Quaternion.identity);
+		GameObject goItemDisplayPrefab = (GameObject)Resources.Load("UI/itemPlay/itemDisplayEffect");
+		GuildQuestBox.m_ItmShow = UnityEngine.Object.Instantiate(goItemDisplayPrefab, new Vector3(0f, 0f, -12f), Quaternion.identity);
 		CraftItemDisplay craftItemDisplay = GuildQuestBox.m_ItmShow.GetComponent<CraftItemDisplay>();
 		craftItemDisplay.SetItemData(m_strRewardType2, m_strItemId2, m_nNumItm2);
 		craftItemDisplay.m_cbOK = m_actRefreashListCB;
@@ -413,8 +413,7 @@ public class GuildQuestBox : GameListView
 
 	public override GameObject GetListItem()
 	{
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/guild/guild_quest_bar"));
-		return gameObject;
+		return (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/guild/guild_quest_bar"));
 	}
 
 	private void Update()

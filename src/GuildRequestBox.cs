@@ -218,8 +218,7 @@ public class GuildRequestBox : GameListView
 
 	public override GameObject GetListItem()
 	{
-		GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/guild/guild_request_bar"));
-		return gameObject;
+		return (GameObject)UnityEngine.Object.Instantiate(Resources.Load("UI/guild/guild_request_bar"));
 	}
 
 	private void Update()

@@ -73,8 +73,7 @@ public class GuildShopBox : GameListView
 
 	public override GameObject GetListItem()
 	{
-		GameObject gameObject = (GameObject)Instantiate(Resources.Load("UI/guild/guild_shop_item_box"));
-		return gameObject;
+		return (GameObject)Instantiate(Resources.Load("UI/guild/guild_shop_item_box"));
 	}
 
     private void SetTypeItem()
