@@ -149,24 +149,24 @@ public class GameTargetBar : MonoBehaviour
             this.m_fDelay = 0f;
             this.m_fScaleTarget = (float)(int)this.m_gcOwner.chStat.HP / (float)(int)this.m_gcOwner.chStat.HPMAX;
             GameUtil.MoveToLimit(ref this.m_fScale, this.m_fScaleTarget, 3f);
-            Rect pixelInset = this.m_HpBarDamage.pixelInset;
+            Rect rectDamageInset = this.m_HpBarDamage.pixelInset;
             int nDamageWidth = (int)((float)this.HpSize * this.m_fScale);
             // Negative HP would give a negative width, so it is clamped to zero.
             if (nDamageWidth < 0)
             {
                 nDamageWidth = 0;
             }
-            pixelInset.Set(pixelInset.x, pixelInset.y, (float)nDamageWidth, pixelInset.height);
-            this.m_HpBarDamage.pixelInset = pixelInset;
+            rectDamageInset.Set(rectDamageInset.x, rectDamageInset.y, (float)nDamageWidth, rectDamageInset.height);
+            this.m_HpBarDamage.pixelInset = rectDamageInset;
         }
-        Rect pixelInset2 = this.m_HpBar.pixelInset;
+        Rect rectHpInset = this.m_HpBar.pixelInset;
         int nHpWidth = (int)((float)this.HpSize * this.m_fScaleTarget);
         if (nHpWidth < 0)
         {
             nHpWidth = 0;
         }
-        pixelInset2.Set(pixelInset2.x, pixelInset2.y, (float)nHpWidth, pixelInset2.height);
-        this.m_HpBar.pixelInset = pixelInset2;
+        rectHpInset.Set(rectHpInset.x, rectHpInset.y, (float)nHpWidth, rectHpInset.height);
+        this.m_HpBar.pixelInset = rectHpInset;
         if (this.m_foldTarget != this.m_fScaleTarget && this.m_fDelay > 0f)
         {
             this.m_fDelay = 0.5f;

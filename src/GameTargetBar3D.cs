@@ -103,10 +103,10 @@ public class GameTargetBar3D : MonoBehaviour
                 UnityEngine.Object[] arrGageSprite = Resources.LoadAll("Battle_UI/hp/hero/overHeadGage", typeof(Sprite));
                 for (int i = 0; i < arrGageSprite.Length; i++)
                 {
-                    UnityEngine.Object @object = arrGageSprite[i];
-                    if (@object.name == "lv" + this.m_gcOwner.ELM)
+                    UnityEngine.Object objGageSprite = arrGageSprite[i];
+                    if (objGageSprite.name == "lv" + this.m_gcOwner.ELM)
                     {
-                        this.m_LevelBorder.sprite = (Sprite)@object;
+                        this.m_LevelBorder.sprite = (Sprite)objGageSprite;
                         break;
                     }
                 }
@@ -224,17 +224,17 @@ public class GameTargetBar3D : MonoBehaviour
                 this.m_fScaleTarget = 0f;
             }
             GameUtil.MoveToLimitForTiny(ref this.m_fScale, this.m_fScaleTarget, 3f, 0.02f);
-            Vector3 localScale = this.m_HpBarDamage.transform.localScale;
+            Vector3 vDamageScale = this.m_HpBarDamage.transform.localScale;
             if (this.m_fScale < 0f)
             {
                 this.m_fScale = 0f;
             }
-            localScale.x = 1f * this.m_fScale;
-            this.m_HpBarDamage.transform.localScale = localScale;
+            vDamageScale.x = 1f * this.m_fScale;
+            this.m_HpBarDamage.transform.localScale = vDamageScale;
         }
-        Vector3 localScale2 = this.m_HpBar.transform.localScale;
-        localScale2.x = 1f * this.m_fScaleTarget;
-        this.m_HpBar.transform.localScale = localScale2;
+        Vector3 vHpScale = this.m_HpBar.transform.localScale;
+        vHpScale.x = 1f * this.m_fScaleTarget;
+        this.m_HpBar.transform.localScale = vHpScale;
         // 3.5 s hold before the damage bar starts shrinking, restarted by every new HP change
         // during the hold.
         if (this.m_foldTarget != this.m_fScaleTarget && this.m_fDelay > 0f)

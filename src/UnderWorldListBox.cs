@@ -115,10 +115,10 @@ public class UnderWorldListBox : GameListView
 			JsonData jsStage = this.m_jsData[goList.ItemId];
 			((UnderWorldListItem)goList).SetData(jsStage["map_id"].ToString(), this.m_nMode, bool.Parse(jsStage["enable"].ToString()));
 			((UnderWorldListItem)goList).SetSelectionCallBack(new Action<int>(this.OnSelectStage));
-			HudInput[] componentsInChildren = goList.GetComponentsInChildren<HudInput>();
-			if (componentsInChildren != null)
+			HudInput[] arrHudInput = goList.GetComponentsInChildren<HudInput>();
+			if (arrHudInput != null)
 			{
-				foreach (HudInput hudInput in componentsInChildren)
+				foreach (HudInput hudInput in arrHudInput)
 				{
 					// Buttons share the list's drag object.
 					hudInput.m_Drag = this.m_Drag;
