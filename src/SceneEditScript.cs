@@ -67,8 +67,8 @@ public class SceneEditScript : MonoBehaviour
 		this.gCursor = (UnityEngine.Object.Instantiate(Resources.Load("arrow/ArrowCursor")) as GameObject);
 		SceneEditScript.skillEdit = new SceneEditScript.SkillEdit[5];
 		SceneEditScript.bEditMode = true;
-		GameObject gameObject = GameObject.Find("pos_hero");
-		this.vStart = gameObject.transform.position;
+		GameObject goHeroPos = GameObject.Find("pos_hero");
+		this.vStart = goHeroPos.transform.position;
 		this.gTarget = GameObject.Find("pos_mon").GetComponent<GameCharacter>();
 		this.gTargets = new GameCharacter[5];
 		this.gTargets[0] = this.gTarget;
@@ -78,9 +78,9 @@ public class SceneEditScript : MonoBehaviour
 		this.gTargets[4] = GameObject.Find("pos_mon_5").GetComponent<GameCharacter>();
 		this.tgle = GameObject.Find("Toggle").GetComponent<Toggle>();
 		this.ReadCharacter();
-		this.gCharacter.transform.position = gameObject.transform.position;
-		this.gCharacter.transform.rotation = gameObject.transform.rotation;
-		UnityEngine.Object.Destroy(gameObject);
+		this.gCharacter.transform.position = goHeroPos.transform.position;
+		this.gCharacter.transform.rotation = goHeroPos.transform.rotation;
+		UnityEngine.Object.Destroy(goHeroPos);
 		this.gCharacter.m_gBattleMap = this.gMap;
 		this.gCharacter.m_gTargets = this.gTargets;
 		this.gCharacter.m_gTarget = this.gTarget.gameObject;
@@ -93,11 +93,11 @@ public class SceneEditScript : MonoBehaviour
 			{
 			}
 		}
-		Vector3 position = this.gTargets[this.m_nCurrentTarget].transform.position;
+		Vector3 vCursorPos = this.gTargets[this.m_nCurrentTarget].transform.position;
 		// The cursor is always lifted by the first target's HP bar offset, whichever target it
 		// marks.
-		position.y += this.gTarget.m_HpBaroffset;
-		this.gCursor.transform.position = position;
+		vCursorPos.y += this.gTarget.m_HpBaroffset;
+		this.gCursor.transform.position = vCursorPos;
 		this.cam = GameObject.Find("Main Camera").GetComponent<Camera>();
 	}
 
@@ -114,9 +114,9 @@ public class SceneEditScript : MonoBehaviour
 				if (this.gTargets[i] == gc)
 				{
 					this.m_nCurrentTarget = i;
-					Vector3 position = this.gTargets[this.m_nCurrentTarget].transform.position;
-					position.y += this.gTarget.m_HpBaroffset;
-					this.gCursor.transform.position = position;
+					Vector3 vCursorPos = this.gTargets[this.m_nCurrentTarget].transform.position;
+					vCursorPos.y += this.gTarget.m_HpBaroffset;
+					this.gCursor.transform.position = vCursorPos;
 				}
 			}
 		}
@@ -281,8 +281,8 @@ public class SceneEditScript : MonoBehaviour
 			this.vPos = this.gCharacter.transform.position;
 			if (!SceneEditScript.GetSkillEdit().target.Equals("self"))
 			{
-				Vector3 a2 = this.gTarget.transform.position - this.gCharacter.transform.position;
-				a2.y = 0f;
+				Vector3 vToTarget = this.gTarget.transform.position - this.gCharacter.transform.position;
+				vToTarget.y = 0f;
 				this.gCharacter.TurnTo(this.gCharacter.m_gTarget.transform.position);
 				this.gCharacter.MovetoTarget(this.gCharacter.m_gTarget, 9.7f, string.Empty);
 			}

@@ -106,20 +106,20 @@ public class SceneEvolution : SceneManage
 	private void LoadDone(GameObject go, int nTag)
 	{
 		// Both models are placed on the char_1 marker; the evolved one stays hidden until shown.
-		Transform transform = GameObject.Find("char_1").transform;
+		Transform tfMarker = GameObject.Find("char_1").transform;
 		if (nTag == 0)
 		{
 			this.m_gBase = go.GetComponent<GameCharacter>();
-			this.m_gBase.transform.position = transform.position;
-			this.m_gBase.transform.rotation = transform.rotation;
+			this.m_gBase.transform.position = tfMarker.position;
+			this.m_gBase.transform.rotation = tfMarker.rotation;
 			this.m_gBase.m_bModelOnly = true;
 			this.m_gBase.StartFade();
 		}
 		else if (nTag == 1)
 		{
 			this.m_gEvo = go.GetComponent<GameCharacter>();
-			this.m_gEvo.transform.position = transform.position;
-			this.m_gEvo.transform.rotation = transform.rotation;
+			this.m_gEvo.transform.position = tfMarker.position;
+			this.m_gEvo.transform.rotation = tfMarker.rotation;
 			this.m_gEvo.gameObject.SetActive(false);
 		}
 		this.nLoadCount++;

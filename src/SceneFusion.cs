@@ -169,7 +169,7 @@ public class SceneFusion : SceneManage
 	private void LoadDone(GameObject go, int nId)
 	{
 		// Index nId goes on marker "char_(nId+1)"; index 0 is the base, the rest are materials.
-		Transform transform = GameObject.Find(string.Concat(new object[]
+		Transform tfMarker = GameObject.Find(string.Concat(new object[]
 		{
 			"char_",
 			nId + 1
@@ -181,8 +181,8 @@ public class SceneFusion : SceneManage
 		{
 			this.m_attModel.Add(gameCharacter);
 		}
-		gameCharacter.transform.position = transform.position;
-		gameCharacter.transform.rotation = transform.rotation;
+		gameCharacter.transform.position = tfMarker.position;
+		gameCharacter.transform.rotation = tfMarker.rotation;
 		gameCharacter.FadeIn();
 		if (nId == 1)
 		{

@@ -19,15 +19,15 @@ public class SceneTestPerformance : MonoBehaviour
 		// on.
 		if (Input.GetMouseButtonUp(0) && this.nNum < 10)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("UndeadHorseMan")) as GameObject;
-			gameObject.GetComponent<GameCharacter>().m_bModelOnly = true;
+			GameObject goModel = UnityEngine.Object.Instantiate(Resources.Load("UndeadHorseMan")) as GameObject;
+			goModel.GetComponent<GameCharacter>().m_bModelOnly = true;
 			if (this.nNum % 2 == 0)
 			{
-				gameObject.transform.position = new Vector3((float)((this.nNum + 1) / 2 * 2), 0f, 0f);
+				goModel.transform.position = new Vector3((float)((this.nNum + 1) / 2 * 2), 0f, 0f);
 			}
 			else
 			{
-				gameObject.transform.position = new Vector3((float)(-(float)((this.nNum + 1) / 2) * 2), 0f, 0f);
+				goModel.transform.position = new Vector3((float)(-(float)((this.nNum + 1) / 2) * 2), 0f, 0f);
 			}
 			this.nNum++;
 		}
@@ -36,9 +36,9 @@ public class SceneTestPerformance : MonoBehaviour
 		if (Input.touchCount >= 2)
 		{
 			Touch touch = Input.GetTouch(0);
-			Vector2 position = touch.position;
-			Vector2 position2 = Input.GetTouch(1).position;
-			float fPinchDistance = Vector2.Distance(position, position2);
+			Vector2 ptTouch0 = touch.position;
+			Vector2 ptTouch1 = Input.GetTouch(1).position;
+			float fPinchDistance = Vector2.Distance(ptTouch0, ptTouch1);
 			if (!this.bFirstTouch)
 			{
 				this.fDistance = fPinchDistance;
