@@ -439,7 +439,7 @@ public class ArcaneCardData
     {
         List<CharacterSlot> listCharCheck = new List<CharacterSlot>();
         // Looks only at slots 0 to 3 and skips the empty ones.
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; i++)
         {
             if (tSlot.Character(i) != null)
             {

@@ -296,7 +296,7 @@ public class GameCharacter : MonoBehaviour {
 			while(true){
 				if( m_GameSkill[nTestSkill] != null ){
 					m_GameSkill[nTestSkill].ResetTurn();
-					if( m_GameSkill[nTestSkill].skillType == 0 )
+					if( m_GameSkill[nTestSkill].skillType == GameSkill.TYPE_ACTIVE )
 						break;
 				}
 				nTestSkill++;
@@ -358,7 +358,7 @@ public class GameCharacter : MonoBehaviour {
 					if( m_GameSkill[nCmdId] == null ){
 						nCmdId = 0;
 					}else{
-						if( !m_GameSkill[nCmdId].IsCanUse() || m_GameSkill[nCmdId].skillType == 1 || m_GameSkill[nCmdId].IsHeal() )
+						if( !m_GameSkill[nCmdId].IsCanUse() || m_GameSkill[nCmdId].skillType == GameSkill.TYPE_PASSIVE || m_GameSkill[nCmdId].IsHeal() )
 							nCmdId = 0;
 					}
 				}
@@ -371,7 +371,7 @@ public class GameCharacter : MonoBehaviour {
 		int nBuffProp = 10;			// 10 %
 		for( int i = 0; i < m_GameSkill.Length; i++ ){
 			if( m_GameSkill[i] != null && m_GameSkill[i].IsBuff() ){
-				if( !m_GameSkill[i].IsBuffAlready(m_CharStat) && m_GameSkill[i].IsCanUse() && m_GameSkill[i].skillType == 0 ){
+				if( !m_GameSkill[i].IsBuffAlready(m_CharStat) && m_GameSkill[i].IsCanUse() && m_GameSkill[i].skillType == GameSkill.TYPE_ACTIVE ){
 					if( Random.Range(0,100) < nBuffProp )
 						return i;
 				}
@@ -394,7 +394,7 @@ public class GameCharacter : MonoBehaviour {
 		if( Random.Range(0,100) < nProperHp  ){
 			for( int i = 0; i < m_GameSkill.Length; i++ ){
 				if( m_GameSkill[i] != null && m_GameSkill[i].IsHeal()){
-					if(  m_GameSkill[i].skillType == 0 && m_GameSkill[i].IsCanUse() ){
+					if(  m_GameSkill[i].skillType == GameSkill.TYPE_ACTIVE && m_GameSkill[i].IsCanUse() ){
 						return i;
 					}
 				}
@@ -405,7 +405,7 @@ public class GameCharacter : MonoBehaviour {
 	internal int GetHealSkillId(){
 		for( int i = 0; i < m_GameSkill.Length; i++ ){
 			if( m_GameSkill[i] != null && m_GameSkill[i].IsHeal() && 
-				m_GameSkill[i].skillType == 0 && m_GameSkill[i].IsCanUse() && !chStat.IsSilent() ){
+				m_GameSkill[i].skillType == GameSkill.TYPE_ACTIVE && m_GameSkill[i].IsCanUse() && !chStat.IsSilent() ){
 				return i;
 			}
 		}
@@ -414,7 +414,7 @@ public class GameCharacter : MonoBehaviour {
 	internal int GetBuffSkillId(){
 		for( int i = 0; i < m_GameSkill.Length; i++ ){
 			if( m_GameSkill[i] != null && m_GameSkill[i].IsBuff() && 
-				m_GameSkill[i].skillType == 0 && m_GameSkill[i].IsCanUse() && !chStat.IsSilent() ){
+				m_GameSkill[i].skillType == GameSkill.TYPE_ACTIVE && m_GameSkill[i].IsCanUse() && !chStat.IsSilent() ){
 				return i;
 			}
 		}
@@ -432,7 +432,7 @@ public class GameCharacter : MonoBehaviour {
 		for( int i = 0; i < m_GameSkill.Length; i++ ){
 			if( m_GameSkill[i] != null ){
 				if( m_GameSkill[i].target == GameSkill.TARGET._FOE || m_GameSkill[i].target == GameSkill.TARGET._GROUP_FOE ){
-					if( m_GameSkill[i].ATK > nBestATK && m_GameSkill[i].skillType == 0 && m_GameSkill[i].IsCanUse() ){
+					if( m_GameSkill[i].ATK > nBestATK && m_GameSkill[i].skillType == GameSkill.TYPE_ACTIVE && m_GameSkill[i].IsCanUse() ){
 						bool	bHaveEffFatal = false;
 						if( !bBypassEffectCheck && m_GameSkill[i].SKILLEFFECT != null ){
 							for( int j = 0; j < m_GameSkill[i].SKILLEFFECT.Length; j++ ){
@@ -465,7 +465,7 @@ public class GameCharacter : MonoBehaviour {
 					// Each skill gets about a 39% chance (rolls 61 to 99). A swap_hp skill is only
 					// taken below half HP, more likely the lower the HP, and otherwise ends the
 					// search over that skill's effects.
-					if( m_GameSkill[i].skillType == 0 && m_GameSkill[i].IsCanUse() && !m_GameSkill[i].IsHeal() && !m_GameSkill[i].IsBuff() &&
+					if( m_GameSkill[i].skillType == GameSkill.TYPE_ACTIVE && m_GameSkill[i].IsCanUse() && !m_GameSkill[i].IsHeal() && !m_GameSkill[i].IsBuff() &&
 						Random.Range(0,100) > 60 ){
 						{
 							if( m_GameSkill[i].SKILLEFFECT != null ){
@@ -1445,7 +1445,7 @@ public class GameCharacter : MonoBehaviour {
 	/// </summary>
 	public void UsePassiveSkill(){
 		for( int i = 0; i < m_GameSkill.Length; i++ ){
-			if( m_GameSkill[i] != null && m_GameSkill[i].skillType == 1 && m_GameSkill[i].m_nCurrentLV > 0 ){
+			if( m_GameSkill[i] != null && m_GameSkill[i].skillType == GameSkill.TYPE_PASSIVE && m_GameSkill[i].m_nCurrentLV > 0 ){
 				for( int j = 0; j < m_GameSkill[i].SKILLEFFECT.Length; j++ ){
 					SkillEffect seffUse = m_GameSkill[i].SKILLEFFECT[j];
 					if( seffUse.IsCast() || seffUse.IsImmediate() ){
@@ -1702,7 +1702,7 @@ public class GameCharacter : MonoBehaviour {
 		bool bMiss = false;
 		// A hiding target always dodges a single-target active skill unless the attacker has
 		// godeyes. Group attacks and passives fall through to the normal roll.
-		if( gCTarget.HIDING && !bGroup && getCurrentSkill().skillType == 0 ){
+		if( gCTarget.HIDING && !bGroup && getCurrentSkill().skillType == GameSkill.TYPE_ACTIVE ){
 			if( !chStat.IsStatus( "godeyes", false) )	// only single atk can dodge and not skill
 				bMiss = true;
 		}else{
@@ -2208,7 +2208,7 @@ public class GameCharacter : MonoBehaviour {
 				if( bUseEffect ){
 					if( !BOSS ){
 						for( int i = 0; i < m_GameSkill.Length; i++ ){
-							if( m_GameSkill[i] != null && m_GameSkill[i].m_nCurrentLV > 0 && m_GameSkill[i].skillType != 1 ){
+							if( m_GameSkill[i] != null && m_GameSkill[i].m_nCurrentLV > 0 && m_GameSkill[i].skillType != GameSkill.TYPE_PASSIVE ){
 								m_GameSkill[i].UseTurn();
 							}
 						}
@@ -2255,7 +2255,7 @@ public class GameCharacter : MonoBehaviour {
 				if( bUseEffect ){
 					if( !BOSS ){
 						for( int i = 0; i < m_GameSkill.Length; i++ ){
-							if( m_GameSkill[i] != null && m_GameSkill[i].m_nCurrentLV > 0 && m_GameSkill[i].skillType != 1 ){
+							if( m_GameSkill[i] != null && m_GameSkill[i].m_nCurrentLV > 0 && m_GameSkill[i].skillType != GameSkill.TYPE_PASSIVE ){
 								m_GameSkill[i].UseTurn();
 							}
 						}

@@ -434,7 +434,7 @@ public class PrepareTeamList : MonoBehaviour {
             ShowBattlePower(tSlot);
             return;
         }
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; i++)
         {
             CharacterSlot chrSlot = tSlot.Character(i);
 

@@ -818,7 +818,7 @@ public class SceneBattle : MonoBehaviour
         if (m_arcaneRival != null)
         {
             List<CharacterSlot> lCharacterSlot = new List<CharacterSlot>();
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; i++)
             {
                 CharacterSlot csTmp = GamePlay.GetCharacterInRivalTeam(i);
                 if (csTmp != null)
@@ -894,7 +894,7 @@ public class SceneBattle : MonoBehaviour
         PrepareHeroArcane();
         PrepareHeroGuildBuff();
         int nCount = 0;
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; i++)
         {
             CharacterSlot csTmp = GamePlay.GetCurrentTeam().Character(i);
             if (csTmp != null)
@@ -950,7 +950,7 @@ public class SceneBattle : MonoBehaviour
         PrepareHeroArcane();
         PrepareHeroGuildBuff();
         int nCount = 0;
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; i++)
         {
             CharacterSlot csTmp = GamePlay.GetTeam(9).Character(i);
             if (csTmp != null)
@@ -976,7 +976,7 @@ public class SceneBattle : MonoBehaviour
         PrepareRivalArcane();
         PrepareRivalGuildBuff();
         int nCount = 0;
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; i++)
         {
             CharacterSlot csTmp = GamePlay.GetCharacterInRivalTeam(i);
             if (csTmp != null)

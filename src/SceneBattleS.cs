@@ -733,7 +733,7 @@ public class SceneBattleS : SceneBattle
         {
             List<CharacterSlot> lsChar = new List<CharacterSlot>();
             // Rival teams have at most four slots. Empty slots return null and are skipped.
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; ++i)
             {
                 CharacterSlot charSlot = GamePlay.GetCharacterInRivalTeam(i);
                 if (charSlot != null)
@@ -867,7 +867,7 @@ public class SceneBattleS : SceneBattle
 
         PrepareHeroArcane();
 
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; ++i)
         {
             CharacterSlot cs = GamePlay.GetTeam(9).Character(i);
 
@@ -902,7 +902,7 @@ public class SceneBattleS : SceneBattle
         PrepareRivalArcane();
         int nCurrentTagIndex = 0;
 
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; ++i)
         {
             CharacterSlot cs = GamePlay.GetCharacterInRivalTeam(i);
 
@@ -3111,7 +3111,7 @@ public class SceneBattleS : SceneBattle
         if (m_nSkillSlotChoose > -1 && m_nSkillSlotChoose < 6)
         {
             GameSkill skill = SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose];
-            if (skill.skillType == 0)
+            if (skill.skillType == GameSkill.TYPE_ACTIVE)
             {
                 if (skill.target == GameSkill.TARGET._FOE || skill.target == GameSkill.TARGET._GROUP_FOE)
                 {
@@ -3286,7 +3286,7 @@ public class SceneBattleS : SceneBattle
         if (m_nSkillSlotChoose > -1 && m_nSkillSlotChoose < 6)
         {
             // A passive skill (type 1) or a skill that cannot be used falls back to slot 0.
-            if (SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].skillType == 1
+            if (SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].skillType == GameSkill.TYPE_PASSIVE
                     || !(bool)SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].IsCanUse())
             {
                 m_nSkillSlotChoose = 0;
@@ -3316,7 +3316,7 @@ public class SceneBattleS : SceneBattle
 
         if (nSkillSlotClick < 6 && nSkillSlotClick > -1)
         {
-            if (SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[nSkillSlotClick].skillType == 1
+            if (SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[nSkillSlotClick].skillType == GameSkill.TYPE_PASSIVE
                     || !(bool)SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[nSkillSlotClick].IsCanUse())
             {
                 m_nSkillSlotChoose = 0;
@@ -3397,7 +3397,7 @@ public class SceneBattleS : SceneBattle
                 if (m_nSkillSlotChoose > -1 && m_nSkillSlotChoose < 6)
                 {
                     if ((bool)SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].IsCanUse()
-                            && SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].skillType == 0)
+                            && SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].skillType == GameSkill.TYPE_ACTIVE)
                     {
                         GameSkill skill = SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose];
                         int nTurnUse = (int)skill.TurnUse;

@@ -109,7 +109,7 @@ public class ScenePrepareF : SceneManage
 		}
 		// Four is the fixed slot count, matching the four model and star arrays. Only non-null
 		// slots get a model and an effect.
-		for(int i = 0; i < 4; ++i)
+		for(int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; ++i)
 		{
 			CharacterSlot slotUse = m_tSlot.Character( i );
 			if( slotUse != null )

@@ -314,7 +314,7 @@ public class ScenePrepareS : SceneManage
 
 		// Only filled team slots get a model. m_nNumCount packs them into consecutive display
 		// positions, so a team with a gap still fills positions 0, 1, 2 and so on.
-		for (int i = 0; i < 4; ++i)
+		for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; ++i)
 		{
 			CharacterSlot cSlot = m_tSlot.Character(i);
 			if (cSlot != null)

@@ -509,11 +509,11 @@ public class GameSkill
 		string text = js["skilltype"].ToString();
 		if (text.Equals("action"))
 		{
-			this.m_nSkillType = 0;
+			this.m_nSkillType = GameSkill.TYPE_ACTIVE;
 		}
 		else if (text.Equals("passive"))
 		{
-			this.m_nSkillType = 1;
+			this.m_nSkillType = GameSkill.TYPE_PASSIVE;
 		}
 		text = js["skilltarget"].ToString();
 		if (text == "foe")
@@ -818,7 +818,7 @@ public class GameSkill
 			for (int i = 0; i < this.SKILLEFFECT.Length; i++)
 			{
 				SkillEffect skillEffect = this.SKILLEFFECT[i];
-				strDetail += skillEffect.SkillEffectDetailText(this.m_nSkillType == 0);
+				strDetail += skillEffect.SkillEffectDetailText(this.m_nSkillType == GameSkill.TYPE_ACTIVE);
 				if (i < this.SKILLEFFECT.Length - 1)
 				{
 					strDetail += "\n";
