@@ -196,8 +196,8 @@ public class SceneEditScript : MonoBehaviour
 				if (SceneEditScript.GetSkillEdit().move == 1 || SceneEditScript.GetSkillEdit().move == 2)
 				{
 					this.gCharacter.PlayAnimate("Run", 0f);
-					Vector3 v = this.vStart - this.gCharacter.transform.position;
-					v.y = 0f;
+					Vector3 vToStart = this.vStart - this.gCharacter.transform.position;
+					vToStart.y = 0f;
 					this.gCharacter.TurnTo(this.vStart);
 					this.gCharacter.MovetoTarget(this.vStart, 9.7f, string.Empty);
 					this.nState = 3;
