@@ -136,19 +136,19 @@ public class ResultUI : MonoBehaviour
        
         for (int i = 0; i < 4; i++)
         {
-            Guage           g2   = transform.Find("charIcon_" + (i + 1) + "/expBG").GetComponent<Guage>();
-            TypogenicText   txt2 = transform.Find("charIcon_" + (i + 1) + "/lvtext").GetComponent<TypogenicText>();
-            TypogenicText   txt3 = transform.Find("charIcon_" + (i + 1) + "/exptext").GetComponent<TypogenicText>();            
+            Guage           gHeroExp   = transform.Find("charIcon_" + (i + 1) + "/expBG").GetComponent<Guage>();
+            TypogenicText   txtHeroLv = transform.Find("charIcon_" + (i + 1) + "/lvtext").GetComponent<TypogenicText>();
+            TypogenicText   txtHeroExp = transform.Find("charIcon_" + (i + 1) + "/exptext").GetComponent<TypogenicText>();            
 
             // Hero bars start moving only 2.5 s after PlayVictory resets the timer.
             if (m_fTime > 2.5f)
             {
-                g2.m_bRun       = true;
+                gHeroExp.m_bRun       = true;
             }
 
             if (i < m_CharUse.Length)
             {
-                if (g2.IsFullFill())
+                if (gHeroExp.IsFullFill())
                 {
                     // Each full fill counts as one level; the level is raised before the max
                     // check, so the max branch clamps it back to m_nLevelMax.
@@ -158,16 +158,16 @@ public class ResultUI : MonoBehaviour
                     {
                         SceneManage.PlaySound("levelup", true);
 
-                        txt3.Text = GameUtil.TEXT("battlescene_result_levelup").ToUpper();
+                        txtHeroExp.Text = GameUtil.TEXT("battlescene_result_levelup").ToUpper();
                         int nNextLVStartExp = m_CharUse[i].m_CharacterSlotUse.StartLVExp();
                         int nCurrentNextLevelExp = (int)m_CharUse[i].m_CharacterSlotUse.m_nExp - nNextLVStartExp;
-                        g2.SetValue(nCurrentNextLevelExp, m_CharUse[i].m_CharacterSlotUse.NextExp() - nNextLVStartExp, 2);
-                        txt2.Text = string.Empty + m_CharUse[i].m_CharacterSlotUse.m_nLevel;
+                        gHeroExp.SetValue(nCurrentNextLevelExp, m_CharUse[i].m_CharacterSlotUse.NextExp() - nNextLVStartExp, 2);
+                        txtHeroLv.Text = string.Empty + m_CharUse[i].m_CharacterSlotUse.m_nLevel;
                     }
                     else
                     {
                         m_CharUse[i].m_CharacterSlotUse.m_nLevel = m_CharUse[i].m_CharacterSlotUse.m_nLevelMax;
-                        txt2.Text = string.Empty + m_CharUse[i].m_CharacterSlotUse.m_nLevelMax;
+                        txtHeroLv.Text = string.Empty + m_CharUse[i].m_CharacterSlotUse.m_nLevelMax;
                     }
                 }
             }
@@ -254,17 +254,17 @@ public class ResultUI : MonoBehaviour
                             
             transform.Find("charIcon_" + nIndex).gameObject.SetActive(true);
 
-            TypogenicText       txt3    = transform.Find("charIcon_" + nIndex + "/exptext").GetComponent<TypogenicText>();
-            TypogenicText       txt2    = transform.Find("charIcon_" + nIndex + "/lvtext").GetComponent<TypogenicText>();
+            TypogenicText       txtHeroExp    = transform.Find("charIcon_" + nIndex + "/exptext").GetComponent<TypogenicText>();
+            TypogenicText       txtHeroLv    = transform.Find("charIcon_" + nIndex + "/lvtext").GetComponent<TypogenicText>();
             SpriteRenderer      charFace = transform.Find("charIcon_" + nIndex + "/face").GetComponent<SpriteRenderer>();
             GameObject          infoBG  = transform.Find("charIcon_" + nIndex + "/lvBG").gameObject;
-            Guage               g2      = transform.Find("charIcon_" + nIndex + "/expBG").GetComponent<Guage>();           
+            Guage               gHeroExp      = transform.Find("charIcon_" + nIndex + "/expBG").GetComponent<Guage>();           
 
-            txt3.gameObject.SetActive(false);
-            txt2.gameObject.SetActive(false);
+            txtHeroExp.gameObject.SetActive(false);
+            txtHeroLv.gameObject.SetActive(false);
             charFace.gameObject.SetActive(false);            
             infoBG.gameObject.SetActive(false);
-            g2.gameObject.SetActive(false);
+            gHeroExp.gameObject.SetActive(false);
         }
 
         for (int i = 0; i < m_CharUse.Length; i++)
@@ -277,29 +277,29 @@ public class ResultUI : MonoBehaviour
 
             transform.Find("charIcon_" + nIndex).gameObject.SetActive(true);
 
-            TypogenicText       txt3    = transform.Find("charIcon_" + nIndex + "/exptext").GetComponent<TypogenicText>();
-            TypogenicText       txt2    = transform.Find("charIcon_" + nIndex + "/lvtext").GetComponent<TypogenicText>();
+            TypogenicText       txtHeroExp    = transform.Find("charIcon_" + nIndex + "/exptext").GetComponent<TypogenicText>();
+            TypogenicText       txtHeroLv    = transform.Find("charIcon_" + nIndex + "/lvtext").GetComponent<TypogenicText>();
             SpriteRenderer      charFace = transform.Find("charIcon_" + nIndex + "/face").GetComponent<SpriteRenderer>();
             GameObject          infoBG  = transform.Find("charIcon_" + nIndex + "/lvBG").gameObject;
             SpriteRenderer      Render  = infoBG.GetComponent<SpriteRenderer>();
             Render.sprite               = GetElmSprite(i);
-            txt3.Text               = string.Empty;
-            txt2.Text               = string.Empty;
-            Guage               g2      = transform.Find("charIcon_" + nIndex + "/expBG").GetComponent<Guage>();
+            txtHeroExp.Text               = string.Empty;
+            txtHeroLv.Text               = string.Empty;
+            Guage               gHeroExp      = transform.Find("charIcon_" + nIndex + "/expBG").GetComponent<Guage>();
             
             //캐릭터 상세정보 하단의 캐릭터 정보 Show           
             charFace.sprite                         = m_CharUse[i].m_CharacterSlotUse.GetCharSprite();
-            txt2.Text                               = string.Empty + m_CharUse[i].m_CharacterSlotUse.m_nLevel;
+            txtHeroLv.Text                               = string.Empty + m_CharUse[i].m_CharacterSlotUse.m_nLevel;
             int nCharNextLVStartExp                 = m_CharUse[i].m_CharacterSlotUse.StartLVExp();
             int nCurrentCharNextLevelExp            = (int)m_CharUse[i].m_CharacterSlotUse.m_nExp - nCharNextLVStartExp;
             // Bar first shows exp before the reward so the gain can be animated.
-            g2.SetValue(nCurrentCharNextLevelExp,   m_CharUse[i].m_CharacterSlotUse.NextExp() - nCharNextLVStartExp, 1);                        
+            gHeroExp.SetValue(nCurrentCharNextLevelExp,   m_CharUse[i].m_CharacterSlotUse.NextExp() - nCharNextLVStartExp, 1);                        
 
-            txt3.gameObject.SetActive(true);
-            txt2.gameObject.SetActive(true);
+            txtHeroExp.gameObject.SetActive(true);
+            txtHeroLv.gameObject.SetActive(true);
             charFace.gameObject.SetActive(true);            
             infoBG.gameObject.SetActive(true);
-            g2.gameObject.SetActive(true);
+            gHeroExp.gameObject.SetActive(true);
                                                            
             int nCurrentCharExp = nExpReceive;
             bool bMaxLevel      = m_CharUse[i].m_CharacterSlotUse.IsMaxLevel(false);
@@ -322,10 +322,10 @@ public class ResultUI : MonoBehaviour
             nCharNextLVStartExp             = m_CharUse[i].m_CharacterSlotUse.StartLVExp();
             nCurrentCharNextLevelExp        = (int)m_CharUse[i].m_CharacterSlotUse.m_nExp - nCharNextLVStartExp;
             int nCurrentNextOriginalLVExp   = m_CharUse[i].m_CharacterSlotUse.NextExp() - nCharNextLVStartExp;
-            g2.SetValue(nCurrentCharNextLevelExp, nCurrentNextOriginalLVExp, 0);
+            gHeroExp.SetValue(nCurrentCharNextLevelExp, nCurrentNextOriginalLVExp, 0);
             // Held still until the 2.5 s delay in Update starts it.
-            g2.m_bRun           = false;
-            txt3.Text           = "+" + nCurrentCharExp + " EXP";
+            gHeroExp.m_bRun           = false;
+            txtHeroExp.Text           = "+" + nCurrentCharExp + " EXP";
 
             if (m_CharUse[i].m_CharacterSlotUse.IsMaxLevel(true))
             {
@@ -337,25 +337,25 @@ public class ResultUI : MonoBehaviour
                     socketmanager.Obj.say_herolevelup(string.Empty + m_CharUse[i].m_CharacterSlotUse.m_nLevelMax, szHeroID, m_CharUse[i].m_CharacterSlotUse.SkillLVFeed());
                 }
 
-                txt3.Text                               = GameUtil.TEXT("level_max").ToUpper();
+                txtHeroExp.Text                               = GameUtil.TEXT("level_max").ToUpper();
                 nCurrentCharNextLevelExp                = (int)m_CharUse[i].m_CharacterSlotUse.m_nExp;
                 nCurrentNextOriginalLVExp               = (int)m_CharUse[i].m_CharacterSlotUse.m_nExp;
-                g2.SetValue(nCurrentCharNextLevelExp, nCurrentNextOriginalLVExp, 1);
-                txt2.Text                               = string.Empty + m_CharUse[i].m_CharacterSlotUse.m_nLevelMax;
+                gHeroExp.SetValue(nCurrentCharNextLevelExp, nCurrentNextOriginalLVExp, 1);
+                txtHeroLv.Text                               = string.Empty + m_CharUse[i].m_CharacterSlotUse.m_nLevelMax;
             }
         }
 
         //친구몹 Update
-        SpriteRenderer      charFace2               = transform.Find("friendIcon/face").GetComponent<SpriteRenderer>();
+        SpriteRenderer      friendFace               = transform.Find("friendIcon/face").GetComponent<SpriteRenderer>();
         
         // The friend, if present, is expected to be the last entry in m_CharUse.
         if ( m_CharUse[m_CharUse.Length - 1].m_bFriend)
         {
-            charFace2.sprite                        = m_CharUse[m_CharUse.Length - 1].m_CharacterSlotUse.GetCharSprite();
+            friendFace.sprite                        = m_CharUse[m_CharUse.Length - 1].m_CharacterSlotUse.GetCharSprite();
         }
         else
         {
-            charFace2.sprite                        = null;
+            friendFace.sprite                        = null;
         }
     }
     public Sprite GetElmSprite(int nHeroId)
