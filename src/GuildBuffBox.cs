@@ -104,15 +104,15 @@ public class GuildBuffBox : GameListView
     /// </summary>
     public IEnumerator CheckGetGuildInfoList()
     {
-        WWW w3 = ABLoader.PrepareAssetBundleFromFileCompressSync("icon_status");
-        if (w3 != null)
+        WWW wwwIconStatus = ABLoader.PrepareAssetBundleFromFileCompressSync("icon_status");
+        if (wwwIconStatus != null)
         {
-            while ((!w3.isDone || !m_bSubStartDone))
+            while ((!wwwIconStatus.isDone || !m_bSubStartDone))
             {
                 yield return new WaitForEndOfFrame();
             }
-            ABLoader.SetAsset("icon_status", w3);
-            w3 = null;
+            ABLoader.SetAsset("icon_status", wwwIconStatus);
+            wwwIconStatus = null;
         }
         else
         {

@@ -245,8 +245,8 @@ public class GuildQuestBar : GameListItem
 		if (nRewardType == 3)
 		{
 			// Hero ids are stored without the "he" prefix the character table uses.
-			string id2 = "he" + id;
-			sprItemIcon.sprite = HeroDataBase.CharData(id2).GetCharIcon();
+			string strHeroId = "he" + id;
+			sprItemIcon.sprite = HeroDataBase.CharData(strHeroId).GetCharIcon();
 			sprItemIcon.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
 		}
 		if (nRewardType == 5)

@@ -153,14 +153,14 @@ public class SceneAreaMap : SceneManage
         Destroy(goOldChatBox);
       
 
-        HudInput hud2 = transform.Find("PlayerConsole/bt_chat").GetComponent<HudInput>();
-        hud2.SetMouseUpCallback((GameObject g) =>
+        HudInput hudChat = transform.Find("PlayerConsole/bt_chat").GetComponent<HudInput>();
+        hudChat.SetMouseUpCallback((GameObject g) =>
         {
             ShowChatBox();
         });
 
-        HudInput hud3 = transform.Find("PlayerConsole/bt_blackmarket").GetComponent<HudInput>();
-        hud3.SetMouseUpCallback((GameObject g) =>
+        HudInput hudBlackMarket = transform.Find("PlayerConsole/bt_blackmarket").GetComponent<HudInput>();
+        hudBlackMarket.SetMouseUpCallback((GameObject g) =>
         {
 
             ShowBlackMarket();
@@ -263,32 +263,32 @@ public class SceneAreaMap : SceneManage
 
         m_arMap.m_CallBackClick = OnStageClick;
 
-        UnityEngine.Transform tran = objMap.transform.Find("limitcam_1");
-        UnityEngine.Transform tran2 = objMap.transform.Find("limitcam_2");
-        UnityEngine.Transform tran3 = objMap.transform.Find("startcam");
+        UnityEngine.Transform tranLimit1 = objMap.transform.Find("limitcam_1");
+        UnityEngine.Transform tranLimit2 = objMap.transform.Find("limitcam_2");
+        UnityEngine.Transform tranStartCam = objMap.transform.Find("startcam");
         // Only limitcam_1 is checked; the map is expected to hold limitcam_2 whenever it holds
         // limitcam_1, and likewise for the x pair.
-        if (tran != null)
+        if (tranLimit1 != null)
         {
-            m_vLimitCam1 = tran.position;
-            m_vLimitCam2 = tran2.position;
+            m_vLimitCam1 = tranLimit1.position;
+            m_vLimitCam2 = tranLimit2.position;
         }
-        tran = objMap.transform.Find("limitcam_1x");
-        tran2 = objMap.transform.Find("limitcam_2x");
-        if (tran != null)
+        tranLimit1 = objMap.transform.Find("limitcam_1x");
+        tranLimit2 = objMap.transform.Find("limitcam_2x");
+        if (tranLimit1 != null)
         {
-            m_vLimitCam1X = tran.transform.position;
-            m_vLimitCam2X = tran2.transform.position;    
+            m_vLimitCam1X = tranLimit1.transform.position;
+            m_vLimitCam2X = tranLimit2.transform.position;    
         }
 
-        if (tran3 != null)
+        if (tranStartCam != null)
         {
             // On first entry the target is set to the start point and the camera eases there in
             // state 5; on later entries the camera jumps straight to the saved target.
             if (bFirstTime)
             {
                 bFirstTime = false;
-                m_vCamposTarget = tran3.position;
+                m_vCamposTarget = tranStartCam.position;
                 // Depth is always taken from limitcam_1 so moving the camera never changes its
                 // distance to the map.
                 m_vCamposTarget.z = m_vLimitCam1.z;
@@ -298,7 +298,7 @@ public class SceneAreaMap : SceneManage
                 m_vCamposTarget.z = m_vLimitCam1.z;
                 m_MainCamera.transform.position = m_vCamposTarget;
             }
-            Destroy(tran3.gameObject);
+            Destroy(tranStartCam.gameObject);
         }
         else
         {
