@@ -232,18 +232,18 @@ public class GameCamera : MonoBehaviour {
 
             // This is the same look-at derivation used in StartCamera, and it must stay the
             // inverse of the position formula in ProcessNormalCamera2.
-            Vector3 tempv3 = Vector3.zero;
+            Vector3 vLookAt = Vector3.zero;
             float fTempSin = Mathf.Sin(m_CamSet[i].m_fAngle * Mathf.Deg2Rad);
             float fTempSin2 = Mathf.Sin(m_CamSet[i].m_fRoll * Mathf.Deg2Rad);
             float fTempCos = Mathf.Cos(m_CamSet[i].m_fAngle * Mathf.Deg2Rad);
 
             
           
-            tempv3.x = gCamSet.transform.position.x + (fTempSin * m_CamSet[i].m_fRadius);
-            tempv3.y = gCamSet.transform.position.y - (fTempSin2 * m_CamSet[i].m_fRadius);
-            tempv3.z = gCamSet.transform.position.z + (fTempCos * m_CamSet[i].m_fRadius);
+            vLookAt.x = gCamSet.transform.position.x + (fTempSin * m_CamSet[i].m_fRadius);
+            vLookAt.y = gCamSet.transform.position.y - (fTempSin2 * m_CamSet[i].m_fRadius);
+            vLookAt.z = gCamSet.transform.position.z + (fTempCos * m_CamSet[i].m_fRadius);
 
-            m_CamSet[i].m_vLookAt = tempv3;
+            m_CamSet[i].m_vLookAt = vLookAt;
         }
         // ResetCam may itself switch cameras. The following ChangeCamUse then applies the random
         // or locked choice.
@@ -331,15 +331,15 @@ public class GameCamera : MonoBehaviour {
             
 
 
-            GameObject gCam1 = transform.Find("camLock/Main Camera").gameObject;
-            gCam1.transform.Rotate(new Vector3(0, -180, 0));
-            gCam1.GetComponent<Camera>().fieldOfView = fFOV;
-            GameObject gCam2 = transform.Find("camLock/3DText Camera").gameObject;
-            gCam2.transform.Rotate(new Vector3(0, -180, 0));
-            gCam2.GetComponent<Camera>().fieldOfView = fFOV;
-            GameObject gCam3 = transform.Find("camLock/Stage Camera").gameObject;
-            gCam3.transform.Rotate(new Vector3(0, -180, 0));
-            gCam3.GetComponent<Camera>().fieldOfView = fFOV;
+            GameObject gMainCam = transform.Find("camLock/Main Camera").gameObject;
+            gMainCam.transform.Rotate(new Vector3(0, -180, 0));
+            gMainCam.GetComponent<Camera>().fieldOfView = fFOV;
+            GameObject g3DTextCam = transform.Find("camLock/3DText Camera").gameObject;
+            g3DTextCam.transform.Rotate(new Vector3(0, -180, 0));
+            g3DTextCam.GetComponent<Camera>().fieldOfView = fFOV;
+            GameObject gStageCam = transform.Find("camLock/Stage Camera").gameObject;
+            gStageCam.transform.Rotate(new Vector3(0, -180, 0));
+            gStageCam.GetComponent<Camera>().fieldOfView = fFOV;
 
             // Clearing the target here stops ProcessCinematicCamera from moving the rig onto it.
             m_gLookAtTarget = null;
@@ -375,24 +375,24 @@ public class GameCamera : MonoBehaviour {
 
 
             
-            GameObject gCam1 = transform.Find("camLock/Main Camera").gameObject;
-            gCam1.transform.Rotate(new Vector3(0,180, 0));
-            gCam1.GetComponent<Camera>().fieldOfView = fFOVCinematic;
+            GameObject gMainCam = transform.Find("camLock/Main Camera").gameObject;
+            gMainCam.transform.Rotate(new Vector3(0,180, 0));
+            gMainCam.GetComponent<Camera>().fieldOfView = fFOVCinematic;
 			// A burst overrides the cinematic FOV of 29 with 40.
 			if (bBurst) {
-				gCam1.GetComponent<Camera> ().fieldOfView = fFOVBurst;
+				gMainCam.GetComponent<Camera> ().fieldOfView = fFOVBurst;
 			}
-            GameObject gCam2 = transform.Find("camLock/3DText Camera").gameObject;
-            gCam2.transform.Rotate(new Vector3(0, 180, 0));
-            gCam2.GetComponent<Camera>().fieldOfView = fFOVCinematic;
+            GameObject g3DTextCam = transform.Find("camLock/3DText Camera").gameObject;
+            g3DTextCam.transform.Rotate(new Vector3(0, 180, 0));
+            g3DTextCam.GetComponent<Camera>().fieldOfView = fFOVCinematic;
 			if (bBurst) {
-				gCam2.GetComponent<Camera> ().fieldOfView = fFOVBurst;
+				g3DTextCam.GetComponent<Camera> ().fieldOfView = fFOVBurst;
 			}
-            GameObject gCam3 = transform.Find("camLock/Stage Camera").gameObject;
-            gCam3.transform.Rotate(new Vector3(0, 180, 0));
-            gCam3.GetComponent<Camera>().fieldOfView = fFOVCinematic;
+            GameObject gStageCam = transform.Find("camLock/Stage Camera").gameObject;
+            gStageCam.transform.Rotate(new Vector3(0, 180, 0));
+            gStageCam.GetComponent<Camera>().fieldOfView = fFOVCinematic;
 			if (bBurst) {
-				gCam3.GetComponent<Camera> ().fieldOfView = fFOVBurst;
+				gStageCam.GetComponent<Camera> ().fieldOfView = fFOVBurst;
 			}
 
             m_camAnimate = GetComponentInChildren<Animator>();
@@ -481,18 +481,18 @@ public class GameCamera : MonoBehaviour {
 
             m_CamSet[i].m_fRadius = gCamSet.transform.position.magnitude;
 
-            Vector3 tempv3 = Vector3.zero;
+            Vector3 vLookAt = Vector3.zero;
             float fTempSin = Mathf.Sin(m_CamSet[i].m_fAngle * Mathf.Deg2Rad);
             float fTempSin2 = Mathf.Sin(m_CamSet[i].m_fRoll * Mathf.Deg2Rad);
             float fTempCos = Mathf.Cos(m_CamSet[i].m_fAngle * Mathf.Deg2Rad);
 
   
 
-            tempv3.x = gCamSet.transform.position.x + (fTempSin * m_CamSet[i].m_fRadius);
-            tempv3.y = gCamSet.transform.position.y - (fTempSin2 * m_CamSet[i].m_fRadius);
-            tempv3.z = gCamSet.transform.position.z + (fTempCos * m_CamSet[i].m_fRadius);
+            vLookAt.x = gCamSet.transform.position.x + (fTempSin * m_CamSet[i].m_fRadius);
+            vLookAt.y = gCamSet.transform.position.y - (fTempSin2 * m_CamSet[i].m_fRadius);
+            vLookAt.z = gCamSet.transform.position.z + (fTempCos * m_CamSet[i].m_fRadius);
 
-            m_CamSet[i].m_vLookAt = tempv3;
+            m_CamSet[i].m_vLookAt = vLookAt;
         }
 
         vLookAtTarget = m_CamSet[m_nCurrentCam].m_vLookAt;
@@ -536,10 +536,10 @@ public class GameCamera : MonoBehaviour {
     {
         if (m_bCinematicMode)
         {
-            GameObject gCam1 = transform.Find("camLock/Main Camera").gameObject;
-            GameObject gCam2 = transform.Find("camLock/Stage Camera").gameObject;
-            gCam1.transform.localPosition = vecShake;
-            gCam2.transform.localPosition = vecShake;
+            GameObject gMainCam = transform.Find("camLock/Main Camera").gameObject;
+            GameObject gStageCam = transform.Find("camLock/Stage Camera").gameObject;
+            gMainCam.transform.localPosition = vecShake;
+            gStageCam.transform.localPosition = vecShake;
         }
         if (m_gLookAtTarget != null)
         {
