@@ -213,18 +213,18 @@ public class SceneBattleS : SceneBattle
             m_camUIRoot.SetActive(false);
         }
 
-        GameObject objTmp = (GameObject)Resources.Load("arrow/ArrowCursorItem");
-        GameObject objTmp2 = (GameObject)Resources.Load("arrow/ArrowCursor");
+        GameObject objArrowCursorItem = (GameObject)Resources.Load("arrow/ArrowCursorItem");
+        GameObject objArrowCursor = (GameObject)Resources.Load("arrow/ArrowCursor");
         m_ArrowCursorItem = new GameObject[5];
         m_ArrowCursor = new GameObject[5];
         // Five arrow cursors of each kind are created, matching the largest party. Indexing them
         // by hero slot assumes no more than five heroes.
         for (int i = 0; i < 5; ++i)
         {
-            m_ArrowCursorItem[i] = Instantiate(objTmp);
+            m_ArrowCursorItem[i] = Instantiate(objArrowCursorItem);
             m_ArrowCursorItem[i].SetActive(false);
 
-            m_ArrowCursor[i] = Instantiate(objTmp2);
+            m_ArrowCursor[i] = Instantiate(objArrowCursor);
             m_ArrowCursor[i].SetActive(false);
         }
 
@@ -1806,18 +1806,18 @@ public class SceneBattleS : SceneBattle
                 if (!CallService.Use(this).IsLoading())
                 {
                     string star = "" + GetStar();
-                    string tmp1 = "";
+                    string strSaveSwitch = "";
                     // A pending story switch runs now so its saved state goes out with the
                     // pass-map call, and is then consumed.
                     if (s_saveStoryWhenPassmap != null)
                     {
                         s_saveStoryWhenPassmap.DoScript();
-                        tmp1 = GamePlay.data.Player.SaveGameSwitch();
+                        strSaveSwitch = GamePlay.data.Player.SaveGameSwitch();
                         s_saveStoryWhenPassmap = null;
                     }
                     // A passed map reports the total wave count as its wave.
                     m_strWaveId = "" + m_CurrentStage.GetNumWave();
-                    CallService.Use(this).UpdatePassMap(CBPassMap, "", m_CurrentStage.MapID, m_strWaveId, m_nCurrentDiff, star, GamePlay.GetCurrentTeam().strCode, GetCharAlive(), GetCharDead(), GetItemUse(), tmp1);
+                    CallService.Use(this).UpdatePassMap(CBPassMap, "", m_CurrentStage.MapID, m_strWaveId, m_nCurrentDiff, star, GamePlay.GetCurrentTeam().strCode, GetCharAlive(), GetCharDead(), GetItemUse(), strSaveSwitch);
                 }
             }
             if (m_nSoundState == 1 && !SceneManage.IsMusicPlay())

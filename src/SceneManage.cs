@@ -675,8 +675,8 @@ public class SceneManage : MonoBehaviour {
                     // The level-up is announced over the socket only on multiples of 5. For
                     // example, levels 5, 10 and 15 are announced, and 12 is not.
                     if ((ActivityResult.Obj.LEVELUP % 5) == 0) { //player levelup ได้ทุก ๆ 5 เลเวล
-                        string t2 = UserDetails.get().Feed + "," + GamePlay.data.Player.AVATARID + "," + GamePlay.data.Player.LEVEL + ",-1";
-                        socketmanager.Obj.say_player_level_up(lvup, t2, string.Empty);
+                        string strLevelUpInfo = UserDetails.get().Feed + "," + GamePlay.data.Player.AVATARID + "," + GamePlay.data.Player.LEVEL + ",-1";
+                        socketmanager.Obj.say_player_level_up(lvup, strLevelUpInfo, string.Empty);
                     }
                     SendAnalytic.SendPlayerLevelUp();
                     m_QuestComplete.GetComponent<PlayerLevelUpDLG>().SetData(lvup, UI_Camera.GetComponent<Camera>());

@@ -270,11 +270,11 @@ public class ScenePrepareS : SceneManage
 						// projected point.
 						Vector3 screenPoint_1 = Camera.main.WorldToScreenPoint(pos);
 						
-						Vector3 vec1 = m_camUI.ScreenToWorldPoint(screenPoint_1);
-						vec1.y -= m_fStarOffsetY;
+						Vector3 vStarPos = m_camUI.ScreenToWorldPoint(screenPoint_1);
+						vStarPos.y -= m_fStarOffsetY;
 
 
-						m_StarShow[i].transform.position = vec1;
+						m_StarShow[i].transform.position = vStarPos;
 
 						m_StarShow[i].GetComponentInChildren<TypogenicText>().Text = GameUtil.TEXT("LV.") + " " + m_gChars[i].GetComponent<GameCharacter>().m_CharacterSlotUse.m_nLevel;
 						
@@ -398,10 +398,10 @@ public class ScenePrepareS : SceneManage
 		
 		Vector3 screenPoint_1 = m_camMain3d.WorldToScreenPoint(pos);
 		
-		Vector3 vec1 = m_camUI.ScreenToWorldPoint(screenPoint_1);
-		vec1.y -= m_fStarOffsetY;
+		Vector3 vStarPos = m_camUI.ScreenToWorldPoint(screenPoint_1);
+		vStarPos.y -= m_fStarOffsetY;
 
-		m_StarShow[ nTag ].transform.position = vec1;
+		m_StarShow[ nTag ].transform.position = vStarPos;
 		m_StarShow[ nTag ].GetComponentInChildren<TypogenicText>().Text = GameUtil.TEXT("LV.") + " " + characterOnCell.m_CharacterSlotUse.m_nLevel;
 
         ChatBox chatBox = transform.Find("main_obj/ChatBox").GetComponent<ChatBox>();
