@@ -58,18 +58,18 @@ public class ArenaRankBox : GameListView
 
         // Players and guilds both read "weekly_rank"; which one it holds depends on the request
         // CBGetRankDone last handled.
-        JsonData list = m_jsRank["weekly_rank"];
+        JsonData jsWeeklyRank = m_jsRank["weekly_rank"];
 
-        item.Init(list[item.ItemId], item.ItemId);
+        item.Init(jsWeeklyRank[item.ItemId], item.ItemId);
         item.SetAcceptCallBack (CBAcceptItem);
       }
       else
       {
         ArenaRankGuildBar item = goList.GetComponent<ArenaRankGuildBar>();
 
-        JsonData list = m_jsRank["weekly_rank"];
+        JsonData jsWeeklyRank = m_jsRank["weekly_rank"];
 
-        item.Init(list[item.ItemId], item.ItemId);
+        item.Init(jsWeeklyRank[item.ItemId], item.ItemId);
         item.SetAcceptCallBack (CBAcceptItem);
 
       }
@@ -79,18 +79,18 @@ public class ArenaRankBox : GameListView
       if (m_nGroupType == 0)
       {
         ArenaRankBar item = goList.GetComponent<ArenaRankBar>();
-        JsonData list = m_jsRank["legen_rank"];
+        JsonData jsLegendRank = m_jsRank["legen_rank"];
         
-        item.Init(list[item.ItemId], item.ItemId);
+        item.Init(jsLegendRank[item.ItemId], item.ItemId);
         item.SetAcceptCallBack (CBAcceptItem);
       }
       else
       {
         ArenaRankGuildBar item = goList.GetComponent<ArenaRankGuildBar>();
-        JsonData list = m_jsRank["legen_rank"];
+        JsonData jsLegendRank = m_jsRank["legen_rank"];
         
         // The last argument makes guild rows show season score instead of weekly score.
-        item.Init(list[item.ItemId], item.ItemId, true);
+        item.Init(jsLegendRank[item.ItemId], item.ItemId, true);
         item.SetAcceptCallBack (CBAcceptItem);
 
       }
@@ -105,12 +105,12 @@ public class ArenaRankBox : GameListView
       if (m_nGroupType == 0)
       {
         Debug.Log("show ArenaRankBarWeek individual");
-        obBar = (GameObject)Instantiate(Resources.Load("UI/arena/ArenaRankBarWeek") as GameObject);
+        obBar = Instantiate(Resources.Load("UI/arena/ArenaRankBarWeek") as GameObject);
       }
       else
       {
         Debug.Log("show ArenaRankBarWeek guild");
-        obBar = (GameObject)Instantiate(Resources.Load("UI/arena/ArenaRankGuildBarWeek") as GameObject);
+        obBar = Instantiate(Resources.Load("UI/arena/ArenaRankGuildBarWeek") as GameObject);
       }
     }
     else	//legend
@@ -118,12 +118,12 @@ public class ArenaRankBox : GameListView
       if (m_nGroupType == 0)
       {
         Debug.Log("show ArenaRankBarLegend individual");
-        obBar = (GameObject)Instantiate(Resources.Load("UI/arena/ArenaRankBarLegend") as GameObject);
+        obBar = Instantiate(Resources.Load("UI/arena/ArenaRankBarLegend") as GameObject);
       }
       else
       {
         Debug.Log("show ArenaRankBarLegend guild");
-        obBar = (GameObject)Instantiate(Resources.Load("UI/arena/ArenaRankGuildBarLegend") as GameObject);
+        obBar = Instantiate(Resources.Load("UI/arena/ArenaRankGuildBarLegend") as GameObject);
 
       }
     }
@@ -343,8 +343,8 @@ public class ArenaRankBox : GameListView
 
   public void UpdateItemSlot_Weekly()
   {
-    JsonData list = m_jsRank["weekly_rank"];
-    m_nDataCount = list.Count;
+    JsonData jsWeeklyRank = m_jsRank["weekly_rank"];
+    m_nDataCount = jsWeeklyRank.Count;
     m_nNumColInRow = 1;
     m_fOffsetY = 0.1f;
 
@@ -356,8 +356,8 @@ public class ArenaRankBox : GameListView
 
   public void UpdateItemSlot_Legend()
   {
-    JsonData list = m_jsRank["legen_rank"];
-    m_nDataCount = list.Count;
+    JsonData jsLegendRank = m_jsRank["legen_rank"];
+    m_nDataCount = jsLegendRank.Count;
     m_nNumColInRow = 1;
     m_fOffsetY = 0.1f;
 

@@ -197,8 +197,8 @@ public class GameCharacter : MonoBehaviour {
 				m_bShadow = false;
 			
 			if( m_bShadow ){
-				var obj = Resources.Load( "shdwGround" );
-				m_goShadow = GameObject.Instantiate( obj ) as GameObject;
+				var objShadow = Resources.Load( "shdwGround" );
+				m_goShadow = GameObject.Instantiate( objShadow ) as GameObject;
 				m_goShadow.transform.parent = transform;
 				m_fShadowPosY = transform.position.y;
 				m_goShadow.transform.position = transform.position;
@@ -242,8 +242,8 @@ public class GameCharacter : MonoBehaviour {
 	/// Scales from the prefab's size, not the current one, so repeated calls don't compound.
 	/// </summary>
 	public void ChangeShadowSize( float fSize ){
-		var obj = Resources.Load( "shdwGround" );
-		Vector3 vOldSize = ((GameObject)obj).transform.localScale;
+		var objShadow = Resources.Load( "shdwGround" );
+		Vector3 vOldSize = ((GameObject)objShadow).transform.localScale;
 		m_goShadow.transform.localScale = vOldSize * fSize;
 	}
 	public void SetAttackPerTurn( int nMaxAtkPerTurn ){
@@ -296,7 +296,7 @@ public class GameCharacter : MonoBehaviour {
 			while(true){
 				if( m_GameSkill[nTestSkill] != null ){
 					m_GameSkill[nTestSkill].ResetTurn();
-					if( m_GameSkill[nTestSkill].skillType == 0 )
+					if( m_GameSkill[nTestSkill].skillType == GameSkill.TYPE_ACTIVE )
 						break;
 				}
 				nTestSkill++;
@@ -358,7 +358,7 @@ public class GameCharacter : MonoBehaviour {
 					if( m_GameSkill[nCmdId] == null ){
 						nCmdId = 0;
 					}else{
-						if( !m_GameSkill[nCmdId].IsCanUse() || m_GameSkill[nCmdId].skillType == 1 || m_GameSkill[nCmdId].IsHeal() )
+						if( !m_GameSkill[nCmdId].IsCanUse() || m_GameSkill[nCmdId].skillType == GameSkill.TYPE_PASSIVE || m_GameSkill[nCmdId].IsHeal() )
 							nCmdId = 0;
 					}
 				}
@@ -371,7 +371,7 @@ public class GameCharacter : MonoBehaviour {
 		int nBuffProp = 10;			// 10 %
 		for( int i = 0; i < m_GameSkill.Length; i++ ){
 			if( m_GameSkill[i] != null && m_GameSkill[i].IsBuff() ){
-				if( !m_GameSkill[i].IsBuffAlready(m_CharStat) && m_GameSkill[i].IsCanUse() && m_GameSkill[i].skillType == 0 ){
+				if( !m_GameSkill[i].IsBuffAlready(m_CharStat) && m_GameSkill[i].IsCanUse() && m_GameSkill[i].skillType == GameSkill.TYPE_ACTIVE ){
 					if( Random.Range(0,100) < nBuffProp )
 						return i;
 				}
@@ -394,7 +394,7 @@ public class GameCharacter : MonoBehaviour {
 		if( Random.Range(0,100) < nProperHp  ){
 			for( int i = 0; i < m_GameSkill.Length; i++ ){
 				if( m_GameSkill[i] != null && m_GameSkill[i].IsHeal()){
-					if(  m_GameSkill[i].skillType == 0 && m_GameSkill[i].IsCanUse() ){
+					if(  m_GameSkill[i].skillType == GameSkill.TYPE_ACTIVE && m_GameSkill[i].IsCanUse() ){
 						return i;
 					}
 				}
@@ -405,7 +405,7 @@ public class GameCharacter : MonoBehaviour {
 	internal int GetHealSkillId(){
 		for( int i = 0; i < m_GameSkill.Length; i++ ){
 			if( m_GameSkill[i] != null && m_GameSkill[i].IsHeal() && 
-				m_GameSkill[i].skillType == 0 && m_GameSkill[i].IsCanUse() && !chStat.IsSilent() ){
+				m_GameSkill[i].skillType == GameSkill.TYPE_ACTIVE && m_GameSkill[i].IsCanUse() && !chStat.IsSilent() ){
 				return i;
 			}
 		}
@@ -414,7 +414,7 @@ public class GameCharacter : MonoBehaviour {
 	internal int GetBuffSkillId(){
 		for( int i = 0; i < m_GameSkill.Length; i++ ){
 			if( m_GameSkill[i] != null && m_GameSkill[i].IsBuff() && 
-				m_GameSkill[i].skillType == 0 && m_GameSkill[i].IsCanUse() && !chStat.IsSilent() ){
+				m_GameSkill[i].skillType == GameSkill.TYPE_ACTIVE && m_GameSkill[i].IsCanUse() && !chStat.IsSilent() ){
 				return i;
 			}
 		}
@@ -432,7 +432,7 @@ public class GameCharacter : MonoBehaviour {
 		for( int i = 0; i < m_GameSkill.Length; i++ ){
 			if( m_GameSkill[i] != null ){
 				if( m_GameSkill[i].target == GameSkill.TARGET._FOE || m_GameSkill[i].target == GameSkill.TARGET._GROUP_FOE ){
-					if( m_GameSkill[i].ATK > nBestATK && m_GameSkill[i].skillType == 0 && m_GameSkill[i].IsCanUse() ){
+					if( m_GameSkill[i].ATK > nBestATK && m_GameSkill[i].skillType == GameSkill.TYPE_ACTIVE && m_GameSkill[i].IsCanUse() ){
 						bool	bHaveEffFatal = false;
 						if( !bBypassEffectCheck && m_GameSkill[i].SKILLEFFECT != null ){
 							for( int j = 0; j < m_GameSkill[i].SKILLEFFECT.Length; j++ ){
@@ -465,7 +465,7 @@ public class GameCharacter : MonoBehaviour {
 					// Each skill gets about a 39% chance (rolls 61 to 99). A swap_hp skill is only
 					// taken below half HP, more likely the lower the HP, and otherwise ends the
 					// search over that skill's effects.
-					if( m_GameSkill[i].skillType == 0 && m_GameSkill[i].IsCanUse() && !m_GameSkill[i].IsHeal() && !m_GameSkill[i].IsBuff() &&
+					if( m_GameSkill[i].skillType == GameSkill.TYPE_ACTIVE && m_GameSkill[i].IsCanUse() && !m_GameSkill[i].IsHeal() && !m_GameSkill[i].IsBuff() &&
 						Random.Range(0,100) > 60 ){
 						{
 							if( m_GameSkill[i].SKILLEFFECT != null ){
@@ -1318,10 +1318,10 @@ public class GameCharacter : MonoBehaviour {
 				yield return new WaitForEndOfFrame();
 			
 			if(resourceRequest.asset != null){
-				GameObject obj = GameObject.Instantiate( resourceRequest.asset, vPos, transform.rotation ) as GameObject;
+				GameObject goEffect = GameObject.Instantiate( resourceRequest.asset, vPos, transform.rotation ) as GameObject;
 
-				if(obj.GetComponent<GameParticle>() == null && obj.GetComponent<GameModelEffect>() == null) {
-					obj.AddComponent<ShaderControl>();
+				if(goEffect.GetComponent<GameParticle>() == null && goEffect.GetComponent<GameModelEffect>() == null) {
+					goEffect.AddComponent<ShaderControl>();
 				}
 			}
 		}
@@ -1445,7 +1445,7 @@ public class GameCharacter : MonoBehaviour {
 	/// </summary>
 	public void UsePassiveSkill(){
 		for( int i = 0; i < m_GameSkill.Length; i++ ){
-			if( m_GameSkill[i] != null && m_GameSkill[i].skillType == 1 && m_GameSkill[i].m_nCurrentLV > 0 ){
+			if( m_GameSkill[i] != null && m_GameSkill[i].skillType == GameSkill.TYPE_PASSIVE && m_GameSkill[i].m_nCurrentLV > 0 ){
 				for( int j = 0; j < m_GameSkill[i].SKILLEFFECT.Length; j++ ){
 					SkillEffect seffUse = m_GameSkill[i].SKILLEFFECT[j];
 					if( seffUse.IsCast() || seffUse.IsImmediate() ){
@@ -1616,7 +1616,7 @@ public class GameCharacter : MonoBehaviour {
 					if( getCurrentSkill().IsTargetType(GameSkill.TARGET._GROUP_FOE) ){
 						for( int j = 0; j < m_gTargets.Length; j++ ){
 							if( m_gTargets[j].IsAlive() ){
-								objFS = GameObject.Instantiate( objShoot, vPosDoShoot, transform.rotation ) as GameObject;
+								objFS = GameObject.Instantiate( objShoot, vPosDoShoot, transform.rotation );
 								objFS.GetComponent<FlyingWeapon>().Owner = this;
 								objFS.GetComponent<FlyingWeapon>().SetTarget( m_gTargets[j] );
 								objFS.tag = "flyingweapon";
@@ -1624,7 +1624,7 @@ public class GameCharacter : MonoBehaviour {
 							}
 						}
 					}else{
-						objFS = GameObject.Instantiate( objShoot, vPosDoShoot, transform.rotation ) as GameObject;
+						objFS = GameObject.Instantiate( objShoot, vPosDoShoot, transform.rotation );
 						objFS.GetComponent<FlyingWeapon>().Owner = this;
 						objFS.tag = "flyingweapon";
 						objFS.GetComponent<Collider>().isTrigger = true;
@@ -1702,7 +1702,7 @@ public class GameCharacter : MonoBehaviour {
 		bool bMiss = false;
 		// A hiding target always dodges a single-target active skill unless the attacker has
 		// godeyes. Group attacks and passives fall through to the normal roll.
-		if( gCTarget.HIDING && !bGroup && getCurrentSkill().skillType == 0 ){
+		if( gCTarget.HIDING && !bGroup && getCurrentSkill().skillType == GameSkill.TYPE_ACTIVE ){
 			if( !chStat.IsStatus( "godeyes", false) )	// only single atk can dodge and not skill
 				bMiss = true;
 		}else{
@@ -1928,7 +1928,7 @@ public class GameCharacter : MonoBehaviour {
 		if( goDamageText == null )
 			goDamageText = (GameObject)Resources.Load("damagetext/damagetext_num");
 		
-		var objText = Instantiate(goDamageText, vPos, Quaternion.identity) as GameObject;
+		var objText = Instantiate(goDamageText, vPos, Quaternion.identity);
 		DamageText dt = objText.GetComponent<DamageText>();
 		dt.SetStartColor( Color.white );
 		dt.AppendText( strText );
@@ -1939,7 +1939,7 @@ public class GameCharacter : MonoBehaviour {
 		if( goDamageText == null )
 			goDamageText = (GameObject)Resources.Load("damagetext/damagetext_num");
 		
-		var objText = Instantiate(goDamageText, vPos, Quaternion.identity) as GameObject;
+		var objText = Instantiate(goDamageText, vPos, Quaternion.identity);
 		DamageText dt = objText.GetComponent<DamageText>();
 		dt.SetStartColor( Color.green );
 		dt.AppendText( strText );
@@ -1951,7 +1951,7 @@ public class GameCharacter : MonoBehaviour {
 		if( goDamageText == null )
 			goDamageText = (GameObject)Resources.Load("damagetext/damagetext_num");
 		
-		var objText = Instantiate(goDamageText, vPos, Quaternion.identity) as GameObject;
+		var objText = Instantiate(goDamageText, vPos, Quaternion.identity);
 		DamageText dt = objText.GetComponent<DamageText>();
 		dt.m_bCri = bCritical;
 
@@ -2000,7 +2000,7 @@ public class GameCharacter : MonoBehaviour {
 
 		Vector3 vPos = gchar.transform.position;
 		vPos = OffsetPos(vPos);
-		var objText = Instantiate(goDamageText, vPos, Quaternion.identity) as GameObject;
+		var objText = Instantiate(goDamageText, vPos, Quaternion.identity);
 		DamageText dt = objText.GetComponent<DamageText>();
 		dt.SetStartColor( cl );
 		dt.AppendText( strText );
@@ -2011,7 +2011,7 @@ public class GameCharacter : MonoBehaviour {
 			goDamageText = (GameObject)Resources.Load("damagetext/damagetext_num");
 		vPosTextUse =OffsetPos(vPosTextUse);
 
-		var objText = Instantiate(goDamageText, vPosTextUse, Quaternion.identity) as GameObject;
+		var objText = Instantiate(goDamageText, vPosTextUse, Quaternion.identity);
 		DamageText dt = objText.GetComponent<DamageText>();
 		dt.SetStartColor( cl );
 		dt.AppendText( strText );
@@ -2208,7 +2208,7 @@ public class GameCharacter : MonoBehaviour {
 				if( bUseEffect ){
 					if( !BOSS ){
 						for( int i = 0; i < m_GameSkill.Length; i++ ){
-							if( m_GameSkill[i] != null && m_GameSkill[i].m_nCurrentLV > 0 && m_GameSkill[i].skillType != 1 ){
+							if( m_GameSkill[i] != null && m_GameSkill[i].m_nCurrentLV > 0 && m_GameSkill[i].skillType != GameSkill.TYPE_PASSIVE ){
 								m_GameSkill[i].UseTurn();
 							}
 						}
@@ -2255,7 +2255,7 @@ public class GameCharacter : MonoBehaviour {
 				if( bUseEffect ){
 					if( !BOSS ){
 						for( int i = 0; i < m_GameSkill.Length; i++ ){
-							if( m_GameSkill[i] != null && m_GameSkill[i].m_nCurrentLV > 0 && m_GameSkill[i].skillType != 1 ){
+							if( m_GameSkill[i] != null && m_GameSkill[i].m_nCurrentLV > 0 && m_GameSkill[i].skillType != GameSkill.TYPE_PASSIVE ){
 								m_GameSkill[i].UseTurn();
 							}
 						}
@@ -2512,7 +2512,7 @@ public class GameCharacter : MonoBehaviour {
 			}
 		}
 		
-		GameObject objParticle = Instantiate( gobjLoaded, vPos, Quaternion.identity ) as GameObject;
+		GameObject objParticle = Instantiate( gobjLoaded, vPos, Quaternion.identity );
 		GameParticle gp = objParticle.GetComponent<GameParticle>();
 		if( gp == null )
 			gp = objParticle.GetComponentInChildren<GameParticle>();
@@ -2566,7 +2566,7 @@ public class GameCharacter : MonoBehaviour {
 			}
 			
 			if( loadedObj != null && transEffect != null ){
-				GameObject objEffect = Instantiate( (GameObject)loadedObj, transEffect.position, transEffect.rotation ) as GameObject;
+				GameObject objEffect = Instantiate( (GameObject)loadedObj, transEffect.position, transEffect.rotation );
 				if( objEffect.GetComponent<GameParticle>() == null && objEffect.GetComponent<GameModelEffect>() == null ){
 					objEffect.AddComponent<ShaderControl>();
 				}
@@ -2626,7 +2626,7 @@ public class GameCharacter : MonoBehaviour {
 			Vector3 vPosUse = vPos;
 			if( !bPos )
 				vPosUse = transform.position;
-			GameObject objEffect = Instantiate( (GameObject)loadedObj, vPosUse, Quaternion.identity ) as GameObject;
+			GameObject objEffect = Instantiate( (GameObject)loadedObj, vPosUse, Quaternion.identity );
 			if( objEffect.GetComponent<GameParticle>() == null && objEffect.GetComponent<GameModelEffect>() == null ){
 				objEffect.AddComponent<GameParticle>();
 			}
@@ -3369,9 +3369,9 @@ public class GameCharacter : MonoBehaviour {
 			strDBG = strDBG + " PASSED\n";
 		return bGoodFile;
 	}
-	private bool IsHaveEventKey( AnimationEvent[] arrEV, string str ){
+	private bool IsHaveEventKey( AnimationEvent[] arrEV, string strFunctionName ){
 		for( int i = 0; i < arrEV.Length; i++ ){
-			if( arrEV[i].functionName.Equals(str) ){
+			if( arrEV[i].functionName.Equals(strFunctionName) ){
 				return true;
 			}
 		}

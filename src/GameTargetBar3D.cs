@@ -100,21 +100,20 @@ public class GameTargetBar3D : MonoBehaviour
             this.EnableBossAngry(false);
             if (!this.m_gcOwner.ELM.Equals(string.Empty))
             {
-                UnityEngine.Object[] array = Resources.LoadAll("Battle_UI/hp/hero/overHeadGage", typeof(Sprite));
-                UnityEngine.Object[] array2 = array;
-                for (int i = 0; i < array2.Length; i++)
+                UnityEngine.Object[] arrGageSprite = Resources.LoadAll("Battle_UI/hp/hero/overHeadGage", typeof(Sprite));
+                for (int i = 0; i < arrGageSprite.Length; i++)
                 {
-                    UnityEngine.Object @object = array2[i];
-                    if (@object.name == "lv" + this.m_gcOwner.ELM)
+                    UnityEngine.Object objGageSprite = arrGageSprite[i];
+                    if (objGageSprite.name == "lv" + this.m_gcOwner.ELM)
                     {
-                        this.m_LevelBorder.sprite = (Sprite)@object;
+                        this.m_LevelBorder.sprite = (Sprite)objGageSprite;
                         break;
                     }
                 }
             }
             this.m_level = base.transform.Find("OBJ/Level").gameObject.GetComponent<TypogenicText>();
             this.m_level.Text = string.Empty + this.m_gcOwner.CurrentLevel;
-            TypogenicText component = base.transform.Find("OBJ/target").gameObject.GetComponent<TypogenicText>();
+            TypogenicText txtTarget = base.transform.Find("OBJ/target").gameObject.GetComponent<TypogenicText>();
             this.m_name.Text = this.m_gcOwner.NAME.ToUpper();
             this.bInit = true;
             this.bShow = true;
@@ -139,8 +138,8 @@ public class GameTargetBar3D : MonoBehaviour
             this.m_bShowAngry = bTrue;
             this.m_hpbossEffect.SetActive(bTrue);
         }
-        Animator component = this.m_HpBar.GetComponent<Animator>();
-        if (component != null)
+        Animator animHpBar = this.m_HpBar.GetComponent<Animator>();
+        if (animHpBar != null)
         {
             this.m_HpBar.GetComponent<Animator>().enabled = bTrue;
             this.m_HpBar.GetComponent<Animator>().Play(0);
@@ -155,10 +154,10 @@ public class GameTargetBar3D : MonoBehaviour
     {
         this.m_fShowTotalDamage = 0f;
         this.m_nTotalDamage += nDamage;
-        TypogenicText component = base.transform.Find("OBJ/total_damage").gameObject.GetComponent<TypogenicText>();
+        TypogenicText txtTotalDamageLabel = base.transform.Find("OBJ/total_damage").gameObject.GetComponent<TypogenicText>();
         Vector3 position = this.m_textTotalDamage.transform.position;
         // Places the number just right of the label by adding the label's text width to its x.
-        position.x = component.transform.position.x + component.Width;
+        position.x = txtTotalDamageLabel.transform.position.x + txtTotalDamageLabel.Width;
         this.m_textTotalDamage.transform.position = position;
         this.m_textTotalDamage.gameObject.transform.parent.gameObject.SetActive(true);
         this.m_textTotalDamage.Text = " " + this.m_nTotalDamage;
@@ -204,14 +203,14 @@ public class GameTargetBar3D : MonoBehaviour
             this.EnableBossAngry(true);
         }
         this.m_fDelay -= Time.deltaTime;
-        if (((TypogenicText)this.m_textTotalDamage).gameObject.transform.parent.gameObject.activeSelf)
+        if (this.m_textTotalDamage.gameObject.transform.parent.gameObject.activeSelf)
         {
             this.m_fShowTotalDamage += Time.deltaTime;
             if (this.m_fShowTotalDamage > 3f)
             {
                 this.m_fShowTotalDamage = 0f;
                 this.m_nTotalDamage = 0;
-                ((TypogenicText)this.m_textTotalDamage).gameObject.transform.parent.gameObject.SetActive(false);
+                this.m_textTotalDamage.gameObject.transform.parent.gameObject.SetActive(false);
             }
         }
         // Raw HP over cached max; it can go above 1 if current HP exceeds the cached max before
@@ -225,17 +224,17 @@ public class GameTargetBar3D : MonoBehaviour
                 this.m_fScaleTarget = 0f;
             }
             GameUtil.MoveToLimitForTiny(ref this.m_fScale, this.m_fScaleTarget, 3f, 0.02f);
-            Vector3 localScale = this.m_HpBarDamage.transform.localScale;
+            Vector3 vDamageScale = this.m_HpBarDamage.transform.localScale;
             if (this.m_fScale < 0f)
             {
                 this.m_fScale = 0f;
             }
-            localScale.x = 1f * this.m_fScale;
-            this.m_HpBarDamage.transform.localScale = localScale;
+            vDamageScale.x = 1f * this.m_fScale;
+            this.m_HpBarDamage.transform.localScale = vDamageScale;
         }
-        Vector3 localScale2 = this.m_HpBar.transform.localScale;
-        localScale2.x = 1f * this.m_fScaleTarget;
-        this.m_HpBar.transform.localScale = localScale2;
+        Vector3 vHpScale = this.m_HpBar.transform.localScale;
+        vHpScale.x = 1f * this.m_fScaleTarget;
+        this.m_HpBar.transform.localScale = vHpScale;
         // 3.5 s hold before the damage bar starts shrinking, restarted by every new HP change
         // during the hold.
         if (this.m_foldTarget != this.m_fScaleTarget && this.m_fDelay > 0f)

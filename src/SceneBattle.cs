@@ -600,7 +600,7 @@ public class SceneBattle : MonoBehaviour
             m_arrHpBar = new ArrayList();
         }
 
-        GameObject hp = (GameObject)Instantiate(m_goMiniHPBar);
+        GameObject hp = Instantiate(m_goMiniHPBar);
         GameHpBar curHPBar = hp.GetComponent<GameHpBar>();
 
         m_arrHpBar.Add(curHPBar);
@@ -700,7 +700,7 @@ public class SceneBattle : MonoBehaviour
             m_arrHpBarEnemy = new ArrayList();
         }
 
-        GameObject hp = (GameObject)Instantiate(m_goMiniHPBar);
+        GameObject hp = Instantiate(m_goMiniHPBar);
         GameHpBar curHPBar = hp.GetComponent<GameHpBar>();
         m_arrHpBarEnemy.Add(curHPBar);
         curHPBar.m_gcOwner = m_gEnemy[nTag];
@@ -784,7 +784,7 @@ public class SceneBattle : MonoBehaviour
             m_arrHpBarEnemy = new ArrayList();
         }
 
-        GameObject hp = (GameObject)Instantiate(m_goMiniHPBar);
+        GameObject hp = Instantiate(m_goMiniHPBar);
         GameHpBar curHPBar = hp.GetComponent<GameHpBar>();
         m_arrHpBarEnemy.Add(curHPBar);
         curHPBar.m_gcOwner = m_gEnemy[nTag];
@@ -818,7 +818,7 @@ public class SceneBattle : MonoBehaviour
         if (m_arcaneRival != null)
         {
             List<CharacterSlot> lCharacterSlot = new List<CharacterSlot>();
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; i++)
             {
                 CharacterSlot csTmp = GamePlay.GetCharacterInRivalTeam(i);
                 if (csTmp != null)
@@ -894,7 +894,7 @@ public class SceneBattle : MonoBehaviour
         PrepareHeroArcane();
         PrepareHeroGuildBuff();
         int nCount = 0;
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; i++)
         {
             CharacterSlot csTmp = GamePlay.GetCurrentTeam().Character(i);
             if (csTmp != null)
@@ -950,7 +950,7 @@ public class SceneBattle : MonoBehaviour
         PrepareHeroArcane();
         PrepareHeroGuildBuff();
         int nCount = 0;
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; i++)
         {
             CharacterSlot csTmp = GamePlay.GetTeam(9).Character(i);
             if (csTmp != null)
@@ -976,7 +976,7 @@ public class SceneBattle : MonoBehaviour
         PrepareRivalArcane();
         PrepareRivalGuildBuff();
         int nCount = 0;
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; i++)
         {
             CharacterSlot csTmp = GamePlay.GetCharacterInRivalTeam(i);
             if (csTmp != null)
@@ -3021,8 +3021,8 @@ public class SceneBattle : MonoBehaviour
                     for (int i = 0; i < hit.Length; i++)
                     {
                         Vector3 v = hit[i].collider.bounds.center;
-                        Vector2 v2 = (Vector2)Camera.main.WorldToScreenPoint(v);
-                        Vector2 ptDiff = touch - v2;
+                        Vector2 ptScreen = (Vector2)Camera.main.WorldToScreenPoint(v);
+                        Vector2 ptDiff = touch - ptScreen;
                         float fm = ptDiff.magnitude;
                         if (fm < fLength)
                         {
@@ -3088,8 +3088,8 @@ public class SceneBattle : MonoBehaviour
                     for (int i = 0; i < hit.Length; i++)
                     {
                         Vector3 v = hit[i].collider.bounds.center;
-                        Vector2 v2 = (Vector2)Camera.main.WorldToScreenPoint(v);
-                        Vector2 ptDiff = touch - v2;
+                        Vector2 ptScreen = (Vector2)Camera.main.WorldToScreenPoint(v);
+                        Vector2 ptDiff = touch - ptScreen;
                         float fm = ptDiff.magnitude;
                         if (fm < fLength)
                         {
@@ -4248,7 +4248,7 @@ public class SceneBattle : MonoBehaviour
                  }
             }
         }
-        m_fEnemyBurst += (((int)Random.Range(10, 40)) * m_fEnemyBurstSpeed);
+        m_fEnemyBurst += (Random.Range(10, 40) * m_fEnemyBurstSpeed);
         if (m_fEnemyBurst > m_fEnemyMaxBurst)
         {
             m_fEnemyBurst = m_fEnemyMaxBurst;
@@ -4521,7 +4521,7 @@ public class SceneBattle : MonoBehaviour
     {
         Vector3 vPos = gCTarget.transform.position;
         vPos.y += 0.7f; // text height
-        GameObject goDmg = (GameObject)Instantiate(m_DMGText, vPos, Quaternion.identity);
+        GameObject goDmg = Instantiate(m_DMGText, vPos, Quaternion.identity);
         goDmg.GetComponent<DamageText>().SetText(strText);
     }
 

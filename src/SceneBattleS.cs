@@ -213,18 +213,18 @@ public class SceneBattleS : SceneBattle
             m_camUIRoot.SetActive(false);
         }
 
-        GameObject objTmp = (GameObject)Resources.Load("arrow/ArrowCursorItem");
-        GameObject objTmp2 = (GameObject)Resources.Load("arrow/ArrowCursor");
+        GameObject objArrowCursorItem = (GameObject)Resources.Load("arrow/ArrowCursorItem");
+        GameObject objArrowCursor = (GameObject)Resources.Load("arrow/ArrowCursor");
         m_ArrowCursorItem = new GameObject[5];
         m_ArrowCursor = new GameObject[5];
         // Five arrow cursors of each kind are created, matching the largest party. Indexing them
         // by hero slot assumes no more than five heroes.
         for (int i = 0; i < 5; ++i)
         {
-            m_ArrowCursorItem[i] = Instantiate(objTmp);
+            m_ArrowCursorItem[i] = Instantiate(objArrowCursorItem);
             m_ArrowCursorItem[i].SetActive(false);
 
-            m_ArrowCursor[i] = Instantiate(objTmp2);
+            m_ArrowCursor[i] = Instantiate(objArrowCursor);
             m_ArrowCursor[i].SetActive(false);
         }
 
@@ -733,7 +733,7 @@ public class SceneBattleS : SceneBattle
         {
             List<CharacterSlot> lsChar = new List<CharacterSlot>();
             // Rival teams have at most four slots. Empty slots return null and are skipped.
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; ++i)
             {
                 CharacterSlot charSlot = GamePlay.GetCharacterInRivalTeam(i);
                 if (charSlot != null)
@@ -867,7 +867,7 @@ public class SceneBattleS : SceneBattle
 
         PrepareHeroArcane();
 
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; ++i)
         {
             CharacterSlot cs = GamePlay.GetTeam(9).Character(i);
 
@@ -902,7 +902,7 @@ public class SceneBattleS : SceneBattle
         PrepareRivalArcane();
         int nCurrentTagIndex = 0;
 
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; ++i)
         {
             CharacterSlot cs = GamePlay.GetCharacterInRivalTeam(i);
 
@@ -1806,18 +1806,18 @@ public class SceneBattleS : SceneBattle
                 if (!CallService.Use(this).IsLoading())
                 {
                     string star = "" + GetStar();
-                    string tmp1 = "";
+                    string strSaveSwitch = "";
                     // A pending story switch runs now so its saved state goes out with the
                     // pass-map call, and is then consumed.
                     if (s_saveStoryWhenPassmap != null)
                     {
                         s_saveStoryWhenPassmap.DoScript();
-                        tmp1 = GamePlay.data.Player.SaveGameSwitch();
+                        strSaveSwitch = GamePlay.data.Player.SaveGameSwitch();
                         s_saveStoryWhenPassmap = null;
                     }
                     // A passed map reports the total wave count as its wave.
                     m_strWaveId = "" + m_CurrentStage.GetNumWave();
-                    CallService.Use(this).UpdatePassMap(CBPassMap, "", m_CurrentStage.MapID, m_strWaveId, m_nCurrentDiff, star, GamePlay.GetCurrentTeam().strCode, GetCharAlive(), GetCharDead(), GetItemUse(), tmp1);
+                    CallService.Use(this).UpdatePassMap(CBPassMap, "", m_CurrentStage.MapID, m_strWaveId, m_nCurrentDiff, star, GamePlay.GetCurrentTeam().strCode, GetCharAlive(), GetCharDead(), GetItemUse(), strSaveSwitch);
                 }
             }
             if (m_nSoundState == 1 && !SceneManage.IsMusicPlay())
@@ -3111,7 +3111,7 @@ public class SceneBattleS : SceneBattle
         if (m_nSkillSlotChoose > -1 && m_nSkillSlotChoose < 6)
         {
             GameSkill skill = SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose];
-            if (skill.skillType == 0)
+            if (skill.skillType == GameSkill.TYPE_ACTIVE)
             {
                 if (skill.target == GameSkill.TARGET._FOE || skill.target == GameSkill.TARGET._GROUP_FOE)
                 {
@@ -3286,7 +3286,7 @@ public class SceneBattleS : SceneBattle
         if (m_nSkillSlotChoose > -1 && m_nSkillSlotChoose < 6)
         {
             // A passive skill (type 1) or a skill that cannot be used falls back to slot 0.
-            if (SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].skillType == 1
+            if (SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].skillType == GameSkill.TYPE_PASSIVE
                     || !(bool)SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].IsCanUse())
             {
                 m_nSkillSlotChoose = 0;
@@ -3316,7 +3316,7 @@ public class SceneBattleS : SceneBattle
 
         if (nSkillSlotClick < 6 && nSkillSlotClick > -1)
         {
-            if (SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[nSkillSlotClick].skillType == 1
+            if (SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[nSkillSlotClick].skillType == GameSkill.TYPE_PASSIVE
                     || !(bool)SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[nSkillSlotClick].IsCanUse())
             {
                 m_nSkillSlotChoose = 0;
@@ -3397,7 +3397,7 @@ public class SceneBattleS : SceneBattle
                 if (m_nSkillSlotChoose > -1 && m_nSkillSlotChoose < 6)
                 {
                     if ((bool)SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].IsCanUse()
-                            && SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].skillType == 0)
+                            && SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose].skillType == GameSkill.TYPE_ACTIVE)
                     {
                         GameSkill skill = SceneBattle.m_gPlayer[m_nCurentAttacker].gSkill[m_nSkillSlotChoose];
                         int nTurnUse = (int)skill.TurnUse;

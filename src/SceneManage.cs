@@ -137,7 +137,7 @@ public class SceneManage : MonoBehaviour {
         }
         s_strCurrentMusic = strMusic;
         AudioSource asp = m_Music.GetComponent<AudioSource>();
-        asp.clip = (AudioClip)Resources.Load<AudioClip>("sound/Music/" + strMusic);
+        asp.clip = Resources.Load<AudioClip>("sound/Music/" + strMusic);
         asp.Play();
         // loop is set after Play(); AudioSource reads the flag while playing, so it still takes
         // effect.
@@ -345,16 +345,16 @@ public class SceneManage : MonoBehaviour {
                     // so repeated pauses never stack duplicate reminders.
                     LocalNotification.Instance.CancelNotification(Noti_With_Id);
                     string title = GameUtil.TEXT("noti_full_en_header");
-                    string text = GameUtil.TEXT("noti_full_en_desc");
-                    LocalNotification.Instance.ScheduleNotification(time, title, text, Noti_With_Id);
+                    string desc = GameUtil.TEXT("noti_full_en_desc");
+                    LocalNotification.Instance.ScheduleNotification(time, title, desc, Noti_With_Id);
                 }
                 if (GamePlay.data.Player.ArenaStamina < GamePlay.data.Player.MaxArenaStamina) {
                     int Noti_With_Id = 6;
                     int time = ((GamePlay.data.Player.MaxArenaStamina - GamePlay.data.Player.ArenaStamina) * (int)GamePlay.s_fArEnRegenTime);
                     LocalNotification.Instance.CancelNotification(Noti_With_Id);
                     string title = GameUtil.TEXT("noti_full_aren_header");
-                    string text = GameUtil.TEXT("noti_full_aren_desc");
-                    LocalNotification.Instance.ScheduleNotification(time, title, text, Noti_With_Id);
+                    string desc = GameUtil.TEXT("noti_full_aren_desc");
+                    LocalNotification.Instance.ScheduleNotification(time, title, desc, Noti_With_Id);
                 }
             }
         } else {
@@ -675,8 +675,8 @@ public class SceneManage : MonoBehaviour {
                     // The level-up is announced over the socket only on multiples of 5. For
                     // example, levels 5, 10 and 15 are announced, and 12 is not.
                     if ((ActivityResult.Obj.LEVELUP % 5) == 0) { //player levelup ได้ทุก ๆ 5 เลเวล
-                        string t2 = UserDetails.get().Feed + "," + GamePlay.data.Player.AVATARID + "," + GamePlay.data.Player.LEVEL + ",-1";
-                        socketmanager.Obj.say_player_level_up(lvup, t2, string.Empty);
+                        string strLevelUpInfo = UserDetails.get().Feed + "," + GamePlay.data.Player.AVATARID + "," + GamePlay.data.Player.LEVEL + ",-1";
+                        socketmanager.Obj.say_player_level_up(lvup, strLevelUpInfo, string.Empty);
                     }
                     SendAnalytic.SendPlayerLevelUp();
                     m_QuestComplete.GetComponent<PlayerLevelUpDLG>().SetData(lvup, UI_Camera.GetComponent<Camera>());

@@ -270,11 +270,11 @@ public class ScenePrepareS : SceneManage
 						// projected point.
 						Vector3 screenPoint_1 = Camera.main.WorldToScreenPoint(pos);
 						
-						Vector3 vec1 = m_camUI.ScreenToWorldPoint(screenPoint_1);
-						vec1.y -= m_fStarOffsetY;
+						Vector3 vStarPos = m_camUI.ScreenToWorldPoint(screenPoint_1);
+						vStarPos.y -= m_fStarOffsetY;
 
 
-						m_StarShow[i].transform.position = vec1;
+						m_StarShow[i].transform.position = vStarPos;
 
 						m_StarShow[i].GetComponentInChildren<TypogenicText>().Text = GameUtil.TEXT("LV.") + " " + m_gChars[i].GetComponent<GameCharacter>().m_CharacterSlotUse.m_nLevel;
 						
@@ -314,7 +314,7 @@ public class ScenePrepareS : SceneManage
 
 		// Only filled team slots get a model. m_nNumCount packs them into consecutive display
 		// positions, so a team with a gap still fills positions 0, 1, 2 and so on.
-		for (int i = 0; i < 4; ++i)
+		for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; ++i)
 		{
 			CharacterSlot cSlot = m_tSlot.Character(i);
 			if (cSlot != null)
@@ -398,10 +398,10 @@ public class ScenePrepareS : SceneManage
 		
 		Vector3 screenPoint_1 = m_camMain3d.WorldToScreenPoint(pos);
 		
-		Vector3 vec1 = m_camUI.ScreenToWorldPoint(screenPoint_1);
-		vec1.y -= m_fStarOffsetY;
+		Vector3 vStarPos = m_camUI.ScreenToWorldPoint(screenPoint_1);
+		vStarPos.y -= m_fStarOffsetY;
 
-		m_StarShow[ nTag ].transform.position = vec1;
+		m_StarShow[ nTag ].transform.position = vStarPos;
 		m_StarShow[ nTag ].GetComponentInChildren<TypogenicText>().Text = GameUtil.TEXT("LV.") + " " + characterOnCell.m_CharacterSlotUse.m_nLevel;
 
         ChatBox chatBox = transform.Find("main_obj/ChatBox").GetComponent<ChatBox>();
@@ -924,7 +924,7 @@ public class ScenePrepareS : SceneManage
 		
 		m_CameraCharList.SetActive(true);
 		
-		m_goCraftUse = (GameObject)Instantiate (goCraft);
+		m_goCraftUse = Instantiate (goCraft);
 		m_goCraftUse.GetComponentInChildren<InventoryCraftDialog>().Show(0);
 		m_goCraftUse.GetComponentInChildren<InventoryCraftDialog>().SetOnCloseCallBack(OnCloseCraft);
 	}
@@ -978,7 +978,7 @@ public class ScenePrepareS : SceneManage
 		
 		m_CameraCharList.SetActive(true);
 		
-		GameObject go = (GameObject)Instantiate (goCharList);
+		GameObject go = Instantiate (goCharList);
 		go.GetComponent<CharacterListPage>().PrepareData();
 		go.GetComponent<CharacterListPage>().m_acOnClose = OnCloseCharacterList;
 
@@ -1369,7 +1369,7 @@ public class ScenePrepareS : SceneManage
     void ShowBlackMarket()
     {
         GameObject go = (GameObject)Resources.Load("UI/black_market/blackmarket_dlg");
-        go = (GameObject)Instantiate(go);
+        go = Instantiate(go);
         
         BlackMarketDialog bmi = go.GetComponent<BlackMarketDialog>();
         bmi.OnClose = () => {
@@ -1381,7 +1381,7 @@ public class ScenePrepareS : SceneManage
         m_bShowSpecialBundle = false;
 
         GameObject go = (GameObject)Resources.Load("UI/bundle/bundlePopup3D");
-        go = (GameObject)Instantiate(go);
+        go = Instantiate(go);
         go.transform.parent = transform;
         
         SpecialBundleListView bundleView = go.GetComponent<SpecialBundleListView>();
