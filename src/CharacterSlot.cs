@@ -428,7 +428,7 @@ public class CharacterSlot
 
         // The element sheet is loaded once and cached statically for all slots.
         if( sprElmUse == null) {
-            sprElmUse = Resources.LoadAll<Sprite>(sPathMain) as Sprite[];
+            sprElmUse = Resources.LoadAll<Sprite>(sPathMain);
         }
 
         // Sheet order Dark, Earth, Fire, Light, Thunder, Water; any other element falls back to
@@ -783,7 +783,7 @@ public class CharacterSlot
         // SetJSON.
         jsData["char_id"] = m_strCharId.ToString();
         // Keeps the "he" prefix added on load, unlike the raw "hid" SetJSON reads.
-        jsData["hero_id"] = ((string)m_strCharName).ToString();
+        jsData["hero_id"] = m_strCharName.ToString();
         jsData["exp"]     = ((int)m_nExp);
         jsData["is_locked"] = m_bLock;
 

@@ -130,7 +130,7 @@ public class EquipmentDetailWindows : MonoBehaviour
         m_ItemDetailValue.Text = m_Item.GetAttributeValue();
         // The special effect name is appended to the header text rather than put on its own line.
         m_ItemDetailHeader.Text += m_Item.ITEM.GetSpecialEffectName();
-        StarShow s = (StarShow)m_sprItem.transform.Find("star").GetComponent<StarShow>();
+        StarShow s = m_sprItem.transform.Find("star").GetComponent<StarShow>();
         s.gameObject.SetActive(true);
         s.ShowStar(m_Item.Star());
         TextElvShow t = m_sprItem.transform.Find("textELV").GetComponent<TextElvShow>();

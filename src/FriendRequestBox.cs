@@ -120,7 +120,7 @@ public class FriendRequestBox : GameListView
         m_fOffsetY = 0.1f;
         m_nNumColInRow = 1;
         InitItem(true);
-        TypogenicText vt = transform.Find("DLG/bg/text_youhave").GetComponent<TypogenicText>() as TypogenicText;
+        TypogenicText vt = transform.Find("DLG/bg/text_youhave").GetComponent<TypogenicText>();
         vt.Text = GameUtil.TEXT("friend_friendrequest_num", m_jsData.Count).ToUpper();
     }
 

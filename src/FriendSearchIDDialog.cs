@@ -12,7 +12,7 @@ public class FriendSearchIDDialog : MonoBehaviour
     void Start()
     {
         TypogenicText vt;
-        vt = transform.Find("DLG/text_id").GetComponent<TypogenicText>() as TypogenicText;
+        vt = transform.Find("DLG/text_id").GetComponent<TypogenicText>();
         vt.Text = "" + GamePlay.data.Player.MYID;
     }
 
