@@ -95,7 +95,7 @@ public class AchievementBar : MonoBehaviour
                // one included.
                this.m_acClick(data["event"]);
                GameObject itmShow = (GameObject) Resources.Load("UI/itemPlay/itemDisplayEffect");
-               AchievementBox.m_ItmShow = (GameObject)GameObject.Instantiate(itmShow, new Vector3(0.0f, 0.0f, -12.0f), Quaternion.identity);
+               AchievementBox.m_ItmShow = GameObject.Instantiate(itmShow, new Vector3(0.0f, 0.0f, -12.0f), Quaternion.identity);
                CraftItemDisplay div = AchievementBox.m_ItmShow.GetComponent<CraftItemDisplay>();
                div.SetItemData(this.m_strType, this.m_strItemId, m_nNumItm);
                // Kept inactive here; Update starts WaitLoadReallyDone, which shows it once loading

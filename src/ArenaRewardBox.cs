@@ -107,10 +107,10 @@ public class ArenaRewardBox : GameListView
         GameObject go;
         if (m_nGroupType == 0)
         {
-            go = GameObject.Instantiate((GameObject)Resources.Load("UI/arena/ArenaRewardBar")) as GameObject;
+            go = GameObject.Instantiate((GameObject)Resources.Load("UI/arena/ArenaRewardBar"));
         }
         else {
-            go = GameObject.Instantiate((GameObject)Resources.Load("UI/guild/ArenaGuildRewardBar")) as GameObject;
+            go = GameObject.Instantiate((GameObject)Resources.Load("UI/guild/ArenaGuildRewardBar"));
         }
         return go;
     }

@@ -49,7 +49,7 @@ public class ArenaShopBox : GameListView
     // method of the DataGridList
     public override GameObject GetListItem()
     {
-        GameObject go = GameObject.Instantiate((GameObject)Resources.Load("UI/shop/item_box")) as GameObject;
+        GameObject go = GameObject.Instantiate((GameObject)Resources.Load("UI/shop/item_box"));
         return go;
     }
 

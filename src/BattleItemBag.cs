@@ -370,7 +370,7 @@ public class BattleItemButton : MonoBehaviour
 
         // The cursor is a copy of the first button with its input and collider removed, so it
         // shows a highlight but takes no taps.
-        m_Cursor = (GameObject)GameObject.Instantiate(transform.Find("item_1").gameObject);
+        m_Cursor = GameObject.Instantiate(transform.Find("item_1").gameObject);
         m_Cursor.transform.parent = transform;
         m_Cursor.transform.localScale = transform.Find("item_1").transform.localScale;
         Destroy(m_Cursor.GetComponent<HudInput>());

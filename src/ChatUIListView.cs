@@ -52,7 +52,7 @@ public class ChatUIListView : GameUIListView {
     }
 
 	public override UnityEngine.GameObject GetListItem(){
-        GameObject goItem = (GameObject)Instantiate((GameObject)Resources.Load("UI/chat/chat_item_list"));
+        GameObject goItem = Instantiate((GameObject)Resources.Load("UI/chat/chat_item_list"));
 
 		return goItem;
 	}

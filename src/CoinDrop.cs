@@ -15,7 +15,7 @@ public class CoinDrop
 		m_nNumCoin = Random.Range(3, 11);
 
 		for (int i = 0; i < m_nNumCoin; i++) {
-			m_listCoin.Add ((GameObject)GameObject.Instantiate (prefItemCitem));
+			m_listCoin.Add (GameObject.Instantiate (prefItemCitem));
 			m_listCoin [i].tag = "coin_drop";
 			m_listCoin [i].GetComponent<CoinDropItem> ().SetPos (vPos);
 			if (i == 0) {

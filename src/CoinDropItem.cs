@@ -42,7 +42,7 @@ public class CoinDropItem : MonoBehaviour {
 	{
 		bool bMustCreate = true;
 		if (starBuffer != null) {
-			m_goTail = (GameObject) Instantiate(starBuffer, transform.position, Quaternion.identity);
+			m_goTail = Instantiate(starBuffer, transform.position, Quaternion.identity);
 			if(m_goTail != null) {
 				if(m_goTail.GetComponent<GameParticle>() == null && m_goTail.GetComponent<GameModelEffect>() == null) {
 					m_goTail.AddComponent<ShaderControl>();
@@ -64,7 +64,7 @@ public class CoinDropItem : MonoBehaviour {
 			}
 			if (resourceRequest.asset != null) {
 				starBuffer = (GameObject)resourceRequest.asset;
-				m_goTail = (GameObject) Instantiate(starBuffer, transform.position, Quaternion.identity);
+				m_goTail = Instantiate(starBuffer, transform.position, Quaternion.identity);
 				if(m_goTail.GetComponent<GameParticle>() == null && m_goTail.GetComponent<GameModelEffect>() == null) {
 					m_goTail.AddComponent<ShaderControl>();
 				}

@@ -88,7 +88,7 @@ public class DamageText : MonoBehaviour {
                     {
                         goUse = transform.Find("num_set_normal").GetChild(nUse).gameObject;
                     }
-                    goTemp = (GameObject)Instantiate(goUse);
+                    goTemp = Instantiate(goUse);
                     goTemp.transform.parent = m_goRootShow.transform;
                     goTemp.transform.localPosition = vlocalPos;
                     goTemp.name = string.Empty + nUse;
@@ -135,7 +135,7 @@ public class DamageText : MonoBehaviour {
                 }
                 if (tTemp != null)
                 {
-                    goTemp = (GameObject)Instantiate(tTemp.gameObject);
+                    goTemp = Instantiate(tTemp.gameObject);
                     goTemp.transform.parent = m_goRootShow.transform;
                     goTemp.transform.localPosition = vPosValue;
                     Vector3 vSizeUse;

@@ -68,7 +68,7 @@ public class DialogArcaneHeroSet : GameListView
 
     public override GameObject GetListItem()
     {
-        GameObject go = (GameObject)Instantiate((GameObject)Resources.Load("UI/library/iconHero_set"));
+        GameObject go = Instantiate((GameObject)Resources.Load("UI/library/iconHero_set"));
         return go;
     }
 

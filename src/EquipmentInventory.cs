@@ -87,7 +87,7 @@ public class EquipmentInventory : GameListView
 
     public override GameObject GetListItem()
     {
-        GameObject goItemIcon = Instantiate(Resources.Load("Prepare/itemIcon") as GameObject) as GameObject;
+        GameObject goItemIcon = Instantiate(Resources.Load("Prepare/itemIcon") as GameObject);
         return goItemIcon;
     }
 

@@ -53,7 +53,7 @@ public class FriendToBattleBox : GameListView
     }
     public override GameObject GetListItem()
     {
-        GameObject result = (GameObject)GameObject.Instantiate(
+        GameObject result = GameObject.Instantiate(
             (GameObject)Resources.Load("UI/prepareBattle/friend_to_battle_bar"));
         return result;
     }

@@ -144,7 +144,7 @@ public class FusionCharList : GameListView {
     }
 	public override GameObject GetListItem()
 	{
-        GameObject gameObjTemp = (GameObject)Object.Instantiate((GameObject)Resources.Load("UI/characterMenu/iconHero_fuse"));
+        GameObject gameObjTemp = Object.Instantiate((GameObject)Resources.Load("UI/characterMenu/iconHero_fuse"));
 		return gameObjTemp;
 	}
 

@@ -732,7 +732,7 @@ public class GameCharacterData
 		}
 		
 		// The loaded prefab stays untouched, and the instance gets this data and its stats.
-		GameObject goTemp = Object.Instantiate(goChar as GameObject, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject goTemp = Object.Instantiate(goChar, Vector3.zero, Quaternion.identity);
 		GameCharacter gamechar = goTemp.GetComponent<GameCharacter>();
 		
 		gamechar.m_bModelOnly = modelOnly;

@@ -871,7 +871,7 @@ public class GameUtil
 
         GameObject obj;
 
-        obj = MonoBehaviour.Instantiate(m_BuffText, vPosTextUse, Quaternion.identity) as GameObject;
+        obj = MonoBehaviour.Instantiate(m_BuffText, vPosTextUse, Quaternion.identity);
         obj.GetComponent<GameText>().SetStartColor(cl);
         obj.GetComponent<GameText>().AppendText(strText);
 
@@ -887,7 +887,7 @@ public class GameUtil
         }
 
         GameObject obj;
-        obj = MonoBehaviour.Instantiate(m_BuffText, vPosTextUse, Quaternion.identity) as GameObject;
+        obj = MonoBehaviour.Instantiate(m_BuffText, vPosTextUse, Quaternion.identity);
         obj.GetComponent<GameText>().SetStartColor(cl);
         obj.GetComponent<GameText>().AppendText(strText);
     }

@@ -45,7 +45,7 @@ public class GuildCreate : MonoBehaviour
         {
             // Locks the text fields while the emblem list is open; ChangePicId unlocks them
             // whether or not the pick changed.
-            GameObject guildIconList = Instantiate((GameObject)Resources.Load("UI/guild/guild_dialog_list")) as GameObject;
+            GameObject guildIconList = Instantiate((GameObject)Resources.Load("UI/guild/guild_dialog_list"));
             GuildIconDialogList icondialogList = guildIconList.GetComponent<GuildIconDialogList>();
 
             m_inputfieldGuildName.interactable = false;
