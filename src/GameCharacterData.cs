@@ -64,7 +64,7 @@ public class GameCharacterData
 	{
 		HeroId = int.Parse(js["hero_id"].ToString());
 		UpgradeTo = int.Parse(js["upgrade_id"].ToString());
-		strName = (string)js["name"].ToString();
+		strName = js["name"].ToString();
 		
 		// The title count sets the size of all three language arrays, so desc and alias need at
 		// least as many entries as title.
@@ -75,23 +75,23 @@ public class GameCharacterData
 		
 		for(int i=0; i<nTitleCount; i++)
 		{
-			strTitle[i] = (string)js["title"][i].ToString();
-			strDesc[i] = (string)js["desc"][i].ToString();
-			strAlias[i] = (string)js["alias"][i].ToString();
+			strTitle[i] = js["title"][i].ToString();
+			strDesc[i] = js["desc"][i].ToString();
+			strAlias[i] = js["alias"][i].ToString();
 		}
 		
-		strPrefabsName = (string)js["prefab"].ToString();
+		strPrefabsName = js["prefab"].ToString();
 		
-		strRank = (string)js["rank"].ToString();
-		strType = (string)js["type"].ToString();
-		strSize = (string)js["size"].ToString();
-		strElement = (string)js["element"].ToString();
-		strIconName = (string)js["iconname"].ToString();
+		strRank = js["rank"].ToString();
+		strType = js["type"].ToString();
+		strSize = js["size"].ToString();
+		strElement = js["element"].ToString();
+		strIconName = js["iconname"].ToString();
 		m_rType = int.Parse(js["r_type"].ToString());
-		strAtkType = (string)js["attacktype"].ToString();
-		strGender = (string)js["gender"].ToString();
-		strRace = (string)js["race"].ToString();
-		strRoleType = (string)js["type1"].ToString();
+		strAtkType = js["attacktype"].ToString();
+		strGender = js["gender"].ToString();
+		strRace = js["race"].ToString();
+		strRoleType = js["type1"].ToString();
 		
 		// shd is optional and stays 0 when absent.
 		if(GameUtil.JsonDataContainsKey(js, "shd"))
