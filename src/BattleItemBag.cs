@@ -96,33 +96,32 @@ public class BattleItemBag
            // 4 from the last and 1 from the first.
            if (m_Slot[nSlotId].bEnable)
            {
-               ItemSlot[] a = GamePlay.data.Player.GetSameItemSlotsFromInvId(sInvId);
+               ItemSlot[] arrStack = GamePlay.data.Player.GetSameItemSlotsFromInvId(sInvId);
 
                m_Slot[nSlotId].nNum = 0;
 
-               ItemSlot b;
+               ItemSlot itmStack;
 
                // Assumes at least one matching stack; an empty result would fail here.
-               int max = a[0].MaxInBelt;
-               int k = max;
-                for (int j = a.Length - 1; j > -1; j--)
+               int nLeft = arrStack[0].MaxInBelt;
+                for (int j = arrStack.Length - 1; j > -1; j--)
                 {
-                    b = a[j];
+                    itmStack = arrStack[j];
                     // The slot ends up with the inventory id of the last stack it took from.
-                    m_Slot[nSlotId].sInvId = b.InvId;
+                    m_Slot[nSlotId].sInvId = itmStack.InvId;
 
-                    if (b.Count >= k)
+                    if (itmStack.Count >= nLeft)
                     {
-                        b.Decrease(k);
-                        m_Slot[nSlotId].nNum += k;
-                        k = 0;
+                        itmStack.Decrease(nLeft);
+                        m_Slot[nSlotId].nNum += nLeft;
+                        nLeft = 0;
                         break;
                     }
                     else
                     {
-                        m_Slot[nSlotId].nNum += b.Count;
-                        k -= b.Count;
-                        b.Decrease(b.Count);
+                        m_Slot[nSlotId].nNum += itmStack.Count;
+                        nLeft -= itmStack.Count;
+                        itmStack.Decrease(itmStack.Count);
                     }
                 }
             }
@@ -184,7 +183,7 @@ public class BattleItemBag
            ItemSlot itm = GamePlay.data.Player.GetItemSlotFromInvId(sInvId);
            // Matching is by item type, not by inventory id, so another stack of the same item
            // counts as present.
-           int i1 = (int)itm.ITEM.ID;
+           int nItemId = (int)itm.ITEM.ID;
            for (int i = 0; i < m_Slot.Length; i++)
            {
                if (m_Slot[i].sInvId.Equals("0") == false)
@@ -192,7 +191,7 @@ public class BattleItemBag
                    ItemSlot itm2 = GamePlay.data.Player.GetItemSlotFromInvId(m_Slot[i].sInvId);
                    if (itm2 != null)
                    {
-                       if ((int)itm2.ITEM.ID == i1)
+                       if ((int)itm2.ITEM.ID == nItemId)
                        {
                            return true;
                        }
@@ -225,11 +224,11 @@ public class BattleItemBag
        internal int RemoveItem(string sInvId)
        {
 
-           ItemSlot[] a = GamePlay.data.Player.GetSameItemSlotsFromInvId(sInvId);
+           ItemSlot[] arrStack = GamePlay.data.Player.GetSameItemSlotsFromInvId(sInvId);
 
            // With more than one stack of the item, the slot is cleared and its units are not
            // returned.
-           if (a.Length > 1)
+           if (arrStack.Length > 1)
            {
                for (int i = 0; i < m_Slot.Length; i++)
                {
