@@ -66,8 +66,7 @@ public class BattleItemBag
 
     internal int Num(int nId)
     {
-        int i = m_Slot[nId].nNum;
-        return i;
+        return m_Slot[nId].nNum;
     }
 
     public void Init()

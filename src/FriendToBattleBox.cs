@@ -97,8 +97,7 @@ public class FriendToBattleBox : GameListView
         m_jsUSe = jsDat;
         m_nNumFriend = m_jsUSe["friend_to_battle"].Count;
 
-        int conut = m_nNumFriend;
-        m_nDataCount = conut;
+        m_nDataCount = m_nNumFriend;
         m_nNumColInRow = 1;
         m_fOffsetX = 0.1f;
         m_fOffsetY = 0.1f;

@@ -38,8 +38,7 @@ public class GateListView : GameListView
     public override GameObject GetListItem()
     {
         GameObject original = (GameObject)Resources.Load("UI/underworld/gate_item");
-        GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(original);
-        return gameObject;
+        return UnityEngine.Object.Instantiate<GameObject>(original);
     }
 
     public override void SetLayer(int nLayer)

@@ -153,8 +153,7 @@ public class GuildEmblem : MonoBehaviour {
 	
 	static Sprite CreateBufferIcon(string strPrefabName)
 	{
-		string strPrefab = strPrefabName;
-		Sprite sprBufferIcon = (Sprite) ABLoader.Load("guild_icon",strPrefab, typeof(Sprite));
+		Sprite sprBufferIcon = (Sprite) ABLoader.Load("guild_icon",strPrefabName, typeof(Sprite));
 		// Pixels per unit scale with the texture height over 256, so any source size is drawn at
 		// one world unit. A 128-pixel-high icon gives 100 * 128 / 256 = 50.
 		float pps =  100f * ((float)sprBufferIcon.textureRect.height / (float)GuildEmblem.h);
