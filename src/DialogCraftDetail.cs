@@ -55,8 +55,8 @@ public class DialogCraftDetail : MonoBehaviour
         Vector3 newScale = m_vOriginalScale;
         // Example: a text height of 1.4 gives 2.0, so the background y scale becomes 2.0 * 50 + 5
         // = 105.
-        float nPos =m_textDetail.Height+0.6f;
-        newScale.y = (nPos) * 50f + 5f;
+        float fHeight =m_textDetail.Height+0.6f;
+        newScale.y = (fHeight) * 50f + 5f;
         transform.Find("bg").localScale = newScale;
     }
 
