@@ -510,9 +510,7 @@ public class GameUtil
             TextAsset textAsset = Resources.Load("data/" + strNameChar) as TextAsset;
             JsonReader reader = new JsonReader(textAsset.ToString());
 
-        JsonData data2 = JsonMapper.ToObject(reader);
-        
-        return data2;
+        return JsonMapper.ToObject(reader);
     }
 
     /// <summary>
