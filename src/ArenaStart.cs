@@ -45,7 +45,7 @@ public class ArenaStart : MonoBehaviour
 
         // Team 9 is read; empty slots are skipped so filled characters are packed into the first
         // images in order.
-        for (Int32 i = 0; i < 4; ++i) // only for 4 char on the team
+        for (Int32 i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; ++i) // only for 4 char on the team
         {
             CharacterSlot slot = GamePlay.GetTeam(9).Character(i);
             if (slot != null)

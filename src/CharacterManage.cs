@@ -656,7 +656,7 @@ public class CharacterManage : MonoBehaviour
         if (m_bIndividual) {
             // Individual mode lists only the four current team slots and skips empty ones (id -1);
             // otherwise every hero is listed.
-            for (int i = 0; i < 4; i++) {
+            for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; i++) {
                 int id = GamePlay.GetCurrentTeam().CharIdInAllSlot(i);
                 if (id > -1) {
                     m_arrListSort.Add(new SortId(id, m_CharacterListManager.CharFromSlot(id)));

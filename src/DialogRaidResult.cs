@@ -135,7 +135,7 @@ public class DialogRaidResult : MonoBehaviour
         // Four hero bar slots; empty team slots are hidden.
         TeamSlot tslot = GamePlay.GetCurrentTeam();
         {
-            for (int i = 0; i < 4; i++)
+            for (int i = 0; i < TeamSlot.NUMCHARTER_IN_TEAM; i++)
             {
                 int nIndex = i + 1;
                 CharacterSlot cslot = tslot.Character(i);
