@@ -235,7 +235,7 @@ public class BattleItemBag
                    {
                        m_Slot[i].sInvId = "0";
                        m_Slot[i].nNum = 0;
-                       return 2;
+                       return (int)RemoveReturnCode.NEED_REFILL;
                    }
                }
            }
@@ -253,12 +253,12 @@ public class BattleItemBag
                    { 
                        m_Slot[i].sInvId = "0";
                        m_Slot[i].nNum = 0;
-                       return 2;
+                       return (int)RemoveReturnCode.NEED_REFILL;
                    }
                    itm.Increase(m_Slot[i].nNum);
                    m_Slot[i].sInvId = "0";
 
-                   return 1;
+                   return (int)RemoveReturnCode.REMOVED;
                }
            }
            return 0;
