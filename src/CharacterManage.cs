@@ -879,9 +879,9 @@ public class CharacterManage : MonoBehaviour
         InitValue();
         ChangeData();
 
-        if (nBypassMode == 1) {
+        if (nBypassMode == (int)MANAGE_MODE.FUSION) {
             ShowFusion();
-        } else if (nBypassMode == 2) {
+        } else if (nBypassMode == (int)MANAGE_MODE.EVOLUTION) {
             ShowInfo();
         }
     }
