@@ -30,8 +30,7 @@ public class GameText : MonoBehaviour
 
     private void Start()
     {
-        TypogenicText[] componentsInChildren = base.GetComponentsInChildren<TypogenicText>();
-        this.m_mesh = componentsInChildren[0];
+        this.m_mesh = base.GetComponentsInChildren<TypogenicText>()[0];
         this.m_vPosUse = base.transform.localPosition;
         this.m_mesh.Text = this.strTextUse;
         // Darker top corner with full alpha over the plain start colour gives a vertical gradient;
@@ -120,8 +119,7 @@ public class GameText : MonoBehaviour
     /// </summary>
     public float GetHeight()
     {
-        TypogenicText[] componentsInChildren = base.GetComponentsInChildren<TypogenicText>();
-        this.m_mesh = componentsInChildren[0];
+        this.m_mesh = base.GetComponentsInChildren<TypogenicText>()[0];
         this.m_mesh.Text = this.strTextUse;
         m_mesh.RebuildMesh();
         return m_mesh.Height;
