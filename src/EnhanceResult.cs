@@ -131,11 +131,11 @@ public class EnhanceResult : MonoBehaviour
 			ItemAttr itmAttOut = new ItemAttr(jsResult["new_enh"]);
 			string resultInHead = m_itmSlot.ITEM.GetAttributeHeaderWithItemAttr(itmAttIn);
 			string resultOutHead = m_itmSlot.ITEM.GetAttributeHeaderWithItemAttr(itmAttOut);
-			string[] oidKeys = resultInHead.Split('\n');
+			string[] oldKeys = resultInHead.Split('\n');
 			string[] outKeys = resultOutHead.Split('\n');
 
 			bool bZero = false;
-			if(oidKeys.Length != outKeys.Length)
+			if(oldKeys.Length != outKeys.Length)
 				bZero = true;
 
 
@@ -145,12 +145,12 @@ public class EnhanceResult : MonoBehaviour
 			for(int i = 0; i < (outKeys.Length - 1); i ++)
 			{
 				string outVal = m_itmSlot.ITEM.GetAttributeValueWithItemAttr(outKeys[i].Replace(" ", ""), itmAttOut);
-				string oidVal = m_itmSlot.ITEM.GetAttributeValueWithItemAttr(oidKeys[i].Replace(" ", ""), itmAttIn);
+				string oldVal = m_itmSlot.ITEM.GetAttributeValueWithItemAttr(oldKeys[i].Replace(" ", ""), itmAttIn);
 				// An attribute missing before the upgrade is shown as 0.
-				if(oidVal.Equals(""))
-					oidVal = "0";
+				if(oldVal.Equals(""))
+					oldVal = "0";
 
-				if(oidVal != outVal)
+				if(oldVal != outVal)
 				{
 					textDLKeyHead = textDLKeyHead + outVal + "\n";
 					m_goSign[nSign].SetActive(true);
@@ -163,7 +163,7 @@ public class EnhanceResult : MonoBehaviour
 					// with its own line.
 					nSign ++;
 				}
-				textDLKeyVal = textDLKeyVal + oidVal + "\n";
+				textDLKeyVal = textDLKeyVal + oldVal + "\n";
 			}
 			textDetailVal.Text = textDLKeyVal;
 			textDetailNewVal.Text = textDLKeyHead;
