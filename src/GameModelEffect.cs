@@ -21,11 +21,11 @@ public class GameModelEffect : MonoBehaviour
 
     void Start()
     {
-        Animator aim = GetComponent<Animator>();
+        Animator anim = GetComponent<Animator>();
 
-        if (aim != null)
+        if (anim != null)
         {
-            aim.speed = GamePlay.s_staticSpeed;
+            anim.speed = GamePlay.s_staticSpeed;
         }
     }
 
