@@ -158,18 +158,18 @@ public class GameHpBar : MonoBehaviour {
   private void ShowStatusIcon() {
     if (m_gcOwner.chStat != null && m_gcOwner.IsAlive()) {
       CharacterStat	chStat	=m_gcOwner.chStat;
-      SkillEffect[] array = m_gcOwner.chStat.GetSkillEffect(true);
-      if (bForceClear || array != null) {
+      SkillEffect[] arrSkillEffect = m_gcOwner.chStat.GetSkillEffect(true);
+      if (bForceClear || arrSkillEffect != null) {
         // The icon list is rebuilt only when the number of skill effects differs from the last
         // build, or when ClearValue forced it. If only the turn counts change and the count stays
         // the same, the list shown stays as it was.
-        if (bForceClear || m_nOldSkillCount != array.Length) {
-          if (array != null && !bForceClear) {
+        if (bForceClear || m_nOldSkillCount != arrSkillEffect.Length) {
+          if (arrSkillEffect != null && !bForceClear) {
             // A forced rebuild does not record the count. The next frame then compares against -1
             // from ClearValue and rebuilds again with the real count.
-            m_nOldSkillCount = array.Length;
+            m_nOldSkillCount = arrSkillEffect.Length;
           }
-          if (bForceClear || array.Length > 0) {
+          if (bForceClear || arrSkillEffect.Length > 0) {
             // Max HP is read again on each rebuild because effects may change it.
             m_guage.m_fMaxValue = (int)m_gcOwner.chStat.GetAllHPMAX();
             if (m_arrIconStr == null) {
