@@ -66,8 +66,7 @@ public class BattleItemBag
 
     internal int Num(int nId)
     {
-        int i = m_Slot[nId].nNum;
-        return i;
+        return m_Slot[nId].nNum;
     }
 
     public void Init()
@@ -96,33 +95,32 @@ public class BattleItemBag
            // 4 from the last and 1 from the first.
            if (m_Slot[nSlotId].bEnable)
            {
-               ItemSlot[] a = GamePlay.data.Player.GetSameItemSlotsFromInvId(sInvId);
+               ItemSlot[] arrStack = GamePlay.data.Player.GetSameItemSlotsFromInvId(sInvId);
 
                m_Slot[nSlotId].nNum = 0;
 
-               ItemSlot b;
+               ItemSlot itmStack;
 
                // Assumes at least one matching stack; an empty result would fail here.
-               int max = a[0].MaxInBelt;
-               int k = max;
-                for (int j = a.Length - 1; j > -1; j--)
+               int nLeft = arrStack[0].MaxInBelt;
+                for (int j = arrStack.Length - 1; j > -1; j--)
                 {
-                    b = a[j];
+                    itmStack = arrStack[j];
                     // The slot ends up with the inventory id of the last stack it took from.
-                    m_Slot[nSlotId].sInvId = b.InvId;
+                    m_Slot[nSlotId].sInvId = itmStack.InvId;
 
-                    if (b.Count >= k)
+                    if (itmStack.Count >= nLeft)
                     {
-                        b.Decrease(k);
-                        m_Slot[nSlotId].nNum += k;
-                        k = 0;
+                        itmStack.Decrease(nLeft);
+                        m_Slot[nSlotId].nNum += nLeft;
+                        nLeft = 0;
                         break;
                     }
                     else
                     {
-                        m_Slot[nSlotId].nNum += b.Count;
-                        k -= b.Count;
-                        b.Decrease(b.Count);
+                        m_Slot[nSlotId].nNum += itmStack.Count;
+                        nLeft -= itmStack.Count;
+                        itmStack.Decrease(itmStack.Count);
                     }
                 }
             }
@@ -184,7 +182,7 @@ public class BattleItemBag
            ItemSlot itm = GamePlay.data.Player.GetItemSlotFromInvId(sInvId);
            // Matching is by item type, not by inventory id, so another stack of the same item
            // counts as present.
-           int i1 = (int)itm.ITEM.ID;
+           int nItemId = (int)itm.ITEM.ID;
            for (int i = 0; i < m_Slot.Length; i++)
            {
                if (m_Slot[i].sInvId.Equals("0") == false)
@@ -192,7 +190,7 @@ public class BattleItemBag
                    ItemSlot itm2 = GamePlay.data.Player.GetItemSlotFromInvId(m_Slot[i].sInvId);
                    if (itm2 != null)
                    {
-                       if ((int)itm2.ITEM.ID == i1)
+                       if ((int)itm2.ITEM.ID == nItemId)
                        {
                            return true;
                        }
@@ -225,11 +223,11 @@ public class BattleItemBag
        internal int RemoveItem(string sInvId)
        {
 
-           ItemSlot[] a = GamePlay.data.Player.GetSameItemSlotsFromInvId(sInvId);
+           ItemSlot[] arrStack = GamePlay.data.Player.GetSameItemSlotsFromInvId(sInvId);
 
            // With more than one stack of the item, the slot is cleared and its units are not
            // returned.
-           if (a.Length > 1)
+           if (arrStack.Length > 1)
            {
                for (int i = 0; i < m_Slot.Length; i++)
                {
@@ -237,7 +235,7 @@ public class BattleItemBag
                    {
                        m_Slot[i].sInvId = "0";
                        m_Slot[i].nNum = 0;
-                       return 2;
+                       return (int)RemoveReturnCode.NEED_REFILL;
                    }
                }
            }
@@ -255,12 +253,12 @@ public class BattleItemBag
                    { 
                        m_Slot[i].sInvId = "0";
                        m_Slot[i].nNum = 0;
-                       return 2;
+                       return (int)RemoveReturnCode.NEED_REFILL;
                    }
                    itm.Increase(m_Slot[i].nNum);
                    m_Slot[i].sInvId = "0";
 
-                   return 1;
+                   return (int)RemoveReturnCode.REMOVED;
                }
            }
            return 0;
@@ -370,7 +368,7 @@ public class BattleItemButton : MonoBehaviour
 
         // The cursor is a copy of the first button with its input and collider removed, so it
         // shows a highlight but takes no taps.
-        m_Cursor = (GameObject)GameObject.Instantiate(transform.Find("item_1").gameObject);
+        m_Cursor = GameObject.Instantiate(transform.Find("item_1").gameObject);
         m_Cursor.transform.parent = transform;
         m_Cursor.transform.localScale = transform.Find("item_1").transform.localScale;
         Destroy(m_Cursor.GetComponent<HudInput>());

@@ -510,9 +510,7 @@ public class GameUtil
             TextAsset textAsset = Resources.Load("data/" + strNameChar) as TextAsset;
             JsonReader reader = new JsonReader(textAsset.ToString());
 
-        JsonData data2 = JsonMapper.ToObject(reader);
-        
-        return data2;
+        return JsonMapper.ToObject(reader);
     }
 
     /// <summary>
@@ -871,7 +869,7 @@ public class GameUtil
 
         GameObject obj;
 
-        obj = MonoBehaviour.Instantiate(m_BuffText, vPosTextUse, Quaternion.identity) as GameObject;
+        obj = MonoBehaviour.Instantiate(m_BuffText, vPosTextUse, Quaternion.identity);
         obj.GetComponent<GameText>().SetStartColor(cl);
         obj.GetComponent<GameText>().AppendText(strText);
 
@@ -887,7 +885,7 @@ public class GameUtil
         }
 
         GameObject obj;
-        obj = MonoBehaviour.Instantiate(m_BuffText, vPosTextUse, Quaternion.identity) as GameObject;
+        obj = MonoBehaviour.Instantiate(m_BuffText, vPosTextUse, Quaternion.identity);
         obj.GetComponent<GameText>().SetStartColor(cl);
         obj.GetComponent<GameText>().AppendText(strText);
     }
