@@ -81,7 +81,7 @@ public class InventoryCraftDialog : GameListView {
 			// destroyed.
 			if(m_craftShortCut == null){
 				GameObject goShortCut = (GameObject) Resources.Load("Prepare/craft_dlg_shortcut");
-				m_craftShortCut = ((GameObject)Instantiate(goShortCut)).GetComponent<CraftDialogShortCut>();
+				m_craftShortCut = Instantiate(goShortCut).GetComponent<CraftDialogShortCut>();
                 m_craftShortCut.UpdateData(gItem);
 			}
 		}

@@ -125,7 +125,7 @@ public class LibArcaneListView : GameListView
     
     public override GameObject GetListItem()
     {
-        GameObject goShopList = (GameObject)Instantiate(Resources.Load("UI/arcane/arcane_card") as GameObject);
+        GameObject goShopList = Instantiate(Resources.Load("UI/arcane/arcane_card") as GameObject);
         return goShopList;
     }
 

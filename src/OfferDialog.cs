@@ -167,7 +167,7 @@ public class OfferDialog : MonoBehaviour
         for (int i = 0; i < m_itmRoot.Length; ++i)
         {
             GameObject resImage = ABLoader.Load("package_offer", PackageOffer.Obj.ShopIMG(i), typeof(GameObject)) as GameObject;
-            m_goOffer = Instantiate(resImage) as GameObject;
+            m_goOffer = Instantiate(resImage);
             m_goOffer.transform.parent = m_itmRoot[i];
             Vector3 vTemp = Vector3.zero;
             // Shifted slightly toward the camera on z so the image draws in front of the slot

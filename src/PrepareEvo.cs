@@ -227,7 +227,7 @@ public class PrepareEvo : MonoBehaviour
             if (null == m_goInvDetail)
             {
                 var prefab = (GameObject)Resources.Load("ui/shop/dialog_craft_detail");
-                GameObject go = (GameObject)MonoBehaviour.Instantiate(prefab, Vector3.zero, Quaternion.identity);
+                GameObject go = MonoBehaviour.Instantiate(prefab, Vector3.zero, Quaternion.identity);
                 m_goInvDetail = go.GetComponent<DialogCraftDetail>();
                 // The dialog is moved to the UI_5 layer so the UI camera renders it.
                 GameUtil.ChangeLayers(LayerMask.NameToLayer("UI_5"), go);

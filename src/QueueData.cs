@@ -69,7 +69,7 @@ public class QueueData
 	public void InitPlate(int plateId, GameCharacter gcChar, Transform ts, bool bRival = false)
 	{
 		m_nId = plateId; 
-		m_Plate = (GameObject)((GameObject)GameObject.Instantiate(Resources.Load("Battle_UI/QueueIcon/queueIcon")));
+		m_Plate = (GameObject)GameObject.Instantiate(Resources.Load("Battle_UI/QueueIcon/queueIcon"));
 		m_Plate.transform.parent = ts;
 		m_spriteRenderer = m_Plate.GetComponent<SpriteRenderer>();
 		if (bRival)

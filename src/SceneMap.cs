@@ -401,7 +401,7 @@ public class SceneMap : MonoBehaviour
     {
         m_bCanDrag = false;
         GameObject preBlackMarket = Resources.Load("UI/black_market/blackmarket_dlg") as GameObject;
-        preBlackMarket = Instantiate(preBlackMarket) as GameObject;
+        preBlackMarket = Instantiate(preBlackMarket);
         BlackMarketDialog blackingMarket = preBlackMarket.GetComponent<BlackMarketDialog>();
         blackingMarket.OnClose = () =>
         {

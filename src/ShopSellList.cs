@@ -85,7 +85,7 @@ public class ShopSellList : GameListView
 
     public override GameObject GetListItem()
     {
-        GameObject go = GameObject.Instantiate((GameObject)Resources.Load("Prepare/itemIcon")) as GameObject;
+        GameObject go = GameObject.Instantiate((GameObject)Resources.Load("Prepare/itemIcon"));
         return go;
     }
 

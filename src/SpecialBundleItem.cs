@@ -48,7 +48,7 @@ public class SpecialBundleItem : GameListItem
             GameObject.Destroy(m_goBundle);
         }
         GameObject goResource = (GameObject)ABLoader.Load("special_bundle", shopItem.IMG, typeof(GameObject));
-        m_goBundle = (GameObject)Instantiate(goResource);
+        m_goBundle = Instantiate(goResource);
 
 
         m_nStatusCurrent = nStatusCurrent;

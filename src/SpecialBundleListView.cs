@@ -113,7 +113,7 @@ public class SpecialBundleListView : GameListView
     public override GameObject GetListItem()
     {
         GameObject goResource = (GameObject)Resources.Load("UI/bundle/bundle_item");
-        GameObject goBundle = (GameObject)Instantiate(goResource);
+        GameObject goBundle = Instantiate(goResource);
         return goBundle;
     }
 

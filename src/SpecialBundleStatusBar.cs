@@ -32,7 +32,7 @@ public class SpecialBundleStatusBar : GameListItem
             GameObject.Destroy(m_goStatusImg);
         }
         GameObject goResource = (GameObject)ABLoader.Load("special_bundle", strStatusImg + "_" + (this.ItemId + 1), typeof(GameObject));
-        m_goStatusImg = (GameObject)Instantiate(goResource);
+        m_goStatusImg = Instantiate(goResource);
 
 
         m_goStatusImg.transform.parent = transform;

@@ -55,7 +55,7 @@ public class SpecialBundleStatusList : GameListView
     public override GameObject GetListItem()
     {
         GameObject goResource = (GameObject)Resources.Load("UI/bundle/bundleStatus_item");
-        GameObject goBundle = (GameObject)Instantiate(goResource);
+        GameObject goBundle = Instantiate(goResource);
         return goBundle;
     }
 

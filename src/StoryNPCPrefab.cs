@@ -63,7 +63,7 @@ public class StoryNPCPrefab : MonoBehaviour {
 				GameObject.Destroy(m_goMain);
 			}
 
-			m_goMain = (GameObject)Instantiate(GetPrefabTalker(m_strTalker));
+			m_goMain = Instantiate(GetPrefabTalker(m_strTalker));
 
 			// Scale is saved because reparenting would otherwise alter the prefab's own scale.
 			Vector3 vLocalScale = m_goMain.transform.localScale;

@@ -124,7 +124,7 @@ public class VipListBox : GameListView {
 	}
 
 	public override GameObject GetListItem() {
-		GameObject newItem = Instantiate((GameObject)Resources.Load("UI/optionSetting/vip_list_bar")) as GameObject;
+		GameObject newItem = Instantiate((GameObject)Resources.Load("UI/optionSetting/vip_list_bar"));
 		return newItem;
 	}
 
