@@ -80,7 +80,7 @@ public class LanguageSelector : MonoBehaviour {
             // A status of "1" means success; any other status leaves the panel open with no
             // message.
             if (jsonPlayer["status"].ToString() == "1") {
-                LitJson.JsonData jsonSave = ((LitJson.JsonData)jsonPlayer["data"]);
+                LitJson.JsonData jsonSave = jsonPlayer["data"];
                 GamePlay.data.UpdateGameSave(jsonSave, true);
                 gameObject.SetActive(false);
             }
