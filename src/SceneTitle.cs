@@ -833,11 +833,11 @@ public class SceneTitle : SceneManage
 
         if (m_UpdateBar0 != null)
         {
-            m_UpdateBar0.transform.GetChild(0).localScale = new Vector3((float)ABLoader.CurrentProgress(), 1f, 1f);
+            m_UpdateBar0.transform.GetChild(0).localScale = new Vector3(ABLoader.CurrentProgress(), 1f, 1f);
         }
         if (m_UpdateBar1 != null)
         {
-            m_UpdateBar1.transform.GetChild(0).localScale = new Vector3((float)ABLoader.TotalProgress(), 1f, 1f);
+            m_UpdateBar1.transform.GetChild(0).localScale = new Vector3(ABLoader.TotalProgress(), 1f, 1f);
         }
 
         base.OnGUI();
