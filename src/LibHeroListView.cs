@@ -222,9 +222,9 @@ public class LibHeroListView : GameListView
 		if (m_bClickAlready) return;
 		m_bClickAlready = true;
 		int iItemIdx = go.GetComponent<GameListItem>().ItemId;
-		GameObject go1 = (GameObject)GameObject.Instantiate(Resources.Load("UI/library/libCharacterDetail"));
+		GameObject goDetail = (GameObject)GameObject.Instantiate(Resources.Load("UI/library/libCharacterDetail"));
 
-        m_libCharacterDLG = go1.GetComponent<LibCharacterDetail>();
+        m_libCharacterDLG = goDetail.GetComponent<LibCharacterDetail>();
 
         // ItemId indexes m_arHeroesData, so it is only valid for the current filter and sort.
         m_libCharacterDLG.SetCharacterData(m_arHeroesData[iItemIdx]);

@@ -175,9 +175,9 @@ public class LibItemListView : GameListView
 	private void OnItemClick(GameObject go)
 	{
 		int iItemIdx = go.GetComponent<GameListItem>().ItemId;
-		GameObject go1 = (GameObject)GameObject.Instantiate(Resources.Load("UI/library/libItemDetail"));
+		GameObject goDetail = (GameObject)GameObject.Instantiate(Resources.Load("UI/library/libItemDetail"));
 		
-		m_libItemDLG = go1.GetComponent<LibItemDetailDialog>();
+		m_libItemDLG = goDetail.GetComponent<LibItemDetailDialog>();
 		m_libItemDLG.SetItemData(m_arItems[iItemIdx]);
 	}
 

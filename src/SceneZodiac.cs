@@ -44,11 +44,11 @@ public class SceneZodiac : SceneManage
         GameObject oldChatBox = transform.Find("ChatBox").gameObject;
         Camera cam = oldChatBox.GetComponent<Canvas>().worldCamera;
 
-        GameObject go1 = (GameObject)GameObject.Instantiate(Resources.Load("UI/chat/ChatBox"));
-        go1.GetComponent<Canvas>().worldCamera = cam;
-        go1.transform.parent = transform;
-        go1.name = "ChatBox";
-        go1.SetActive(false);
+        GameObject newChatBox = (GameObject)GameObject.Instantiate(Resources.Load("UI/chat/ChatBox"));
+        newChatBox.GetComponent<Canvas>().worldCamera = cam;
+        newChatBox.transform.parent = transform;
+        newChatBox.name = "ChatBox";
+        newChatBox.SetActive(false);
         GameObject.Destroy(oldChatBox);
 
         HudInput btChat = this.transform.Find("PlayerConsole/bt_chat").GetComponent<HudInput>();
