@@ -62,15 +62,15 @@ public class NativeLogIn : MonoBehaviour
 		// This dialog is only hidden, not destroyed, so closing the registration dialog can show
 		// it again.
 		base.gameObject.SetActive(false);
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>("UI/dialog/CanvasDlgNativeRegis"));
-		NativeRegis component = gameObject.GetComponent<NativeRegis>();
-		component.m_acClose = delegate()
+		GameObject goRegis = UnityEngine.Object.Instantiate<GameObject>(Resources.Load<GameObject>("UI/dialog/CanvasDlgNativeRegis"));
+		NativeRegis nativeRegis = goRegis.GetComponent<NativeRegis>();
+		nativeRegis.m_acClose = delegate()
 		{
 			base.gameObject.SetActive(true);
 		};
 		// A successful registration also finishes this login flow: the analytics event records
 		// whether it was a sync or a login, then this dialog is destroyed.
-		component.m_acSubmitDone = delegate()
+		nativeRegis.m_acSubmitDone = delegate()
 		{
 			if (this.m_bSyncMode)
 			{

@@ -12,14 +12,14 @@ public class NativePublisherPref : MonoBehaviour
 		this.m_btOK.SetMouseUpCallback(delegate(GameObject go)
 		{
 			// The field is read at click time, so the latest typed code is used each press.
-			string text = base.transform.Find("Dialog/input_FieldName").GetComponent<InputField>().text;
+			string code = base.transform.Find("Dialog/input_FieldName").GetComponent<InputField>().text;
 			// The callback runs only when the code is accepted; a rejected code locks the field
 			// until the message box is dismissed, blocking edits behind it.
-			if (CallService.PrepareServerFrompPublisherCode(text))
+			if (CallService.PrepareServerFrompPublisherCode(code))
 			{
 				if (this.m_acOnOK != null)
 				{
-					this.m_acOnOK(text);
+					this.m_acOnOK(code);
 				}
 			}
 			else

@@ -361,19 +361,19 @@ public class PrepareFusion : MonoBehaviour
 	void PrepareShowDataFusion()
 	{
 		CharacterListManager	listManager = GamePlay.data.CharList;		
-		bool b = false;
+		bool bHasMaterial = false;
 		SceneFusion.ClearCharacterFusion();
 		for( int i=0; i<4; i++ )
 		{
 			CharacterSlot chListItem = listManager.CharFromSlot(m_CharToFusion[i] );
 			if( chListItem != null )
 			{
-				b = true;
+				bHasMaterial = true;
 				SceneFusion.SetCharacterFusion(i+1,chListItem.CharData);				
 			}
 		}
 		
-		if( !b )
+		if( !bHasMaterial )
 		{
 			return;
 		}

@@ -164,8 +164,8 @@ public class StoryRuntime
 		if (m_GameCurrentStory != null) {
 			// Returns true only when a step mark was recorded; the id then points at the marked
 			// step and state 0 advances to the step after it.
-			bool b = m_GameCurrentStory.SetSubStoryToMark();
-			if(b == true)
+			bool bMarked = m_GameCurrentStory.SetSubStoryToMark();
+			if(bMarked == true)
 			{
 				m_CurrentSubStory = m_GameCurrentStory.GetCurrentStory();
 				m_nProcessState = 0;

@@ -151,10 +151,10 @@ public class StorySprite : MonoBehaviour
 		if(strTalker.Equals(string.Empty))
 			return null;
 		
-		UnityEngine.Object[] a = null;
-		a = ABLoader.LoadAll ("story_face");
+		UnityEngine.Object[] arrFaces = null;
+		arrFaces = ABLoader.LoadAll ("story_face");
 
-		foreach(UnityEngine.Object o in a){
+		foreach(UnityEngine.Object o in arrFaces){
 			if(o.name.Equals(strTalker)){
 				return (Sprite) o;
 			}

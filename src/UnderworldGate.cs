@@ -39,9 +39,9 @@ public class UnderworldGate
             this.m_strDesc[i] = js["desc"][i].ToString();
         }
         this.m_stPrefabs = js["prefab"].ToString();
-        LitJson.JsonData js2 = js["area_expire"];
-        this.m_fExpire = double.Parse(js2["expire_date"].ToString());
-        this.m_bOpened = (bool)js2["opened"];
+        LitJson.JsonData jsExpire = js["area_expire"];
+        this.m_fExpire = double.Parse(jsExpire["expire_date"].ToString());
+        this.m_bOpened = (bool)jsExpire["opened"];
         // The banner is loaded once at construction from the "underworld_banner" bundle, using the
         // prefab name.
         this.m_sprBG = (Sprite)ABLoader.Load("underworld_banner", this.m_stPrefabs, typeof(Sprite));
