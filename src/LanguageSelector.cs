@@ -32,8 +32,8 @@ public class LanguageSelector : MonoBehaviour {
         if (g == m_chkThai.gameObject) {
             // Language codes used here: 1 for Thai, 0 for English. A click on the box already
             // selected does nothing.
-            if (OptionSetting.GetCurLanguage() != 1) {
-                OptionSetting.SetLanguage(1);
+            if (OptionSetting.GetCurLanguage() != (int)LANG.THA) {
+                OptionSetting.SetLanguage((int)LANG.THA);
                 // Saving the language under "notfirst" both stores the choice and marks the
                 // first-run pick as done.
                 PlayerPrefs.SetInt("notfirst", OptionSetting.GetCurLanguage());
@@ -41,8 +41,8 @@ public class LanguageSelector : MonoBehaviour {
             }
         }
         else if (g == m_chkEng.gameObject) {
-            if (OptionSetting.GetCurLanguage() != 0) {
-                OptionSetting.SetLanguage(0);
+            if (OptionSetting.GetCurLanguage() != (int)LANG.ENG) {
+                OptionSetting.SetLanguage((int)LANG.ENG);
                 PlayerPrefs.SetInt("notfirst", OptionSetting.GetCurLanguage());
                 UpdateCheckBox();
             }
@@ -53,11 +53,11 @@ public class LanguageSelector : MonoBehaviour {
         m_chkThai = transform.Find("check_box_thai").GetComponent<GameCheckBox>();
         m_chkEng = transform.Find("check_box_eng").GetComponent<GameCheckBox>();
         
-        if (OptionSetting.GetCurLanguage() == 0) {
+        if (OptionSetting.GetCurLanguage() == (int)LANG.ENG) {
             m_chkThai.SELECTED = false;
             m_chkEng.SELECTED = true;
         }
-        else if (OptionSetting.GetCurLanguage() == 1) {
+        else if (OptionSetting.GetCurLanguage() == (int)LANG.THA) {
             m_chkThai.SELECTED = true;
             m_chkEng.SELECTED = false;
         }

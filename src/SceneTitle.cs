@@ -185,7 +185,7 @@ public class SceneTitle : SceneManage
     {
         if (LocalizationManager.CurrentLanguage == null)
         { 
-            OptionSetting.SetLanguage(0);
+            OptionSetting.SetLanguage((int)LANG.ENG);
         }
     }
 
