@@ -46,7 +46,7 @@ public class InventoryCraftDialog : GameListView {
 			
 			// The list view reuses prefabs, so this branch must match the one in GetListItem, or
 			// rows would lack the component being read.
-			if(m_nItemType != 2){
+			if(m_nItemType != (int)CraftDialogType.MATERIAL){
 		        UpdateCraftAbleItem(goList);
 			}else{
 				UpdateCraftingItem(goList);
@@ -91,7 +91,7 @@ public class InventoryCraftDialog : GameListView {
     public override GameObject GetListItem()
     {
 		GameObject goListItem = null;
-		if(m_nItemType == 2){
+		if(m_nItemType == (int)CraftDialogType.MATERIAL){
 			goListItem = (GameObject) Instantiate(Resources.Load("UI/inventory/crafting_box"));
 		}else{
 			goListItem = (GameObject) Instantiate(Resources.Load("UI/inventory/craft_box"));
