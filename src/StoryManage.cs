@@ -20,9 +20,9 @@ public class StoryManage
 	public static string GetTextFromID(int id){
 		JsonData jsID = m_jsText["" + id];
 		string lang = "en";
-		if (OptionSetting.GetCurLanguage () == 0) {
+		if (OptionSetting.GetCurLanguage () == (int)LANG.ENG) {
 			lang = "en";
-		}else if (OptionSetting.GetCurLanguage () == 1) {
+		}else if (OptionSetting.GetCurLanguage () == (int)LANG.THA) {
 			lang = "th";
 		}
 		
