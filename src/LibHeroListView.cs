@@ -285,8 +285,8 @@ public class LibHeroListView : GameListView
 	{
 		// Only the text after the last '_' is compared, so "sort_atk type" becomes "atk type". An
 		// unmatched key keeps the previous sort type.
-		char[] a = { '_' };
-		string[] words = strTypeSort.Split(a);
+		char[] sep = { '_' };
+		string[] words = strTypeSort.Split(sep);
 		
 		if (words[words.Length - 1].Equals("rank"))
 		{

@@ -229,8 +229,8 @@ public class LibItemListView : GameListView
 
 	private void OnSortSelected(string strTypeSort)
 	{
-		char[] a = { '_' };
-		string[] words = strTypeSort.Split(a);
+		char[] sep = { '_' };
+		string[] words = strTypeSort.Split(sep);
 
 		// Only the label is updated; the list order stays the fixed sort from InitItemWithType.
 		UpdateSortBTN(words[words.Length -1]);

@@ -193,8 +193,8 @@ public class SpecialBundleItem : GameListItem
             goBundleStatus.transform.parent = transform.parent.parent;
 
             GameObject goForeground = m_goBundle.transform.Find("BG/header_text").gameObject;
-            SpecialBundleStatusList sbdl = goBundleStatus.GetComponent<SpecialBundleStatusList>();
-            sbdl.SetSpecialBundleItem(m_strStatusImg, goForeground, CBStatusClose, m_nStatusCurrent, m_nStatusMax);
+            SpecialBundleStatusList sbsl = goBundleStatus.GetComponent<SpecialBundleStatusList>();
+            sbsl.SetSpecialBundleItem(m_strStatusImg, goForeground, CBStatusClose, m_nStatusCurrent, m_nStatusMax);
 
             if (m_acLockDrag != null)
             {
