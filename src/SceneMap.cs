@@ -85,10 +85,10 @@ public class SceneMap : MonoBehaviour
         {
             m_Btn[i] = GameObject.Find("Place_" + (i + 1)).GetComponent<MenuButton>();
             m_Btn[i].m_CBOnClick = OnBtCLick;
-            GameMap arr = HeroDataBase.Map(0, i);
+            GameMap map = HeroDataBase.Map(0, i);
 
             m_lockIcon[i] = Instantiate(obj);
-            if ( arr.GetStage(0).IsEnable())
+            if ( map.GetStage(0).IsEnable())
             {
                 m_lockIcon[i].SetActive(false);
             }
