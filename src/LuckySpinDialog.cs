@@ -317,9 +317,9 @@ public class LuckySpinDialog : MonoBehaviour
         // cooldown ends.
         if (m_nState == 0)
         {
-            TimeSpan fTime = m_FinishTime.Subtract(new TimeSpan(DateTime.Now.Ticks));
-            GameUtil.CountTime(m_textTimeCount, fTime, m_strReady);
-            if (!m_btWish.m_bEnable && fTime.TotalSeconds <= 0)
+            TimeSpan timeLeft = m_FinishTime.Subtract(new TimeSpan(DateTime.Now.Ticks));
+            GameUtil.CountTime(m_textTimeCount, timeLeft, m_strReady);
+            if (!m_btWish.m_bEnable && timeLeft.TotalSeconds <= 0)
             {
                 CheckEnableWishButton();
             }

@@ -294,9 +294,9 @@ public class PrepareFusion : MonoBehaviour
 			{
 				if( m_CharToFusion[i] > -1 )
 				{
-					CharacterSlot listCh = listManager.CharFromSlot( m_CharToFusion[i] );			
-					if( listCh.Star>=m_mainChar.m_CharacterSlotUse.Star && 
-						listCh.m_nLevel>=m_mainChar.m_CharacterSlotUse.m_nLevel &&
+					CharacterSlot chListItem = listManager.CharFromSlot( m_CharToFusion[i] );			
+					if( chListItem.Star>=m_mainChar.m_CharacterSlotUse.Star && 
+						chListItem.m_nLevel>=m_mainChar.m_CharacterSlotUse.m_nLevel &&
 						m_mainChar.m_CharacterSlotUse.IsMaxLevel(false)==true
 						&& m_mainChar.m_CharacterSlotUse.CLASS < 5
 					 )

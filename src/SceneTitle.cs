@@ -1829,14 +1829,14 @@ public class SceneTitle : SceneManage
     {
         Destroy(m_goLoginDialog);
         GameObject prefab = Instantiate(Resources.Load("UI/dialog/CanvasDlgNativeLogin")) as GameObject;
-        NativeLogIn nLogIn = prefab.GetComponent<NativeLogIn>();
-        nLogIn.m_acClose = () =>
+        NativeLogIn nativeLogIn = prefab.GetComponent<NativeLogIn>();
+        nativeLogIn.m_acClose = () =>
         {
             m_nSubState = 1;
             NewPlayer();
             m_nState = GAME_STATE.STATE_LOGIN;
         };
-        nLogIn.m_acSubmitDone = () =>
+        nativeLogIn.m_acSubmitDone = () =>
         {
             SendAnalytic.SetUserID(UserDetails.get().init_id);
             SendAnalytic.SendEvent("LogIn With BrivaNia");
