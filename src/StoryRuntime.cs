@@ -127,8 +127,8 @@ public class StoryRuntime
 			else if(m_CurrentSubStory.GetStoryType().Equals("battle"))
 			{
 				m_nProcessState = 0;
-				BattleScript bStoryScript = (BattleScript)(m_CurrentSubStory);
-				bStoryScript.DoScript();
+				BattleScript battleScript = (BattleScript)(m_CurrentSubStory);
+				battleScript.DoScript();
 			}
 			else if(m_CurrentSubStory.GetStoryType().Equals("tutorial"))
 			{
@@ -368,52 +368,52 @@ public class StoryRuntime
 			}
 			else if(m_CurrentSubStory.GetStoryType().Equals("to battle"))
 			{
-				GotoBattleScript bStoryScript = (GotoBattleScript)(m_CurrentSubStory);
-				bStoryScript.DoScript();
+				GotoBattleScript gotoBattleScript = (GotoBattleScript)(m_CurrentSubStory);
+				gotoBattleScript.DoScript();
 				m_nProcessState = 0;
 			}
 			else if(m_CurrentSubStory.GetStoryType().Equals("change scene"))
 			{
-				ChangeSceneScript bStoryScript = (ChangeSceneScript)(m_CurrentSubStory);
-				bStoryScript.DoScript();
+				ChangeSceneScript changeSceneScript = (ChangeSceneScript)(m_CurrentSubStory);
+				changeSceneScript.DoScript();
 				m_nProcessState = 0;
 			}
 			else if(m_CurrentSubStory.GetStoryType().Equals("switch change"))
 			{
-				SwitchChangeScript bStoryScript = (SwitchChangeScript)(m_CurrentSubStory);
+				SwitchChangeScript switchScript = (SwitchChangeScript)(m_CurrentSubStory);
 
 				// This save is asynchronous; the state stays at 1 until CBSaveGameSwitch gets a
 				// success status, so the story waits on the server reply.
-				if (bStoryScript.bUpdateWhilePassMap == false) {
+				if (switchScript.bUpdateWhilePassMap == false) {
 						
-						bStoryScript.DoScript ();
+						switchScript.DoScript ();
 						CallService.Use(SceneManage.curScene).StorySave (GamePlay.data.Player.SaveGameSwitch (), CBSaveGameSwitch);
 
 				} else {
 						// The switch change is handed to the battle scene to apply when the map is
 						// passed, and the story moves on without saving now.
-						SceneBattle.s_saveStoryWhenPassmap = bStoryScript;
+						SceneBattle.s_saveStoryWhenPassmap = switchScript;
 						m_nProcessState = 0; 
 				}
 			}
 			else if(m_CurrentSubStory.GetStoryType().Equals("substory step mark"))
 			{
-				SubstoryStepMark bStoryScript = (SubstoryStepMark)(m_CurrentSubStory);
+				SubstoryStepMark stepMark = (SubstoryStepMark)(m_CurrentSubStory);
 				// Only records the step to jump back to; the jump happens later through
 				// SetSubStoryToMark.
-				m_GameCurrentStory.m_nMarkSubStoryId = bStoryScript.m_nMarkId;
+				m_GameCurrentStory.m_nMarkSubStoryId = stepMark.m_nMarkId;
 				m_nProcessState = 0;
 			}
 			else if(m_CurrentSubStory.GetStoryType().Equals("character"))
 			{
-				CharacterScript bStoryScript = (CharacterScript)(m_CurrentSubStory);
-				bStoryScript.DoScript();
+				CharacterScript characterScript = (CharacterScript)(m_CurrentSubStory);
+				characterScript.DoScript();
 				m_nProcessState = 0;
 			}
 			else if(m_CurrentSubStory.GetStoryType().Equals("team"))
 			{
-				TeamScript bStoryScript = (TeamScript)(m_CurrentSubStory);
-				bStoryScript.DoScript();
+				TeamScript teamScript = (TeamScript)(m_CurrentSubStory);
+				teamScript.DoScript();
 				m_nProcessState = 0;
 			}
 			else if(m_CurrentSubStory.GetStoryType().Equals("wait"))
