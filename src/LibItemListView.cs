@@ -175,9 +175,9 @@ public class LibItemListView : GameListView
 	private void OnItemClick(GameObject go)
 	{
 		int iItemIdx = go.GetComponent<GameListItem>().ItemId;
-		GameObject go1 = (GameObject)GameObject.Instantiate(Resources.Load("UI/library/libItemDetail"));
+		GameObject goDetail = (GameObject)GameObject.Instantiate(Resources.Load("UI/library/libItemDetail"));
 		
-		m_libItemDLG = go1.GetComponent<LibItemDetailDialog>();
+		m_libItemDLG = goDetail.GetComponent<LibItemDetailDialog>();
 		m_libItemDLG.SetItemData(m_arItems[iItemIdx]);
 	}
 
@@ -229,8 +229,8 @@ public class LibItemListView : GameListView
 
 	private void OnSortSelected(string strTypeSort)
 	{
-		char[] a = { '_' };
-		string[] words = strTypeSort.Split(a);
+		char[] sep = { '_' };
+		string[] words = strTypeSort.Split(sep);
 
 		// Only the label is updated; the list order stays the fixed sort from InitItemWithType.
 		UpdateSortBTN(words[words.Length -1]);

@@ -294,9 +294,9 @@ public class PrepareFusion : MonoBehaviour
 			{
 				if( m_CharToFusion[i] > -1 )
 				{
-					CharacterSlot listCh = listManager.CharFromSlot( m_CharToFusion[i] );			
-					if( listCh.Star>=m_mainChar.m_CharacterSlotUse.Star && 
-						listCh.m_nLevel>=m_mainChar.m_CharacterSlotUse.m_nLevel &&
+					CharacterSlot chListItem = listManager.CharFromSlot( m_CharToFusion[i] );			
+					if( chListItem.Star>=m_mainChar.m_CharacterSlotUse.Star && 
+						chListItem.m_nLevel>=m_mainChar.m_CharacterSlotUse.m_nLevel &&
 						m_mainChar.m_CharacterSlotUse.IsMaxLevel(false)==true
 						&& m_mainChar.m_CharacterSlotUse.CLASS < 5
 					 )
@@ -361,19 +361,19 @@ public class PrepareFusion : MonoBehaviour
 	void PrepareShowDataFusion()
 	{
 		CharacterListManager	listManager = GamePlay.data.CharList;		
-		bool b = false;
+		bool bHasMaterial = false;
 		SceneFusion.ClearCharacterFusion();
 		for( int i=0; i<4; i++ )
 		{
 			CharacterSlot chListItem = listManager.CharFromSlot(m_CharToFusion[i] );
 			if( chListItem != null )
 			{
-				b = true;
+				bHasMaterial = true;
 				SceneFusion.SetCharacterFusion(i+1,chListItem.CharData);				
 			}
 		}
 		
-		if( !b )
+		if( !bHasMaterial )
 		{
 			return;
 		}

@@ -85,10 +85,10 @@ public class SceneMap : MonoBehaviour
         {
             m_Btn[i] = GameObject.Find("Place_" + (i + 1)).GetComponent<MenuButton>();
             m_Btn[i].m_CBOnClick = OnBtCLick;
-            GameMap arr = HeroDataBase.Map(0, i);
+            GameMap map = HeroDataBase.Map(0, i);
 
             m_lockIcon[i] = Instantiate(obj);
-            if ( arr.GetStage(0).IsEnable())
+            if ( map.GetStage(0).IsEnable())
             {
                 m_lockIcon[i].SetActive(false);
             }
@@ -401,7 +401,7 @@ public class SceneMap : MonoBehaviour
     {
         m_bCanDrag = false;
         GameObject preBlackMarket = Resources.Load("UI/black_market/blackmarket_dlg") as GameObject;
-        preBlackMarket = Instantiate(preBlackMarket) as GameObject;
+        preBlackMarket = Instantiate(preBlackMarket);
         BlackMarketDialog blackingMarket = preBlackMarket.GetComponent<BlackMarketDialog>();
         blackingMarket.OnClose = () =>
         {

@@ -185,7 +185,7 @@ public class SceneTitle : SceneManage
     {
         if (LocalizationManager.CurrentLanguage == null)
         { 
-            OptionSetting.SetLanguage(0);
+            OptionSetting.SetLanguage((int)LANG.ENG);
         }
     }
 
@@ -833,11 +833,11 @@ public class SceneTitle : SceneManage
 
         if (m_UpdateBar0 != null)
         {
-            m_UpdateBar0.transform.GetChild(0).localScale = new Vector3((float)ABLoader.CurrentProgress(), 1f, 1f);
+            m_UpdateBar0.transform.GetChild(0).localScale = new Vector3(ABLoader.CurrentProgress(), 1f, 1f);
         }
         if (m_UpdateBar1 != null)
         {
-            m_UpdateBar1.transform.GetChild(0).localScale = new Vector3((float)ABLoader.TotalProgress(), 1f, 1f);
+            m_UpdateBar1.transform.GetChild(0).localScale = new Vector3(ABLoader.TotalProgress(), 1f, 1f);
         }
 
         base.OnGUI();
@@ -1829,14 +1829,14 @@ public class SceneTitle : SceneManage
     {
         Destroy(m_goLoginDialog);
         GameObject prefab = Instantiate(Resources.Load("UI/dialog/CanvasDlgNativeLogin")) as GameObject;
-        NativeLogIn nLogIn = prefab.GetComponent<NativeLogIn>();
-        nLogIn.m_acClose = () =>
+        NativeLogIn nativeLogIn = prefab.GetComponent<NativeLogIn>();
+        nativeLogIn.m_acClose = () =>
         {
             m_nSubState = 1;
             NewPlayer();
             m_nState = GAME_STATE.STATE_LOGIN;
         };
-        nLogIn.m_acSubmitDone = () =>
+        nativeLogIn.m_acSubmitDone = () =>
         {
             SendAnalytic.SetUserID(UserDetails.get().init_id);
             SendAnalytic.SendEvent("LogIn With BrivaNia");

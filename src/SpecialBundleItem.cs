@@ -48,7 +48,7 @@ public class SpecialBundleItem : GameListItem
             GameObject.Destroy(m_goBundle);
         }
         GameObject goResource = (GameObject)ABLoader.Load("special_bundle", shopItem.IMG, typeof(GameObject));
-        m_goBundle = (GameObject)Instantiate(goResource);
+        m_goBundle = Instantiate(goResource);
 
 
         m_nStatusCurrent = nStatusCurrent;
@@ -193,8 +193,8 @@ public class SpecialBundleItem : GameListItem
             goBundleStatus.transform.parent = transform.parent.parent;
 
             GameObject goForeground = m_goBundle.transform.Find("BG/header_text").gameObject;
-            SpecialBundleStatusList sbdl = goBundleStatus.GetComponent<SpecialBundleStatusList>();
-            sbdl.SetSpecialBundleItem(m_strStatusImg, goForeground, CBStatusClose, m_nStatusCurrent, m_nStatusMax);
+            SpecialBundleStatusList sbsl = goBundleStatus.GetComponent<SpecialBundleStatusList>();
+            sbsl.SetSpecialBundleItem(m_strStatusImg, goForeground, CBStatusClose, m_nStatusCurrent, m_nStatusMax);
 
             if (m_acLockDrag != null)
             {
