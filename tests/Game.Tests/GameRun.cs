@@ -37,7 +37,7 @@ public static class GameRun
 		ScenePrepareS.ClearStatic();
 		typeof(ScenePrepareS).GetField("m_gChars", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		SceneManage.m_bShowFadeIn = false;
-		GamePlay.m_nCurrentAdventureMode = 0;   // the home's adventure button opens the world map
+		GamePlay.m_nCurrentAdventureMode = SelectAdventureMode.MODE_NORMAL;   // the home's adventure button opens the world map
 		SceneBattle.ClearStatic();   // no kept heroes: the next battle loads its own
 		typeof(SceneBattle).GetField("m_gPlayer", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		SceneSummon.ResetSaveSummonSatic();   // no stone picked yet (a zodiac stone is kept across visits)
