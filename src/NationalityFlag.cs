@@ -137,8 +137,7 @@ public class NationalityFlag : MonoBehaviour
     }
     private static Sprite CreateBufferIcon(string strPrefabName)
     {
-        string strName = strPrefabName;
-        Sprite image = (Sprite)(ABLoader.Load("flag_icon", strName, typeof(Sprite)));
+        Sprite image = (Sprite)(ABLoader.Load("flag_icon", strPrefabName, typeof(Sprite)));
         // Pixels-per-unit is 100 × height/259, so any source height displays as 1 unit tall. For
         // example, a rect 518 pixels high gives 200.
         float fScaleY = 100.0f * (image.textureRect.height / (float)(h));
