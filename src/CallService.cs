@@ -81,8 +81,8 @@ public class CallService
 		}
 		else if(m_strServer.Equals("sea"))
 		{
-			m_inst.strApi = "http://sea-api.example/services_v1/";
-			m_inst.m_strNotiApi = "http://sea-api.example/services/push_set.php";
+			m_inst.strApi = "https://sea-api.example/services_v1/";
+			m_inst.m_strNotiApi = "https://sea-api.example/services/push_set.php";
 		}
 		else if(m_strServer.Equals("thaidev"))
 		{
