@@ -102,6 +102,10 @@ public partial class InventoryCraftDetail : MonoBehaviour
 
 			m_TextPrice.Text = GameUtil.COMMA_NUM((int)itmSelected.SellPrice);
 
+			m_MoneyIcon.SetActive(true);
+
+			m_TextPrice.gameObject.SetActive(true);
+
 			m_starShow.ShowStar(itmSelected.Star());
 		}else{
 			m_Lock.gameObject.SetActive(false);

@@ -88,10 +88,13 @@ public class InventoryCraftDetail : MonoBehaviour {
 				m_TextDetailValue.Text = string.Empty;
 			}
 			m_TextPrice.Text = GameUtil.COMMA_NUM((int)itmSelected.SellPrice);
+			m_MoneyIcon.SetActive(true);
+			m_TextPrice.gameObject.SetActive(true);
             m_starShow.ShowStar(itmSelected.Star());
         }else{
-			// The null branch hides the sell and belt buttons, price and lock, but the other
-			// branch never shows them again.
+			// The null branch hides the sell and belt buttons, price and lock; the other branch
+			// shows the price again, while the buttons and lock, which this panel wires to nothing,
+			// stay hidden.
 			m_Lock.gameObject.SetActive(false);
 			m_spr.gameObject.SetActive(false);
 			m_spr.sprite = sprEmpty;

@@ -108,6 +108,8 @@ public class InventoryTests
 		GameRun.Tap("craft_1/bt_craft");
 		GameRun.Until("GameDialog_OK_CANCEL_Lock(Clone)/DLG/button/buttonOK");
 		GameRun.Until(() => Text("craft_detail/text_header") == "BRONZE ARMOR");
+		// its sell price shows, though the panel opened with nothing picked
+		Assert.Equal("60", Text("craft_detail/text_sell_price"));
 		GameRun.Ok("GameDialog_OK_CANCEL_Lock(Clone)");
 		GameRun.Until(() => Text("craft_1/materials_pos_1/text") == "1/4");
 		Assert.Equal("1/3", Text("craft_0/materials_pos_1/text"));
