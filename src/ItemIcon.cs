@@ -51,6 +51,7 @@ public class ItemIcon : GameListItem {
 		mTextE = transform.Find("textE").GetComponent<TypogenicText>();
 		mTextELV = transform.Find("textELV").GetComponent<TypogenicText>();
 		mTextSelected = transform.Find("textSelected").GetComponent<TypogenicText>();
+		m_star = GetComponentInChildren<StarShow>();
 		m_Hilight = transform.Find("hilight").gameObject;
 		m_MultiHiLight = transform.Find("multiHilight").gameObject;
 		m_vOriginalScale = transform.localScale;
