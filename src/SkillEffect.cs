@@ -37,8 +37,8 @@ public class SkillEffect {
 	}
 	/// <summary>
 	/// Takes comma-separated "KEY:value" entries. Each entry needs a colon, and its value goes
-	/// through int.Parse. Keys are matched by substring, so one entry can set every field whose key
-	/// it contains.
+	/// through int.Parse, except a TYPE entry's, which names the effect type. Keys are matched by
+	/// substring, so one entry can set every field whose key it contains.
 	/// </summary>
 	public SkillEffect(string strVal){
 		
@@ -48,7 +48,7 @@ public class SkillEffect {
 			string[] split1 = skillstrs[i].Split (':');
 
 
-		    int nVal = int.Parse(split1[1] + "");//value
+		    int nVal = skillstrs[i].Contains("TYPE") ? 0 : int.Parse(split1[1] + "");//value
 	
 			if(skillstrs[i].Contains("ATK")){
 				m_nAtk = nVal;
