@@ -696,7 +696,7 @@ public class ABLoader
             }
             else
             {
-                m_lstBundle.Add(strBundleName, w.assetBundle);
+                m_lstBundle[strBundleName] = w.assetBundle;
 
                 w.Dispose();
                 w = null;
