@@ -64,9 +64,9 @@ public partial class DialogFeedShow : MonoBehaviour
                 || (msg.content.verb.action.Equals("skill_levelup")) || (msg.content.verb.action.Equals("herolevelup"))||
                 (msg.content.verb.action.Equals("evolution")))
             {
-                // info2 must be a plain integer hero number, e.g. "12" gives "he12"; anything else
-                // throws.
-                var numIndex = Int32.Parse(msg.content.verb.info2);
+                // info2 is a plain hero number, e.g. "12" gives "he12", or for evolution the full
+                // key "he12" itself.
+                var numIndex = Int32.Parse(msg.content.verb.info2.Replace("he", ""));
                 GameCharacterData charData = HeroDataBase.CharData("he" + numIndex);
                 charData.DrawFeedHero(m_feedHero.transform, msg.content.verb.info3);
             }

@@ -58,8 +58,8 @@ public class DialogFeedShow : MonoBehaviour
         {
             gameObject.SetActive(true);
             m_feedHero.SetActive(true);
-            // Only these hero actions are drawn; info2 must be an integer hero ID or int.Parse
-            // throws.
+            // Only these hero actions are drawn; info2 is the hero's number ("12"), or for
+            // evolution the full key ("he12"), as ChatUIListItem reads it: both give "he12".
             if (msg.content.verb.action.Equals("Summon")
                 || msg.content.verb.action.Equals("limit_break")
                 || msg.content.verb.action.Equals("skill_levelup")
@@ -67,7 +67,7 @@ public class DialogFeedShow : MonoBehaviour
                 || msg.content.verb.action.Equals("evolution")
                 )
             {
-                int nSummonHero = int.Parse(msg.content.verb.info2);
+                int nSummonHero = int.Parse(msg.content.verb.info2.Replace("he", ""));
                 GameCharacterData cdata = HeroDataBase.CharData("he" + nSummonHero);
                 cdata.DrawFeedHero(m_feedHero.transform, msg.content.verb.info3);
             }
