@@ -41,10 +41,10 @@ public class InventoryDialog : MonoBehaviour {
 	/// </summary>
 	private			int					m_nState					= 0; // 0 = normal, 1 is in process
 	/// <summary>
-	/// Starts at -1, so the first press on any tab, including usable, is treated as a change and
-	/// runs the full tab setup.
+	/// Starts at 0, the usable tab that the list opens on, so a sort picked before any tab press
+	/// sorts that tab.
 	/// </summary>
-	private			int					m_nItemType					= -1;
+	private			int					m_nItemType					= 0;
 
 	internal		static	Action		s_acAfterInvLoadDone		= null;
 

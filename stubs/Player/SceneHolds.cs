@@ -99,6 +99,9 @@ static class SceneHolds
         "Prepare/CharacterManage/TabFusion/fusionlist/sort_box/name/HudInput", "Prepare/CharacterManage/TabFusion/fusionlist/sort_box/hp/HudInput", "Prepare/CharacterManage/TabFusion/fusionlist/sort_box/elm/HudInput",
         "Prepare/CharacterManage/TabFusion/fusionlist/sort_box/limit/HudInput", "Prepare/CharacterManage/TabFusion/fusionlist/sort_box/race/HudInput", "Prepare/CharacterManage/TabFusion/fusionlist/sort_box/atk type/HudInput",
         "SceneInventory/main_dlg/bt_multi_sell/VisittFriendControll",
+        // the inventory's sort menu of usable items and materials, its rank button (InventoryDialog takes the
+        // sort from the last part of the name)
+        "SceneInventory/main_dlg/sort_list_usable_material/sort_list_RANK/HudInput",
         // the library's item detail: four and five material slots, and a slot for each of the three
         // equipment types of an item set; the rows are off until an item's materials call for one
         "UI/library/libItemDetail/craft_show/show_4/active=false", "UI/library/libItemDetail/craft_show/show_5/active=false",

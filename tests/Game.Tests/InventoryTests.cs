@@ -57,6 +57,19 @@ public class InventoryTests
 	}
 
 	[Fact]
+	public void ASortPickedBeforeAnyTabSortsTheUsableListItOpensOn()
+	{
+		GameRun.HomeAsSavedPlayer();
+		Press("bt_inven", "SceneInventory/main_dlg/m_listDrag/item_0");
+		GameRun.Tap("main_dlg/bt_sort");
+		GameRun.Until("sort_list_usable_material/sort_list_RANK");
+		GameRun.Tap("sort_list_usable_material/sort_list_RANK");
+		GameRun.Until(() => EngineLoop.Find("main_dlg/sort_list_usable_material") == null);
+		Assert.Equal("X 3", Text("m_listDrag/item_0/text"));
+		Assert.Empty(EngineLoop.Errors);
+	}
+
+	[Fact]
 	public void EnhancingShowsTheNewLevelAndTheDetailTakesIt()
 	{
 		ToSword();
