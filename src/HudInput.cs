@@ -241,6 +241,8 @@ public class HudInput : MonoBehaviour
 		}
 		m_bUp = true;
 		m_bClickAlready = false;
+		// a sprite button whose own Update hides this one's would otherwise keep the flag for good
+		if(!m_bIsRectOnly) m_bClickAnimate = false;
 	}
 	void OnMouseOver()
 	{

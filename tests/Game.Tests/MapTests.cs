@@ -52,6 +52,10 @@ public class MapTests
         Assert.False(GamePlay.data.Player.IsClaimedTreasure(0));
         Tap("TreasureClaimDialog(Clone)/DLG/bt_claim_close");
         Assert.Null(EngineLoop.Find("TreasureClaimDialog(Clone)"));
+        // the chest answers a second tap too
+        Tap("TreasureBar/tresure_1");
+        Tap("TreasureClaimDialog(Clone)/DLG/bt_claim_close");
+        Assert.Null(EngineLoop.Find("TreasureClaimDialog(Clone)"));
 
         // hard waits for a star on every stage
         Tap("levelAdjust/border");
