@@ -185,9 +185,12 @@ public class HeroDataBase
 		return get().m_listChar.Count;
 	}
 
+	/// <summary>
+	/// Null when no character stands at that place.
+	/// </summary>
 	public static GameCharacterData CharData(int nId)
 	{
-		return get().m_listChar[nId];
+		return nId >= 0 && nId < get().m_listChar.Count ? get().m_listChar[nId] : null;
 	}
 
 	/// <summary>

@@ -204,6 +204,10 @@ public class OptionsTests
 		Assert.True(EngineLoop.Send("SceneShadowCheck", "OnSearch"));
 		Assert.Equal("1", EngineLoop.Find("SceneShadowCheck/InputField_id").GetComponent<InputField>().text);
 		Assert.Equal("he002_lyra", EngineLoop.Find("SceneShadowCheck/InputField").GetComponent<InputField>().text);
+		// an id typed past the last character shows that no hero stands there
+		Assert.True(EngineLoop.Type("SceneShadowCheck/InputField_id", "20"));
+		Assert.True(EngineLoop.Send("SceneShadowCheck", "OnPrevBtn"));
+		Assert.Equal("?????????????", EngineLoop.Find("SceneShadowCheck/TextData").GetComponent<Text>().text);
 
 		// the skill script editor, on the character its scene names and a dummy six units off,
 		// plays the first skill: a run to the dummy, the attack, and back at the attack's end event
