@@ -60,14 +60,14 @@ public partial class SpecialBundleStatusList : GameListView
         Sprite sprite = goTitle.GetComponent<SpriteRenderer>().sprite;
 
         Texture2D texture = sprite.texture;
-        // Padding widens the rect so the whole original sprite area is used when the sprite is
-        // recreated from its texture.
+        // The rect is shifted by the left and bottom padding and shrunk by the padding on every
+        // side when the sprite is recreated from its texture.
         Vector4 padding = UnityEngine.Sprites.DataUtility.GetPadding(sprite);
         Rect spriteRect = 
             new Rect(sprite.rect.x + padding.x,
                 sprite.rect.y + padding.y,
-                sprite.rect.width - padding.x + padding.z,
-                sprite.rect.height - padding.y + padding.w);
+                sprite.rect.width - padding.x - padding.z,
+                sprite.rect.height - padding.y - padding.w);
 
         // The new sprite is centred at 100 pixels per unit, whatever the source sprite's pivot
         // was.

@@ -78,12 +78,12 @@ public class SpecialBundleStatusList : GameListView
 
         Vector4 vPadding = UnityEngine.Sprites.DataUtility.GetPadding(sprTitle);
 
-        // Expands the sprite rect by its packing padding so the copied title matches the full
-        // original sprite.
+        // Cuts the sprite rect without its packing padding on each side, so the copied title
+        // matches the original sprite's drawn part.
         float fX = sprTitle.rect.x + vPadding.x;
         float fY = sprTitle.rect.y + vPadding.y;
-        float fW = sprTitle.rect.width - vPadding.x + vPadding.z;
-        float fH = sprTitle.rect.height - vPadding.y + vPadding.w;
+        float fW = sprTitle.rect.width - vPadding.x - vPadding.z;
+        float fH = sprTitle.rect.height - vPadding.y - vPadding.w;
         Rect rn = new Rect(fX, fY, fW, fH);
         goTitleImg.GetComponent<SpriteRenderer>().sprite = Sprite.Create(tex2dTitle, rn, new Vector2(0.5f, 0.5f), 100);
 
